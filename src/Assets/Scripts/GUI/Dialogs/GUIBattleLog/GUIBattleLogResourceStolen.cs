@@ -1,0 +1,18 @@
+using UnityEngine;
+using Prototype2D;
+
+public class GUIBattleLogResourceStolen : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

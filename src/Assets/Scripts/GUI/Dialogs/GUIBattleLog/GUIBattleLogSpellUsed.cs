@@ -1,0 +1,16 @@
+using UnityEngine;
+using Prototype2D;
+
+public class GUIBattleLogSpellUsed : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+    }
+    
+    // Update is called once per frame
+    void Update()
+    {
+    }
+}

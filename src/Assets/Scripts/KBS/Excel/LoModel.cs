@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LoModel : BaseModel<LoModel> {
+
+    public LoModel() {}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Cocos2D;
+
+public class UnitButton : MonoBehaviour {
+
+}

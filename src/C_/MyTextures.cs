@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum MyTextures {   
+    play,
+	t_share,
+	f_share,
+	b_share
+}

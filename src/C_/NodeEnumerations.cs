@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public enum NodeEnumerations {
+    Invalid_Node_Indx = -1
+}

@@ -1,0 +1,2 @@
+using UnityEngine;
+public delegate void NumOfInvItemsUnSeenChanged(int numItemsUnSeen);

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void NumTreasuresChanged(ChestModel chestModel, int nTreasures);

@@ -1,0 +1,59 @@
+using UnityEngine.UI;
+using UnityEngine;
+
+namespace Cocos2D
+{
+    class CCActionFadeOutImage : CCActionInterval
+    {
+
+        private float _startAlpha;
+        private float _endAlpha;
+
+        private MaskableGraphic image;
+
+        public CCActionFadeOutImage(float duration, float startAlpha = 1.0f, float endAlpha = 0.0f)
+        {
+            _startAlpha = startAlpha;
+            _endAlpha = endAlpha;
+
+            InitWithDuration(duration);
+        }
+
+        /// <summary>
+        /// Prepares the action to run.  If you're creating custom
+        /// action logic, you need to override this function.
+        /// </summary>
+        /// <param name="pTarget">The object to be acted upon</param>
+        protected internal override void StartWithTarget(Component pTarget)
+        {
+            base.StartWithTarget(pTarget);
+
+            image = (MaskableGraphic) m_pTarget;
+            if (image != null)
+            {
+                Color color = image.color;
+                color.a = _startAlpha;
+                image.color = color;
+            }
+        }
+
+        /// <summary>
+        /// Called during each frame to update the action.  Custom actions need to override.
+        /// </summary>
+        /// <param name="time">Percent (0-1) value of the action.</param>
+        public override void Update(float time)
+        {
+            if (image != null)
+            {
+                Color color = image.color;
+                color.a = (_endAlpha - _startAlpha) * time + _startAlpha;
+                image.color = color;
+            }
+        }
+
+        public override CCFiniteTimeAction Reverse()
+        {
+            return new CCActionFadeInImage(m_fDuration, _endAlpha, _startAlpha);
+        }
+    }
+}

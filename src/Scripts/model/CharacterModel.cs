@@ -1,0 +1,6 @@
+public class CharacterModel : BaseModel<CharacterModel> {
+
+	public CharacterModel() {
+		
+	}
+}

@@ -1,0 +1,4 @@
+public class DynamicPvModel : BaseModel<DynamicPvModel> {
+	public DynamicPvModel() {	
+	}
+}

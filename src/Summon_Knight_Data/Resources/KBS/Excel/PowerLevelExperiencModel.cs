@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PowerLevelExperiencModel : BaseModel<PowerLevelExperiencModel>
+{
+    public PowerLevelExperiencModel() {}
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PveResourceLootStarModel : BaseModel<PveResourceLootStarModel> 
+{
+
+    public PveResourceLootStarModel() {}
+
+}
