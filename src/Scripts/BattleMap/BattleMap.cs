@@ -5,7 +5,6 @@ using UnityEngine;
 using GarnoVik.Game;
 using GarnoVik.Replay;
 using Ent = EntityProcessor.EntityState;
-using Spells;
 
 
 public class BattleMap : Singleton<BattleMap>, ITMemoryStream

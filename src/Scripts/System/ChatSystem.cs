@@ -4,7 +4,6 @@ using UnityEngine;
 using GarnoVik.Game;
 using GarnoVik.Loading;
 using SocketIO;
-using GarnoVik.Infrastructure;
 using SimpleJSON;
 using TMPro;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Hydra.HyCommon;
 
 /**
  * Evaluates the positions to find the cell that satisfies the requirements inside the query and

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using SimpleJSON;
 using GarnoVik.Game;
-using PathologicalGames;
 using GarnoVik.Loading;
 
 public delegate void Loading();

@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using Engine;
-using Engine.Utilities;
-using Engine.Controller;
 
 [Serializable]
 public class Collector {

@@ -1,9 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Engine;
-using Engine.Utilities;
-using Engine.Controller;
-using ClashOfKings.GameLogic;
 
 /**
  * Show Poles when a building is building/upgrading. 

@@ -1,11 +1,9 @@
-using Common.Rx;
 using GarnoVik;
 using GarnoVik.Replay;
 using SimpleJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UniRx;
 using UnityEngine;
 
 public class GameStateVP400 {

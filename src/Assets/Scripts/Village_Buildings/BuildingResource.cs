@@ -1,6 +1,5 @@
 using UnityEngine;
 using GarnoVik.Game;
-using GarnoVik.Animation;
 
 public class BuildingResource : Building {
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Cocos2D;
-using Opencoding.Console;
 
 public class PVEBigMapNodeSelectedGUI : MonoBehaviour
 {

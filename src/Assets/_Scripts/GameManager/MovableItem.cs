@@ -3,10 +3,8 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Opencoding.CommandHandlerSystem;
 
 using Object = System.Object;
-using Game.MovableObjects.BigMap;
 
 public class MovableItem : BaseGameEntity 
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Opencoding.Console;
 
 public class TownHallLevelModel : BaseModel<TownHallLevelModel>
 {	// data from the Excel columns (must match excel column name)

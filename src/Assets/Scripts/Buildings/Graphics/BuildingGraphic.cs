@@ -1,13 +1,4 @@
-using SpriteAssetLibrary;
-using Lib;
 using UnityEngine;
-using ClashOfKings.GameLogic;
-using Engine;
-using Engine.Utilities;
-using Engine.Controller;
-using ClashOfKings;
-using SwapSprites;
-using SwapVisibility;
 
 /// <summary>
 /// This shows the graphic in the Layer Main of the corresponded Building in the BattleMap

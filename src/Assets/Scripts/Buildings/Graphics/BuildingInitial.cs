@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine.Utilities;
 
 /// <summary>
 /// This script is for removing when the building is loaded

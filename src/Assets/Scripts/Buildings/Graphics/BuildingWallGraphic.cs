@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine.Utilities;
 
 /// <summary>
 /// Adds more graphic info to BuildingGraphic

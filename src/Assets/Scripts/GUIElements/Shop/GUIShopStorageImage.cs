@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using TexturePackerLoader;
 
 public class GUIShopStorageImage : MonoBehaviour
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using GarnoVik;
-using GarnoVik.Utils;
 using GarnoVik.Game;
-using GarnoVik.Send;
 
 public class DefenseArmy : DefenseBuilding, IUnitHolder
 {

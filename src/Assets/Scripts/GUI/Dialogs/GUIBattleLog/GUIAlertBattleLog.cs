@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Prototype2D;
 using GarnoVik;
 using GarnoVik.Replay;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Prototype2D;
 using GarnoVik.Replay;
 using UnityEngine.UI;
 using TMPro;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prototype2D;
 
 public class GUIBattleLogResourceStolen : MonoBehaviour
 {

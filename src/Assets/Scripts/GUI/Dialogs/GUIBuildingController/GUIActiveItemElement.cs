@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Prototype2D;
 using UnityEngine.UI;
 using Cocos2D;
 using TMPro;

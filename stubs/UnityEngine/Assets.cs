@@ -1,0 +1,213 @@
+// Stand-in for Unity's assets and renderers (TextAsset, Sprite, Texture2D, Material, Shader, Font, AudioClip, Renderer,
+// SpriteRenderer, AudioSource, Camera): they hold their state; art and sound are blank placeholders and nothing is drawn or played.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] _bytes;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { _bytes = bytes; }
+        public string text { get { return Encoding.UTF8.GetString(_bytes).TrimStart('\uFEFF'); } }
+        public byte[] bytes { get { return _bytes; } }
+        public override string ToString() { return text; }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; } = 1;
+        public virtual int height { get; set; } = 1;
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+    }
+
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public void Apply() { }
+        public Color GetPixel(int x, int y) { return Color.clear; }
+        public void SetPixel(int x, int y, Color color) { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
+        public Rect textureRect { get { return rect; } }
+        public Vector4 border { get { return Vector4.zero; } }
+        public Vector2[] vertices { get { float w = rect.width / pixelsPerUnit / 2f, h = rect.height / pixelsPerUnit / 2f; return new[] { new Vector2(-w, -h), new Vector2(-w, h), new Vector2(w, h), new Vector2(w, -h) }; } }
+        public Vector2[] uv { get { return new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) }; } }
+        public ushort[] triangles { get { return new ushort[] { 0, 1, 2, 2, 3, 0 }; } }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
+        }
+        internal static Sprite blank(string name)
+        {
+            Texture2D t = new Texture2D(100, 100) { name = name };
+            return Create(t, new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+        }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
+        readonly HashSet<string> _keywords = new HashSet<string>();
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
+        public Shader shader { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Texture mainTexture { get; set; }
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
+        public Vector2 mainTextureOffset { get; set; }
+        public int renderQueue { get; set; }
+        public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
+        public void DisableKeyword(string keyword) { _keywords.Remove(keyword); }
+        public bool IsKeywordEnabled(string keyword) { return _keywords.Contains(keyword); }
+        public void SetFloat(string property, float value) { _properties[property] = value; }
+        public float GetFloat(string property) { object v; return _properties.TryGetValue(property, out v) ? (float)v : 0f; }
+        public void SetColor(string property, Color value) { _properties[property] = value; }
+        public Color GetColor(string property) { object v; return _properties.TryGetValue(property, out v) ? (Color)v : Color.white; }
+        public void SetTexture(string property, Texture value) { _properties[property] = value; }
+        public bool HasProperty(string property) { return _properties.ContainsKey(property); }
+    }
+
+    public class Font : Object
+    {
+        public Font() { }
+        public Font(string name) { this.name = name; }
+        public bool HasCharacter(char c) { return true; }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+        public int samples { get; internal set; }
+        public int channels { get; internal set; } = 1;
+        public int frequency { get; internal set; } = 44100;
+    }
+
+    public class Renderer : Component
+    {
+        Material _material;
+        public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingLayerID { get; set; }
+        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+        public Material sharedMaterial { get; set; }
+        public Material material
+        {
+            get { if (_material == null) _material = sharedMaterial == null ? new Material((Shader)null) : new Material(sharedMaterial); return _material; }
+            set { _material = value; sharedMaterial = value; }
+        }
+        public Material[] materials { get { return new[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+        public Vector2 size { get; set; } = Vector2.one;
+        public new Bounds bounds { get { Vector3 s = sprite == null ? Vector3.zero : Vector3.Scale(sprite.bounds.size, transform.lossyScale); return new Bounds(transform.position, s); } }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool isPlaying { get; private set; }
+        public float time { get; set; }
+        public void Play() { isPlaying = clip != null; }
+        public void Play(ulong delay) { Play(); }
+        public void PlayOneShot(AudioClip c) { }
+        public void PlayOneShot(AudioClip c, float volumeScale) { }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void UnPause() { isPlaying = clip != null; }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get
+            {
+                foreach (Object o in UnityHost.findObjectsOfType(typeof(Camera)))
+                {
+                    Camera c = (Camera)o;
+                    if (c.enabled && c.gameObject.tag == "MainCamera") return c;
+                }
+                return null;
+            }
+        }
+        public bool orthographic { get; set; } = true;
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float depth { get; set; }
+        public Color backgroundColor { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public float aspect { get { return (float)pixelWidth / pixelHeight; } }
+        public int pixelWidth { get { return Screen.width; } }
+        public int pixelHeight { get { return Screen.height; } }
+        public Rect pixelRect { get { return new Rect(0, 0, pixelWidth, pixelHeight); } }
+
+        public Vector3 ViewportToWorldPoint(Vector3 v)
+        {
+            float h = orthographicSize, w = h * aspect;
+            Vector3 local = new Vector3((v.x - 0.5f) * 2f * w, (v.y - 0.5f) * 2f * h, v.z);
+            return transform.position + transform.rotation * new Vector3(local.x, local.y, 0f) + transform.forward * v.z;
+        }
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            float h = orthographicSize, w = h * aspect;
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+            return new Vector3(local.x / (2f * w) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
+        public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
+        public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
+        public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
+        public Ray ScreenPointToRay(Vector3 s) { return new Ray(ScreenToWorldPoint(s), transform.forward); }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin;
+        public Vector3 direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
+    }
+}

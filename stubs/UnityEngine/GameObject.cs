@@ -1,0 +1,251 @@
+// Stand-in for Unity's GameObject, Component, Behaviour and MonoBehaviour: components, activation, messages, coroutines and Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        [NonSerialized] internal readonly List<Component> _components = new List<Component>();
+        [NonSerialized] internal bool _activeSelf = true;
+        [NonSerialized] internal bool _isAsset;
+        [NonSerialized] internal bool _dontDestroyOnLoad;
+        [NonSerialized] internal string _scene;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, new Type[0]) { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            _isAsset = UnityHost.creatingAssets;
+            _scene = UnityHost.currentSceneName;
+            _components.Add(components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform());
+            _components[0]._gameObject = this;
+            UnityHost.register(this);
+            foreach (Type t in components) if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
+        }
+
+        public Transform transform { get { return (Transform)_components[0]; } }
+        public GameObject gameObject { get { return this; } }
+        public bool activeSelf { get { return _activeSelf; } }
+        public bool activeInHierarchy { get { return _activeSelf && !_destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool isStatic { get; set; }
+        public bool CompareTag(string t) { return tag == t; }
+
+        public void SetActive(bool value)
+        {
+            if (_activeSelf == value) return;
+            UnityHost.changeActivation(this, () => _activeSelf = value);
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type type)
+        {
+            if (type == typeof(Transform)) return transform;
+            if (typeof(RectTransform).IsAssignableFrom(type) || UnityHost.needsRectTransform(type)) UnityHost.makeRectTransform(this);
+            if (type == typeof(RectTransform)) return transform;
+            foreach (Type required in UnityHost.requiredComponents(type))
+                if (GetComponent(required) == null && !required.IsAbstract) AddComponent(required);
+            Component c = (Component)Activator.CreateInstance(type, true);
+            c._gameObject = this;
+            _components.Add(c);
+            UnityHost.componentAdded(c);
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(Type type) { return _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c)); }
+        public Component GetComponent(string type) { return _components.FirstOrDefault(c => !c._destroyed && c.GetType().Name == type); }
+        public T[] GetComponents<T>() { return _components.Where(c => !c._destroyed && c is T).Cast<T>().ToArray(); }
+        public Component[] GetComponents(Type type) { return _components.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray(); }
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            List<Component> found = new List<Component>();
+            collect(this, type, includeInactive, found);
+            return found.ToArray();
+        }
+        static void collect(GameObject go, Type type, bool includeInactive, List<Component> found)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return;
+            found.AddRange(go.GetComponents(type));
+            foreach (Transform child in go.transform._children.ToArray()) collect(child.gameObject, type, includeInactive, found);
+        }
+        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+        public Component GetComponentInParent(Type type)
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                Component c = t.gameObject.GetComponent(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            List<T> found = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
+            return found.ToArray();
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (MonoBehaviour b in _components.OfType<MonoBehaviour>().ToArray())
+                received |= UnityHost.sendMessage(b, methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>()) UnityHost.sendMessage(b, methodName, value);
+        }
+
+        public static GameObject Find(string name) { return UnityHost.find(name); }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return UnityHost.sceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
+    }
+
+    public class Component : Object
+    {
+        [NonSerialized] internal GameObject _gameObject;
+        public GameObject gameObject { get { return _gameObject; } }
+        public Transform transform { get { return _gameObject == null ? null : _gameObject.transform; } }
+        public override string name { get { return _gameObject == null ? base.name : _gameObject.name; } set { if (_gameObject != null) _gameObject.name = value; else base.name = value; } }
+        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
+        public bool CompareTag(string t) { return _gameObject.CompareTag(t); }
+
+        public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
+        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
+        public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(List<T> results) { _gameObject.GetComponentsInChildren(results); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
+        public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
+        public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
+        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.BroadcastMessage(methodName, value, options); }
+    }
+
+    public class Behaviour : Component
+    {
+        bool _enabled = true;
+        public bool enabled
+        {
+            get { return _enabled; }
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                MonoBehaviour b = this as MonoBehaviour;
+                if (b != null) UnityHost.sync(b);
+            }
+        }
+        public bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        [NonSerialized] internal bool _awoken, _live, _started;
+        public bool useGUILayout { get; set; } = true;
+        public bool runInEditMode { get; set; }
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return UnityHost.startCoroutine(this, routine); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            IEnumerator routine = (IEnumerator)UnityHost.call(this, methodName, value == null ? new object[0] : new[] { value });
+            Coroutine c = StartCoroutine(routine);
+            if (c != null) c._methodName = methodName;
+            return c;
+        }
+        public void StopCoroutine(IEnumerator routine) { UnityHost.stopCoroutines(this, c => c._routine == routine); }
+        public void StopCoroutine(Coroutine routine) { UnityHost.stopCoroutines(this, c => c == routine); }
+        public void StopCoroutine(string methodName) { UnityHost.stopCoroutines(this, c => c._methodName == methodName); }
+        public void StopAllCoroutines() { UnityHost.stopCoroutines(this, c => true); }
+
+        public void Invoke(string methodName, float time) { UnityHost.invoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { UnityHost.invoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { UnityHost.cancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { UnityHost.cancelInvoke(this, methodName); }
+        public bool IsInvoking() { return UnityHost.isInvoking(this, null); }
+        public bool IsInvoking(string methodName) { return UnityHost.isInvoking(this, methodName); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+
+    public class YieldInstruction { }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour _owner;
+        internal IEnumerator _routine;
+        internal string _methodName;
+        internal bool _done;
+        internal object _waitingOn;
+        internal float _resumeAt;
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float _seconds;
+        public WaitForSeconds(float seconds) { _seconds = seconds; }
+    }
+
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        readonly float _until;
+        public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
+        public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> _predicate;
+        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
+        public override bool keepWaiting { get { return !_predicate(); } }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> _predicate;
+        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
+        public override bool keepWaiting { get { return _predicate(); } }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; } = true;
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+    }
+}
