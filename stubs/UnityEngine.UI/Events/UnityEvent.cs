@@ -1,6 +1,7 @@
-// Stand-in for Unity's UnityEvent, UnityEvent<T0> and UnityAction: runtime listeners plus persistent (scene-wired) calls.
+// Stand-in for Unity's UnityEvent, UnityEvent<T0> and UnityAction: runtime listeners plus persistent (scene- or prefab-wired) calls.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 
 namespace UnityEngine.Events
@@ -11,76 +12,97 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        // A call wired as in Unity's inspector: a public method of the target (of a component on it, when the
+        // target is a GameObject without that method), called with the argument, converted to the parameter's
+        // type, or with the event's own argument when none is given. In a prefab description:
+        // "onClick": {"calls": [{"target": "/Path", "method": "Name", "argument": "value"}]}.
+        [Serializable]
         sealed class PersistentCall
         {
             public Object target;
-            public string methodName;
-            public object argument;
-            public bool hasArgument;
+            public string method;
+            public string argument;
         }
 
-        readonly List<PersistentCall> persistentCalls = new List<PersistentCall>();
-        readonly List<Delegate> runtimeCalls = new List<Delegate>();
+        List<PersistentCall> calls = new List<PersistentCall>();
+        List<Delegate> listeners = new List<Delegate>();
 
         protected void AddCall(Delegate call)
         {
-            if (call != null) runtimeCalls.Add(call);
+            if (call != null) listeners.Add(call);
         }
 
         protected void RemoveCall(Delegate call)
         {
-            runtimeCalls.RemoveAll(d => d.Equals(call));
+            listeners.RemoveAll(d => d.Equals(call));
         }
 
-        public void RemoveAllListeners() { runtimeCalls.Clear(); }
+        public void RemoveAllListeners() { listeners.Clear(); }
 
-        public int GetPersistentEventCount() { return persistentCalls.Count; }
-        public Object GetPersistentTarget(int index) { return persistentCalls[index].target; }
-        public string GetPersistentMethodName(int index) { return persistentCalls[index].methodName; }
+        public int GetPersistentEventCount() { return calls.Count; }
+        public Object GetPersistentTarget(int index) { return calls[index].target; }
+        public string GetPersistentMethodName(int index) { return calls[index].method; }
 
-        // A call wired in a scene or prefab, as Unity's inspector would: a public method of the target, called
-        // with the given argument, or with the event's own argument when none is given. It survives RemoveAllListeners.
         public void AddPersistentListener(Object target, string methodName)
         {
-            persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+            calls.Add(new PersistentCall { target = target, method = methodName });
         }
 
-        public void AddPersistentListener(Object target, string methodName, object argument)
+        public void AddPersistentListener(Object target, string methodName, string argument)
         {
-            persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
+            calls.Add(new PersistentCall { target = target, method = methodName, argument = argument });
         }
 
-        public void SetPersistentTarget(int index, Object target) { persistentCalls[index].target = target; }
-
-        protected Delegate[] RuntimeCallsSnapshot() { return runtimeCalls.ToArray(); }
+        protected Delegate[] ListenersSnapshot() { return listeners.ToArray(); }
 
         protected void InvokePersistent(object[] eventArgs)
         {
-            foreach (PersistentCall call in persistentCalls.ToArray())
+            foreach (PersistentCall call in calls.ToArray())
             {
                 if (call.target == null) continue;
-                object[] args = call.hasArgument ? new[] { call.argument } : eventArgs;
-                MethodInfo method = FindMethod(call.target.GetType(), call.methodName, args);
+                object receiver = call.target;
+                MethodInfo method = FindMethod(receiver.GetType(), call, eventArgs);
+                GameObject go = call.target as GameObject;
+                if (method == null && go != null)
+                {
+                    foreach (Component c in go.GetComponents<Component>())
+                    {
+                        method = FindMethod(c.GetType(), call, eventArgs);
+                        if (method != null) { receiver = c; break; }
+                    }
+                }
                 if (method == null)
                 {
-                    Debug.LogError("Missing method " + call.methodName + " on " + call.target.GetType().Name);
+                    Debug.LogError("UnityEvent: no public method " + call.method + " on " + call.target.name);
                     continue;
                 }
-                method.Invoke(call.target, method.GetParameters().Length == 0 ? null : args);
+                ParameterInfo[] ps = method.GetParameters();
+                object[] args = ps.Length == 0 ? null : call.argument != null ? new[] { Convert(call.argument, ps[0].ParameterType) } : eventArgs;
+                method.Invoke(receiver, args);
             }
         }
 
-        static MethodInfo FindMethod(Type type, string name, object[] args)
+        static MethodInfo FindMethod(Type type, PersistentCall call, object[] eventArgs)
         {
             MethodInfo withoutArgs = null;
             foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (m.Name != name) continue;
+                if (m.Name != call.method) continue;
                 ParameterInfo[] ps = m.GetParameters();
                 if (ps.Length == 0) withoutArgs = m;
-                else if (ps.Length == args.Length && Fits(ps, args)) return m;
+                else if (ps.Length == 1 && call.argument != null && IsConvertible(ps[0].ParameterType)) return m;
+                else if (call.argument == null && ps.Length == eventArgs.Length && Fits(ps, eventArgs)) return m;
             }
             return withoutArgs;
+        }
+
+        static bool IsConvertible(Type t) { return t == typeof(string) || t.IsPrimitive || t.IsEnum; }
+
+        static object Convert(string value, Type type)
+        {
+            if (type == typeof(string)) return value;
+            if (type.IsEnum) return Enum.Parse(type, value);
+            return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
         static bool Fits(ParameterInfo[] ps, object[] args)
@@ -103,7 +125,7 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             InvokePersistent(new object[0]);
-            foreach (Delegate call in RuntimeCallsSnapshot()) ((UnityAction)call)();
+            foreach (Delegate call in ListenersSnapshot()) ((UnityAction)call)();
         }
     }
 
@@ -116,7 +138,7 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
-            foreach (Delegate call in RuntimeCallsSnapshot()) ((UnityAction<T0>)call)(arg0);
+            foreach (Delegate call in ListenersSnapshot()) ((UnityAction<T0>)call)(arg0);
         }
     }
 }

@@ -17,16 +17,12 @@ namespace UnityEngine.UI
 
         public virtual void SetNativeSize() { }
 
-        // Builds the mesh Unity would send to the canvas (a quad over the rect, then each IMeshModifier on the
-        // object in order) into the given helper.
+        // Builds the mesh Unity would send to the canvas into the given helper: a quad over the rect, then each
+        // IMeshModifier on the object in order.
         public void PopulateMesh(VertexHelper vh)
         {
             OnPopulateMesh(vh);
-            foreach (IMeshModifier modifier in GetComponents<IMeshModifier>())
-            {
-                Behaviour behaviour = modifier as Behaviour;
-                if (behaviour == null || behaviour.enabled) modifier.ModifyMesh(vh);
-            }
+            foreach (IMeshModifier modifier in GetComponents<IMeshModifier>()) modifier.ModifyMesh(vh);
         }
 
         protected virtual void OnPopulateMesh(VertexHelper vh)

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class SingletonEntity<T> : Singleton<T> where T : MonoBehaviour
+{
+}
