@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IIterator
+{
+	bool hasNext();
+	object next();
+}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void TreasureCollected(TID tid, int level);

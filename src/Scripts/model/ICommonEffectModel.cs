@@ -1,0 +1,14 @@
+/// <summary>
+/// A model with effects, by effect name (EffectModel).
+/// </summary>
+public interface ICommonEffectModel : ICommonModel
+{
+	string getAttackEffect();
+	string getHitEffect();
+	string getDieEffect();
+	string getPickUpEffect();
+	string getPlacingEffect();
+	string getAppearEffect();
+	string getDestroyEffect();
+	string getTravelingEffect();
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class DebugUtils
+{
+	public static void Assert(bool condition, string message)
+	{
+		Debug.Assert(condition, message);
+	}
+}
