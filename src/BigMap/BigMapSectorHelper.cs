@@ -36,8 +36,8 @@ public class BigMapSectorHelper
 
 	void initEnvModels()
 	{
-		var firstEnvInsideTID = (int)TID.TID_BIG_MAP_NODE_ENV_ROCK_LARGE_A;
-		var lastEnvInsideTID = (int)TID.TID_BIG_MAP_NODE_ENV_ROCK_BREACH_D;
+		var firstEnvInsideTID = (int)TID.TID_BIG_MAP_NODE_ENV_000;
+		var lastEnvInsideTID = (int)TID.TID_BIG_MAP_NODE_ENV_006;
 		var len = lastEnvInsideTID - firstEnvInsideTID;
 		envModels = new BigMapNodeModel[len];
 		for (int i = 0; i < envModels.Length; i++)
@@ -101,8 +101,8 @@ public class BigMapSectorHelper
 	void generateEnvForClosedSector()
 	{
 		Point col_row = new Point();
-		var firstEnvInsideTID = (int)TID.TID_BIG_MAP_NODE_ENV_ROCK_LARGE_A;
-		var lastEnvInsideTID = (int)TID.TID_BIG_MAP_NODE_ENV_ROCK_BREACH_D;
+		var firstEnvInsideTID = (int)TID.TID_BIG_MAP_NODE_ENV_000;
+		var lastEnvInsideTID = (int)TID.TID_BIG_MAP_NODE_ENV_006;
 		var len = lastEnvInsideTID - firstEnvInsideTID;
 		for (int i = 0; i < infos.Length; i++)
 		{
@@ -126,7 +126,7 @@ public class BigMapSectorHelper
 			var indxEnv = heightField[i];
 			
 			col_row.set(indxEnv%15, indxEnv/15);
-			var envTIDi = (TID)randEnvType.Next((int)TID.TID_BIG_MAP_NODE_ENV_ROCK_LARGE_A, (int)TID.TID_BIG_MAP_NODE_ENV_ROCK_BREACH_D);
+			var envTIDi = (TID)randEnvType.Next((int)TID.TID_BIG_MAP_NODE_ENV_000, (int)TID.TID_BIG_MAP_NODE_ENV_006);
 			infos[i] = new BigMapNodeInfo();
 			
 			infos[i].ID = AdminID.getNextValidID().ToString();

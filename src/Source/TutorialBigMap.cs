@@ -70,7 +70,7 @@ public class TutorialBigMap : MonoBehaviour
                 return;
             }
 
-            _tutDir.hideGUIElements(ETutorialGroups_M05.BigMap);
+            _tutDir.hideGUIElements((int)ETutorialGroups_M05.BigMap);
 
             CustomEventsSystem.sendEvent_tutorial_step04_gotomap();
 
@@ -267,7 +267,7 @@ public class TutorialBigMap : MonoBehaviour
         Vector3 naviPos = _homeButton.transform.position;
 
         _tutDir.setArrowPosition(naviPos + positionOffset);
-        _tutDir.showArrow();
+        _tutDir.showArrow(true);
     }
 
     public void finishEvent7()

@@ -94,7 +94,7 @@ public class SceneManager : Singleton<SceneManager>
 
 	public void loadLoadingScene(System.Action onFinish)
 	{
-		StartCoroutine(loadSceneCo("Z.LoadingScene", onFinish));
+		StartCoroutine(loadSceneCo("LoadingScene", onFinish));
 	}
 
 	

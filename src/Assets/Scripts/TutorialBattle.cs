@@ -383,8 +383,8 @@ public class TutorialBattle : MonoBehaviour
 		_tutDir.showBackground( true, _startBackgroundTime );
 		_tutDir.showOldGuyCagedImage( true, _startOldGuyTime );
 		
-		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _startTextBoxTime - 0.1f, enableClickable, _startTextBoxTime - 0.1f );
-		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _startTextBoxTime, nextText, _startTextBoxTime );
+		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _startTextBoxTime - 0.1f, new InvokeTimeFinish( enableClickable ), _startTextBoxTime - 0.1f );
+		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _startTextBoxTime, new InvokeTimeFinish( nextText ), _startTextBoxTime );
 
 		_attackItems.setSelectedIndx( -1 );
 	}
@@ -404,7 +404,7 @@ public class TutorialBattle : MonoBehaviour
         SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( 
             AdminID.getNextValidID(), 
             _finishBackgroundTime, 
-            finishEvent1Delayed, 
+            new InvokeTimeFinish( finishEvent1Delayed ), 
             _finishBackgroundTime );
 
 		GameObject obj = GameObject.Find( "AttackingHUD" );
@@ -560,7 +560,7 @@ public class TutorialBattle : MonoBehaviour
 			{
 				_clickable = false;
 				_tutDir.showTextBox( true, 0, false );
-				_invokeId = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _tutDir.getTextBox().getAnimationTime() * 2.0f, enableClickable, _tutDir.getTextBox().getAnimationTime() ).id;
+				_invokeId = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _tutDir.getTextBox().getAnimationTime() * 2.0f, new InvokeTimeFinish( enableClickable ), _tutDir.getTextBox().getAnimationTime() ).id;
 			}
 		}
 	}
@@ -589,7 +589,7 @@ public class TutorialBattle : MonoBehaviour
 		_tutDir.startHandAnimation ();
 		_tutDir.showHand ( true );
 		
-		_invokeId = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _startingHandDelay, handCycle, _startingHandDelay ).id;
+		_invokeId = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _startingHandDelay, new InvokeTimeFinish( handCycle ), _startingHandDelay ).id;
 	}
 
 	#endregion

@@ -1,3 +1,4 @@
+using Cocos2D;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;

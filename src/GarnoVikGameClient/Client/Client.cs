@@ -407,6 +407,7 @@ namespace GarnoVik.Game
             j["uid"] = Guid.NewGuid().ToString();
 
             setResponseWWW(Common.HttpStatusOK, j.ToString());
+            onCmdComplete();
         }
 
 
@@ -426,6 +427,7 @@ namespace GarnoVik.Game
             j["session"] = Guid.NewGuid().ToString();
 
             setResponseWWW(Common.HttpStatusOK, j.ToString());
+            onCmdComplete();
         }
 
 

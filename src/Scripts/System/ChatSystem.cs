@@ -76,7 +76,7 @@ public class ChatSystem
         if (OnChatConnected != null)
             OnChatConnected(listMessages);
 
-        _socketClient.Off(CMD.ChatConnection.ToString(), onMessageReceive);
+        _socketClient.Off(CMD.ChatConnection.ToString(), onChatConnected);
     }
 
     void onMessageReceive(SocketIOEvent socketMsg)

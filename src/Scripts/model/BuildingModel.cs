@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel {
+public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel, ICommonModel {
 	public string Name;
 	public TID TID;
 	public string BuildingNameTID;

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class EnvironmentModel : BaseModel<EnvironmentModel>, ICommonEffectModel {
+public class EnvironmentModel : BaseModel<EnvironmentModel>, ICommonEffectModel, ICommonModel {
 	public string Name;
 	public TID TID;
 	public string EnvironmentNameTID;

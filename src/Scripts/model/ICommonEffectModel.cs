@@ -1,7 +1,7 @@
 /// <summary>
 /// A model with effects, by effect name (EffectModel).
 /// </summary>
-public interface ICommonEffectModel : ICommonModel
+public interface ICommonEffectModel
 {
 	string getAttackEffect();
 	string getHitEffect();

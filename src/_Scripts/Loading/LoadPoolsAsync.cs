@@ -40,6 +40,7 @@ public class LoadPoolsAsync : Singleton<LoadPoolsAsync>
 		if(tasksDone == tasksTodo)
 		{
 			GarnoVik.Loading.StartGameFlow.Instance.OnTaskCountChanged -= onTaskCountChanged;
+			StartCoroutine(loadPools(1f));
 		}
 	}
 

@@ -14,6 +14,11 @@ public partial class EffectParticle
 		
 	}
 
+	public bool isFinish ()
+	{
+		return true;
+	}
+
 	public void finish (bool checkIfFinish = true)
 	{
 		if (checkIfFinish) {

@@ -1,9 +1,9 @@
 /// <summary>
-/// Which team a spell's trigger acts on (SpellModel.AffectTeam).
+/// Which team a spell's trigger acts on, seen from the team that casts it (SpellModel.AffectTeam).
 /// </summary>
 public enum AffectToTeam
 {
-	Attacker,
-	Defender,
+	Own,
+	Enemy,
 	Both
 }

@@ -242,7 +242,7 @@ public class SpellModel : BaseModel<SpellModel>, ICommonModel, IUnitTransform
 	
 	public ICommonModel getNextLevel()
 	{
-		return SpellModel.getBMNextLevel( getTID() );
+		return getBMNextLevel( getTID() );
 	}
 
 	public ICommonModel getLastLevel()

@@ -1196,7 +1196,7 @@ public class GameStateVP400 {
                 bool isReturning= ( (playerID==dID) && (tid==TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY || tid==TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT) );
                 moveInfo= moveController.getBigMapMovesFactory().createBigMapUnitMoveInfo(id, name, 
                     playerID, oID, dID, origin, dest, BigMapMoveInfo.Action.ReadyToSend, 
-                    (isReturning)? BigMapMoveInfo.Action.ProgressReturning:BigMapMoveInfo.Action.ReadyToReturn, 
+                    (isReturning)? BigMapMoveInfo.Action.Destroy:BigMapMoveInfo.Action.WaitThenReturn, 
                     time, unitInfoController, tid,null);
                 break;
             case TID.TID_BIG_MAP_MOVABLE_RESOURCE:

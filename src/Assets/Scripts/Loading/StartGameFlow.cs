@@ -103,7 +103,6 @@ namespace GarnoVik.Loading
 				else if (task.isCompleted())
 				{
 					bool finished = ++taskDoneCount >= totalTasksToDoCount;
-					task.executeComplete();
 					if (OnTaskCompleted != null) OnTaskCompleted(task);
 					if (OnTaskCountChanged != null) OnTaskCountChanged(taskDoneCount, totalTasksToDoCount);
 					tasks.RemoveAt(iTask);

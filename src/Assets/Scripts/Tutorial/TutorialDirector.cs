@@ -477,14 +477,14 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 
 	public void setArrowWorldFollow(bool follow, string objetiveName, Vector3 offset) {
 		if(follow) {
-			((TutorialGUIArrowScreen) _arrowWorld).followObjetive(objetiveName, offset);
+			((TutorialGUIArrowWorld) _arrowWorld).followObjetive(objetiveName, offset);
 		} else {
-			((TutorialGUIArrowScreen) _arrowWorld).stopFollow();
+			((TutorialGUIArrowWorld) _arrowWorld).stopFollow();
 		}
 	}
 
 	public void setArrowWorldMovement(Vector2 newMov) {
-		((TutorialGUIArrowScreen) _arrowWorld).setMovement(newMov);
+		((TutorialGUIArrowWorld) _arrowWorld).setMovement(newMov);
 	}
 
 	public void showFloatingText(bool show, float delay = 0, bool force = false) {
@@ -764,7 +764,7 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 		
 		_villageTrainArmy.finishAllTutorial();
 		_villageRechargeMana.finishAllTutorial();
-		_villageBuildTower.finishAllTutorials();
+		_villageBuildTower.finishAllTutorial();
 
 		Singleton<GameInfo>.Instance.playingTutorial = false;
 

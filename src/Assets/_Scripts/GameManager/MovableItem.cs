@@ -127,7 +127,7 @@ public class MovableItem : BaseGameEntity
 					                                                       BigMapMoveInfo.Action.Destroy, 
 					                                                       completeTimeSec,
 					                                                       bigMapUnitMoveInfo.unitInfoController, 
-					                                                       moveInfo.moveTID);
+					                                                       moveInfo.moveTID, null);
 				moveController.updateMoveInfoAt(moveController.indxOfMoveInfo(moveInfo.moveID), persistentMoveInfoCopy);
 			}
 			break;

@@ -15,7 +15,7 @@ public class UIAutomaticTextShawoAndOutline : UnityEngine.UI.Text
             return;
         }
 
-        if (autoText != TID.NULL)
+        if (autoText != TID.TID_NONE)
         {
             text = TextModel.findByNameAndReplaceLbs(autoText);
         }

@@ -42,7 +42,7 @@ public class ResourceModel : BaseModel<ResourceModel>
 	
 	public static Sprite getResourceIcon( TID res )
 	{	
-		if( res == TID.NONE )
+		if( res == TID.TID_NONE )
 			return null;
 
 		ResourceModel rmodel = ResourceModel.getByTID( res, 1 );

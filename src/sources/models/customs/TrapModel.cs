@@ -170,7 +170,7 @@ public class TrapModel : BaseModel<TrapModel>, ICommonEffectModel, ICommonModel,
 	
 	public ICommonModel getNextLevel()
 	{
-		return TrapModel.getBMNextLevel(this.TID);
+		return getBMNextLevel(this.TID);
 	}
 
 	public ICommonModel getLastLevel()

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using PelriTor.IAP;
-using GarnoVik;
+using Game = GarnoVik.Game;
 
 public class GUIShop : GUIElement 
 {
@@ -394,7 +394,7 @@ public class GUIShop : GUIElement
 	{
 		GUIConfirmationDialogInfo confirmationDialogInfo = new GUIConfirmationDialogInfo();
 		confirmationDialogInfo.headerText =  TID.TID_BUY_SHIELD_TEXT_HEADER;
-		confirmationDialogInfo.mainText =  TID.TID_BUY_SHIELD_TEXT_HEADER;
+		confirmationDialogInfo.mainText =  TID.TID_BUY_SHIELD_TEXT;
 		KeyValuePair<string, string> gems = new KeyValuePair<string,string>("<current>", commonModel.getCost().ToString());
 		confirmationDialogInfo.mainTextParameters.Add(gems);
 		confirmationDialogInfo.oneButton = true;

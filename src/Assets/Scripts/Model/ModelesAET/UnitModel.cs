@@ -227,6 +227,78 @@ public class UnitModel : BaseModel<UnitModel>, ICommonEffectModel, ICommonModel,
     public string getDieEffect () {
         return UnitModel.getByTID(this.TID, 1).DieEffect;
     }
+
+    public string getPickUpEffect () {
+        return null;
+    }
+
+    public string getPlacingEffect () {
+        return null;
+    }
+
+    public string getAppearEffect () {
+        return null;
+    }
+
+    public string getDestroyEffect () {
+        return null;
+    }
+
+    public string getTravelingEffect () {
+        return null;
+    }
+
+    public EResource getResourceProduced () {
+        throw new System.NotImplementedException();
+    }
+
+    public EResource getManaResource () {
+        throw new System.NotImplementedException();
+    }
+
+    public string getBuildResource () {
+        return this.TrainingResource;
+    }
+
+    public int getResourcePerHour () {
+        return 0;
+    }
+
+    public int getCost () {
+        return this.TrainingCost;
+    }
+
+    public string getExportName () {
+        return this.IconExportName;
+    }
+
+    public string getExportNameDestroyed () {
+        return null;
+    }
+
+    public Point getBlockSize () {
+        return new Point(this.Width, this.Height);
+    }
+
+    public Point getTotalSize () {
+        return new Point(this.Width, this.Height);
+    }
+
+    public int getTotalRemoveInSec () {
+        return 0;
+    }
+
+    public int getMinRange () {
+        return 0;
+    }
+
+    public bool isPassable () {
+        return true;
+    }
+
+    public float getDuration () {
+        return 0;
+    }
     #endregion
 
 
@@ -246,6 +318,14 @@ public class UnitModel : BaseModel<UnitModel>, ICommonEffectModel, ICommonModel,
 
     public int getUnitLevel () {
         return this.Level;
+    }
+
+    public float getTransfDuration () {
+        return 0;
+    }
+
+    public int getMaxUnits () {
+        return 0;
     }
 
     #endregion

@@ -18,7 +18,7 @@ public class UIAutomaticText : MonoBehaviour
         TextMeshProUGUI texto = GetComponent<TextMeshProUGUI>();
 
 
-        if (_autoText != TID.NULL && texto != null)
+        if (_autoText != TID.TID_NONE && texto != null)
         {
             string text = TextModel.findByNameAndReplaceLbs(_autoText);
             texto.text  = text;

@@ -296,7 +296,7 @@ public class BattleController
 			BuildingResource buildingResource = building as BuildingResource;
 			if (buildingResource.getLootyCanBeStolen() != buildingResource.getTotalAcumulativeLooty())
 			{
-				int leftLooty =	Mathf.CeilToInt( buildingResource.getLootyCanBeStolen() - buildingResource.getTotalAcumulativeLooty() );
+				int leftLooty =	Mathf.CeilToInt( (float)(buildingResource.getLootyCanBeStolen() - buildingResource.getTotalAcumulativeLooty()) );
 				battleInfo.addCurResourceReward(buildingResource.getResource(), leftLooty);//we transfer all left looty
 				if (OnCurResourceChanged != null)
 				{

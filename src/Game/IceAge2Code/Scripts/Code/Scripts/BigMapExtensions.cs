@@ -43,13 +43,13 @@ public static  class BigMapExtensions
 		return moveInfo.elapsedMove/moveInfo.durationMove;
 	}
 	
-	public static float getNormalizedRemaining(BigMapMoveInfo moveInfo)
+	public static float getNormalizedRemaining(this BigMapMoveInfo moveInfo)
 	{
 		return getNormalizedDone(moveInfo);
 	}
 
 
-	public static int getBigMapMoveInfoCost(BigMapMoveInfo moveInfo)
+	public static int getBigMapMoveInfoCost(this BigMapMoveInfo moveInfo)
 	{
 		int cost = 0;
 		bool comingBack = moveInfo.comingBack;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GarnoVik.Game;
-using debug=Debug;
 using System;
 
 public class Caravan : BattleMapGameEntity {

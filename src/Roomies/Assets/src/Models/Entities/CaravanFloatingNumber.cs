@@ -1,6 +1,5 @@
 using UnityEngine;
 using GarnoVik.Game;
-using debug=Debug;
 
 public class CaravanFloatingNumber : MonoBehaviour {
 	 public Vector3 _offsetValue;

@@ -3,7 +3,7 @@ using UnityEngine;
 public static class BigMapNodeExtensions
 {
 
-    public static float distance(Point origin, Point dest, float valueDone = 1.0f)
+    public static float distance(this Point origin, Point dest, float valueDone = 1.0f)
     {
         Vector2 originInWorldSpace = origin.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);
         Vector2 destInWorldSpace = dest.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);
@@ -11,7 +11,7 @@ public static class BigMapNodeExtensions
         return (destInWorldSpace - originInWorldSpace).magnitude * valueDone;
     }
 
-    public static Vector2 dir(Point origin, Point dest)
+    public static Vector2 dir(this Point origin, Point dest)
     {
         Vector2 originInWorldSpace = origin.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);
         Vector2 destInWorldSpace = dest.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE);

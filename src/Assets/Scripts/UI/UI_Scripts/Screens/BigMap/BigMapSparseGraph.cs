@@ -94,6 +94,20 @@ public class BigMapSparseGraph {
         return infos;
     }
 
+    public void clearAll()
+    {
+        foreach (BMNode node in nodesByID.Values)
+        {
+            if (node.represented)
+            {
+                factory.recycle(node.node);
+            }
+        }
+        nodesByID.Clear();
+        nodesByMapCell.Clear();
+        nodesInCellID.Clear();
+    }
+
     public IList<BigMapGraphNode> getNodesInCellID(int cellID)
     {
         IList<BMNode> nodes = nodesInCellID[cellID];

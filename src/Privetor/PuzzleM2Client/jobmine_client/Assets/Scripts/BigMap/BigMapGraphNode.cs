@@ -55,7 +55,7 @@ public class BigMapGraphNode : GraphNodeEntity
 	private Color levelColor;
 
     public delegate void NodePropChanged();
-    public delegate void NodeStateChanged(State state);
+    public delegate void NodeStateChanged(NodeState state);
     public delegate void NodeStringPropChanged(string name);
     public delegate void NodeBoolPropChanged(bool selected);
 	public delegate void NodeDoublePropChanged(double prop); 

@@ -133,7 +133,7 @@ public class PrepareForBattle
                 for (int i = 0; i < spells.Count; i++)
                 {
                     TID spellTID = spells[i];
-                    if (spellTID == TID.NONE) continue;
+                    if (spellTID == TID.TID_NONE) continue;
                     int spellLevel = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(spellTID);
                     spellModels.Add(BaseModel<SpellModel>.getByTID(spellTID, spellLevel));
                 }

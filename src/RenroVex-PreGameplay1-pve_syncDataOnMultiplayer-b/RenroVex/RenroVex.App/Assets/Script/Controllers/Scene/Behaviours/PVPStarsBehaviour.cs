@@ -1,4 +1,4 @@
-public class PVPStarsBehaviour : IStarsBehaviour
+public class PVPStarsBehaviour
 {
     private int MIN_PERCENTAGE_FOR_GETTING_ONE_STAR;
     private int MIN_PERCENTAGE_FOR_GETTING_TWO_STAR;

@@ -1,0 +1,34 @@
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// Tells the player that there are not gems enough, and takes him to the gems of the shop.
+/// </summary>
+public class GUIGemsDialog : GUIElement
+{
+    private const string SHOP_GEMS_CATEGORY = "Treasure";
+
+    private TextMeshProUGUI _headerText;
+    private TextMeshProUGUI _mainText;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        _headerText = transform.Find("Dialog/Header/Text").GetComponent<TextMeshProUGUI>();
+        _mainText = transform.Find("Dialog/Content/Text").GetComponent<TextMeshProUGUI>();
+        _GUIManager.setGemDialog(this);
+    }
+
+    public override void show(bool addToPopUpOpen = true)
+    {
+        base.show(addToPopUpOpen);
+        _headerText.text = TextModel.findByNameAndReplaceLbs(TID.TID_GEMS_DIALOG_HEADER);
+        _mainText.text = TextModel.findByNameAndReplaceLbs(TID.TID_GEMS_DIALOG);
+    }
+
+    public void clickInGoToShop()
+    {
+        hide();
+        _GUIManager.showShop(SHOP_GEMS_CATEGORY);
+    }
+}

@@ -1,0 +1,129 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+
+/// <summary>
+/// The button bar of the selected building (its children, GUIBuildingButtons named by the dialog they open): info
+/// (the army camp's own info for an army camp) and upgrade while the building can be upgraded. While the tutorial is
+/// played the bar shows only when a step forces it, and its buttons do nothing, until the tutorial gives them back.
+/// </summary>
+public class GUIBuildingButtonsManager : MonoBehaviour
+{
+    private List<GUIBuildingButton> _buttons;
+    private bool _showingButtons;
+    private bool _showButtonsForAllBuildings;
+    private bool _buttonFuncionalityEnabled;
+
+    void Awake()
+    {
+        _buttons = new List<GUIBuildingButton>(GetComponentsInChildren<GUIBuildingButton>(true));
+        for (int i = 0; i < _buttons.Count; i++)
+        {
+            _buttons[i].GetComponent<Button>().onClick.AddListener(_buttons[i].clickInButton);
+        }
+        hideAllButtons();
+        Singleton<GUIManager>.Instance.setGUIBuildingButtons(this);
+    }
+
+    /// <summary>
+    /// The bar is on for a selected building (even while a dialog hides its buttons for a while).
+    /// </summary>
+    public bool isShowingButtons()
+    {
+        return _showingButtons;
+    }
+
+    /// <summary>
+    /// Shows the buttons that fit the entity; force shows them also while the tutorial keeps the bar off.
+    /// </summary>
+    public void showButtons(BattleMapGameEntity entity, bool force)
+    {
+        bool playingTutorial = Singleton<GameInfo>.Instance.playingTutorial;
+        if (entity == null || entity.getController().isPreCreating() || (playingTutorial && !_showButtonsForAllBuildings && !force))
+        {
+            hideButtons(true);
+            return;
+        }
+
+        _showingButtons = true;
+        for (int i = 0; i < _buttons.Count; i++)
+        {
+            GUIBuildingButton button = _buttons[i];
+            bool show = hasButton(entity, button.getDialogName());
+            button.gameObject.SetActive(show);
+            if (show)
+            {
+                button.GetComponent<Button>().interactable = !playingTutorial || _buttonFuncionalityEnabled || force;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Hides the buttons; with unselect the bar is off, else it comes back when the dialog that hid it closes.
+    /// </summary>
+    public void hideButtons(bool unselect)
+    {
+        hideAllButtons();
+        if (unselect)
+        {
+            _showingButtons = false;
+        }
+    }
+
+    public void showButtonsForAllBuildings()
+    {
+        _showButtonsForAllBuildings = true;
+    }
+
+    public void enableAllButtonFuncionality()
+    {
+        _buttonFuncionalityEnabled = true;
+        for (int i = 0; i < _buttons.Count; i++)
+        {
+            _buttons[i].GetComponent<Button>().interactable = true;
+        }
+    }
+
+    private bool hasButton(BattleMapGameEntity entity, string dialogName)
+    {
+        bool isArmyCamp = entity.getCommonModel().getTID() == TID.TID_BUILDING_ARMY_CAMP;
+        switch (dialogName)
+        {
+            case GUIManager.Dialogs.InfoDialog:
+                return !isArmyCamp;
+            case GUIManager.Dialogs.ArmyCampInfoDialog:
+                return isArmyCamp;
+            case GUIManager.Dialogs.UpgradeDialog:
+                return canBeUpgraded(entity);
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// A building or trap that is not at its last level and is not being built, upgraded or removed.
+    /// </summary>
+    private bool canBeUpgraded(BattleMapGameEntity entity)
+    {
+        if (!(entity is Building) && !(entity is Trap))
+        {
+            return false;
+        }
+
+        BattleMapEntityController controller = entity.getController();
+        if (controller.isUpgrading() || controller.isRemoving())
+        {
+            return false;
+        }
+
+        ICommonModel model = entity.getCommonModel();
+        return model.getLevel() != model.getLastLevel().getLevel();
+    }
+
+    private void hideAllButtons()
+    {
+        for (int i = 0; i < _buttons.Count; i++)
+        {
+            _buttons[i].gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+/// <summary>
+/// An item shown as its card: the card of its kind, its picture, and its name in the colour of its quality.
+/// </summary>
+public class GUIItemItemNormal : MonoBehaviour
+{
+    private GUIItemDialog _dialog;
+    private int _index;
+
+    private Image _card;
+    private Image _image;
+    private TextMeshProUGUI _name;
+
+    public void init(GUIItemDialog dialog, int index)
+    {
+        _dialog = dialog;
+        _index = index;
+
+        _card = transform.Find("Card").GetComponent<Image>();
+        _image = transform.Find("Card/Image").GetComponent<Image>();
+        _name = transform.Find("Name").GetComponent<TextMeshProUGUI>();
+    }
+
+    public void updateData(ItemModel model)
+    {
+        _card.sprite = SpriteCache.Instance.spriteByName(ResourcePaths.itemsGraphicsFolderRefPath + model.CardTypeImage);
+        _image.sprite = SpriteCache.Instance.spriteByName(ResourcePaths.itemsGraphicsFolderRefPath + model.InCardImage);
+        _name.text = model.getName();
+        _name.color = ItemModel.colorByQuality(model.Type);
+    }
+}

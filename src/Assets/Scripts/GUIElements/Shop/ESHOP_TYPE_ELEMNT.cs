@@ -1,0 +1,7 @@
+public enum ESHOP_TYPE_ELEMNT
+{
+    BUILDING,
+    RESOURCE,
+    SHIELD,
+    BILLING
+}

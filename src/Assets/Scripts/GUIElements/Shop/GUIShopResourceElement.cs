@@ -1,0 +1,45 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+/// <summary>
+/// A resource pack row: name, picture, the amount of the resource it adds and its price in gems.
+/// </summary>
+public class GUIShopResourceElement : GUIShopElement
+{
+    private TextMeshProUGUI _name;
+    private Image _image;
+    private TextMeshProUGUI _amount;
+    private Image _amountIcon;
+    private TextMeshProUGUI _cost;
+
+    private bool _initialized = false;
+
+    private void init()
+    {
+        _name = transform.Find("Name").GetComponent<TextMeshProUGUI>();
+        _image = transform.Find("Image").GetComponent<Image>();
+        _amount = transform.Find("Amount/Text").GetComponent<TextMeshProUGUI>();
+        _amountIcon = transform.Find("Amount/Icon").GetComponent<Image>();
+        _cost = transform.Find("Cost/Text").GetComponent<TextMeshProUGUI>();
+
+        _initialized = true;
+    }
+
+    public override void updateData(IShopElementData data)
+    {
+        if (!_initialized)
+        {
+            init();
+        }
+        base.updateData(data);
+
+        ResourceShopModel model = (ResourceShopModel)data.getCommonModel();
+        int reward = data.getReward();
+        _name.text = TextModel.findByNameAndReplaceLbs(model.getNameTID());
+        _image.sprite = SpriteCache.Instance.getGUISprite(model.IconExportName);
+        _amount.text = reward.ToString();
+        _amountIcon.sprite = _shop.getResourceSprite(data.getResourceReward());
+        _cost.text = GlobalsModel.getGemsForResource(reward).ToString();
+    }
+}

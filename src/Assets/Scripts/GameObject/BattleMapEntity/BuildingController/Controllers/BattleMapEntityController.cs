@@ -1,0 +1,289 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// The controller of a map entity (building, trap, obstacle): whether it is being placed, created, upgraded
+/// or removed, the timer of what it is doing and whether it is selected. Its listeners hear of every change.
+/// </summary>
+public class BattleMapEntityController : MonoBehaviour
+{
+	private BuildingControllerListeners _listeners = new BuildingControllerListeners();
+	private BattleMapGameEntity _battleMapEntity;
+	private BarHelper _barHelper;
+	private TimePlanner _timePlanner;
+	private RangeController _attackRange;
+
+	private bool _preCreating;
+	private bool _creating;
+	private bool _upgrading;
+	private bool _removing;
+	private bool _selected;
+
+	/// <summary>
+	/// Binds the controller to its entity, doing nothing and unselected (a pooled entity comes back clean).
+	/// </summary>
+	public void init()
+	{
+		_battleMapEntity = GetComponent<BattleMapGameEntity>();
+		stopTimer();
+		_preCreating = false;
+		_creating = false;
+		_upgrading = false;
+		_removing = false;
+		_selected = false;
+	}
+
+	public BuildingControllerListeners getListeners()
+	{
+		return _listeners;
+	}
+
+	public BattleMapGameEntity getBattleMapGameEntity()
+	{
+		if (_battleMapEntity == null)
+		{
+			_battleMapEntity = GetComponent<BattleMapGameEntity>();
+		}
+		return _battleMapEntity;
+	}
+
+	#region selection
+	public bool isSelected()
+	{
+		return _selected;
+	}
+
+	public void setSelected(bool selected, float delay)
+	{
+		if (delay > 0f)
+		{
+			StartCoroutine(setSelectedAfter(selected, delay));
+			return;
+		}
+		select(selected);
+	}
+
+	private IEnumerator setSelectedAfter(bool selected, float delay)
+	{
+		yield return new WaitForSeconds(delay);
+		select(selected);
+	}
+
+	private void select(bool selected)
+	{
+		if (selected == _selected)
+		{
+			return;
+		}
+
+		if (selected)
+		{
+			_selected = _listeners.notifySelected(true);
+		}
+		else
+		{
+			_selected = false;
+			_listeners.notifySelected(false);
+		}
+
+		if (_attackRange != null)
+		{
+			_attackRange.show(_selected);
+		}
+	}
+	#endregion
+
+	#region states
+	public bool isPreCreating()
+	{
+		return _preCreating;
+	}
+
+	public void setPreCreating(bool preCreating)
+	{
+		_preCreating = preCreating;
+	}
+
+	/// <summary>
+	/// Being built for the first time; a building being created is upgrading too.
+	/// </summary>
+	public bool isCreating()
+	{
+		return _creating;
+	}
+
+	public bool isUpgrading()
+	{
+		return _upgrading;
+	}
+
+	public bool isRemoving()
+	{
+		return _removing;
+	}
+
+	/// <summary>
+	/// The time of the creation, upgrade or removal in progress; null when the entity does nothing.
+	/// </summary>
+	public BarHelper getBarHelper()
+	{
+		return _barHelper;
+	}
+	#endregion
+
+	#region upgrade
+	/// <summary>
+	/// Starts now the upgrade to the next level.
+	/// </summary>
+	public void startUpgrade()
+	{
+		ICommonModel model = getBattleMapGameEntity().getCommonModel();
+		double now = SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
+		continueToUpgrade(now + model.getTotalUpgradeInSec(model.getLevel() + 1), false);
+	}
+
+	/// <summary>
+	/// The entity upgrades (or, new, is created) until completeTimeSec: from the server's game state or just started.
+	/// </summary>
+	public void continueToUpgrade(double completeTimeSec, bool isNew)
+	{
+		ICommonModel model = getBattleMapGameEntity().getCommonModel();
+		int level = isNew ? model.getLevel() : model.getLevel() + 1;
+
+		_upgrading = true;
+		_creating = isNew;
+		startTimer(model.getTotalUpgradeInSec(level), completeTimeSec, onUpgradeTimeComplete);
+
+		_listeners.notifyStartUpgrade();
+	}
+
+	public void setUpgrading(bool upgrading)
+	{
+		if (upgrading)
+		{
+			startUpgrade();
+		}
+		else
+		{
+			finishUpgrade(true);
+		}
+	}
+
+	/// <summary>
+	/// Ends the upgrade or the creation: ok when its time is over, not ok when it is cancelled
+	/// (a cancelled creation stays creating, its entity goes away).
+	/// </summary>
+	public void finishUpgrade(bool ok)
+	{
+		if (!_upgrading)
+		{
+			return;
+		}
+
+		_upgrading = false;
+		if (ok)
+		{
+			_creating = false;
+		}
+		stopTimer();
+
+		_listeners.notifyFinishUpgrade(ok);
+	}
+
+	private void onUpgradeTimeComplete()
+	{
+		finishUpgrade(true);
+	}
+	#endregion
+
+	#region remove
+	/// <summary>
+	/// Starts now the removal of the entity (an obstacle being cleared).
+	/// </summary>
+	public void startRemove()
+	{
+		ICommonModel model = getBattleMapGameEntity().getCommonModel();
+		double now = SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
+		continueToRemove(now + model.getTotalRemoveInSec());
+	}
+
+	/// <summary>
+	/// The entity is being removed until completeTimeSec: from the server's game state or just started.
+	/// </summary>
+	public void continueToRemove(double completeTimeSec)
+	{
+		ICommonModel model = getBattleMapGameEntity().getCommonModel();
+
+		_removing = true;
+		startTimer(model.getTotalRemoveInSec(), completeTimeSec, onRemoveTimeComplete);
+
+		_listeners.notifyStartRemove();
+	}
+
+	/// <summary>
+	/// The removal is over: the entity leaves the battle map and frees its cells.
+	/// </summary>
+	public void finishRemove()
+	{
+		if (!_removing)
+		{
+			return;
+		}
+
+		_removing = false;
+		stopTimer();
+		select(false);
+
+		_listeners.notifyFinishRemove();
+
+		BattleMapGameEntity entity = getBattleMapGameEntity();
+		entity.battleMap.removeEntity(entity);
+	}
+
+	private void onRemoveTimeComplete()
+	{
+		finishRemove();
+	}
+	#endregion
+
+	/// <summary>
+	/// The entity was loaded from the server's game state with its upgrade or removal, if any.
+	/// </summary>
+	public void finishLoadFromServer()
+	{
+		_listeners.notifyFinishLoad(true);
+	}
+
+	public void setAttackRangeRef(RangeController range)
+	{
+		_attackRange = range;
+	}
+
+	public RangeController getAttackRangeRef()
+	{
+		return _attackRange;
+	}
+
+	private void startTimer(double totalTimeSec, double completeTimeSec, Battle onComplete)
+	{
+		stopTimer();
+		_barHelper = new BarHelper(totalTimeSec, completeTimeSec);
+		_timePlanner = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanner(AdminID.getNextValidID(),
+			totalTimeSec, completeTimeSec, new InvokeTimeFinish(onComplete));
+	}
+
+	private void stopTimer()
+	{
+		if (_timePlanner != null && SingletonEntity<GlobalTimePlanner>.Instance != null)
+		{
+			SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(_timePlanner);
+		}
+		_timePlanner = null;
+		_barHelper = null;
+	}
+
+	private void OnDestroy()
+	{
+		stopTimer();
+	}
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+using GarnoVik.Game;
+
+namespace GarnoVik.Loading
+{
+    public class DownloadPlayerGSTask : DownloadTask
+    {
+        public DownloadPlayerGSTask(params Task[] taskDependences)
+            : base(TaskState.DownloadPlayerGS, taskDependences)
+        {
+        }
+
+        public override void execute()
+        {
+            state = State.Doing;
+            clientAction = Client.sendCmd(CMD.GetPlayerGameState, onActionComplete, Client.getClientSingleton().getUID());
+            StartGameFlow.Instance.clientAction = clientAction;
+            trackDownloadProgress();
+        }
+
+        private void onActionComplete(ClientAction ca)
+        {
+            clientAction = ca;
+            StartGameFlow.Instance.clientAction = ca;
+            state = State.ReadyToComplete;
+        }
+
+        public override void executeComplete()
+        {
+            if (!clientAction.success())
+            {
+                string errorTitle = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_TITLE_TEXT);
+                string errorMessage = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_BODY_TEXT);
+                string errorBtnText = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_BTN_TEXT);
+                ModalPanel.Instance.Choice(errorTitle, errorMessage, errorBtnText, delegate
+                {
+                    StartGameFlow.Instance.reload();
+                });
+                state = State.Fail;
+            }
+            else
+            {
+                state = State.Completed;
+            }
+        }
+    }
+}

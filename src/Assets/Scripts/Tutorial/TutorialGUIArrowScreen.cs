@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TutorialGUIArrowScreen : TutorialGUIArrow
+{
+	public override void init()
+	{
+		base.init();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TutorialGUIArrowWorld : TutorialGUIArrow
+{
+	public override void init()
+	{
+		base.init();
+	}
+}

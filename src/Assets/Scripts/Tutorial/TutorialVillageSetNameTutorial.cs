@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Village tutorial, set name: the old guy asks for the name of the player, then the set name dialog asks it.
+/// </summary>
+public class TutorialVillageSetNameTutorial : TutorialVillageStep
+{
+	public void startSetName()
+	{
+		if (waitForVillage(startSetName))
+		{
+			return;
+		}
+
+		enabled = true;
+		startTalk(TutorialEventModel.VILLAGE_OLD_GUY_5_CHOSE_A_NAME);
+	}
+
+	protected override void onTalkFinished()
+	{
+		_tutDir.getTutorialSetNameDialog().show(true);
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// The targeting of a defense: it keeps its target while it can attack it, else it takes the closest attacker it can attack.
+/// </summary>
+public class BuildingTargetingSystem : TargetingSystem
+{
+	public BuildingTargetingSystem(DefenseBuilding owner) : base(owner)
+	{
+	}
+
+	public override void update()
+	{
+		if (currentTarget != null && currentTarget.isAlive() && owner.getSensorMem().isEntityAttacable(currentTarget))
+		{
+			return;
+		}
+		BattleMapGameEntity closest = closestAttackableOpponent();
+		if (closest == null)
+		{
+			clearTarget();
+		}
+		else if (closest != currentTarget)
+		{
+			setTarget(closest, true);
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+
+/// <summary>
+/// The defense looks for attackers in its range, picks one and shoots at it.
+/// </summary>
+public class DetectUnitsDefenseBuildingState : State
+{
+	private static DetectUnitsDefenseBuildingState instance = new DetectUnitsDefenseBuildingState();
+
+	private DetectUnitsDefenseBuildingState()
+	{
+	}
+
+	public static State Instance
+	{
+		get
+		{
+			return instance;
+		}
+	}
+
+	public override void enter(BaseGameEntity entity)
+	{
+	}
+
+	public override void execute(BaseGameEntity entity, float dt)
+	{
+		DefenseBuilding defense = (DefenseBuilding)entity;
+		if (defense.isDisabled())
+		{
+			defense.FSM.changeState(InactiveState.Instance);
+			return;
+		}
+		defense.detectUnits();
+		defense.targetUnits();
+		if (defense.getTargetSys().isTargetPresent())
+		{
+			defense.attackUnit();
+		}
+	}
+
+	public override void exit(BaseGameEntity entity)
+	{
+	}
+
+	public override bool onMessage(BaseGameEntity agent, Telegram msg)
+	{
+		return false;
+	}
+}

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Chooses, among the opponents its owner's sensor memory holds, the one to attack.
+/// </summary>
+public abstract class TargetingSystem
+{
+	protected BattleMapGameEntity owner;
+	protected BattleMapGameEntity currentTarget;
+
+	public TargetingSystem(BattleMapGameEntity owner)
+	{
+		this.owner = owner;
+	}
+
+	public abstract void update();
+
+	public BattleMapGameEntity getTarget()
+	{
+		return currentTarget;
+	}
+
+	public bool isTargetPresent()
+	{
+		return currentTarget != null;
+	}
+
+	public bool isTargetAttackable()
+	{
+		return currentTarget != null && owner.getSensorMem().isEntityAttacable(currentTarget);
+	}
+
+	public double getTimeTargetHasBeenVisible()
+	{
+		return owner.getSensorMem().getTimeEntityHasBeenVisible(currentTarget);
+	}
+
+	/// <summary>
+	/// Takes target as the current target; with notifyTarget the target is told it is attacked (Msg_IAttackYou).
+	/// </summary>
+	public void setTarget(BattleMapGameEntity target, bool notifyTarget)
+	{
+		currentTarget = target;
+		if (notifyTarget && target != null)
+		{
+			Singleton<MessageDispatcher>.Instance.DispatchMsg(0, owner.getID(), target.getID(), MessageType.Msg_IAttackYou, owner);
+		}
+	}
+
+	public void clearTarget()
+	{
+		currentTarget = null;
+	}
+
+	/// <summary>
+	/// The closest opponent of the memory that can be attacked, null if none.
+	/// </summary>
+	protected BattleMapGameEntity closestAttackableOpponent()
+	{
+		SensorMemory memory = owner.getSensorMem();
+		IList<BattleMapGameEntity> sensed = memory.getListOfRecentlySensedOpponents();
+		Point ownerCell = owner.getCenterCell();
+		BattleMapGameEntity closest = null;
+		int closestDistSq = int.MaxValue;
+		for (int i = 0; i < sensed.Count; i++)
+		{
+			BattleMapGameEntity entity = sensed[i];
+			if (!entity.isAlive() || !memory.isEntityAttacable(entity))
+			{
+				continue;
+			}
+			int distSq = ownerCell.distSq(entity.getCenterCell());
+			if (distSq < closestDistSq || (distSq == closestDistSq && entity.getID() < closest.getID()))
+			{
+				closest = entity;
+				closestDistSq = distSq;
+			}
+		}
+		return closest;
+	}
+
+	public void finalize()
+	{
+		currentTarget = null;
+	}
+}

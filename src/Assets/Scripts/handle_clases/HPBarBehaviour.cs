@@ -1,0 +1,7 @@
+/// <summary>
+/// How an HP bar shows itself (always, or fading out after a while).
+/// </summary>
+public interface HPBarBehaviour
+{
+	void show(HPBar hpbar);
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The sensor memory of a unit: the opponent units on the map inside its aggro range, and the opponent buildings it can
+/// attack from where it stands (those a camouflage spell hides are not seen).
+/// </summary>
+public class UnitSensorMemory : SensorMemory
+{
+	private Unit _unit;
+
+	public UnitSensorMemory(Unit owner, CombatRangeBehavior combatRange) : base(owner, combatRange)
+	{
+		_unit = owner;
+	}
+
+	protected override void senseOpponents()
+	{
+		Team opponents = _unit.team.getOpponent();
+
+		IList<Unit> units = opponents.getUnits();
+		for (int i = 0; i < units.Count; i++)
+		{
+			Unit unit = units[i];
+			if (unit.isSpawning() || !unit.isAlive())
+			{
+				continue;
+			}
+			if (combatRange.isTargetDetectable(_unit.cell, _unit.cellsCollW, _unit.cellsCollH, unit.cell, unit.cellsCollW, unit.cellsCollH))
+			{
+				sense(unit, combatRange.isTargetAttackable(_unit, unit));
+			}
+		}
+
+		IList<Building> buildings = opponents.getBuildings();
+		for (int i = 0; i < buildings.Count; i++)
+		{
+			Building building = buildings[i];
+			if (building.isAlive() && building.isDetectable() && BuildingExtensions.isBuildingAttackable(building, combatRange, _unit))
+			{
+				sense(building, true);
+			}
+		}
+	}
+}

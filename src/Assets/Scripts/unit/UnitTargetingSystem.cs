@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The targeting of a unit, for the opponent units: it keeps the unit it goes against while that one lives, else it
+/// takes the closest one it detects. The buildings it attacks come from its goals.
+/// </summary>
+public class UnitTargetingSystem : TargetingSystem
+{
+	public UnitTargetingSystem(Unit owner) : base(owner)
+	{
+	}
+
+	public override void update()
+	{
+		if (currentTarget != null && !currentTarget.isAlive())
+		{
+			clearTarget();
+		}
+		if (currentTarget is Unit)
+		{
+			return;
+		}
+
+		Unit closest = closestDetectedOpponentUnit();
+		if (closest != null)
+		{
+			setTarget(closest, true);
+		}
+	}
+
+	private Unit closestDetectedOpponentUnit()
+	{
+		IList<BattleMapGameEntity> sensed = owner.getSensorMem().getListOfRecentlySensedOpponents();
+		Unit closest = null;
+		int closestDistSq = int.MaxValue;
+		for (int i = 0; i < sensed.Count; i++)
+		{
+			Unit unit = sensed[i] as Unit;
+			if (unit == null || !unit.isAlive())
+			{
+				continue;
+			}
+			int distSq = owner.cell.distSq(unit.cell);
+			if (distSq < closestDistSq)
+			{
+				closest = unit;
+				closestDistSq = distSq;
+			}
+		}
+		return closest;
+	}
+}

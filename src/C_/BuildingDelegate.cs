@@ -1,0 +1,2 @@
+using UnityEngine;
+public delegate void BuildingDelegate(Building building);

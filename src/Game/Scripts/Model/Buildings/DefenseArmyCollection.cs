@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The buildings of the village that hold a defense squad.
+/// </summary>
+public class DefenseArmyCollection
+{
+    private List<IUnitHolder> _defenseArmies = new List<IUnitHolder>();
+
+    public void addDefenseArmy(IUnitHolder defenseArmy)
+    {
+        if (!_defenseArmies.Contains(defenseArmy))
+        {
+            _defenseArmies.Add(defenseArmy);
+        }
+    }
+
+    public void removeDefenseArmy(IUnitHolder defenseArmy)
+    {
+        _defenseArmies.Remove(defenseArmy);
+    }
+
+    public void clear()
+    {
+        _defenseArmies.Clear();
+    }
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// Ends the research of a ResearchLab when its time planner completes.
+/// </summary>
+public class ResearchLabTimeFinish : TimePlanner.ITimePlannerComplete
+{
+    private ResearchLab _researchLab;
+
+    public ResearchLabTimeFinish(ResearchLab researchLab)
+    {
+        _researchLab = researchLab;
+    }
+
+    public void onTimeComplete()
+    {
+        _researchLab.finishResearch();
+    }
+}

@@ -1,0 +1,91 @@
+using UnityEngine;
+using System;
+using SocketIO;
+
+namespace GarnoVik.Game
+{
+    /// <summary>
+    /// The real-time link to the game server: commands emitted by name, and the updates it pushes
+    /// </summary>
+    public class GameClientSocket : SocketIOComponent
+    {
+        public delegate void SocketConnectStateChanged(bool connected);
+        public event SocketConnectStateChanged OnSocketConnectStateChanged;
+
+        GameUpdate _gameUpdate;
+
+        public override void Awake()
+        {
+            if (_gameUpdate != null)
+                return;
+            _gameUpdate = new GameUpdate();
+            On("connect", onConnect);
+            On("disconnect", onDisconnect);
+        }
+
+        public void connectEvent()
+        {
+            url = "ws://" + Client.getClientSingleton().serverAddress + "/socket.io/";
+            Connect();
+        }
+
+        public void disconnectSocket()
+        {
+            turnServerNotificationsOn(false);
+            Close();
+        }
+
+        public void Emit(string ev, string data)
+        {
+            Emit(ev, new JSONObject(data));
+        }
+
+        public void Emit(string ev, string data, Action<JSONObject> action)
+        {
+            Emit(ev, new JSONObject(data), action);
+        }
+
+        public GameUpdate getGameUpdate()
+        {
+            return _gameUpdate;
+        }
+
+        public void turnBigMapMovesNotificationsOn(bool on)
+        {
+            Off(CMD.AllMoves.ToString(), _gameUpdate.onAllMoves);
+            if (on)
+                On(CMD.AllMoves.ToString(), _gameUpdate.onAllMoves);
+        }
+
+        public void turnBigMapNodeNotificationsOn(bool on)
+        {
+            Off(CMD.GetBigMapCellState.ToString(), _gameUpdate.onBigMapCellState);
+            if (on)
+                On(CMD.GetBigMapCellState.ToString(), _gameUpdate.onBigMapCellState);
+        }
+
+        public void turnServerNotificationsOn(bool on)
+        {
+            Off("disconnect", onServerDisconnect);
+            if (on)
+                On("disconnect", onServerDisconnect);
+        }
+
+        void onServerDisconnect(SocketIOEvent e)
+        {
+            Client.disconnect();
+        }
+
+        void onConnect(SocketIOEvent e)
+        {
+            if (OnSocketConnectStateChanged != null)
+                OnSocketConnectStateChanged(true);
+        }
+
+        void onDisconnect(SocketIOEvent e)
+        {
+            if (OnSocketConnectStateChanged != null)
+                OnSocketConnectStateChanged(false);
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A trigger laid on a cell of the battle map by a spell or a trap. Once its start delay is over, and while it lasts,
+/// it catches the entities of the teams and kinds it affects that are inside its radius (in tiles), at most
+/// targetsPerSec of them a second (any number with 0), each once, and tells its owner (OnTrigger). When its time is
+/// over, or its owner removes it, it leaves (OnRemoveTrigger). A shared trigger does not catch the entities another
+/// trigger of the same TID caught. Map.updateGameTriggerSystem runs them all.
+/// </summary>
+public class GameTrigger
+{
+	public class TriggerProfile
+	{
+		public AffectToTeam affectTeam;
+		public AffectToEntities affectEntities;
+		public bool shared;
+		public TID tid;
+		public int targetsPerSec;
+		public float startDelay;
+		// seconds it lasts after the start delay; 0 until it is removed
+		public float duration;
+		public int radius;
+		public Point cell;
+
+		public TriggerProfile(AffectToTeam affectTeam, AffectToEntities affectEntities, bool shared, TID tid, int targetsPerSec, float startDelay, float duration, int radius, Point cell)
+		{
+			this.affectTeam = affectTeam;
+			this.affectEntities = affectEntities;
+			this.shared = shared;
+			this.tid = tid;
+			this.targetsPerSec = targetsPerSec;
+			this.startDelay = startDelay;
+			this.duration = duration;
+			this.radius = radius;
+			this.cell = cell;
+		}
+	}
+
+	public delegate void Trigger(BattleMapGameEntity entity);
+
+	public event Trigger OnTrigger;
+	public event RemoveTrigger OnRemoveTrigger;
+
+	private static List<GameTrigger> _triggers = new List<GameTrigger>();
+	private static Dictionary<TID, HashSet<BattleMapGameEntity>> _sharedCaught = new Dictionary<TID, HashSet<BattleMapGameEntity>>();
+
+	private TriggerProfile _profile;
+	private bool _affectsAttackers;
+	private bool _affectsDefenders;
+	private float _elapsed;
+	private float _targetsAllowed;
+	private HashSet<BattleMapGameEntity> _caught;
+	private bool _removed;
+
+	/// <param name="ownerTeamAction">the side of the spell or trap that lays it</param>
+	public GameTrigger(TeamAction ownerTeamAction, TriggerProfile profile)
+	{
+		_profile = profile;
+		bool own = profile.affectTeam != AffectToTeam.Enemy;
+		bool enemy = profile.affectTeam != AffectToTeam.Own;
+		bool ownerAttacks = ownerTeamAction == TeamAction.attack;
+		_affectsAttackers = ownerAttacks ? own : enemy;
+		_affectsDefenders = ownerAttacks ? enemy : own;
+		_caught = new HashSet<BattleMapGameEntity>();
+		_triggers.Add(this);
+	}
+
+	public TriggerProfile getProfile()
+	{
+		return _profile;
+	}
+
+	/// <summary>
+	/// Runs every trigger laid on the map.
+	/// </summary>
+	public static void updateTriggers(IList<Unit> defUnits, IList<Building> defBuildings, IList<Unit> atkUnits, float dt)
+	{
+		for (int i = _triggers.Count - 1; i >= 0; i--)
+		{
+			if (i < _triggers.Count)
+			{
+				_triggers[i].update(defUnits, defBuildings, atkUnits, dt);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Takes every trigger off the map, without telling their owners.
+	/// </summary>
+	public static void clear()
+	{
+		_triggers.Clear();
+		_sharedCaught.Clear();
+	}
+
+	private void update(IList<Unit> defUnits, IList<Building> defBuildings, IList<Unit> atkUnits, float dt)
+	{
+		_elapsed += dt;
+		if (_elapsed < _profile.startDelay)
+		{
+			return;
+		}
+		if (_profile.duration > 0 && _elapsed >= _profile.startDelay + _profile.duration)
+		{
+			remove();
+			return;
+		}
+
+		_targetsAllowed += _profile.targetsPerSec * dt;
+
+		bool units = _profile.affectEntities != AffectToEntities.Buildings;
+		bool buildings = _profile.affectEntities != AffectToEntities.Units;
+		if (units && _affectsAttackers)
+		{
+			catchUnits(atkUnits);
+		}
+		if (units && _affectsDefenders)
+		{
+			catchUnits(defUnits);
+		}
+		if (buildings && _affectsDefenders)
+		{
+			for (int i = 0; i < defBuildings.Count && !_removed; i++)
+			{
+				Building building = defBuildings[i];
+				if (building.isAlive())
+				{
+					tryToCatch(building, building.getBlockingPivotCell());
+				}
+			}
+		}
+	}
+
+	private void catchUnits(IList<Unit> units)
+	{
+		for (int i = 0; i < units.Count && !_removed; i++)
+		{
+			Unit unit = units[i];
+			if (!unit.isSpawning() && unit.isAlive())
+			{
+				tryToCatch(unit, unit.cell);
+			}
+		}
+	}
+
+	private void tryToCatch(BattleMapGameEntity entity, Point pivot)
+	{
+		if (_profile.targetsPerSec > 0 && _targetsAllowed < 1)
+		{
+			return;
+		}
+		if (_caught.Contains(entity) || (_profile.shared && isCaughtByShared(entity)))
+		{
+			return;
+		}
+		if (!TileUtils.insideRangeEllipse(_profile.cell.x, _profile.cell.y, 1, 1, pivot.x, pivot.y, entity.cellsCollW, entity.cellsCollH, _profile.radius, Comparation.lessOrEqual))
+		{
+			return;
+		}
+
+		_caught.Add(entity);
+		if (_profile.shared)
+		{
+			_sharedCaught[_profile.tid].Add(entity);
+		}
+		if (_profile.targetsPerSec > 0)
+		{
+			_targetsAllowed -= 1;
+		}
+		if (OnTrigger != null)
+		{
+			OnTrigger(entity);
+		}
+	}
+
+	private bool isCaughtByShared(BattleMapGameEntity entity)
+	{
+		HashSet<BattleMapGameEntity> caught;
+		if (!_sharedCaught.TryGetValue(_profile.tid, out caught))
+		{
+			caught = new HashSet<BattleMapGameEntity>();
+			_sharedCaught.Add(_profile.tid, caught);
+		}
+		return caught.Contains(entity);
+	}
+
+	/// <summary>
+	/// Takes the trigger off the map and tells its owner (OnRemoveTrigger).
+	/// </summary>
+	public void remove()
+	{
+		if (_removed)
+		{
+			return;
+		}
+		_removed = true;
+		_triggers.Remove(this);
+		if (OnRemoveTrigger != null)
+		{
+			OnRemoveTrigger();
+		}
+	}
+}

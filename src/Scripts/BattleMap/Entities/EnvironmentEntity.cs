@@ -1,0 +1,97 @@
+using UnityEngine;
+
+/// <summary>
+/// An environment element of the battle map (stone, tree, forest, water...): an obstacle the player can remove.
+/// </summary>
+public class EnvironmentEntity : BattleMapGameEntity
+{
+    /// <summary>
+    /// The four sides of the entity, between its blocked area and its cells' border.
+    /// </summary>
+    public enum EnvEntityArea
+    {
+        Top,
+        Right,
+        Bottom,
+        Left
+    }
+
+    public EnvironmentModel envModel;
+    public EntityProcessor.EntityState entityState;
+
+    private bool[] _neighbours = new bool[4];
+
+    public virtual bool init(BattleMap world, EnvironmentModel envModel, Point cell, int id, EntityProcessor.EntityState entityState)
+    {
+        init(id, world);
+        this.envModel = envModel;
+        this.entityState = entityState;
+        Point blockSize = envModel.getBlockSize();
+        cellsCollW = blockSize.x;
+        cellsCollH = blockSize.y;
+        hitPoints = envModel.getHitPoints();
+        for (int i = 0; i < _neighbours.Length; i++)
+        {
+            _neighbours[i] = false;
+        }
+        setCell(cell);
+        return true;
+    }
+
+    public override ICommonModel getCommonModel()
+    {
+        return envModel;
+    }
+
+    public override void setCell(Point newCell)
+    {
+        base.setCell(newCell);
+        updateCenter();
+    }
+
+    public override void updateCenter()
+    {
+        center = getCenterCell().gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE);
+    }
+
+    public void setNeighbour(EnvEntityArea area, bool hasNeighbour)
+    {
+        _neighbours[(int)area] = hasNeighbour;
+    }
+
+    /// <summary>
+    /// An entity of the same kind stands next to this side: the gap between both must be blocked too.
+    /// </summary>
+    public bool needToBlockArea(EnvEntityArea area)
+    {
+        return _neighbours[(int)area];
+    }
+
+    /// <summary>
+    /// The cells between the blocked area and the border on that side: first cell and size.
+    /// </summary>
+    public void getBlockArea(EnvEntityArea area, ref Point areaCell, ref Point collArea)
+    {
+        Point pivot = calculateAndGetCollisionPivot();
+        Point totalSize = envModel.getTotalSize();
+        switch (area)
+        {
+            case EnvEntityArea.Top:
+                areaCell = new Point(pivot.x, pivot.y + cellsCollH);
+                collArea = new Point(cellsCollW, cell.y + totalSize.y - areaCell.y);
+                break;
+            case EnvEntityArea.Right:
+                areaCell = new Point(pivot.x + cellsCollW, pivot.y);
+                collArea = new Point(cell.x + totalSize.x - areaCell.x, cellsCollH);
+                break;
+            case EnvEntityArea.Bottom:
+                areaCell = new Point(pivot.x, cell.y);
+                collArea = new Point(cellsCollW, pivot.y - cell.y);
+                break;
+            case EnvEntityArea.Left:
+                areaCell = new Point(cell.x, pivot.y);
+                collArea = new Point(pivot.x - cell.x, cellsCollH);
+                break;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public enum FloatingElementType
+{
+    TEXT,
+    CRITICAL_TEXT,
+    IMAGE
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// Makes the spells cast on the battle map from the spell prefab.
+/// </summary>
+public class SpellFactory
+{
+    private BattleMap _world;
+    private Transform _container;
+    private GameObject _spellRef;
+
+    public SpellFactory(BattleMap world, Transform container)
+    {
+        _world = world;
+        _container = container;
+    }
+
+    public Spell createSpell(SpellModel spellModel, Point cell, bool fromTrap, Building targetBuilding = null, int targetID = 0)
+    {
+        if (_spellRef == null)
+        {
+            _spellRef = Resources.Load<GameObject>(ResourcePaths.spellRefPath);
+        }
+        GameObject spellGO = Object.Instantiate(_spellRef);
+        spellGO.name = spellModel.Name;
+        spellGO.transform.SetParent(_container);
+
+        Spell spell = spellGO.AddComponent<Spell>();
+        spell.setTargetBuilding(targetBuilding);
+        spell.init(_world, spellModel, cell);
+        return spell;
+    }
+}

@@ -1,0 +1,9 @@
+public class AnimationModel : BaseModel<AnimationModel> {
+
+	public string Name;
+	public string ExportName;
+
+	public AnimationModel() {
+
+	}
+}

@@ -1,0 +1,80 @@
+using UnityEngine;
+
+/// <summary>
+/// Opens a battle map: loads the game state of the scene's player into the battle map, then the GUI of its open mode.
+/// </summary>
+public class BattleMapLoader : SceneLoader
+{
+	public BattleMapLoader(SceneManager sceneManager, IScene scene)
+		: base(sceneManager, scene)
+	{
+	}
+
+	public void loadPlayerGameState(bool first)
+	{
+		if (first)
+		{
+			scene			= sceneManager.getCurScene();
+			load();
+		}
+		else
+		{
+			scene			= new BattleMapScene(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), EScene.Village);
+			sceneManager.getTransition().playTransition(sceneManager.getCurScene(), scene, this);
+		}
+	}
+
+	public override void load()
+	{
+		IScene				prevScene		= sceneManager.getCurScene();
+
+		sceneManager.onBattleMapSceneStartLoading(scene);
+		if (!sceneManager.isLoadingForTheFirstTime())
+		{
+			Singleton<BattleMap>.Instance.onGameClose();
+		}
+
+		if (prevScene.getOpenMode() == EScene.Attack || prevScene.getOpenMode() == EScene.Scout)
+		{
+			UnityEngine.SceneManagement.SceneManager.UnloadScene("AttackScene");
+		}
+		else if (prevScene.getOpenMode() == EScene.Replay)
+		{
+			UnityEngine.SceneManagement.SceneManager.UnloadScene("ReplayScene");
+		}
+
+		if (sceneManager.isBigMapScene())
+		{
+			BigMap			bigMap			= sceneManager.getBigMapObject();
+			bigMap.onClose();
+			sceneManager.getBigMapVisibility().setVisible(bigMap.transform, false);
+		}
+		sceneManager.getBattleMapVisibility().setVisible(Singleton<BattleMap>.Instance.transform, true);
+
+		sceneManager.setCurScene(scene);
+		sceneManager.setBattleMapSceneCached(scene);
+
+		JSONManager			jsonManager		= Singleton<JSONManager>.Instance;
+		jsonManager.StartCoroutine(jsonManager.chooseFromAndLoadGameState(scene.getPlayerID(), onGameStateLoaded));
+	}
+
+	void onGameStateLoaded(int loaded)
+	{
+		Singleton<BattleMap>.Instance.onGameOpen();
+
+		switch (scene.getOpenMode())
+		{
+			case EScene.Attack:
+			case EScene.Scout:
+				sceneManager.loadAttackGUI();
+				break;
+			case EScene.Replay:
+				sceneManager.loadReplayGUI();
+				break;
+			default:
+				sceneManager.onBattleMapSceneWasLoaded();
+				break;
+		}
+		sceneManager.getTransition().onBattleMapSceneWasLoaded();
+	}
+}

@@ -1,0 +1,25 @@
+/// <summary>
+/// Opens a battle map (the main player's village) and, once it is loaded, the big map.
+/// </summary>
+public class BattleMapThenBigMapLoader : SceneLoader
+{
+	IScene				bigMapScene;
+
+	public BattleMapThenBigMapLoader(SceneManager sceneManager, IScene battleMapScene, IScene bigMapScene)
+		: base(sceneManager, battleMapScene)
+	{
+		this.bigMapScene	= bigMapScene;
+	}
+
+	public override void load()
+	{
+		sceneManager.OnBattleMapSceneWasLoaded += onBattleMapSceneWasLoaded;
+		sceneManager.getTransition().playTransition(sceneManager.getCurScene(), scene, new BattleMapLoader(sceneManager, scene));
+	}
+
+	void onBattleMapSceneWasLoaded()
+	{
+		sceneManager.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
+		new BigMapLoader(sceneManager, bigMapScene).load();
+	}
+}

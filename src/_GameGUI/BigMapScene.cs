@@ -1,0 +1,32 @@
+/// <summary>
+/// The big world map, opened from another scene; the player ID is the one of the map it comes from.
+/// </summary>
+public class BigMapScene : IScene
+{
+	IScene				prevScene;
+
+	public BigMapScene(IScene prevScene)
+	{
+		this.prevScene		= prevScene;
+	}
+
+	public TID getTID()
+	{
+		return TID.TID_SCENE_BIGMAP;
+	}
+
+	public string getPlayerID()
+	{
+		return prevScene.getPlayerID();
+	}
+
+	public EScene getOpenMode()
+	{
+		return EScene.None;
+	}
+
+	public string getSceneName()
+	{
+		return "BigMapScene";
+	}
+}

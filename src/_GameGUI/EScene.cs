@@ -1,0 +1,8 @@
+public enum EScene
+{
+	None,
+	Village,
+	Attack,
+	Scout,
+	Replay
+}

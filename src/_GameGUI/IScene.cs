@@ -1,0 +1,7 @@
+public interface IScene
+{
+	TID getTID();
+	string getPlayerID();
+	EScene getOpenMode();
+	string getSceneName();
+}

@@ -1,0 +1,16 @@
+/// <summary>
+/// Loads the start scene; the SceneManager then opens the scene to load after it.
+/// </summary>
+public class StartSceneLoader : SceneLoader
+{
+	public StartSceneLoader(SceneManager sceneManager, IScene scene)
+		: base(sceneManager, scene)
+	{
+	}
+
+	public override void load()
+	{
+		sceneManager.setCurScene(scene);
+		sceneManager.loadStartScene(sceneManager.onStartSceneWasLoaded);
+	}
+}

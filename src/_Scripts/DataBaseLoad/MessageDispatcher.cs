@@ -1,0 +1,100 @@
+using System.Text;
+using UnityEngine;
+using C5;
+
+/// <summary>
+/// Delivers telegrams to the entities registered in the EntityManager: right away when there is no delay,
+/// else when the delay is over. The delay counts in battle time (deterministic for battles and replays)
+/// or, with battleTime false, in server time.
+/// </summary>
+public class MessageDispatcher : Singleton<MessageDispatcher>
+{
+    /// <summary>
+    /// The battle telegrams delivered in an attack or a replay, one a line (reset when the battle starts).
+    /// </summary>
+    public StringBuilder sb = new StringBuilder();
+
+    private IntervalHeap<Telegram> _battleQueue = new IntervalHeap<Telegram>();
+    private IntervalHeap<Telegram> _serverQueue = new IntervalHeap<Telegram>();
+
+    /// <summary>
+    /// Sends msg from sender to receiver. Returns the handle of the queued telegram (to delete it), or null when
+    /// it was delivered right away or there is no such receiver.
+    /// </summary>
+    public IPriorityQueueHandle<Telegram> DispatchMsg(double delay, int sender, int receiver, MessageType msg, object extraInfo = null, bool battleTime = true)
+    {
+        BaseGameEntity receiverEntity = Singleton<EntityManager>.Instance.getEntityFromID(receiver);
+        if (receiverEntity == null)
+        {
+            Debug.LogWarning("MessageDispatcher::DispatchMsg. No receiver with ID: " + receiver + " for " + msg);
+            return null;
+        }
+
+        double now = nowSec(battleTime);
+        if (delay <= 0)
+        {
+            discharge(receiverEntity, new Telegram(now, sender, receiver, msg, extraInfo), battleTime);
+            return null;
+        }
+
+        IPriorityQueueHandle<Telegram> handle = null;
+        getQueue(battleTime).Add(ref handle, new Telegram(now + delay, sender, receiver, msg, extraInfo));
+        return handle;
+    }
+
+    /// <summary>
+    /// Takes a queued telegram out before it is delivered.
+    /// </summary>
+    public void DeleteMsg(IPriorityQueueHandle<Telegram> handle)
+    {
+        Telegram telegram;
+        if (_serverQueue.Find(handle, out telegram))
+        {
+            _serverQueue.Delete(handle);
+            return;
+        }
+        _battleQueue.Delete(handle);
+    }
+
+    private void Update()
+    {
+        dispatchDelayedMessages(true);
+        dispatchDelayedMessages(false);
+    }
+
+    private void dispatchDelayedMessages(bool battleTime)
+    {
+        IntervalHeap<Telegram> queue = getQueue(battleTime);
+        double now = nowSec(battleTime);
+        while (!queue.IsEmpty && queue.FindMin().dispatchTime <= now)
+        {
+            Telegram telegram = queue.DeleteMin();
+            BaseGameEntity receiverEntity = Singleton<EntityManager>.Instance.getEntityFromID(telegram.receiver);
+            if (receiverEntity != null)
+            {
+                discharge(receiverEntity, telegram, battleTime);
+            }
+        }
+    }
+
+    private void discharge(BaseGameEntity receiver, Telegram telegram, bool battleTime)
+    {
+        if (battleTime && Singleton<SceneManager>.Instance.isAttackOrReplay())
+        {
+            sb.AppendLine(telegram.ToString());
+        }
+
+        receiver.handleMessage(telegram);
+    }
+
+    private IntervalHeap<Telegram> getQueue(bool battleTime)
+    {
+        return battleTime ? _battleQueue : _serverQueue;
+    }
+
+    private double nowSec(bool battleTime)
+    {
+        GlobalTimePlanner timePlanner = SingletonEntity<GlobalTimePlanner>.Instance;
+        return battleTime ? timePlanner.battleNowSec() : timePlanner.nowSec();
+    }
+}

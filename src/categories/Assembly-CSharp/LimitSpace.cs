@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// A rectangle of cells of a grid: from (minX, minY) to (maxX, maxY).
+/// </summary>
+public class LimitSpace
+{
+    public int minX;
+    public int minY;
+    public int maxX;
+    public int maxY;
+
+    public LimitSpace(int minX, int minY, int maxX, int maxY)
+    {
+        this.minX = minX;
+        this.minY = minY;
+        this.maxX = maxX;
+        this.maxY = maxY;
+    }
+}
