@@ -59,6 +59,7 @@ public class BootTests : IDisposable
         startServer(port);
         GameHost.serverAddress = "127.0.0.1:" + port;
         GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
 
         Assert.True(runFrames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000));
         Assert.True(GameHost.bootFinished());

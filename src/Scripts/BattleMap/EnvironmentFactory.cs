@@ -33,6 +33,10 @@ public class EnvironmentFactory
         {
             env.getController().init();
         }
+        if (id >= 0)
+        {
+            Singleton<EntityManager>.Instance.registerEntity(env);
+        }
         return env;
     }
 

@@ -39,6 +39,10 @@ public class TrapFactory
         graphic.setSoringOrder(TileUtils.calculateLayerSortingOrder(trap.calculateAndGetCollisionPivot(), 160));
 
         trap.getController().init();
+        if (id >= 0)
+        {
+            Singleton<EntityManager>.Instance.registerEntity(trap);
+        }
         return trap;
     }
 }

@@ -29,7 +29,6 @@ public class EnvironmentEntity : BattleMapGameEntity
         Point blockSize = envModel.getBlockSize();
         cellsCollW = blockSize.x;
         cellsCollH = blockSize.y;
-        hitPoints = envModel.getHitPoints();
         for (int i = 0; i < _neighbours.Length; i++)
         {
             _neighbours[i] = false;

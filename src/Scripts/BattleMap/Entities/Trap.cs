@@ -20,7 +20,6 @@ public class Trap : BattleMapGameEntity
         this.team = team;
         cellsCollW = trapModel.Width;
         cellsCollH = trapModel.Height;
-        hitPoints = trapModel.getHitPoints();
         state = triggered ? Status.dead : Status.alive;
         setCell(cell);
 
@@ -101,7 +100,6 @@ public class Trap : BattleMapGameEntity
             if (nextLevel != null)
             {
                 trapModel = nextLevel;
-                hitPoints = trapModel.getHitPoints();
             }
         }
         _upgradingToNextLevel = false;

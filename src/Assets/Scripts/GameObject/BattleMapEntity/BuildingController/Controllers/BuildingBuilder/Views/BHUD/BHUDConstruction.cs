@@ -16,11 +16,6 @@ public class BHUDConstruction : BHUD
 		_cancelButton.onClick.AddListener(clickInCancel);
 	}
 
-	public override void init()
-	{
-		base.init();
-	}
-
 	public void setupWith(BattleMapGameEntity battleMapEntity, bool selected)
 	{
 		if (selected)
