@@ -11,8 +11,6 @@ namespace GarnoVik.Loading
     /// </summary>
     public class AssetLoaderHelper
     {
-        private const string LANGUAGE_MODEL = "TextModel";
-
         private static readonly string[] ATLASES = {
             ResourcePaths.FullAtlasBuildingsAndEnv,
             ResourcePaths.FullAtlasGui,
@@ -23,7 +21,7 @@ namespace GarnoVik.Loading
 
         public void loadLanguageCSVOnly()
         {
-            loadTable(typeof(AssetLoaderHelper).Assembly.GetType(LANGUAGE_MODEL));
+            BaseModel<TextModel>.load();
         }
 
         /// <summary>
