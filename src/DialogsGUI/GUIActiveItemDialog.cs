@@ -98,6 +98,7 @@ public class GUIActiveItemDialog : GUIElement
 
     public void removeListeners()
     {
+        if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
         Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory().OnItemChange -= onItemChange;
     }
 

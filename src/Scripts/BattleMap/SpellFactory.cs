@@ -25,9 +25,25 @@ public class SpellFactory
         spellGO.name = spellModel.Name;
         spellGO.transform.SetParent(_container);
 
-        Spell spell = spellGO.AddComponent<Spell>();
+        Spell spell = (Spell)spellGO.AddComponent(spellClass(spellModel.TID));
         spell.setTargetBuilding(targetBuilding);
         spell.init(_world, spellModel, cell);
         return spell;
+    }
+
+    private static System.Type spellClass(TID tid)
+    {
+        switch (tid)
+        {
+            case TID.TID_SPELL_UNDETECTABLE_BUILDING:
+                return typeof(UndetectectableBuildingSpell);
+            case TID.TID_SPELL_UNIT_SPAWNER:
+            case TID.TID_SPELL_SUMMON_DOGS:
+                return typeof(UnitSpawnerSpell);
+            case TID.TID_SPELL_UNIT_TRANSFORM:
+                return typeof(UnitTransformSpell);
+            default:
+                return typeof(Spell);
+        }
     }
 }

@@ -9,7 +9,7 @@ public class Spell : BattleMapGameEntity
 
     protected Building targetBuilding;
 
-    public bool init(BattleMap world, SpellModel spellModel, Point centerCell)
+    public virtual bool init(BattleMap world, SpellModel spellModel, Point centerCell)
     {
         init(AdminID.getNextValidID(), world);
         this.spellModel = spellModel;

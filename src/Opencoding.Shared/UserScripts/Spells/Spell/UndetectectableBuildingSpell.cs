@@ -13,7 +13,7 @@ public class UndetectectableBuildingSpell : Spell
 	{
 	}
 
-	public bool init(BattleMap world, SpellModel spellModel, Point centerCell)
+	public override bool init(BattleMap world, SpellModel spellModel, Point centerCell)
 	{
 		base.init(world, spellModel, centerCell);
 		StartCoroutine(enableBuildingsDetection(spellModel.StartDelay + spellModel.DurationActive));

@@ -4,7 +4,7 @@ public class UnitSpawnerSpell : Spell
 	{
 	}
 
-	public bool init(BattleMap world, SpellModel spellModel, Point centerCell)
+	public override bool init(BattleMap world, SpellModel spellModel, Point centerCell)
 	{
 		base.init(world, spellModel, centerCell);
 		UnitModel unitModel = BaseModel<UnitModel>.FindByName(spellModel.Unit, spellModel.UnitLevel);

@@ -4,7 +4,7 @@ public class UnitTransformSpell : Spell
 	{
 	}
 
-	public bool init(BattleMap world, SpellModel spellModel, Point centerCell)
+	public override bool init(BattleMap world, SpellModel spellModel, Point centerCell)
 	{
 		base.init(world, spellModel, centerCell);
 		AOEMaxCount aoe = new AOEMaxCount(this, new GameTrigger.TriggerProfile(spellModel.AffectTeam, spellModel.AffectEntities, spellModel.Shared, spellModel.TID, spellModel.TriggerTargetPerSec, spellModel.StartDelay, spellModel.DurationActive, spellModel.Radius, centerCell), MessageType.Msg_TransformTo, spellModel, centerCell, spellModel.MaxUnits);
