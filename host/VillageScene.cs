@@ -51,7 +51,6 @@ public static partial class GameHost
         buildGemsDialog(guiManager);
         buildQuestInfoDialog(guiManager.transform);
 
-        new GameObject("UserHelperManager").AddComponent<UserHelperManager>()._frequency = 0.5f;
     }
 
     static void buildBothGUIManager()

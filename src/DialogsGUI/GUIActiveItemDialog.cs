@@ -122,6 +122,7 @@ public class GUIActiveItemDialog : GUIElement
             {
                 break;
             }   
+            element = null;
         }
         if (element != null)
         {
@@ -166,6 +167,7 @@ public class GUIActiveItemDialog : GUIElement
 
     public override void show( bool addToPopUpOpen = true)
     {
+        addListeners();
         generateItemsList();
      
         updateActiveCounters();

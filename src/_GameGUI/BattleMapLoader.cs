@@ -15,13 +15,12 @@ public class BattleMapLoader : SceneLoader
 		if (first)
 		{
 			scene			= sceneManager.getCurScene();
-			load();
 		}
 		else
 		{
 			scene			= new BattleMapScene(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), EScene.Village);
-			sceneManager.getTransition().playTransition(sceneManager.getCurScene(), scene, this);
 		}
+		sceneManager.loadScene(scene);
 	}
 
 	public override void load()
@@ -53,6 +52,7 @@ public class BattleMapLoader : SceneLoader
 
 		sceneManager.setCurScene(scene);
 		sceneManager.setBattleMapSceneCached(scene);
+		Singleton<BattleMap>.Instance.onGameOpen();
 
 		JSONManager			jsonManager		= Singleton<JSONManager>.Instance;
 		jsonManager.StartCoroutine(jsonManager.chooseFromAndLoadGameState(scene.getPlayerID(), onGameStateLoaded));
@@ -60,8 +60,6 @@ public class BattleMapLoader : SceneLoader
 
 	void onGameStateLoaded(int loaded)
 	{
-		Singleton<BattleMap>.Instance.onGameOpen();
-
 		switch (scene.getOpenMode())
 		{
 			case EScene.Attack:

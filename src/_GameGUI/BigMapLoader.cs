@@ -24,6 +24,10 @@ public class BigMapLoader : SceneLoader
 		BigMap				bigMap			= sceneManager.getBigMapObject();
 
 		sceneManager.onMapSceneStartLoading(scene);
+		if (sceneManager.isQuestGuy())
+		{
+			UnityEngine.SceneManagement.SceneManager.UnloadScene(sceneManager.getCurScene().getSceneName());
+		}
 		sceneManager.getBattleMapVisibility().setVisible(Singleton<BattleMap>.Instance.transform, false);
 		bigMap.transform.GetChild(0).gameObject.SetActive(true);
 		sceneManager.getBigMapVisibility().setVisible(bigMap.transform, true);

@@ -4,7 +4,8 @@
 // and {"ack":id,"data":..} when the sender asked for an ack. Commands are numbered by the game's own CMD enum.
 // It keeps the players' game states, replays, big-map moves and chat in memory; each new player starts as a copy of the
 // data file (data/gamestate.json, a game state as GameStateVP400 reads it) under its own id. The big-map sector cells hold
-// the players' nodes, plus the nodes that bigmap.json beside the data file lists ({"c":[cell..]}, as the cells are sent).
+// the players' nodes, plus the nodes that bigmap.json beside the data file lists ({"c":[cell..]}, as the cells are sent);
+// such a node, attacked, defends a copy of the data file's village.
 // usage: GameServer [--port N] [--data FILE]   (port 18001 and the data file beside the program by default)
 using System.Globalization;
 using System.Net;
@@ -51,6 +52,8 @@ class GameServer
     readonly List<JsonNode> chat = new List<JsonNode>();
     readonly List<Socket> sockets = new List<Socket>();
     readonly Dictionary<int, JsonNode> bigMapCells = new Dictionary<int, JsonNode>();
+    // ids the server gives to what the client makes, far above the ids of the game states
+    int nextEntityID = 1000000;
 
     public GameServer(string seedGameState, string bigMap)
     {
@@ -74,11 +77,28 @@ class GameServer
 
     void newPlayer(string uid)
     {
+        players[uid] = seeded(uid);
+    }
+
+    JsonObject seeded(string uid)
+    {
         JsonObject gs = JsonNode.Parse(seed).AsObject();
         gs["pi"]["pid"] = uid;
         long shift = now() - num(gs["meta"]?["s"]);
         if (gs["meta"]?["s"] != null) shiftTimes(gs, shift);
-        players[uid] = gs;
+        return gs;
+    }
+
+    // A node that bigmap.json lists defends a copy of the seed's village, under the node's id, type, level, name and place.
+    JsonObject nodeGameState(string id)
+    {
+        JsonNode node = bigMapCells.Values.SelectMany(c => c["n"]?.AsArray() ?? new JsonArray()).FirstOrDefault(n => str(n["_id"]) == id);
+        if (node == null) return null;
+        JsonObject gs = seeded(id);
+        foreach (string key in new[] { "t", "l" }) gs["pi"][key] = str(node[key]);
+        gs["pi"]["pn"] = str(node["n"]);
+        gs["pi"]["m"] = node["m"].DeepClone();
+        return gs;
     }
 
     // The seed's times count from its meta.s; a new player's count from the moment it signs up.
@@ -147,13 +167,13 @@ class GameServer
                 if (loginUid == null || !players.ContainsKey(loginUid)) status = 404;
                 return "{}";
             case "/api/v1/cmd":
-                return command(JsonNode.Parse(body)["cmd"], out status);
+                return command(JsonNode.Parse(body)["cmd"], request.Headers["uid"], out status);
         }
         status = 404;
         return "{}";
     }
 
-    string command(JsonNode cmdN, out int status)
+    string command(JsonNode cmdN, string uid, out int status)
     {
         status = 200;
         CMD cmd = (CMD)int.Parse(cmdN["c"].ToString());
@@ -163,7 +183,7 @@ class GameServer
         {
             case CMD.GetPlayerGameState:
                 JsonObject gs;
-                if (!players.TryGetValue(firstArg, out gs)) { status = 404; return "{}"; }
+                if (!players.TryGetValue(firstArg, out gs) && (gs = nodeGameState(firstArg)) == null) { status = 404; return "{}"; }
                 JsonObject sent = gs.DeepClone().AsObject();
                 if (sent["meta"] == null) sent["meta"] = new JsonObject { ["vp"] = "4.00", ["sd"] = "0" };
                 sent["meta"]["s"] = now().ToString();
@@ -177,8 +197,55 @@ class GameServer
             case CMD.EndBattle:
                 endBattle(JsonNode.Parse(args));
                 return "{}";
+            case CMD.OpenItem:
+                return players.TryGetValue(uid ?? "", out gs) ? openItem(gs, firstArg) : "{}";
+            case CMD.UseItem:
+                return useItem(args.Split(','));
+            case CMD.CollectCaravan:
+                return players.TryGetValue(uid ?? "", out gs) ? collectCaravan(gs, firstArg) : "{}";
+            case CMD.DebugQuestStatus:
+                if (players.TryGetValue(uid ?? "", out gs)) gs["qst"] = JsonNode.Parse(args);
+                return "{}";
         }
         return "{}";
+    }
+
+    // The chest gives the item it holds, which takes the chest's place and id in the inventory; the reply holds the item,
+    // as CMDCheck.OpenItem compares it with the client's.
+    static string openItem(JsonObject gs, string itemID)
+    {
+        JsonArray items = gs["ii"]?["i"] as JsonArray;
+        JsonNode chest = items?.FirstOrDefault(i => str(i["i"]) == itemID);
+        if (chest?["c"] == null) return "{}";
+        JsonObject item = new JsonObject { ["i"] = itemID, ["t"] = str(chest["c"]["t"]), ["l"] = str(chest["c"]["l"]), ["ct"] = "0" };
+        items[items.IndexOf(chest)] = item;
+        return new JsonObject { ["i"] = item.DeepClone() }.ToJsonString();
+    }
+
+    // An item that puts a building in the village (its cell follows the item's id) gets the building's id from here.
+    string useItem(string[] args)
+    {
+        if (args.Length < 3) return "{}";
+        return new JsonObject { ["b"] = new JsonObject { ["i"] = (nextEntityID++).ToString() } }.ToJsonString();
+    }
+
+    // The caravan leaves the game state, its loot going into the player's resources; the reply holds the resources and
+    // the caravans left, as CMDCheck.CollectCaravan compares them with the client's.
+    static string collectCaravan(JsonObject gs, string caravanID)
+    {
+        if (!(gs["c"] is JsonArray)) gs["c"] = new JsonArray();
+        JsonArray caravans = gs["c"].AsArray();
+        JsonNode pi = gs["pi"];
+        JsonNode caravan = caravans.FirstOrDefault(c => str(c["i"]) == caravanID);
+        if (caravan != null)
+        {
+            caravans.Remove(caravan);
+            foreach (string key in new[] { "g", "f", "ge" })
+                if (caravan[key] != null) pi[key] = (num(pi[key]) + num(caravan[key])).ToString();
+        }
+        JsonObject reply = new JsonObject { ["c"] = caravans.DeepClone() };
+        foreach (string key in new[] { "g", "f", "ge", "ma" }) reply[key] = str(pi[key]) ?? "0";
+        return reply.ToJsonString();
     }
 
     void endBattle(JsonNode battle)

@@ -64,11 +64,7 @@ public class JSONObject
     }
 
     public bool IsNull { get { return type == Type.NULL; } }
-    public bool IsString { get { return type == Type.STRING; } }
-    public bool IsNumber { get { return type == Type.NUMBER; } }
-    public bool IsObject { get { return type == Type.OBJECT; } }
     public bool IsArray { get { return type == Type.ARRAY; } }
-    public bool IsBool { get { return type == Type.BOOL; } }
     public int Count { get { return list == null ? 0 : list.Count; } }
 
     public JSONObject this[int index]

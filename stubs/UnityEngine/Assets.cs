@@ -21,19 +21,12 @@ namespace UnityEngine
     {
         public virtual int width { get; set; } = 1;
         public virtual int height { get; set; } = 1;
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public void Apply() { }
-        public Color GetPixel(int x, int y) { return Color.clear; }
-        public void SetPixel(int x, int y, Color color) { }
     }
 
     public class Sprite : Object
@@ -43,7 +36,6 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
-        public Rect textureRect { get { return rect; } }
         public Vector4 border { get { return Vector4.zero; } }
         public Vector2[] vertices { get { float w = rect.width / pixelsPerUnit / 2f, h = rect.height / pixelsPerUnit / 2f; return new[] { new Vector2(-w, -h), new Vector2(-w, h), new Vector2(w, h), new Vector2(w, -h) }; } }
         public Vector2[] uv { get { return new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) }; } }
@@ -77,16 +69,11 @@ namespace UnityEngine
         public Texture mainTexture { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
         public Vector2 mainTextureOffset { get; set; }
-        public int renderQueue { get; set; }
         public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { _keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return _keywords.Contains(keyword); }
         public void SetFloat(string property, float value) { _properties[property] = value; }
         public float GetFloat(string property) { object v; return _properties.TryGetValue(property, out v) ? (float)v : 0f; }
         public void SetColor(string property, Color value) { _properties[property] = value; }
         public Color GetColor(string property) { object v; return _properties.TryGetValue(property, out v) ? (Color)v : Color.white; }
-        public void SetTexture(string property, Texture value) { _properties[property] = value; }
-        public bool HasProperty(string property) { return _properties.ContainsKey(property); }
     }
 
     public class Font : Object
@@ -99,9 +86,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; internal set; }
-        public int samples { get; internal set; }
-        public int channels { get; internal set; } = 1;
-        public int frequency { get; internal set; } = 44100;
     }
 
     public class Renderer : Component
@@ -110,7 +94,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public Material sharedMaterial { get; set; }
         public Material material
@@ -118,7 +101,6 @@ namespace UnityEngine
             get { if (_material == null) _material = sharedMaterial == null ? new Material((Shader)null) : new Material(sharedMaterial); return _material; }
             set { _material = value; sharedMaterial = value; }
         }
-        public Material[] materials { get { return new[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -126,8 +108,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
         public new Bounds bounds { get { Vector3 s = sprite == null ? Vector3.zero : Vector3.Scale(sprite.bounds.size, transform.lossyScale); return new Bounds(transform.position, s); } }
     }
@@ -138,8 +118,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
         public float time { get; set; }
         public void Play() { isPlaying = clip != null; }
@@ -148,7 +126,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public void UnPause() { isPlaying = clip != null; }
     }
 
     public class AudioListener : Behaviour
@@ -171,18 +148,12 @@ namespace UnityEngine
                 return null;
             }
         }
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public Color backgroundColor { get; set; }
-        public int cullingMask { get; set; } = -1;
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
-        public Rect pixelRect { get { return new Rect(0, 0, pixelWidth, pixelHeight); } }
 
         public Vector3 ViewportToWorldPoint(Vector3 v)
         {
@@ -200,7 +171,6 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
         public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
         public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
-        public Ray ScreenPointToRay(Vector3 s) { return new Ray(ScreenToWorldPoint(s), transform.forward); }
     }
 
     public struct Ray
@@ -208,6 +178,5 @@ namespace UnityEngine
         public Vector3 origin;
         public Vector3 direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
     }
 }

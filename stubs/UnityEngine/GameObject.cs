@@ -116,9 +116,6 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) { return UnityHost.find(name); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return UnityHost.sceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
     }
 
     public class Component : Object
@@ -173,7 +170,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool _awoken, _live, _started;
         public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return UnityHost.startCoroutine(this, routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -196,7 +192,6 @@ namespace UnityEngine
         public bool IsInvoking() { return UnityHost.isInvoking(this, null); }
         public bool IsInvoking(string methodName) { return UnityHost.isInvoking(this, methodName); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -245,7 +240,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; } = true;
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
     }
 }

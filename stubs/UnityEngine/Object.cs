@@ -13,8 +13,6 @@ namespace UnityEngine
         [NonSerialized] string _name;
 
         public virtual string name { get { return _name; } set { _name = value; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return _instanceID; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         static bool isNull(Object o) { return ReferenceEquals(o, null) || o._destroyed; }
@@ -67,5 +65,4 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
     }
 
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

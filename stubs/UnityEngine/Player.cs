@@ -17,11 +17,9 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float realtimeSinceStartup { get { return (float)_clock.Elapsed.TotalSeconds; } }
 
         internal static void advance(float step)
@@ -35,7 +33,6 @@ namespace UnityEngine
         internal static void reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0f; frameCount = 0; timeScale = 1f; }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -60,21 +57,13 @@ namespace UnityEngine
             get { if (_persistentDataPath == null) { _persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik"); Directory.CreateDirectory(_persistentDataPath); } return _persistentDataPath; }
             set { _persistentDataPath = value; Directory.CreateDirectory(value); }
         }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
         /// <summary>The stand-in runs as the editor would.</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsEditor;
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version { get; set; } = "1.0";
-        public static string productName { get { return "GarnoVik"; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isQuitting { get; private set; }
 
         public static string loadedLevelName { get { return UnityHost.loadedLevelName; } }
-        public static int loadedLevel { get { return UnityHost.sceneIndex(UnityHost.loadedLevelName); } }
         public static void LoadLevel(string name) { UnityHost.requestScene(name, false); }
         public static void LoadLevel(int index) { }
         public static void LoadLevelAdditive(string name) { UnityHost.requestScene(name, true); }
@@ -86,9 +75,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get; set; } = 160f;
-        public static bool fullScreen { get; set; }
-        public static int sleepTimeout { get; set; }
     }
 
     public static class Input
@@ -100,23 +86,16 @@ namespace UnityEngine
         static readonly bool[] _mouseHeld = new bool[3], _mouseDown = new bool[3], _mouseUp = new bool[3];
 
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static bool anyKeyDown { get { return _down.Count > 0 || _mouseDown.Any(b => b); } }
-        public static bool anyKey { get { return _held.Count > 0 || _mouseHeld.Any(b => b); } }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return _held.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return _mouseDown[button]; }
         public static bool GetMouseButton(int button) { return _mouseHeld[button]; }
         public static bool GetMouseButtonUp(int button) { return _mouseUp[button]; }
-        public static float GetAxis(string axis) { return 0f; }
         public static int touchCount { get { return _touches.Count; } }
         public static Touch GetTouch(int index) { return _touches[index]; }
         public static Touch[] touches { get { return _touches.ToArray(); } }
 
         /// <summary>Stand-in only: the player presses a key during the next frame.</summary>
-        public static void pressKey(KeyCode key) { _down.Add(key); _held.Add(key); _up.Add(key); }
         /// <summary>Stand-in only: the player's mouse button goes down (down=true) or up at a screen position, for the next frame.</summary>
         public static void mouse(int button, bool down, Vector3 position)
         {
@@ -160,7 +139,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { values[key] = value; Save(); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return values.TryGetValue(key, out v) ? v : defaultValue; }
-        public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v; int i; return values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue; }
         public static void SetFloat(string key, float value) { SetString(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
@@ -170,8 +148,6 @@ namespace UnityEngine
             string v; float f;
             return values.TryGetValue(key, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : defaultValue;
         }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void DeleteAll() { values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(file, JsonSerializer.Serialize(values)); }
     }
@@ -184,18 +160,12 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name;
-        public int buildIndex { get { return UnityHost.sceneIndex(name); } }
-        public bool isLoaded { get { return name != null; } }
     }
 
     public static class SceneManager
     {
-        public static int sceneCountInBuildSettings { get { return 0; } }
-        public static Scene GetActiveScene() { return new Scene { name = UnityHost.loadedLevelName }; }
         public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
         public static void LoadScene(string name, LoadSceneMode mode) { UnityHost.requestScene(name, mode == LoadSceneMode.Additive); }
-        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(name, mode); return new AsyncOperation(); }
         public static bool UnloadScene(string name) { return UnityHost.unloadScene(name); }
-        public static AsyncOperation UnloadSceneAsync(string name) { UnityHost.unloadScene(name); return new AsyncOperation(); }
     }
 }

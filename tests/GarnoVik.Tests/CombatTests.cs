@@ -15,12 +15,14 @@ using Xunit.Abstractions;
 public class CombatTests : IDisposable
 {
     static readonly string ServerDirectory = AppContext.BaseDirectory.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")).Replace("GarnoVik.Tests", "GameServer");
+    static readonly string TestsDirectory = sourceDirectory();
     Process _server;
     readonly ITestOutputHelper _out;
 
     public CombatTests(ITestOutputHelper output)
     {
         _out = output;
+        Application.dataPath = Path.Combine(TestsDirectory, "..", "..", "src", "Assets");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.reload();
     }
@@ -30,6 +32,8 @@ public class CombatTests : IDisposable
         if (_server != null && !_server.HasExited) _server.Kill();
         UnityHost.reset();
     }
+
+    static string sourceDirectory([System.Runtime.CompilerServices.CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
     static int freePort()
     {
@@ -56,9 +60,7 @@ public class CombatTests : IDisposable
         int port = freePort();
         _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(ServerDirectory, "GameServer.dll") + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
         _server.StandardOutput.ReadLine();
-        string enemy;
-        using (HttpClient http = new HttpClient())
-            enemy = JSONNode.Parse(http.PostAsync("http://127.0.0.1:" + port + "/api/v1/users/signup", new StringContent("{}", Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["uid"];
+        string enemy = "pve_gold_1";
         GameHost.serverAddress = "127.0.0.1:" + port;
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
@@ -74,6 +76,10 @@ public class CombatTests : IDisposable
         string enemy = boot();
         _out.WriteLine("enemy " + enemy);
         BigMap bigMap = Singleton<BigMap>.Instance;
+        UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("MapButton"));
+        runFrames(() => bigMap.getGraph().getNodeInfo(enemy) != null, 600);
+        foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
+        UnityHost.exceptions.Clear();
         BigMapNodeInfo node = bigMap.getGraph().getNodeInfo(enemy);
         _out.WriteLine("node " + node);
         bigMap.setLastVisitedNodeInfo(node);
@@ -81,8 +87,34 @@ public class CombatTests : IDisposable
         for (int i = 0; i < 5; i++) units.addUnitInfo(AdminID.getNextValidID(), TID.TID_FOOTMAN, 1);
         int ex = UnityHost.exceptions.Count;
         new BattleMapScenesFlow().goTo(enemy, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), units, 10);
-        runFrames(() => false, 300);
+        BattleMap map = Singleton<BattleMap>.Instance;
+        runFrames(() => map.getAttackManager() != null && map.getAttackManager().getAttackItems() != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600);
         foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
-        _out.WriteLine("scene " + Singleton<SceneManager>.Instance.getCurScene().getOpenMode() + " " + Singleton<SceneManager>.Instance.getCurScenePlayerID());
+        UnityHost.exceptions.Clear();
+        AttackItems items = map.getAttackManager().getAttackItems();
+        _out.WriteLine("items " + items.getItems().Count);
+        for (int k = 0; k < items.getItems().Count; k++) _out.WriteLine("item " + k + " " + items.getItem(k).GetType().Name + " " + items.getItem(k).getTID());
+        items.setSelectedIndx(1);
+        foreach (Point c in new[] { new Point(20, 40), new Point(22, 40), new Point(24, 40) })
+        {
+            Point h = GridExtensions.gridSpaceToGridSpace(c.x, c.y, Constants.BATTLE_MAP_GRID_SPACE, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
+            _out.WriteLine("cell " + c + " h " + h + " prot " + map.map.isSpawnProtectionArea(h) + " blocked " + map.map.isHrchCellBlocked(h) + " more " + items.getItemSelected().isMoreThanZero() + " sel " + items.isTypeOfSelectedItem(typeof(UnitItem)));
+        }
+        foreach (Point c in new[] { new Point(20, 40), new Point(22, 40), new Point(24, 40) })
+            _out.WriteLine("spawn " + c + " " + map.tryToSpawnUnit(c) + " " + ActionConstraints._currentTIDMsg);
+        for (int f = 0; f < 3000; f++)
+        {
+            UnityHost.runFrame();
+            if (f % 150 == 0)
+            {
+                string line = "f" + f + " pct=" + map.getAttackManager().getBattleController().getBattleInfo().ToString();
+                foreach (Unit u in map.getAttackerTeam().getUnits()) line += " | " + u.unitModel.Name + "@" + u.cell + " hp" + u.hitPoints;
+                foreach (Unit u in map.getDefenderTeam().getUnits()) line += " | D " + u.unitModel.Name + "@" + u.cell + " hp" + u.hitPoints;
+                _out.WriteLine(line);
+                int n = 0;
+                foreach (Building b in map.getDefenderTeam().getBuildings()) if (b.hitPoints < b.buildingModel.Hitpoints || !b.isAlive()) { line = "  B " + b.buildingModel.Name + "@" + b.cell + " hp" + b.hitPoints; _out.WriteLine(line); n++; }
+            }
+        }
+        foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
     }
 }

@@ -4,10 +4,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using GarnoVik.Game;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class EconomyTests : IDisposable
@@ -17,8 +19,11 @@ public class EconomyTests : IDisposable
     readonly StringWriter _log = new StringWriter();
     readonly TextWriter _stdout = Console.Out;
 
+    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
+
     public EconomyTests()
     {
+        Application.dataPath = Path.Combine(repository(), "src", "Assets");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.reload();
         Console.SetOut(_log);
@@ -46,13 +51,13 @@ public class EconomyTests : IDisposable
         listener.Stop();
         _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
         _server.StandardOutput.ReadLine();
-        _server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_serverLines) _serverLines.Add(e.Data); };
-        _server.BeginOutputReadLine();
+        StreamReader output = _server.StandardOutput;
+        new Thread(() => { string line; while ((line = output.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
 
         GameHost.serverAddress = "127.0.0.1:" + port;
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 6000));
+        Assert.True(frames(GameHost.bootFinished, 6000), _log.ToString());
     }
 
     static bool frames(Func<bool> until, int maxFrames)
@@ -64,6 +69,146 @@ public class EconomyTests : IDisposable
     static void frames(int count)
     {
         for (int i = 0; i < count; i++) UnityHost.runFrame();
+    }
+
+    static T entity<T>(int id) where T : BattleMapGameEntity
+    {
+        return (T)Singleton<EntityManager>.Instance.getEntityFromID(id);
+    }
+
+    static ResourceManager resources()
+    {
+        return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+    }
+
+    static string counterText(string counter)
+    {
+        return GameObject.Find("GUIManager/HUD/Counters/" + counter + "/Text/Text").GetComponent<TMPro.TextMeshProUGUI>().text;
+    }
+
+    /// <summary>The player taps the screen where the entity stands.</summary>
+    static void tap(BattleMapGameEntity target)
+    {
+        Vector2 center = target.getCenter();
+        Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(center.x, center.y, 0f));
+        Input.mouse(0, true, screen);
+        UnityHost.runFrame();
+        Input.mouse(0, false, screen);
+        UnityHost.runFrame();
+    }
+
+    bool serverGot(CMD cmd, string args)
+    {
+        string line = "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args + "\"}}";
+        return frames(() => { lock (_serverLines) return _serverLines.Exists(l => l.Contains(line)); }, 300);
+    }
+
+    [Fact]
+    public void aCollectorFillsOverTimeAndATapCollectsItIntoTheStorage()
+    {
+        boot();
+        BuildingResource mine = entity<BuildingResource>(8);
+        BuildingResource storage = entity<BuildingResource>(10);
+        int stock = mine.getCollector().getAmount();
+        int gold = resources().getCurrentValue(EResource.GOLD);
+
+        frames(900);
+        int grown = mine.getCollector().getAmount() - stock;
+        Assert.InRange(grown, 3, 4);
+
+        stock = mine.getCollector().getAmount();
+        tap(mine);
+
+        Assert.Equal(0, mine.getCollector().getAmount());
+        Assert.Equal(gold + stock, resources().getCurrentValue(EResource.GOLD));
+        Assert.Equal(gold + stock, storage.getCollector().getAmount());
+        Assert.Equal((gold + stock).ToString(), counterText("GoldCounter"));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<FloatingElement>(), e => e.GetComponent<TMPro.TextMeshPro>().text == stock.ToString());
+        Assert.True(serverGot(CMD.CollectResources, "8"));
+    }
+
+    static bool messageShown(string text)
+    {
+        foreach (TMPro.TextMeshProUGUI message in GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TMPro.TextMeshProUGUI>())
+            if (message.text == text) return true;
+        return false;
+    }
+
+    [Fact]
+    public void aFullStorageLeavesTheStockInTheCollector()
+    {
+        boot();
+        BuildingResource collector = entity<BuildingResource>(9);
+        Image signal = collector.transform.Find("GUI/CollectorSignalSprite").GetComponent<Image>();
+        Assert.True(resources().isFull(EResource.FOOD));
+        Assert.True(signal.gameObject.activeSelf);
+        Assert.Equal(Color.red, signal.color);
+        int stock = collector.getCollector().getAmount();
+
+        EventSystem.Tap(signal.gameObject);
+        UnityHost.runFrame();
+
+        Assert.Equal(1500, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(stock, collector.getCollector().getAmount());
+        Assert.False(signal.gameObject.activeSelf);
+        Assert.True(messageShown("Storage full!"));
+        Assert.False(serverGot(CMD.CollectResources, "9"));
+    }
+
+    [Fact]
+    public void theBarrackQueueTrainsItsUnitsIntoTheArmyCampsInOrderAndOnTime()
+    {
+        boot();
+        List<TID> trained = new List<TID>();
+        List<float> times = new List<float>();
+        Singleton<UnitProductionManager>.Instance.OnProduceAUnit += (building, tid, level, unit) => { if (building == 13) { trained.Add(tid); times.Add(Time.time); } };
+        int units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getUnitsCount();
+        int population = resources().getCurrentValue(EResource.POBLATION);
+
+        Assert.True(frames(() => !Singleton<UnitProductionManager>.Instance.isProductionOn(13), 6000));
+
+        Assert.Equal(new[] { TID.TID_ARCHER, TID.TID_ARCHER, TID.TID_ARCHER, TID.TID_FOOTMAN, TID.TID_FOOTMAN, TID.TID_FOOTMAN, TID.TID_FOOTMAN, TID.TID_FOOTMAN }, trained);
+        float[] gaps = { 25f, 25f, 20f, 20f, 20f, 20f, 20f };
+        for (int i = 0; i < gaps.Length; i++) Assert.InRange(times[i + 1] - times[i], gaps[i], gaps[i] + 0.1f);
+        Assert.Equal(units + 8, Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getUnitsCount());
+        Assert.Equal(population + 8, resources().getCurrentValue(EResource.POBLATION));
+        Assert.Equal((population + 8).ToString(), counterText("PoblationCounter"));
+    }
+
+    [Fact]
+    public void theSpellHouseFillsTheManaOneUnitAtATime()
+    {
+        boot();
+        List<float> times = new List<float>();
+        Singleton<UnitProductionManager>.Instance.OnProduceAUnit += (building, tid, level, unit) => { if (building == 14) times.Add(Time.time); };
+        int mana = resources().getCurrentValue(EResource.MANA);
+
+        Assert.True(frames(() => !Singleton<UnitProductionManager>.Instance.isProductionOn(14), 6000));
+
+        Assert.Equal(2, times.Count);
+        Assert.InRange(times[1] - times[0], 60f, 60.1f);
+        Assert.Equal(mana + 2, resources().getCurrentValue(EResource.MANA));
+        Assert.Equal(mana + 2, entity<BuildingResource>(15).getCollector().getAmount());
+        Assert.Equal((mana + 2).ToString(), counterText("ManaCounter"));
+    }
+
+    [Fact]
+    public void theResearchLabRaisesTheUnitLevelWhenItsTimeIsOver()
+    {
+        boot();
+        ResearchLab lab = entity<ResearchLab>(12);
+        ResearchInfo research = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo();
+        GameObject bar = lab.transform.Find("GUI/BHUDResearchLabTimeBar").gameObject;
+        Assert.True(lab.isResearchingOn());
+        Assert.True(bar.activeSelf);
+        Assert.Equal(1, research.getLevel(TID.TID_FOOTMAN));
+        double completeTime = SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(lab.getTimePlanningID()).completeTimeSec;
+
+        Assert.True(frames(() => research.getLevel(TID.TID_FOOTMAN) == 2, 6000));
+
+        Assert.InRange(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() - completeTime, 0, 1.1);
+        Assert.False(lab.isResearchingOn());
+        Assert.False(bar.activeSelf);
     }
 
     [Fact]

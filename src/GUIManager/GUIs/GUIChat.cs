@@ -150,7 +150,7 @@ public class GUIChat : MonoBehaviour
         
         guiChatMessage.transform.SetParent(_list);
         guiChatMessage.transform.localScale = Vector3.one;
-        TextMeshProUGUI text = guiChatMessage.GetComponentInChildren<TextMeshProUGUI>();
+        TextMeshProUGUI text = guiChatMessage.GetComponentInChildren<TextMeshProUGUI>(true);
 
         text.fontSharedMaterial = _matTemp2;
         return guiChatMessage;

@@ -88,6 +88,13 @@ public class BigMapRefresh
 	{
 		if(OnCellLoaded != null)
 			OnCellLoaded(cellID);
+		for(int i = 0; i < cellMap.Length; i++)
+		{
+			if(cellMap[i].curState != BMCell.State.NodesLoaded)
+				return;
+		}
+		if(OnAllCameraCellsDepenLoaded != null)
+			OnAllCameraCellsDepenLoaded(cellID);
 	}
 
 	private void updateCellMap(int camCellID)

@@ -25,9 +25,7 @@ namespace UnityEngine.EventSystems
         public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
         public int clickCount { get; set; }
-        public float clickTime { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEvent, UnityEvent<T0> and UnityAction: runtime listeners plus persistent (scene- or prefab-wired) calls.
+// Stand-in for Unity's UnityEvent, UnityEvent<T0>, UnityEvent<T0, T1> and UnityAction: runtime listeners plus persistent (scene- or prefab-wired) calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,9 +39,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        public int GetPersistentEventCount() { return calls.Count; }
-        public Object GetPersistentTarget(int index) { return calls[index].target; }
-        public string GetPersistentMethodName(int index) { return calls[index].method; }
 
         public void AddPersistentListener(Object target, string methodName)
         {
@@ -139,6 +136,19 @@ namespace UnityEngine.Events
         {
             InvokePersistent(new object[] { arg0 });
             foreach (Delegate call in ListenersSnapshot()) ((UnityAction<T0>)call)(arg0);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            InvokePersistent(new object[] { arg0, arg1 });
+            foreach (Delegate call in ListenersSnapshot()) ((UnityAction<T0, T1>)call)(arg0, arg1);
         }
     }
 }

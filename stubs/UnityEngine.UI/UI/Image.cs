@@ -17,7 +17,6 @@ namespace UnityEngine.UI
             set { overrideSpriteValue = value; }
         }
         public Type type { get; set; }
-        public bool preserveAspect { get; set; }
         public float fillAmount
         {
             get { return fillAmountValue; }

@@ -9,9 +9,7 @@ namespace UnityEngine.UI
         protected ScrollRect() { }
 
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
         public Vector2 velocity { get; set; }
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; }
@@ -21,6 +19,5 @@ namespace UnityEngine.UI
             set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
         }
 
-        public virtual void StopMovement() { velocity = Vector2.zero; }
     }
 }

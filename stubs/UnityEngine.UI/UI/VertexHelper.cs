@@ -10,7 +10,6 @@ namespace UnityEngine.UI
         readonly List<int> indices = new List<int>();
 
         public int currentVertCount { get { return vertices.Count; } }
-        public int currentIndexCount { get { return indices.Count; } }
 
         public void Clear()
         {
@@ -19,7 +18,6 @@ namespace UnityEngine.UI
         }
 
         public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = vertices[i]; }
-        public void SetUIVertex(UIVertex vertex, int i) { vertices[i] = vertex; }
 
         public void AddVert(UIVertex v) { vertices.Add(v); }
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0)

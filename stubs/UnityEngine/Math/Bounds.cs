@@ -43,7 +43,6 @@ namespace UnityEngine
             return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
         }
 
-        public Vector3 ClosestPoint(Vector3 point) => Vector3.Min(Vector3.Max(point, min), max);
 
         public static bool operator ==(Bounds a, Bounds b) => a.centre == b.centre && a.half == b.half;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);

@@ -13,7 +13,6 @@ namespace UnityEngine
         public Rect(Rect source) : this(source.xPos, source.yPos, source.w, source.h) { }
 
         public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         public float x { get => xPos; set => xPos = value; }
         public float y { get => yPos; set => yPos = value; }
@@ -35,7 +34,6 @@ namespace UnityEngine
 
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         public bool Contains(Vector3 point) => Contains((Vector2)point);
-        public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 
         public static bool operator ==(Rect a, Rect b) => a.xPos == b.xPos && a.yPos == b.yPos && a.w == b.w && a.h == b.h;
         public static bool operator !=(Rect a, Rect b) => !(a == b);

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class Debug
     {
-        public static bool isDebugBuild => true;
 
         static string Text(object message) => message == null ? "Null" : message.ToString();
         static void Write(string prefix, string text) => Console.Out.WriteLine(prefix + text);
@@ -15,9 +14,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("Warning: ", Text(message));
         public static void LogError(object message) => Write("Error: ", Text(message));
         public static void LogException(Exception exception) => Write("Exception: ", Text(exception));
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(CultureInfo.InvariantCulture, format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(CultureInfo.InvariantCulture, format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(CultureInfo.InvariantCulture, format, args));
 
         public static void Assert(bool condition)
         {
@@ -32,7 +28,6 @@ namespace UnityEngine
             if (!condition) Write("Error: ", string.Format(CultureInfo.InvariantCulture, format, args));
         }
 
-        public static void Break() { }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }

@@ -33,11 +33,9 @@ namespace UnityEngine
         public string url { get; }
         public bool isDone => done;
         public float progress => done ? 1f : downloaded;
-        public float uploadProgress => done ? 1f : 0f;
         public override bool keepWaiting => !done;
         public string error => done ? failure : null;
         public byte[] bytes => done ? data : empty;
-        public int bytesDownloaded => bytes.Length;
         public Dictionary<string, string> responseHeaders => done ? headers : new Dictionary<string, string>();
 
         public string text

@@ -4,7 +4,7 @@ using TMPro;
 
 /// <summary>
 /// The dialog of the quest the player is doing: its task, its progress and its reward; the quest can be cancelled
-/// from here.
+/// from here, or its reward claimed once it is complete.
 /// </summary>
 public class GUIQuestInfoVillageScene : GUIElement
 {
@@ -12,6 +12,8 @@ public class GUIQuestInfoVillageScene : GUIElement
     private TextMeshProUGUI _taskText;
     private TextMeshProUGUI _counterText;
     private TextMeshProUGUI _rewardText;
+    private Transform _claimButton;
+    private Transform _cancelButton;
 
     protected override void Awake()
     {
@@ -20,6 +22,8 @@ public class GUIQuestInfoVillageScene : GUIElement
         _taskText = transform.Search<TextMeshProUGUI>("TaskText");
         _counterText = transform.Search<TextMeshProUGUI>("CounterText");
         _rewardText = transform.Search<TextMeshProUGUI>("RewardText");
+        _claimButton = transform.Find("Dialog/Footer/ClaimQuestButton");
+        _cancelButton = transform.Find("Dialog/Footer/CancelQuestButton");
         _GUIManager.setQuestInfoDialog(this);
     }
 
@@ -34,6 +38,9 @@ public class GUIQuestInfoVillageScene : GUIElement
         Player mainP = Singleton<DataPersistent>.Instance.getMainPlayer();
         Quest curQuest = mainP.getQuestSys().getCurQuest();
         QuestModel questModel = curQuest.getQuestModel();
+        bool complete = mainP.getQuestSys().isThereAnyQuestToClaim();
+        _claimButton.gameObject.SetActive(complete);
+        _cancelButton.gameObject.SetActive(!complete);
 
         _headerText.text = TextModel.findByNameAndReplaceLbs(TID.TID_QUEST_INFO_DIALOG_HEADER);
         _taskText.text = TextModel.findByNameAndReplaceLbs(questModel.TaskTID.ToString(),
@@ -41,6 +48,12 @@ public class GUIQuestInfoVillageScene : GUIElement
             new KeyValuePair<string, string>("<node>", questModel.getTargetNode()));
         _counterText.text = curQuest.getConditions()[0].getValue() + "/" + questModel.ActionCount;
         _rewardText.text = QuestRewardClassModel.getReward(mainP.getPlayerInfo().getRank(), questModel.RewardClass).ToString();
+    }
+
+    public void clickInClaimQuest()
+    {
+        Singleton<DataPersistent>.Instance.getMainPlayer().getQuestSys().claimQuestReward();
+        hide();
     }
 
     public void clickInCancelQuest()

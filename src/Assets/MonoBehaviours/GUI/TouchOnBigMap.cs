@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A tap on the open big map selects the march under the finger (the main player's first) or else the node on the
-/// tapped cell, and unselects the one selected before; a tap where there is neither unselects it.
+/// tapped cell, and unselects the one selected before; a tap where there is neither selects the cell as the place to
+/// move the main player's base to.
 /// </summary>
 public class TouchOnBigMap : MonoBehaviour
 {
@@ -47,6 +48,7 @@ public class TouchOnBigMap : MonoBehaviour
         if (node == null)
         {
             unselectAll();
+            _selectedNode = Singleton<DataPersistent>.Instance.getMainPlayer().getBigMapMoveBaseSys().createMoveBaseSelectionNode(worldPos);
         }
         else if (node != _selectedNode)
         {

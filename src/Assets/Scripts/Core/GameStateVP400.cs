@@ -1097,7 +1097,7 @@ public class GameStateVP400 {
 
     protected JSONNode getBigMapGNState(BigMapNodeInfo nodeInfo) {
         JSONClass bigMapNodeNode = ((JSONNode)new JSONClass()).AsObject;
-        bigMapNodeNode["i"] = nodeInfo.ID.ToString();
+        bigMapNodeNode["_id"] = nodeInfo.ID.ToString();
         bigMapNodeNode["t"] = nodeInfo.model.TID.ToStringAsInt();
         bigMapNodeNode["m"]["x"] = nodeInfo.cell.x.ToString();
         bigMapNodeNode["m"]["y"] = nodeInfo.cell.y.ToString();

@@ -94,6 +94,7 @@ public class PVEBigMapNodeSelectedGUI : MonoBehaviour
         }
 
         else if (bigMapNodeSel.getBigMapNodeInfo().model.TID == TID.TID_BIG_MAP_NODE_MOVE_BASE){
+            _currentButtons.Add(TypeButton.MOVE_BASE);
         }
     }
 

@@ -98,7 +98,7 @@ public class MovableItem : BaseGameEntity
 		}
 		case BigMapMoveInfo.MoveState.GoToDest:
 		case BigMapMoveInfo.MoveState.GoToOrigin:
-			if (moveInfo.actionOnComplete == BigMapMoveInfo.Action.WaitThenReturn) {
+			if (moveInfo.actionOnComplete != BigMapMoveInfo.Action.Destroy) {
 				float captureTimetSec = BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC").FloatValue;
 				moveInfo.elapsedMove = moveInfo.durationMove - (float) SingletonEntity<GlobalTimePlanner>.Instance.remainingTimeSec(moveInfo.completeTime - captureTimetSec);
 			}
@@ -106,7 +106,7 @@ public class MovableItem : BaseGameEntity
 				moveInfo.elapsedMove = moveInfo.durationMove - (float) SingletonEntity<GlobalTimePlanner>.Instance.remainingTimeSec(moveInfo.completeTime);
 			}
 			if (moveInfo.elapsedMove >= moveInfo.durationMove) {
-				if (moveInfo.actionOnComplete == BigMapMoveInfo.Action.WaitThenReturn) {
+				if (moveInfo.actionOnComplete != BigMapMoveInfo.Action.Destroy) {
 					waitAtDest();
 				}
 				if  (moveInfo.actionOnComplete == BigMapMoveInfo.Action.Destroy){
@@ -117,7 +117,9 @@ public class MovableItem : BaseGameEntity
 			break;
 		case BigMapMoveInfo.MoveState.WaitAtDest: {
 			double remainingTime = SingletonEntity<GlobalTimePlanner>.Instance.remainingTimeSec(moveInfo.completeTime);
-			if (remainingTime < 0) {
+			if (remainingTime < 0 && moveInfo.actionOnComplete == BigMapMoveInfo.Action.Occupy) {
+				arrivedAtOrigin();
+			} else if (remainingTime < 0) {
 				var bigMapUnitMoveInfo = (BigMapUnitMoveInfo) moveInfo;
 				double completeTimeSec = SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + BigMapExtensions.getDuration(moveInfo.moveTID, moveInfo.origin, moveInfo.dest);
 				BigMapMoveInfo persistentMoveInfoCopy =

@@ -19,6 +19,7 @@ namespace GarnoVik.Loading
         private void onBattleMapSceneWasLoaded()
         {
             SceneManager.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
+            Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().updateAllListeners();
             state = State.ReadyToComplete;
         }
 

@@ -40,7 +40,7 @@ public class UserHelperManager : Singleton<UserHelperManager>
 
     void initStateMachines()
     {
-        if (SaveSys.getString("CHEST_COLLECTED","0").Equals("1"))
+        if (!SaveSys.getString("CHEST_COLLECTED","0").Equals("1"))
         {
             UHFirstChest uHFC = new UHFirstChest();
             addStateMachines(uHFC);

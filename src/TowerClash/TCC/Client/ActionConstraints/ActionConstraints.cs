@@ -314,7 +314,7 @@ public class ActionConstraints
         bool valid = true;
         string alertMessage = null;
 
-        if (moveBaseSys.getBigMapMoveInfo().isMoving())
+        if (moveBaseSys.getBigMapMoveInfo() != null && moveBaseSys.getBigMapMoveInfo().isMoving())
         {
             alertMessage = TextModel.findByNameAndReplaceLbs(TID.TID_TEXT_BIG_MAP_BASE_MOVE_IS_MOVING);
             valid = false;

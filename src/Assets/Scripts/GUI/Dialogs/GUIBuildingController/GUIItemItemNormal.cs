@@ -3,7 +3,8 @@ using UnityEngine.UI;
 using TMPro;
 
 /// <summary>
-/// An item shown as its card: the card of its kind, its picture, and its name in the colour of its quality.
+/// An item shown as its card: the card of its kind, its picture, and its name in the colour of its quality. In the
+/// inventory dialog a tap on it selects the item of its slot.
 /// </summary>
 public class GUIItemItemNormal : MonoBehaviour
 {
@@ -30,5 +31,10 @@ public class GUIItemItemNormal : MonoBehaviour
         _image.sprite = SpriteCache.Instance.spriteByName(ResourcePaths.itemsGraphicsFolderRefPath + model.InCardImage);
         _name.text = model.getName();
         _name.color = ItemModel.colorByQuality(model.Type);
+    }
+
+    public void clickInItem()
+    {
+        _dialog.clickInItem(_index);
     }
 }

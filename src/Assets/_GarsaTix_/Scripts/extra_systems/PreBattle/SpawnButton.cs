@@ -86,7 +86,7 @@ public class SpawnButton : MonoBehaviour {
 	}
 
 	public virtual void setSprite(Sprite sprite) {
-		if (_normalSprite != null)
+		if (_normalSprite == null)
 			_normalSprite = sprite;
 		Image img = transform.Find("UnitImage").GetComponent<Image>();
 

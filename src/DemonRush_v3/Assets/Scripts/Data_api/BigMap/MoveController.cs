@@ -31,6 +31,9 @@ public class MoveController
     public void update(float dt) {
         int i = movableItems.Count;
         while (i-- > 0) {
+            if (movableItems[i].moveInfo.applyBoostNextFrame) {
+                applyBoost(movableItems[i].moveInfo);
+            }
             movableItems[i].update(dt);
         }
     }

@@ -96,12 +96,12 @@ public class BigMapNodeScroll
 		Point cellTmp = leftDownCell;
 		for(int j=0; j<scrollSizeY+1; j++)
 		{
+			cellTmp.set(leftDownCell.x, leftDownCell.y+j);
 			for(int i=0; i <scrollSizeX; i++)
 			{
 				cellTmp.set(leftDownCell.x + i,cellTmp.y);
 				represent(cellTmp, true);
 			}
-			cellTmp.set(leftDownCell.x, leftDownCell.y+j);
 		}
 	}
 	

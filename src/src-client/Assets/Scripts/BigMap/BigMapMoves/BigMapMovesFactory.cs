@@ -87,7 +87,7 @@ public class BigMapMovesFactory
         }
 
         moveInfoParsed.actionOnStart = actionOnStart;
-        moveInfoParsed.actionOnComplete = (moveInfoParsed.comingBack) ? BigMapMoveInfo.Action.Destroy : BigMapMoveInfo.Action.WaitThenReturn;
+        moveInfoParsed.actionOnComplete = actionOnComplete;
 
         moveInfoParsed.posGroup = posGroup;
 

@@ -135,6 +135,7 @@ public class PVEMovableItemSelectedGUI : MonoBehaviour
 
                 if(unitMoveInfo.moveState != BigMapMoveInfo.MoveState.WaitAtDest)
                 {
+                    _currentButtons.Add(TypeButton.BOOST);
                 }
                 else if (unitMoveInfo.moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT )
                 {

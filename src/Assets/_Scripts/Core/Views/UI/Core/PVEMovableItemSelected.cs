@@ -57,7 +57,14 @@ public class PVEMovableItemSelected
         if (ActionConstraints.checkOnEnterScoutConstraints(nodeInfo, scoutSys))
         {
             Singleton<BigMap>.Instance.setLastVisitedNodeInfo(nodeInfo);
-            Singleton<SceneManager>.Instance.loadScene(new BattleMapScene(nodeInfo.ID, EScene.Scout));
+            if (nodeInfo.model.isQuestGuy())
+            {
+                Singleton<SceneManager>.Instance.loadScene(new QuestGuyScene(nodeInfo.ID));
+            }
+            else
+            {
+                Singleton<SceneManager>.Instance.loadScene(new BattleMapScene(nodeInfo.ID, EScene.Scout));
+            }
         }
     }
 

@@ -83,7 +83,7 @@ public class PrepareForBattle
         for (int i = 0; i < trapsInBattle.Count; i++)
         {
             UnitModel um = BaseModel<UnitModel>.FindByName(trapsInBattle[i].trapModel.Unit);
-            if (!unitModels.Contains(um))
+            if (um != null && !unitModels.Contains(um))
             {
                 unitModels.Add(um);
             }

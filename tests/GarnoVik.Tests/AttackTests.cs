@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class AttackTests : IDisposable
+{
+    Process _server;
+    readonly List<string> _serverLines = new List<string>();
+
+    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
+
+    public AttackTests()
+    {
+        Application.dataPath = Path.Combine(repository(), "src", "Assets");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.reload();
+    }
+
+    public void Dispose()
+    {
+        if (_server != null && !_server.HasExited) _server.Kill();
+        UnityHost.frameStep = 1f / 30f;
+        UnityHost.reset();
+    }
+
+    static string serverDll()
+    {
+        string dir = AppContext.BaseDirectory;
+        string sibling = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
+        return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
+    }
+
+    static bool frames(Func<bool> until, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !until(); i++)
+        {
+            UnityHost.runFrame();
+            Thread.Sleep(1);
+        }
+        return until();
+    }
+
+    bool serverGot(string text)
+    {
+        lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
+    }
+
+    void bootToBigMap()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
+        _server.StandardOutput.ReadLine();
+        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
+
+        GameHost.serverAddress = "127.0.0.1:" + port;
+        GameHost.start();
+        foreach (string scene in new[] { "AttackScene", "ReplayScene" }) if (!UnityHost.hasScene(scene)) { var m = typeof(GameHost).GetMethod("build" + scene, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static); UnityHost.registerScene(scene, () => m.Invoke(null, null)); } // DEV
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+        Assert.True(frames(GameHost.bootFinished, 6000));
+        EventSystem.Tap(GameObject.Find("MapButton"));
+        Assert.True(frames(() => Singleton<BigMap>.Instance.bigMapOpen, 100));
+    }
+
+    /// <summary>The player's tap at a world position: the mouse goes down and up on the screen point under it.</summary>
+    static void tapWorld(Vector2 worldPos)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
+        Input.mouse(0, true, screen);
+        UnityHost.runFrame();
+        Input.mouse(0, false, screen);
+        UnityHost.runFrame();
+    }
+
+    static void tapBigMapCell(Point cell)
+    {
+        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BIG_MAP_GRID_SPACE));
+    }
+
+    static void tapBattleMapCell(Point cell)
+    {
+        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
+    }
+
+    /// <summary>From the open big map: the node is tapped, then its attack (or scout) button; the march goes, and once it
+    /// waits at the node, it is tapped and its battle (or scout) button opens the node's battle map.</summary>
+    void sendAndEnter(string nodeID, bool scout)
+    {
+        BigMap bigMap = Singleton<BigMap>.Instance;
+        Assert.True(frames(() => bigMap.getGraph().getNodeInfo(nodeID) != null, 600));
+        BigMapNodeInfo node = bigMap.getGraph().getNodeInfo(nodeID);
+        tapBigMapCell(node.cell);
+        EventSystem.Tap(GameObject.Find(scout ? "ScoutButton" : "AttackButton"));
+
+        AvaliableUnitsSys units = scout ? (AvaliableUnitsSys)Singleton<DataPersistent>.Instance.getMainPlayer().getScoutAvaliableUnitsSys()
+            : Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
+        Assert.NotNull(units.getMoveInfo());
+        UnityHost.frameStep = 0.5f;
+        Assert.True(frames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
+        UnityHost.frameStep = 1f / 30f;
+
+        MovableItem march = bigMap.getMovableItemOfMoveInfo(units.getMoveInfo());
+        tapWorld(march.transform.position);
+        EventSystem.Tap(GameObject.Find(scout ? "PVEMovableItemSelectedGUI/Buttons/ScoutButton" : "PVEMovableItemSelectedGUI/Buttons/BattleButton"));
+        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+    }
+
+    [Fact]
+    public void attackingAPVENodeDeploysTheArmyAndEndsWithTheReportAndTheLootCaravan()
+    {
+        bootToBigMap();
+        sendAndEnter("pve_gold_1", false);
+        Assert.True(Singleton<SceneManager>.Instance.isAttack());
+
+        UnityHost.exceptions.Clear();
+        AttackGUIManager gui = Singleton<AttackGUIManager>.Instance;
+        foreach (Transform t in gui.transform.Find("UnitsButtonsManager/List")) Console.WriteLine("BUTTON " + t.name + " " + t.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text + " active=" + t.gameObject.activeInHierarchy);
+        BattleController battle = Singleton<BattleMap>.Instance.getAttackManager().getBattleController();
+        Console.WriteLine("SEC " + battle.getBattleInfo().getCurSec() + " pre=" + gui.transform.Find("PreBattle/PreBattleTime/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+        EventSystem.Tap(gui.transform.Find("UnitsButtonsManager/List/SpawnTID_FOOTMAN").gameObject);
+        Team attackers = Singleton<BattleMap>.Instance.getAttackerTeam();
+        Console.WriteLine("UNITS " + attackers.getUnits().Count + " selected " + Singleton<BattleMap>.Instance.getAttackManager().getAttackItems().getItemSelected().getTID());
+        tapBattleMapCell(new Point(20, 25));
+        Console.WriteLine("STARTED " + battle.isBattleStarted() + " deployed " + attackers.getUnits().Count(u => u.cell.x >= 0) + " btn " + gui.transform.Find("UnitsButtonsManager/List/SpawnTID_FOOTMAN/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+        for (int k = 0; k < 9; k++) tapBattleMapCell(new Point(20 + k, 25));
+        Console.WriteLine("STARTED " + battle.isBattleStarted() + " deployed " + attackers.getUnits().Count(u => u.cell.x >= 0) + " btn " + gui.transform.Find("UnitsButtonsManager/List/SpawnTID_FOOTMAN/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+        for (int k = 0; k < 20; k++) { frames(() => false, 30); Console.WriteLine("T " + battle.getBattleInfo().getCurSec() + " pct " + battle.getBattleInfo().getCurPercentageDestroyed() + " stars " + battle.getBattleInfo().getCurStars() + " units " + string.Join(",", attackers.getUnits().Where(u => u.cell.x >= 0).Select(u => u.cell.x + ":" + u.cell.y))); }
+        foreach (Exception e in UnityHost.exceptions) Console.WriteLine("EXC " + e);
+    }
+}

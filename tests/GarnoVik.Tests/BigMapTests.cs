@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class BigMapTests : IDisposable
+{
+    const string PveNode = "pve_gold_1";
+    Process _server;
+    readonly List<string> _serverLines = new List<string>();
+
+    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
+
+    public BigMapTests()
+    {
+        Application.dataPath = Path.Combine(repository(), "src", "Assets");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.reload();
+    }
+
+    public void Dispose()
+    {
+        if (_server != null && !_server.HasExited) _server.Kill();
+        UnityHost.reset();
+    }
+
+    static string serverDll()
+    {
+        string dir = AppContext.BaseDirectory;
+        string sibling = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
+        return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
+    }
+
+    static bool frames(Func<bool> until, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !until(); i++)
+        {
+            UnityHost.runFrame();
+            Thread.Sleep(1);
+        }
+        return until();
+    }
+
+    static void framesFor(double seconds)
+    {
+        double end = now() + seconds;
+        frames(() => now() >= end, 100000);
+    }
+
+    static double now() { return SingletonEntity<GlobalTimePlanner>.Instance.nowSec(); }
+
+    /// <summary>Boots as the host does against a fresh server stand-in, then taps the village's map button.</summary>
+    void bootToBigMap()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
+        _server.StandardOutput.ReadLine();
+        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
+
+        GameHost.serverAddress = "127.0.0.1:" + port;
+        GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+        Assert.True(frames(GameHost.bootFinished, 6000));
+        EventSystem.Tap(GameObject.Find("MapButton"));
+        Assert.True(frames(() => map.bigMapOpen && node(PveNode) != null, 300));
+    }
+
+    List<string> serverGot(string socketEvent)
+    {
+        lock (_serverLines) return _serverLines.Where(l => l.StartsWith("socket " + socketEvent + " ")).ToList();
+    }
+
+    static BigMap map { get { return Singleton<BigMap>.Instance; } }
+    static Player player { get { return Singleton<DataPersistent>.Instance.getMainPlayer(); } }
+    static BigMapGraphNode node(string id) { return map.getGraph().getNode(id); }
+    static Vector2 cellPos(Point cell) { return cell.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE); }
+
+    /// <summary>The player's finger down and up at a world position of the map.</summary>
+    static void tapAt(Vector2 worldPos)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
+        Input.mouse(0, true, screen);
+        UnityHost.runFrame();
+        Input.mouse(0, false, screen);
+        UnityHost.runFrame();
+    }
+
+    /// <summary>The player's finger drags the map so that the world point under `from` ends under `to`, then rests and lifts.</summary>
+    static void drag(Vector2 from, Vector2 to, int steps)
+    {
+        Vector3 start = Camera.main.WorldToScreenPoint(from);
+        Vector3 end = Camera.main.WorldToScreenPoint(to);
+        Input.mouse(0, true, start);
+        UnityHost.runFrame();
+        for (int i = 1; i <= steps; i++)
+        {
+            Input.mousePosition = Vector3.Lerp(start, end, i / (float)steps);
+            UnityHost.runFrame();
+        }
+        UnityHost.runFrame();
+        Input.mouse(0, false, end);
+        UnityHost.runFrame();
+    }
+
+    static GameObject menuButton(string menu, string button) { return GameObject.Find(menu).transform.Find("Buttons/" + button).gameObject; }
+
+    static List<string> shownButtons(string menu)
+    {
+        List<string> shown = new List<string>();
+        foreach (Transform button in GameObject.Find(menu).transform.Find("Buttons"))
+            if (button.gameObject.activeSelf) shown.Add(button.name);
+        shown.Sort();
+        return shown;
+    }
+
+    MovableItem sendTheArmy()
+    {
+        tapAt(node(PveNode).getPos());
+        EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "AttackButton"));
+        UnityHost.runFrame();
+        return map.getMovableItems().Single();
+    }
+
+    [Fact]
+    public void theMapButtonOpensTheMapAroundThePlayersNodeAndStreamsItsCellsAsTheCameraMoves()
+    {
+        bootToBigMap();
+
+        Point home = player.getPlayerInfo().getMapCell();
+        Assert.Equal(cellPos(home), (Vector2)Camera.main.transform.position);
+        string[] window = { "4800", "4801", "4802", "4899", "4900", "4901", "4998", "4999", "5000" };
+        Assert.Equal("[\"" + string.Join("\",\"", window) + "\"]", serverGot("GetBigMapCellState").Single().Split(' ')[2]);
+        Assert.Equal(home, node(player.getPlayerInfo().getPlayerID()).getBigMapNodeInfo().cell);
+        BigMapGraphNode borin = node("pvp_borin");
+        Assert.Equal(new Point(721, 722), borin.getBigMapNodeInfo().cell);
+        Assert.Equal("Borin", borin.transform.Search<TextMeshProUGUI>("NameText").text);
+        Assert.Equal("2", borin.transform.Search<TextMeshPro>("LevelText").text);
+        Assert.Equal("3", node("pvp_sigrun").transform.Search<TextMeshPro>("LevelText").text);
+        Assert.False(map.getGraph().isRepresented("pve_gold_2"));
+
+        Vector2 farNode = cellPos(new Point(745, 731));
+        drag(farNode, Camera.main.transform.position, 20);
+
+        Assert.True(frames(() => map.getGraph().isRepresented("pve_gold_2"), 100));
+        Assert.Equal(new Point(745, 731), node("pve_gold_2").getBigMapNodeInfo().cell);
+        Assert.True(frames(() => serverGot("GetBigMapCellState").Count == 2, 100));
+        Assert.Equal("[\"4803\",\"4902\",\"5001\"]", serverGot("GetBigMapCellState")[1].Split(' ')[2]);
+    }
+
+    [Fact]
+    public void aTapOnANodeOpensItsMenuAndTheHomeButtonOfThePlayersNodeGoesBackToTheVillage()
+    {
+        bootToBigMap();
+
+        tapAt(node(PveNode).getPos());
+        Assert.True(node(PveNode).isSelected());
+        Assert.Equal(new List<string> { "AttackButton", "ScoutButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
+
+        tapAt(node(player.getPlayerInfo().getPlayerID()).getPos());
+        Assert.False(node(PveNode).isSelected());
+        Assert.Equal(new List<string> { "HomeButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
+
+        EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "HomeButton"));
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage(), 100));
+        Assert.False(map.bigMapOpen);
+    }
+
+    [Fact]
+    public void theArmySentToAPveNodeMarchesThereInItsTimeWaitsAndComesHome()
+    {
+        bootToBigMap();
+        int units = player.getAttackAvaliableUnitsSys().getUnitsCount();
+
+        MovableItem march = sendTheArmy();
+        BigMapMoveInfo move = march.getMoveInfo();
+        Assert.True(frames(() => serverGot("DebugCreateMove").Count == 1, 100));
+        Assert.Contains("\"i\":\"" + move.moveID + "\"", serverGot("DebugCreateMove")[0]);
+        Assert.Equal(TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, move.moveTID);
+        Assert.Equal(BigMapMoveInfo.MoveState.GoToDest, move.moveState);
+        Assert.Equal(units, ((BigMapUnitMoveInfo)move).unitInfoController.getCount());
+        Assert.Equal(0, player.getAttackAvaliableUnitsSys().getUnitsCount());
+        Assert.Equal(1, GameObject.Find("MarchButtons").transform.Find("BtnsContainer").childCount);
+        Assert.Equal(new List<string> { "BoostButton", "RecallButton" }, shownButtons("PVEMovableItemSelectedGUI"));
+
+        Vector2 start = march.getPos();
+        framesFor(move.durationMove / 2);
+        Assert.Equal(BigMapMoveInfo.MoveState.GoToDest, move.moveState);
+        Vector2 dest = cellPos(node(PveNode).getBigMapNodeInfo().cell);
+        Assert.True(Vector2.Distance(march.getPos(), dest) < Vector2.Distance(start, dest));
+
+        Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
+        Assert.True(move.completeTime - BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC").FloatValue <= now() + 0.1);
+        Assert.Equal(new List<string> { "BattleButton", "RecallButton" }, shownButtons("PVEMovableItemSelectedGUI"));
+
+        Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.GoToOrigin, 200));
+        Assert.True(move.comingBack);
+        Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed, 2000));
+        Assert.Equal(units, player.getAttackAvaliableUnitsSys().getUnitsCount());
+        Assert.False(player.getAttackAvaliableUnitsSys().unitsSentToAttack());
+        Assert.True(frames(() => GameObject.Find("MarchButtons").transform.Find("BtnsContainer").childCount == 0, 10));
+    }
+
+    [Fact]
+    public void aRecalledMarchTurnsBackFromWhereItIsAndIsHomeAfterTheTimeItHadGone()
+    {
+        bootToBigMap();
+        MovableItem march = sendTheArmy();
+        BigMapMoveInfo move = march.getMoveInfo();
+        framesFor(move.durationMove / 3);
+        tapAt(march.getPos());
+        Vector2 turnedAt = march.getPos();
+        double gone = move.elapsedMove;
+
+        EventSystem.Tap(menuButton("PVEMovableItemSelectedGUI", "RecallButton"));
+        UnityHost.runFrame();
+
+        Assert.True(frames(() => serverGot("DebugRecallMove").Count == 1, 100));
+        Assert.True(move.comingBack);
+        Assert.Equal(BigMapMoveInfo.MoveState.GoToOrigin, move.moveState);
+        Assert.True(Vector2.Distance(turnedAt, march.getPos()) < 0.2f);
+        Assert.Equal(now() + gone, move.completeTime, 0.2);
+        Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed, 2000));
+    }
+
+    [Fact]
+    public void aBoostPaidInGemsShortensTheMarch()
+    {
+        bootToBigMap();
+        MovableItem march = sendTheArmy();
+        BigMapMoveInfo move = march.getMoveInfo();
+        int gems = player.getResourceM().getCurrentValue(EResource.GEMS);
+        int cost = move.getBigMapMoveInfoCost();
+        double arrival = move.completeTime;
+        float duration = move.durationMove;
+
+        EventSystem.Tap(menuButton("PVEMovableItemSelectedGUI", "BoostButton"));
+        UnityHost.runFrame();
+
+        Assert.Equal(gems - cost, player.getResourceM().getCurrentValue(EResource.GEMS));
+        float boost = BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_BOOST").FloatValue;
+        Assert.Equal(duration * boost, move.durationMove, 3);
+        Assert.Equal(arrival - duration * (1 - boost), move.completeTime, 3);
+        Assert.True(frames(() => serverGot("BoostMove").Count == 1, 100));
+        Assert.Contains(move.moveID.ToString(), serverGot("BoostMove")[0]);
+        Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
+        Assert.True(now() < arrival - BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC").FloatValue - 1);
+    }
+
+    [Fact]
+    public void theBaseMovesToAFreeCellTheNodeMenuOffers()
+    {
+        bootToBigMap();
+        string playerID = player.getPlayerInfo().getPlayerID();
+        Point free = player.getPlayerInfo().getMapCell() + new Point(2, 2);
+        Assert.Null(map.getGraph().getNodeInfo(free));
+
+        tapAt(cellPos(free));
+        Assert.Equal(new List<string> { "MoveBaseButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
+        EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
+        GUIConfirmationDialog dialog = Singleton<BothGUIManager>.Instance.getConfirmationDialog();
+        Assert.True(dialog.isVisible());
+        EventSystem.Tap(dialog.transform.Find("Dialog/Footer/AcceptButton").gameObject);
+        UnityHost.runFrame();
+
+        BigMapMoveInfo move = map.getMovableItems().Single().getMoveInfo();
+        Assert.Equal(TID.TID_BIG_MAP_MOVABLE_BASE, move.moveTID);
+        Assert.Equal(free, move.dest);
+        Assert.Equal(TID.TID_BIG_MAP_NODE_FLAG, map.getGraph().getNodeInfo(free).model.TID);
+        double arrival = now() + move.durationMove;
+
+        Assert.True(frames(() => player.getPlayerInfo().getMapCell().Equals(free), 3000));
+        Assert.Equal(arrival, now(), 0.2);
+        Assert.Equal(playerID, map.getGraph().getNodeInfo(free).ID);
+        Assert.Equal(playerID, node(playerID).getBigMapNodeInfo().ID);
+        Assert.Equal(free, node(playerID).getBigMapNodeInfo().cell);
+        Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed, 200));
+    }
+}
