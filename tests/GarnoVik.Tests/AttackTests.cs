@@ -116,26 +116,70 @@ public class AttackTests : IDisposable
         Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
     }
 
+    static AttackGUIManager hud { get { return Singleton<AttackGUIManager>.Instance; } }
+    static BattleController battle { get { return Singleton<BattleMap>.Instance.getAttackManager().getBattleController(); } }
+
+    static string text(string path)
+    {
+        return hud.transform.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+    }
+
+    static void tapHUD(string path)
+    {
+        EventSystem.Tap(hud.transform.Find(path).gameObject);
+    }
+
+    static int deployed()
+    {
+        return Singleton<BattleMap>.Instance.getAttackerTeam().getUnits().Count(u => u.cell.x >= 0);
+    }
+
+    /// <summary>A cell on the edge of the battle map, far from the defender's buildings.</summary>
+    static readonly Point DeployCell = new Point(20, 25);
+
     [Fact]
-    public void attackingAPVENodeDeploysTheArmyAndEndsWithTheReportAndTheLootCaravan()
+    public void attackingAPVENodeFromTheBigMapEndsWithTheReportAndBringsTheLootHome()
     {
         bootToBigMap();
         sendAndEnter("pve_gold_1", false);
         Assert.True(Singleton<SceneManager>.Instance.isAttack());
+        Assert.Equal(Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getPlayerLevel().ToString(), text("HUD/Texts/Defender/LevelPlayerText/Text"));
 
-        UnityHost.exceptions.Clear();
-        AttackGUIManager gui = Singleton<AttackGUIManager>.Instance;
-        foreach (Transform t in gui.transform.Find("UnitsButtonsManager/List")) Console.WriteLine("BUTTON " + t.name + " " + t.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text + " active=" + t.gameObject.activeInHierarchy);
-        BattleController battle = Singleton<BattleMap>.Instance.getAttackManager().getBattleController();
-        Console.WriteLine("SEC " + battle.getBattleInfo().getCurSec() + " pre=" + gui.transform.Find("PreBattle/PreBattleTime/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
-        EventSystem.Tap(gui.transform.Find("UnitsButtonsManager/List/SpawnTID_FOOTMAN").gameObject);
-        Team attackers = Singleton<BattleMap>.Instance.getAttackerTeam();
-        Console.WriteLine("UNITS " + attackers.getUnits().Count + " selected " + Singleton<BattleMap>.Instance.getAttackManager().getAttackItems().getItemSelected().getTID());
-        tapBattleMapCell(new Point(20, 25));
-        Console.WriteLine("STARTED " + battle.isBattleStarted() + " deployed " + attackers.getUnits().Count(u => u.cell.x >= 0) + " btn " + gui.transform.Find("UnitsButtonsManager/List/SpawnTID_FOOTMAN/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
-        for (int k = 0; k < 9; k++) tapBattleMapCell(new Point(20 + k, 25));
-        Console.WriteLine("STARTED " + battle.isBattleStarted() + " deployed " + attackers.getUnits().Count(u => u.cell.x >= 0) + " btn " + gui.transform.Find("UnitsButtonsManager/List/SpawnTID_FOOTMAN/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
-        for (int k = 0; k < 20; k++) { frames(() => false, 30); Console.WriteLine("T " + battle.getBattleInfo().getCurSec() + " pct " + battle.getBattleInfo().getCurPercentageDestroyed() + " stars " + battle.getBattleInfo().getCurStars() + " units " + string.Join(",", attackers.getUnits().Where(u => u.cell.x >= 0).Select(u => u.cell.x + ":" + u.cell.y))); }
-        foreach (Exception e in UnityHost.exceptions) Console.WriteLine("EXC " + e);
+        frames(() => false, 60);
+        Assert.Equal("28s", text("PreBattle/PreBattleTime/Text"));
+
+        tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
+        for (int i = 0; i < 10; i++)
+            tapBattleMapCell(DeployCell);
+        Assert.Equal(10, deployed());
+        Assert.Equal("0", text("UnitsButtonsManager/List/SpawnTID_FOOTMAN/Text"));
+        Assert.True(battle.isBattleStarted());
+        Assert.True(hud.transform.Find("AttackingHUD").gameObject.activeSelf);
+        Assert.False(hud.transform.Find("PreBattle").gameObject.activeSelf);
+
+        Assert.True(frames(() => battle.getBattleInfo().getCurPercentageDestroyed() > 0, 3000));
+        float destroyed = battle.getBattleInfo().getCurPercentageDestroyed();
+        Assert.Equal((destroyed * 100f).ToString("00") + "%", text("HUD/StarCounter/Text/Text"));
+
+        tapHUD("HUD/EndBattleButton");
+        tapHUD("HUD/EndBattleButton");
+        Assert.True(frames(() => hud.transform.Find("EndDialog").gameObject.activeSelf, 100));
+        BattleInfo result = battle.getBattleInfo();
+        Assert.Equal(result.getCurStars() > 0 ? "Victory" : "Defeat", text("EndDialog/Dialog/Header/Text"));
+        Assert.Equal((result.getCurPercentageDestroyed() * 100f).ToString("00") + "%", text("EndDialog/Dialog/Content/StarCounter/Text/Text"));
+        int gold = result.getCurResourceReward(EResource.GOLD);
+        int food = result.getCurResourceReward(EResource.FOOD);
+        Assert.True(gold > 0);
+        Assert.Equal(gold.ToString(), text("EndDialog/Dialog/Content/Loot/List/GoldCounter/Text"));
+        Assert.Equal("+" + result.getCurExtraLootPerStarReward(EResource.GOLD), text("EndDialog/Dialog/Content/Loot/List/GoldCounter/BonusText"));
+        Assert.True(frames(() => serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.EndBattle + "\""), 300));
+
+        tapHUD("EndDialog/Dialog/Footer/Exit");
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
+        string home = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+        BigMapResourceMoveInfo caravan = Singleton<BigMap>.Instance.getMoveController().getMovesThatInvolve("pve_gold_1", home).OfType<BigMapResourceMoveInfo>().Single();
+        Assert.Equal(gold + result.getCurExtraLootPerStarReward(EResource.GOLD), caravan.goldReward);
+        Assert.Equal(food + result.getCurExtraLootPerStarReward(EResource.FOOD), caravan.foodReward);
+        Assert.True(frames(() => serverGot("socket DebugCreateMove"), 300));
     }
 }

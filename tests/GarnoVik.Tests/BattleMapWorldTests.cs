@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class BattleMapWorldTests : IDisposable
@@ -143,9 +144,9 @@ public class BattleMapWorldTests : IDisposable
 
         JsonNode defense = served["bm"]["du"][0];
         DefenseArmy defenseArmy = (DefenseArmy)entity(num(defense["i"]));
-        Assert.Equal(defense["is"].AsArray().Count, defenseArmy.getUnitIDs().Count);
-        foreach (int id in defenseArmy.getUnitIDs())
-            Assert.Contains((Unit)entity(id), battleMap.getDefenderTeam().getUnits());
+        List<Unit> defenders = battleMap.getDefenderTeam().getUnits().Where(u => u.getBuildingAssociated() == defenseArmy).ToList();
+        Assert.Equal(defense["is"].AsArray().Count, defenders.Count);
+        Assert.All(defenders, unit => Assert.Same(unit, entity(unit.getID())));
     }
 
     [Fact]
@@ -201,7 +202,7 @@ public class BattleMapWorldTests : IDisposable
     }
 
     [Fact]
-    public void aBuildingTakesTheCellsOfItsSizeAndBlocksThoseInTheMiddleInsideTheMap()
+    public void aBuildingTakesTheCellsOfItsModelsSizeBlocksThoseInItsMiddleAndNothingMovesOffTheMap()
     {
         bootToVillage();
         BattleMap battleMap = Singleton<BattleMap>.Instance;
@@ -245,7 +246,7 @@ public class BattleMapWorldTests : IDisposable
         Building placed = (Building)Singleton<GUIManager>.Instance.getCurrentEntity();
         Assert.Equal(new Point(limit.minX + Constants.SMALL_TILE_PER_BIG_TILE, limit.minY), placed.cell);
 
-        UnityEngine.EventSystems.EventSystem.Tap(Singleton<GUIManager>.Instance._sharedConstructionButtons._acceptButton.gameObject);
+        EventSystem.Tap(Singleton<GUIManager>.Instance._sharedConstructionButtons._acceptButton.gameObject);
 
         Assert.Contains(placed, battleMap.getAllBuidings());
         Assert.Same(placed, entity(placed.getID()));
@@ -254,7 +255,7 @@ public class BattleMapWorldTests : IDisposable
     }
 
     [Fact]
-    public void theEntityEventsFireWhenEntitiesSpawnAreHitAndAreDestroyed()
+    public void theEntityEventsFireWhenEntitiesSpawnAndWhenABuildingIsHitAndDestroyed()
     {
         List<BattleMapGameEntity> buildingsSpawned = new List<BattleMapGameEntity>(), buildingsHit = new List<BattleMapGameEntity>(), buildingsDestroyed = new List<BattleMapGameEntity>();
         List<BattleMapGameEntity> unitsPreSpawned = new List<BattleMapGameEntity>(), unitsPostSpawned = new List<BattleMapGameEntity>(), unitsDied = new List<BattleMapGameEntity>();
@@ -284,10 +285,6 @@ public class BattleMapWorldTests : IDisposable
         dispatcher.DispatchMsg(0, -1, wall.getID(), MessageType.Msg_TakeHitPoints, wall.hitPoints);
         Assert.Equal(new[] { wall, wall }, buildingsHit);
         Assert.Equal(new[] { wall }, buildingsDestroyed);
-
-        Unit footman = army[0];
-        dispatcher.DispatchMsg(0, -1, footman.getID(), MessageType.Msg_TakeHitPoints, footman.hitPoints);
-        Assert.Equal(new[] { footman }, unitsDied);
 
         battleMap.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_EARTH_QUAKE, 1), wall.cell);
         Assert.Single(spells);

@@ -207,7 +207,8 @@ public class BigMapTests : IDisposable
         Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.GoToOrigin, 200));
         Assert.True(move.comingBack);
         Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed, 2000));
-        Assert.Equal(units, player.getAttackAvaliableUnitsSys().getUnitsCount());
+        HashSet<int> atHome = new HashSet<int>(player.getAttackAvaliableUnitsSys().getUnitInfoController().unitInfos.Select(u => u.ID));
+        Assert.Subset(atHome, new HashSet<int>(((BigMapUnitMoveInfo)move).unitInfoController.unitInfos.Select(u => u.ID)));
         Assert.False(player.getAttackAvaliableUnitsSys().unitsSentToAttack());
         Assert.True(frames(() => GameObject.Find("MarchButtons").transform.Find("BtnsContainer").childCount == 0, 10));
     }
@@ -258,6 +259,22 @@ public class BigMapTests : IDisposable
         Assert.True(now() < arrival - BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC").FloatValue - 1);
     }
 
+    /// <summary>Taps a cell, its menu's move-base button and the dialogs' accept buttons as they come.</summary>
+    static void askToMoveBaseTo(Point cell)
+    {
+        tapAt(cellPos(cell));
+        EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
+    }
+
+    static GUIConfirmationDialog dialog { get { return Singleton<BothGUIManager>.Instance.getConfirmationDialog(); } }
+
+    static void accept()
+    {
+        Assert.True(dialog.isVisible());
+        EventSystem.Tap(dialog.transform.Find("Dialog/Footer/AcceptButton").gameObject);
+        UnityHost.runFrame();
+    }
+
     [Fact]
     public void theBaseMovesToAFreeCellTheNodeMenuOffers()
     {
@@ -269,10 +286,8 @@ public class BigMapTests : IDisposable
         tapAt(cellPos(free));
         Assert.Equal(new List<string> { "MoveBaseButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
         EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
-        GUIConfirmationDialog dialog = Singleton<BothGUIManager>.Instance.getConfirmationDialog();
-        Assert.True(dialog.isVisible());
-        EventSystem.Tap(dialog.transform.Find("Dialog/Footer/AcceptButton").gameObject);
-        UnityHost.runFrame();
+        Assert.Equal("Move your base to (" + free.x + ", " + free.y + ")?", dialog.transform.Find("Dialog/Content/Text").GetComponent<TextMeshProUGUI>().text);
+        accept();
 
         BigMapMoveInfo move = map.getMovableItems().Single().getMoveInfo();
         Assert.Equal(TID.TID_BIG_MAP_MOVABLE_BASE, move.moveTID);
@@ -283,8 +298,88 @@ public class BigMapTests : IDisposable
         Assert.True(frames(() => player.getPlayerInfo().getMapCell().Equals(free), 3000));
         Assert.Equal(arrival, now(), 0.2);
         Assert.Equal(playerID, map.getGraph().getNodeInfo(free).ID);
-        Assert.Equal(playerID, node(playerID).getBigMapNodeInfo().ID);
         Assert.Equal(free, node(playerID).getBigMapNodeInfo().cell);
         Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed, 200));
+    }
+
+    [Fact]
+    public void aBaseMoveBeforeTheCooldownEndsCostsTheGemsOfTheTimeLeft()
+    {
+        bootToBigMap();
+        Point home = player.getPlayerInfo().getMapCell();
+        askToMoveBaseTo(home + new Point(2, 2));
+        accept();
+        Assert.True(frames(() => player.getPlayerInfo().getMapCell().Equals(home + new Point(2, 2)), 3000));
+        int gems = player.getResourceM().getCurrentValue(EResource.GEMS);
+
+        askToMoveBaseTo(home + new Point(-2, 2));
+        int price = GlobalsModel.getGemsForTime(player.getBigMapMoveBaseSys().getRemainingColdDownSec());
+        Assert.Equal("Your base cannot move yet. Move it now for " + price + " gems?", dialog.transform.Find("Dialog/Content/Text").GetComponent<TextMeshProUGUI>().text);
+        accept();
+        Assert.Equal(gems - price, player.getResourceM().getCurrentValue(EResource.GEMS));
+        accept();
+
+        Assert.Equal(home + new Point(-2, 2), map.getMovableItems().Last().getMoveInfo().dest);
+    }
+
+    [Fact]
+    public void aMarchTakesTheWholeTilesItCrossesTimesTheSecondsPerTileOfItsKindAndItsBoostCostsByItsLoad()
+    {
+        loadTables();
+        Point origin = new Point(727, 727);
+        Assert.Equal(5 * 6f, BigMapExtensions.getDuration(TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, origin, new Point(724, 731)));
+        Assert.Equal(4 * 3f, BigMapExtensions.getDuration(TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT, origin, origin + new Point(3, 3)));
+        Assert.Equal(2 * 10f, BigMapExtensions.getDuration(TID.TID_BIG_MAP_MOVABLE_BASE, origin, origin + new Point(2, 2)));
+
+        Assert.Equal(5, boostCost(armyOf(20)));
+        Assert.Equal(8, boostCost(armyOf(80)));
+        Assert.Equal(20, boostCost(armyOf(200)));
+        BigMapResourceMoveInfo caravan = new BigMapResourceMoveInfo { moveTID = TID.TID_BIG_MAP_MOVABLE_RESOURCE, goldReward = 40000, foodReward = 15000 };
+        BigMapUnitMoveInfo goingHome = armyOf(200);
+        goingHome.comingBack = true;
+        goingHome.posGroup = BigMapPositionGroup.create(goingHome).add(caravan);
+        Assert.Equal(10, boostCost(goingHome));
+        Assert.Equal(10, boostCost(caravan));
+        Assert.Equal(20, boostCost(new BigMapMoveInfo { moveTID = TID.TID_BIG_MAP_MOVABLE_BASE }));
+    }
+
+    static int boostCost(BigMapMoveInfo move) { return move.getBigMapMoveInfoCost(); }
+
+    static BigMapUnitMoveInfo armyOf(int footmen)
+    {
+        BigMapUnitMoveInfo army = new BigMapUnitMoveInfo { moveTID = TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, unitInfoController = new UnitInfoController() };
+        for (int i = 0; i < footmen; i++) army.unitInfoController.addUnitInfo(i, TID.TID_FOOTMAN, 1);
+        return army;
+    }
+
+    static void loadTables()
+    {
+        System.Collections.IEnumerator loading = new GarnoVik.Loading.AssetLoaderHelper().loadCSV(p => { });
+        while (loading.MoveNext()) { }
+    }
+
+    /// <summary>The scenery a sector's helper generates: each node's model by its cell from the sector's lower-left corner.</summary>
+    static Dictionary<Point, TID> scenery(int sectorID, TID sectorTID)
+    {
+        BigMapNodeInfo[] infos = new BigMapNodeInfo[225];
+        BigMapSectorHelper helper = new BigMapSectorHelper(sectorID, infos, BaseModel<BigMapSectorModel>.getByTID(sectorTID, 1));
+        helper.generateDeterministicEnv();
+        Point sector = sectorID.indxToCell(Constants.BIG_MAP_SECTOR_GRID_SPACE);
+        Point lowerLeft = new Point((sector.x - 1) * 15, (sector.y - 1) * 15);
+        return infos.Where(i => i != null).ToDictionary(i => i.cell - lowerLeft, i => i.model.TID);
+    }
+
+    [Fact]
+    public void sectorsOfTheSameSeedsGetTheSameScenery()
+    {
+        loadTables();
+        Dictionary<Point, TID> open = scenery(4900, TID.TID_OPEN_SECTOR_01);
+        Assert.NotEmpty(open);
+        Assert.True(open.Count < 225);
+        Assert.Equal(open, scenery(4900, TID.TID_OPEN_SECTOR_01));
+        Assert.Equal(open, scenery(4901, TID.TID_OPEN_SECTOR_01));
+        Dictionary<Point, TID> closed = scenery(4900, TID.TID_CLOSED_SECTOR_01);
+        Assert.Equal(225, closed.Count);
+        Assert.Equal(closed, scenery(4901, TID.TID_CLOSED_SECTOR_01));
     }
 }

@@ -1,28 +1,28 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
-using System.Text;
+using System.Runtime.CompilerServices;
 using System.Threading;
-using GarnoVik.Game;
-using SimpleJSON;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Xunit.Abstractions;
 
 public class CombatTests : IDisposable
 {
-    static readonly string ServerDirectory = AppContext.BaseDirectory.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")).Replace("GarnoVik.Tests", "GameServer");
-    static readonly string TestsDirectory = sourceDirectory();
     Process _server;
     readonly ITestOutputHelper _out;
+
+    static string testsDirectory([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
     public CombatTests(ITestOutputHelper output)
     {
         _out = output;
-        Application.dataPath = Path.Combine(TestsDirectory, "..", "..", "src", "Assets");
+        Application.dataPath = Path.GetFullPath(Path.Combine(testsDirectory(), "..", "..", "src", "Assets"));
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.reload();
     }
@@ -30,21 +30,11 @@ public class CombatTests : IDisposable
     public void Dispose()
     {
         if (_server != null && !_server.HasExited) _server.Kill();
+        UnityHost.frameStep = 1f / 30f;
         UnityHost.reset();
     }
 
-    static string sourceDirectory([System.Runtime.CompilerServices.CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
-
-    static int freePort()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    static bool runFrames(Func<bool> until, int maxFrames)
+    static bool frames(Func<bool> until, int maxFrames)
     {
         for (int i = 0; i < maxFrames && !until(); i++)
         {
@@ -54,66 +44,80 @@ public class CombatTests : IDisposable
         return until();
     }
 
-    /// <summary>Boots the game against a server whose other player (the enemy) is already signed up; its id.</summary>
-    string boot()
+    static void tapWorld(Vector2 worldPos)
     {
-        int port = freePort();
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(ServerDirectory, "GameServer.dll") + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
+        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
+        Input.mouse(0, true, screen);
+        UnityHost.runFrame();
+        Input.mouse(0, false, screen);
+        UnityHost.runFrame();
+    }
+
+    /// <summary>Boots against a server whose data is the village file, and attacks the node of its big map as the player
+    /// does: the node, its attack button, the march waits there, the march's battle button.</summary>
+    void attack(string village)
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        string dir = AppContext.BaseDirectory;
+        string dll = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
+        if (!File.Exists(dll)) dll = Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
+        string data = Path.Combine(testsDirectory(), "data", "combat", village + ".json");
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + data + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
         _server.StandardOutput.ReadLine();
-        string enemy = "pve_gold_1";
+        new Thread(() => { while (_server.StandardOutput.ReadLine() != null) { } }) { IsBackground = true }.Start();
+
         GameHost.serverAddress = "127.0.0.1:" + port;
         GameHost.start();
+        foreach (string scene in new[] { "AttackScene", "ReplayScene" }) if (!UnityHost.hasScene(scene)) { var m = typeof(GameHost).GetMethod("build" + scene, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static); UnityHost.registerScene(scene, () => m.Invoke(null, null)); } // DEV
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        runFrames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000);
-        foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
-        Assert.True(GameHost.bootFinished());
-        return enemy;
+        Assert.True(frames(GameHost.bootFinished, 6000));
+        EventSystem.Tap(GameObject.Find("MapButton"));
+        BigMap bigMap = Singleton<BigMap>.Instance;
+        Assert.True(frames(() => bigMap.bigMapOpen && bigMap.getGraph().getNodeInfo("pve_combat") != null, 600));
+        tapWorld(GridExtensions.gridSpaceToWorldSpace(bigMap.getGraph().getNodeInfo("pve_combat").cell, Constants.BIG_MAP_GRID_SPACE));
+        EventSystem.Tap(GameObject.Find("AttackButton"));
+        AvaliableUnitsSys units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
+        UnityHost.frameStep = 0.5f;
+        Assert.True(frames(() => units.getMoveInfo() != null && units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
+        UnityHost.frameStep = 1f / 30f;
+        tapWorld(bigMap.getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
+        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/BattleButton"));
+        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+    }
+
+    /// <summary>The deploy bar's button of the unit, then a tap on the cell of the battle map.</summary>
+    static void deploy(TID unit, Point cell)
+    {
+        EventSystem.Tap(Singleton<AttackGUIManager>.Instance.transform.Find("UnitsButtonsManager/List/Spawn" + unit).gameObject);
+        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
+    }
+
+    void dump(BattleMap map, int f)
+    {
+        string line = "f" + f + " pct=" + map.getAttackManager().getBattleController().getBattleInfo().getCurPercentageDestroyed();
+        foreach (Unit u in map.getAttackerTeam().getUnits()) if (!u.isSpawning()) line += " | " + u.unitModel.Name + u.getID() + "@" + u.cell + " hp" + u.hitPoints;
+        foreach (Unit u in map.getDefenderTeam().getUnits()) line += " | D " + u.unitModel.Name + "@" + u.cell + " hp" + u.hitPoints;
+        _out.WriteLine(line);
+        foreach (Building b in map.getDefenderTeam().getBuildings()) if (b.hitPoints < b.buildingModel.Hitpoints) _out.WriteLine("  B " + b.buildingModel.Name + "@" + b.cell + " hp" + b.hitPoints);
+        foreach (Trap t in map.getAllTraps()) _out.WriteLine("  T " + t.trapModel.Name + "@" + t.cell + " " + t.state);
     }
 
     [Fact]
     public void explore()
     {
-        string enemy = boot();
-        _out.WriteLine("enemy " + enemy);
-        BigMap bigMap = Singleton<BigMap>.Instance;
-        UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("MapButton"));
-        runFrames(() => bigMap.getGraph().getNodeInfo(enemy) != null, 600);
-        foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
-        UnityHost.exceptions.Clear();
-        BigMapNodeInfo node = bigMap.getGraph().getNodeInfo(enemy);
-        _out.WriteLine("node " + node);
-        bigMap.setLastVisitedNodeInfo(node);
-        UnitInfoController units = new UnitInfoController();
-        for (int i = 0; i < 5; i++) units.addUnitInfo(AdminID.getNextValidID(), TID.TID_FOOTMAN, 1);
-        int ex = UnityHost.exceptions.Count;
-        new BattleMapScenesFlow().goTo(enemy, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), units, 10);
+        attack("walls");
         BattleMap map = Singleton<BattleMap>.Instance;
-        runFrames(() => map.getAttackManager() != null && map.getAttackManager().getAttackItems() != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600);
         foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
         UnityHost.exceptions.Clear();
-        AttackItems items = map.getAttackManager().getAttackItems();
-        _out.WriteLine("items " + items.getItems().Count);
-        for (int k = 0; k < items.getItems().Count; k++) _out.WriteLine("item " + k + " " + items.getItem(k).GetType().Name + " " + items.getItem(k).getTID());
-        items.setSelectedIndx(1);
-        foreach (Point c in new[] { new Point(20, 40), new Point(22, 40), new Point(24, 40) })
-        {
-            Point h = GridExtensions.gridSpaceToGridSpace(c.x, c.y, Constants.BATTLE_MAP_GRID_SPACE, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
-            _out.WriteLine("cell " + c + " h " + h + " prot " + map.map.isSpawnProtectionArea(h) + " blocked " + map.map.isHrchCellBlocked(h) + " more " + items.getItemSelected().isMoreThanZero() + " sel " + items.isTypeOfSelectedItem(typeof(UnitItem)));
-        }
-        foreach (Point c in new[] { new Point(20, 40), new Point(22, 40), new Point(24, 40) })
-            _out.WriteLine("spawn " + c + " " + map.tryToSpawnUnit(c) + " " + ActionConstraints._currentTIDMsg);
-        for (int f = 0; f < 3000; f++)
+        deploy(TID.TID_FOOTMAN, new Point(124, 40));
+        deploy(TID.TID_FOOTMAN, new Point(12, 64));
+        for (int f = 0; f < 2400; f++)
         {
             UnityHost.runFrame();
-            if (f % 150 == 0)
-            {
-                string line = "f" + f + " pct=" + map.getAttackManager().getBattleController().getBattleInfo().ToString();
-                foreach (Unit u in map.getAttackerTeam().getUnits()) line += " | " + u.unitModel.Name + "@" + u.cell + " hp" + u.hitPoints;
-                foreach (Unit u in map.getDefenderTeam().getUnits()) line += " | D " + u.unitModel.Name + "@" + u.cell + " hp" + u.hitPoints;
-                _out.WriteLine(line);
-                int n = 0;
-                foreach (Building b in map.getDefenderTeam().getBuildings()) if (b.hitPoints < b.buildingModel.Hitpoints || !b.isAlive()) { line = "  B " + b.buildingModel.Name + "@" + b.cell + " hp" + b.hitPoints; _out.WriteLine(line); n++; }
-            }
+            if (f % 90 == 0) dump(map, f);
         }
         foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
     }

@@ -31,6 +31,7 @@ public class EconomyTests : IDisposable
 
     public void Dispose()
     {
+        UnityHost.frameStep = 1f / 30f;
         Console.SetOut(_stdout);
         if (_server != null && !_server.HasExited) _server.Kill();
         UnityHost.reset();
@@ -164,8 +165,14 @@ public class EconomyTests : IDisposable
         Singleton<UnitProductionManager>.Instance.OnProduceAUnit += (building, tid, level, unit) => { if (building == 13) { trained.Add(tid); times.Add(Time.time); } };
         int units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getUnitsCount();
         int population = resources().getCurrentValue(EResource.POBLATION);
+        Transform gui = entity<Barrack>(13).transform.Find("GUI");
+        Assert.True(gui.Find("BarrackProductionBar").gameObject.activeSelf);
+        Assert.False(gui.Find("BarrackProductionTrain").gameObject.activeSelf);
 
         Assert.True(frames(() => !Singleton<UnitProductionManager>.Instance.isProductionOn(13), 6000));
+
+        Assert.False(gui.Find("BarrackProductionBar").gameObject.activeSelf);
+        Assert.True(gui.Find("BarrackProductionTrain").gameObject.activeSelf);
 
         Assert.Equal(new[] { TID.TID_ARCHER, TID.TID_ARCHER, TID.TID_ARCHER, TID.TID_FOOTMAN, TID.TID_FOOTMAN, TID.TID_FOOTMAN, TID.TID_FOOTMAN, TID.TID_FOOTMAN }, trained);
         float[] gaps = { 25f, 25f, 20f, 20f, 20f, 20f, 20f };
@@ -182,8 +189,14 @@ public class EconomyTests : IDisposable
         List<float> times = new List<float>();
         Singleton<UnitProductionManager>.Instance.OnProduceAUnit += (building, tid, level, unit) => { if (building == 14) times.Add(Time.time); };
         int mana = resources().getCurrentValue(EResource.MANA);
+        Transform gui = entity<SpellHouse>(14).transform.Find("GUI");
+        Assert.True(gui.Find("ManaProductionBar").gameObject.activeSelf);
+        Assert.False(gui.Find("ManaProductionTrain").gameObject.activeSelf);
 
         Assert.True(frames(() => !Singleton<UnitProductionManager>.Instance.isProductionOn(14), 6000));
+
+        Assert.False(gui.Find("ManaProductionBar").gameObject.activeSelf);
+        Assert.True(gui.Find("ManaProductionTrain").gameObject.activeSelf);
 
         Assert.Equal(2, times.Count);
         Assert.InRange(times[1] - times[0], 60f, 60.1f);
@@ -212,17 +225,60 @@ public class EconomyTests : IDisposable
     }
 
     [Fact]
+    public void aCollectorStopsAtItsCapacityAndKeepsWhatTheStorageCannotTake()
+    {
+        boot();
+        BuildingResource mine = entity<BuildingResource>(8);
+        UnityHost.frameStep = 5f;
+        Assert.True(frames(() => mine.getCollector().isFull(), 4000));
+        frames(100);
+        UnityHost.frameStep = 1f / 30f;
+        Assert.Equal(2000, mine.getCollector().getAmount());
+        int room = resources().getMaxValue(EResource.GOLD) - resources().getCurrentValue(EResource.GOLD);
+
+        tap(mine);
+
+        Assert.Equal(resources().getMaxValue(EResource.GOLD), resources().getCurrentValue(EResource.GOLD));
+        Assert.Equal(2000 - room, mine.getCollector().getAmount());
+        Image signal = mine.transform.Find("GUI/CollectorSignalSprite").GetComponent<Image>();
+        Assert.True(signal.gameObject.activeSelf);
+        Assert.Equal(Color.red, signal.color);
+    }
+
+    [Fact]
+    public void aUnitTrainedInTheBarrackIsPaidAndItsCancelRefundsIt()
+    {
+        boot();
+        Barrack barrack = entity<Barrack>(13);
+        UnitModel footman = BaseModel<UnitModel>.getByTID(TID.TID_FOOTMAN, 1);
+        Productions.UnitProduction queue = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(13);
+        int food = resources().getCurrentValue(EResource.FOOD);
+        int queued = queue.getUnitInfoController().getCount();
+        int housing = barrack.getCapacity().getCapacity();
+
+        barrack.addUnitToProduction(footman);
+
+        Assert.Equal(food - footman.TrainingCost, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(queued + 1, queue.getUnitInfoController().getCount());
+        Assert.Equal(housing + footman.HousingSpace, barrack.getCapacity().getCapacity());
+        Assert.True(serverGot(CMD.TrainUnit, "13,90000"));
+
+        barrack.removeUnitToProduction(footman);
+
+        Assert.Equal(food, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(queued, queue.getUnitInfoController().getCount());
+        Assert.Equal(housing, barrack.getCapacity().getCapacity());
+        Assert.True(serverGot(CMD.CancelUnitProduction, "13,90000,1"));
+    }
+
+    [Fact]
     public void probe()
     {
         boot();
-        Stopwatch sw = Stopwatch.StartNew();
-        frames(3000);
-        _stdout.WriteLine("3000 frames: " + sw.ElapsedMilliseconds + " ms");
-        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
-        for (EResource r = EResource.GEMS; r != EResource.SIZE; r++) _stdout.WriteLine(r + " " + rm.getCurrentValue(r) + "/" + rm.getMaxValue(r));
-        foreach (Building b in Singleton<BattleMap>.Instance.getAllBuidings())
-            _stdout.WriteLine(b.getID() + " " + b.GetType().Name + " " + b.buildingModel.TID + " L" + b.buildingModel.Level + " " + (b is BuildingResource ? ((BuildingResource)b).getCollector().getAmount() + "/" + ((BuildingResource)b).getCollector().getMaxCapacity() : ""));
-        _stdout.WriteLine(_log.ToString().Substring(Math.Max(0, _log.ToString().Length - 20000)));
-        lock (_serverLines) foreach (string l in _serverLines) _stdout.WriteLine("SERVER " + l);
+        _stdout.WriteLine("BOOT at " + Time.time + " now " + SingletonEntity<GlobalTimePlanner>.Instance.nowSec());
+        int before = _log.ToString().Length;
+        frames(6000);
+        foreach (string l in _log.ToString().Substring(before).Split('\n')) if (l.StartsWith("Error") || l.StartsWith("Exception") || l.StartsWith("Warning")) _stdout.WriteLine(l);
+        foreach (Exception e in UnityHost.exceptions) _stdout.WriteLine("EXC " + e);
     }
 }

@@ -117,7 +117,12 @@ public class SocialTests : IDisposable
         BigMapNodeInfo info = Singleton<BigMap>.Instance.getGraph().getNodeInfo(qg);
         Console.WriteLine("qg node " + (info == null ? "none" : info.ID + " " + info.model.TID));
         foreach (BigMapNodeInfo n in Singleton<BigMap>.Instance.getGraph().getNodesInfos()) if (n.model.isQuestGuy()) Console.WriteLine("QG at " + n.cell.x + "," + n.cell.y + " " + n.ID);
-        runFrames(() => Singleton<BigMap>.Instance.getGraph().getNode(info.ID) != null, 600);
+        Console.WriteLine("qgbutton " + GameObject.Find("QuestGuyButton") + " cam " + Camera.main.transform.position + " qgpos " + GridExtensions.gridSpaceToWorldSpace(qg, Constants.BIG_MAP_GRID_SPACE));
+        EventSystem.Tap(GameObject.Find("QuestGuyButton"));
+        runFrames(() => false, 60);
+        Console.WriteLine("cam " + Camera.main.transform.position);
+        for (int k = 0; k < 10 && Singleton<BigMap>.Instance.getGraph().getNode(info.ID) == null; k++) { runFrames(() => false, 30); Console.WriteLine("cam " + Camera.main.transform.position + " repr " + Singleton<BigMap>.Instance.getGraph().isRepresented(info.ID) + " " + (Singleton<BigMap>.Instance.getGraph().getNode(info.ID) != null)); }
+        runFrames(() => false, 30);
         tapWorld(Singleton<BigMap>.Instance.getGraph().getNode(info.ID).getPos());
         GameObject scoutButton = GameObject.Find("PVEBigMapNodeSelectedGUI/Buttons/ScoutButton");
         Console.WriteLine("scout button " + (scoutButton != null));

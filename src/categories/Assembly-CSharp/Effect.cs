@@ -159,6 +159,6 @@ public class Effect
 
 	public void setBeingRemoved (bool p)
 	{
-		_beingRemoved = true;
+		_beingRemoved = p;
 	}
 }

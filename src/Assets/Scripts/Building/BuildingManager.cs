@@ -352,6 +352,15 @@ public class BuildingManager : Singleton<BuildingManager>
         {
             return false;
         }
+        IList<Trap> traps = battleMap.getAllTraps();
+        for (int i = 0; i < traps.Count; i++)
+        {
+            Point trapSize = traps[i].trapModel.getTotalSize();
+            if (TileUtils.cellGroupInCellGroupEqual(cell.x, cell.y, size.x - 1, size.y - 1, traps[i].cell.x, traps[i].cell.y, trapSize.x - 1, trapSize.y - 1))
+            {
+                return false;
+            }
+        }
         for (int j = cell.y; j < cell.y + size.y; j++)
         {
             for (int i = cell.x; i < cell.x + size.x; i++)

@@ -6,8 +6,10 @@ using UnityEngine;
 /// Msg_PathReady (with the building found, for a search of a target) or Msg_NoPathAvailable, and getPath()
 /// gives the way.
 /// A search of a target spreads over the hierarchical grid from the unit until its termination polices accept a
-/// building next to the cell (or, taking account of ranges, a cell inside the range of a building); a search of a
-/// position is an A* over the nav grid.
+/// building next to the cell (or, taking account of ranges, a cell inside the range of a building); while a building
+/// of the class the unit's type prefers stands, only those are accepted. Walls are no target: the search goes through
+/// them at a high cost, and when the way it finds crosses one, that wall is the target and the way ends before it.
+/// A search of a position is an A* over the nav grid.
 /// </summary>
 public class PathPlanner
 {
@@ -26,6 +28,8 @@ public class PathPlanner
 	private Map _map;
 	private Building _targetFound;
 	private Point _destination;
+	private string _preferredClass;
+	private List<Point> _pathCells = new List<Point>();
 	private IDictionary<int, int> _buildingSidesChecked = new Dictionary<int, int>();
 	private IDictionary<int, Dictionary<int, HrchyAttackRangeHelper.RangePackage>> _rangePacks;
 
@@ -58,6 +62,7 @@ public class PathPlanner
 		}
 
 		_rangePacks = null;
+		_preferredClass = preferredClassStanding();
 		if (_termPolices.takeAccountRanges() && _pathManager.isAttackOrReplayMode())
 		{
 			_rangePacks = _owner.battleMap.getTPS().getHrchAttackRangeHelper().getBuildingToRangePack();
@@ -112,8 +117,13 @@ public class PathPlanner
 	/// </summary>
 	public void informOwner()
 	{
+		_pathCells = _search.getCells();
 		if (_search.getState() == GridSearchTimeSliced.State.found)
 		{
+			if (_searchGridSpace == Constants.BATTLE_MAP_HRCHY_GRID_SPACE)
+			{
+				stopAtFirstWall();
+			}
 			Singleton<MessageDispatcher>.Instance.DispatchMsg(0, 0, _owner.getID(), MessageType.Msg_PathReady, _targetFound);
 		}
 		else
@@ -130,12 +140,7 @@ public class PathPlanner
 	{
 		Stack<PathEdge> path = PoolSystem.stacksPool.newObject();
 		path.Clear();
-		if (_search == null)
-		{
-			return path;
-		}
-
-		List<Point> cells = _search.getCells();
+		List<Point> cells = _pathCells;
 		for (int i = cells.Count - 1; i > 0; i--)
 		{
 			path.Push(new PathEdge(cells[i - 1], cells[i], _searchGridSpace));
@@ -150,6 +155,7 @@ public class PathPlanner
 		_map = _pathManager.getMap();
 		_targetFound = null;
 		_destination = new Point(-1, -1);
+		_pathCells.Clear();
 		rangeTIDFound = new Point(-1, -1);
 		_buildingSidesChecked.Clear();
 	}
@@ -228,7 +234,7 @@ public class PathPlanner
 	/// </summary>
 	private bool satisfiesBuilding(Point hrchyCell, Building building, bool includeCorners)
 	{
-		if (!building.isAlive())
+		if (!building.isAlive() || (_preferredClass != null && building.buildingModel.BuildingClass != _preferredClass))
 		{
 			return false;
 		}
@@ -255,12 +261,55 @@ public class PathPlanner
 	private bool isHrchyCellWalkable(Point hrchyCell)
 	{
 		int value = _map.hrchyNavGrid.getValue(hrchyCell.x, hrchyCell.y);
-		return value == (int)TID.TID_NONE || value == (int)TID.TID_HIGHT_COST;
+		return value == (int)TID.TID_NONE || isHighCost(value);
 	}
 
 	private int hrchyCostMultiplier(Point hrchyCell)
 	{
-		return _map.hrchyNavGrid.getValue(hrchyCell.x, hrchyCell.y) == (int)TID.TID_HIGHT_COST ? HIGH_COST_MULTIPLIER : 1;
+		return isHighCost(_map.hrchyNavGrid.getValue(hrchyCell.x, hrchyCell.y)) ? HIGH_COST_MULTIPLIER : 1;
+	}
+
+	private bool isHighCost(int value)
+	{
+		return value == (int)TID.TID_HIGHT_COST || value == (int)TID.TID_BUILDING_WALL;
+	}
+
+	/// <summary>
+	/// The class of building the unit's type prefers, while one of them stands; else null.
+	/// </summary>
+	private string preferredClassStanding()
+	{
+		string preferred = _owner.unitModel.PreferedTargetBuildingClass;
+		if (string.IsNullOrEmpty(preferred))
+		{
+			return null;
+		}
+		IList<Building> buildings = _owner.team.getOpponent().getBuildings();
+		for (int i = 0; i < buildings.Count; i++)
+		{
+			if (buildings[i].isAlive() && buildings[i].buildingModel.BuildingClass == preferred)
+			{
+				return preferred;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The first wall the way crosses becomes the target, and the way ends before it.
+	/// </summary>
+	private void stopAtFirstWall()
+	{
+		for (int i = 0; i < _pathCells.Count; i++)
+		{
+			Building wall;
+			if (_map.hrchCellToBuilding.TryGetValue(_pathCells[i], out wall) && wall.isWall && wall.isAlive())
+			{
+				_targetFound = wall;
+				_pathCells.RemoveRange(i, _pathCells.Count - i);
+				return;
+			}
+		}
 	}
 	#endregion
 

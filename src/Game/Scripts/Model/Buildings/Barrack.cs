@@ -62,7 +62,7 @@ public class Barrack : Building
         {
             if (OnRegisterListenersHandler != null)
             {
-                OnUnRegisterListenersHandler();
+                OnUnRegisterListenersHandler?.Invoke();
                 OnRegisterListenersHandler();
             }
 

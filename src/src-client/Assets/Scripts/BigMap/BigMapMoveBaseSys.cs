@@ -85,6 +85,7 @@ public class BigMapMoveBaseSys
                 dialogInfo.methodUpdateText = gemsForColdDownSec;
                 dialogInfo.updateText = true;
                 dialogInfo.buttonAmountMethod = gemsForColdDownSec;
+                dialogInfo.acceptMethod = payGemsForMove;
 
                 Singleton<BothGUIManager>.Instance.showConfirmationDialog(dialogInfo);
             }

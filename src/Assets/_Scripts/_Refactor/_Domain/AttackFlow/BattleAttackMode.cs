@@ -87,7 +87,7 @@ public class BattleAttackMode : BattleScoutMode
 
 			QuestContidion.ActionsE action = QuestContidion.ActionsE.none;
 
-			switch(bResource.resourceModel.TID)
+			switch(ResourceManager.EResourceToTID(bResource.getResource()))
 			{
 				case TID.TID_GOLD:
 				action = QuestContidion.ActionsE.steal_gold;

@@ -141,7 +141,7 @@ public class BHUDResearchLabTimeBar : BHUD
         {
             _researchBuilding.OnResearchStart -= onResearchStart;
             _researchBuilding.OnResearchFinish -= onResearchFinish;
-            _researchBuilding.OnRegisterListenersHandler -= onBattleMapLoaded;
+            _researchBuilding.OnRegisterListenersHandler -= onRegisterListenersHandler;
         }
         if (Singleton<SceneManager>.Instance != null)
         {
