@@ -184,6 +184,7 @@ public static partial class GameHost
         GameObject shopObject = hudObject(guiManager.transform, "GUIShop");
         GUIShop shop = shopObject.AddComponent<GUIShop>();
         shop._iapHandler = iapHandler;
+        iapHandler.onPurchaseFinish.AddListener(shop.purchaseFinish);
         foreach (string category in ShopBuildingCategories)
         {
             GameObject button = hudButton(shopObject.transform, "Dialog/Categories/" + category + "Category", null).gameObject;
@@ -299,7 +300,19 @@ public static partial class GameHost
     /// <summary>The inventory ("ItemsDialog") and the active items with a counter and a list per item category.</summary>
     static void buildItemDialogs(Transform parent)
     {
-        GUIItemDialog items = hudObject(parent, "ItemsDialog").AddComponent<GUIItemDialog>();
+        GameObject itemsObject = hudObject(parent, "ItemsDialog");
+        hudObject(itemsObject.transform, "Dialog/Content/Scroll").AddComponent<ScrollRect>();
+        hudObject(itemsObject.transform, "Dialog/Content/Scroll/List").AddComponent<UIList>()._spaceBetween = 10f;
+        hudText(itemsObject.transform, "Dialog/Content/Selected/Name");
+        hudText(itemsObject.transform, "Dialog/Content/Selected/Description");
+        UIButton use = hudButton(itemsObject.transform, "Dialog/Content/Selected/UseButton", null);
+        UIButton open = hudButton(itemsObject.transform, "Dialog/Content/Selected/OpenButton", null);
+        UIButton destroy = hudButton(itemsObject.transform, "Dialog/Content/Selected/DestroyButton", null);
+        GUIItemDialog items = itemsObject.AddComponent<GUIItemDialog>();
+        use.onClick.AddListener(items.clickInUse);
+        open.onClick.AddListener(items.clickInOpen);
+        destroy.onClick.AddListener(items.clickInDestroy);
+        hudButton(items.transform, "Dialog/Footer/ActiveItemsButton", items.clickInActiveItems);
         hudButton(items.transform, "Dialog/Header/CloseButton", items.hide);
 
         GameObject active = hudObject(parent, "ActiveItemDialog");
@@ -333,6 +346,7 @@ public static partial class GameHost
         hudText(quest.transform, "Dialog/Content/RewardText");
         GUIQuestInfoVillageScene questDialog = quest.AddComponent<GUIQuestInfoVillageScene>();
         hudButton(quest.transform, "Dialog/Footer/CancelQuestButton", questDialog.clickInCancelQuest);
+        hudButton(quest.transform, "Dialog/Footer/ClaimQuestButton", questDialog.clickInClaimQuest);
         hudButton(quest.transform, "Dialog/Header/CloseButton", questDialog.hide);
     }
 

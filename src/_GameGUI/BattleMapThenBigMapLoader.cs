@@ -14,7 +14,7 @@ public class BattleMapThenBigMapLoader : SceneLoader
 	public override void load()
 	{
 		sceneManager.OnBattleMapSceneWasLoaded += onBattleMapSceneWasLoaded;
-		sceneManager.getTransition().playTransition(sceneManager.getCurScene(), scene, new BattleMapLoader(sceneManager, scene));
+		sceneManager.loadScene(scene);
 	}
 
 	void onBattleMapSceneWasLoaded()

@@ -6,6 +6,7 @@
 // data file (data/gamestate.json, a game state as GameStateVP400 reads it) under its own id. The big-map sector cells hold
 // the players' nodes, plus the nodes that bigmap.json beside the data file lists ({"c":[cell..]}, as the cells are sent);
 // such a node, attacked, defends a copy of the data file's village.
+// The tutorial's first battle is fought against the base in tutorial.json beside the data file.
 // usage: GameServer [--port N] [--data FILE]   (port 18001 and the data file beside the program by default)
 using System.Globalization;
 using System.Net;
@@ -25,6 +26,8 @@ for (int i = 0; i < args.Length; i += 2)
 
 string bigMapFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile)), "bigmap.json");
 var server = new GameServer(File.ReadAllText(dataFile), File.Exists(bigMapFile) ? File.ReadAllText(bigMapFile) : "{\"c\":[]}");
+string tutorialFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile)), "tutorial.json");
+if (File.Exists(tutorialFile)) server.tutorial = File.ReadAllText(tutorialFile);
 var listener = new HttpListener();
 listener.Prefixes.Add($"http://127.0.0.1:{port}/");
 listener.Start();
@@ -45,6 +48,8 @@ class GameServer
 
     readonly object sync = new object();
     readonly string seed;
+    // the enemy base of the tutorial's first battle (data/tutorial.json)
+    public string tutorial = "{}";
     readonly Dictionary<string, JsonObject> players = new Dictionary<string, JsonObject>();
     readonly Dictionary<string, string> onlineUntil = new Dictionary<string, string>();
     readonly Dictionary<string, JsonNode> replays = new Dictionary<string, JsonNode>();
@@ -188,6 +193,8 @@ class GameServer
                 if (sent["meta"] == null) sent["meta"] = new JsonObject { ["vp"] = "4.00", ["sd"] = "0" };
                 sent["meta"]["s"] = now().ToString();
                 return sent.ToJsonString();
+            case CMD.GetTutorialGameState:
+                return tutorial;
             case CMD.GetReplay:
                 JsonNode replay;
                 if (!replays.TryGetValue(firstArg, out replay)) { status = 404; return "{}"; }

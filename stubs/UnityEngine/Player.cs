@@ -30,7 +30,7 @@ namespace UnityEngine
             unscaledTime += step;
             frameCount++;
         }
-        internal static void reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0f; frameCount = 0; timeScale = 1f; }
+        internal static void reset() { timeScale = 1f; }
     }
 
 

@@ -66,7 +66,6 @@ public class AttackTests : IDisposable
 
         GameHost.serverAddress = "127.0.0.1:" + port;
         GameHost.start();
-        foreach (string scene in new[] { "AttackScene", "ReplayScene" }) if (!UnityHost.hasScene(scene)) { var m = typeof(GameHost).GetMethod("build" + scene, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static); UnityHost.registerScene(scene, () => m.Invoke(null, null)); } // DEV
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
         Assert.True(frames(GameHost.bootFinished, 6000));
         EventSystem.Tap(GameObject.Find("MapButton"));
@@ -143,7 +142,10 @@ public class AttackTests : IDisposable
         bootToBigMap();
         sendAndEnter("pve_gold_1", false);
         Assert.True(Singleton<SceneManager>.Instance.isAttack());
-        Assert.Equal(Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getPlayerLevel().ToString(), text("HUD/Texts/Defender/LevelPlayerText/Text"));
+        var defender = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo();
+        Assert.Equal("pve_gold_1", defender.getPlayerID());
+        Assert.Equal(defender.getPlayerLevel().ToString(), text("HUD/Texts/Defender/LevelPlayerText/Text"));
+        Assert.NotEmpty(Singleton<BattleMap>.Instance.getDefenderTeam().getBuildings());
 
         frames(() => false, 60);
         Assert.Equal("28s", text("PreBattle/PreBattleTime/Text"));
@@ -162,6 +164,8 @@ public class AttackTests : IDisposable
         Assert.Equal((destroyed * 100f).ToString("00") + "%", text("HUD/StarCounter/Text/Text"));
 
         tapHUD("HUD/EndBattleButton");
+        Assert.Equal("Are You Sure?", text("HUD/EndBattleButton/Text"));
+        Assert.False(battle.isBattleEnded());
         tapHUD("HUD/EndBattleButton");
         Assert.True(frames(() => hud.transform.Find("EndDialog").gameObject.activeSelf, 100));
         BattleInfo result = battle.getBattleInfo();
@@ -176,10 +180,156 @@ public class AttackTests : IDisposable
 
         tapHUD("EndDialog/Dialog/Footer/Exit");
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
+        Assert.Null(GameObject.Find("AttackGUIManager"));
         string home = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
         BigMapResourceMoveInfo caravan = Singleton<BigMap>.Instance.getMoveController().getMovesThatInvolve("pve_gold_1", home).OfType<BigMapResourceMoveInfo>().Single();
         Assert.Equal(gold + result.getCurExtraLootPerStarReward(EResource.GOLD), caravan.goldReward);
         Assert.Equal(food + result.getCurExtraLootPerStarReward(EResource.FOOD), caravan.foodReward);
-        Assert.True(frames(() => serverGot("socket DebugCreateMove"), 300));
+        Assert.True(frames(() => serverGot("socket DebugCreateMove {\"i\":\"" + caravan.moveID + "\""), 300));
+
+        Assert.Equal(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell(), caravan.dest);
+        UnityHost.frameStep = 0.5f;
+        Assert.True(frames(() => !Singleton<BigMap>.Instance.getMoveController().getMovesThatInvolve("pve_gold_1", home).Contains(caravan), 200));
+        Assert.True(SingletonEntity<GlobalTimePlanner>.Instance.isComplete(caravan.completeTime));
+    }
+
+    [Fact]
+    public void scoutingANodeShowsItsBaseWithoutDeploying()
+    {
+        bootToBigMap();
+        sendAndEnter("pve_gold_1", true);
+        Assert.True(Singleton<SceneManager>.Instance.isScout());
+        Assert.Equal("pve_gold_1", Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getPlayerID());
+        Assert.NotEmpty(Singleton<BattleMap>.Instance.getDefenderTeam().getBuildings());
+        Assert.False(hud.transform.Find("PreBattle").gameObject.activeSelf);
+        Assert.Equal(0, hud.transform.Find("UnitsButtonsManager/List").childCount);
+        Assert.False(hud.transform.Find("HUD/EndBattleButton").GetComponent<UnityEngine.UI.Image>().enabled);
+
+        tapBattleMapCell(DeployCell);
+        frames(() => false, 60);
+        Assert.Equal(0, deployed());
+        Assert.False(battle.isBattleStarted());
+
+        tapHUD("HUD/MapButton");
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
+        Assert.Equal(BigMapMoveInfo.MoveState.GoToOrigin, Singleton<DataPersistent>.Instance.getMainPlayer().getScoutAvaliableUnitsSys().getMoveInfo().moveState);
+    }
+
+    static List<string> messages()
+    {
+        return GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToList();
+    }
+
+    [Fact]
+    public void unitsAndSpellsDeployWhereTheRulesAllowAndAreRefusedWithTheirMessage()
+    {
+        bootToBigMap();
+        sendAndEnter("pve_gold_1", false);
+        BattleMap battleMap = Singleton<BattleMap>.Instance;
+        Building townHall = battleMap.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
+
+        tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
+        tapBattleMapCell(townHall.cell);
+        Assert.Equal(0, deployed());
+        Assert.False(battle.isBattleStarted());
+        Assert.Contains("You cannot deploy here.", messages());
+
+        for (int i = 0; i < 11; i++)
+            tapBattleMapCell(DeployCell);
+        Assert.Equal(10, deployed());
+        Assert.Contains("No troops of this kind left. Choose another troop.", messages());
+        tapHUD("UnitsButtonsManager/List/SpawnTID_ARCHER");
+        for (int i = 0; i < 5; i++)
+            tapBattleMapCell(DeployCell);
+        tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
+        tapBattleMapCell(DeployCell);
+        Assert.Equal(15, deployed());
+        Assert.Contains("All your troops are deployed.", messages());
+
+        AttackItems items = battleMap.getAttackManager().getAttackItems();
+        int mana = items.getCurrentMana();
+        int hitPoints = townHall.hitPoints;
+        tapHUD("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE");
+        SpellModel earthquake = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_EARTH_QUAKE, items.getItemSelected().getLevel());
+        tapBattleMapCell(townHall.cell);
+        Assert.Equal(mana - earthquake.ManaCost, items.getCurrentMana());
+        Assert.Equal((mana - earthquake.ManaCost) + "/" + items.getTotalMana(), text("HUD/ManaCounter/Text"));
+        Assert.Equal(Color.red, hud.transform.Find("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE/Text").GetComponent<TMPro.TextMeshProUGUI>().color);
+        Assert.True(frames(() => townHall.hitPoints < hitPoints, 60));
+        Assert.Equal(hitPoints - earthquake.BuildingDamage, townHall.hitPoints);
+
+        tapBattleMapCell(townHall.cell);
+        Assert.Equal(mana - earthquake.ManaCost, items.getCurrentMana());
+        Assert.Contains("Not enough mana.", messages());
+    }
+
+    [Fact]
+    public void aTacticalQueryAnswersAFreeCellFromWhereTheUnitReachesItsTarget()
+    {
+        bootToBigMap();
+        sendAndEnter("pve_gold_1", false);
+        BattleMap battleMap = Singleton<BattleMap>.Instance;
+        tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
+        tapBattleMapCell(DeployCell);
+        tapBattleMapCell(DeployCell);
+        Unit[] footmen = battleMap.getAttackerTeam().getUnits().Where(u => u.cell.x >= 0).ToArray();
+        Building goldMine = battleMap.getAllBuidingsByType(TID.TID_BUILDING_GOLD_MINE)[0];
+        Point pivot = goldMine.getBlockingPivotCell();
+
+        Point first, second;
+        Assert.True(footmen[0].claimTacticalPosition(goldMine, out first));
+        Assert.True(footmen[1].claimTacticalPosition(goldMine, out second));
+        foreach (Point cell in new[] { first, second })
+        {
+            Assert.True(footmen[0].convatRangeBehavior.isTargetAttackable(cell, footmen[0].cellsCollW, footmen[0].cellsCollH, pivot, goldMine.cellsCollW, goldMine.cellsCollH));
+            Assert.False(GridExtensions.areCellsObstructed(battleMap.map.navGrid, cell.x, cell.y, footmen[0].cellsCollW, footmen[0].cellsCollH, TID.ANY));
+        }
+        Assert.NotEqual(first, second);
+    }
+
+    [Fact]
+    public void starsFollowThePartDestroyedAndEachStarAddsTheLootOfTheNodesLevelAndCapturesTheNode()
+    {
+        bootToBigMap();
+        sendAndEnter("pve_gold_1", false);
+        BattleMap battleMap = Singleton<BattleMap>.Instance;
+        BattleInfo info = battle.getBattleInfo();
+        int perStar = PVEResourceLootPerStarModel.getResourceLootPerStar(Singleton<BigMap>.Instance.getLastVisitedNodeInfo().model.Level);
+        Assert.Equal("Res per Stars " + perStar, text("PreBattle/ResourcePerStar/Text"));
+        foreach (Building building in battleMap.getAllBuidings().Where(b => b.buildingModel.TID != TID.TID_BUILDING_WALL && b.buildingModel.TID != TID.TID_BUILDING_ARMY_CAMP).ToList())
+        {
+            Singleton<MessageDispatcher>.Instance.DispatchMsg(0, -1, building.getID(), MessageType.Msg_TakeHitPoints, building.hitPoints);
+            float destroyed = info.getCurPercentageDestroyed();
+            int stars = destroyed >= 1f ? 3 : destroyed >= 0.75f ? 2 : destroyed >= 0.5f ? 1 : 0;
+            Assert.Equal(stars, info.getCurStars());
+            for (int i = 1; i <= 3; i++)
+                Assert.Equal(i <= stars, hud.transform.Find("HUD/StarCounter/Stars/Star0" + i).gameObject.activeSelf);
+        }
+
+        Assert.True(battle.isBattleEnded());
+        Assert.True(frames(() => hud.transform.Find("EndDialog").gameObject.activeSelf, 100));
+        Assert.Equal(3 * perStar, info.getCurExtraLootPerStarReward(EResource.GOLD));
+        Assert.Equal(3 * perStar, info.getCurExtraLootPerStarReward(EResource.FOOD));
+        Assert.Equal("Victory", text("EndDialog/Dialog/Header/Text"));
+        Assert.Equal("+" + 3 * perStar, text("EndDialog/Dialog/Content/Loot/List/FoodCounter/BonusText"));
+        string me = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+        Assert.True(frames(() => serverGot("socket NodeUpdate {\"n\":{\"fct\":"), 300));
+        Assert.True(serverGot("\"c\":{\"i\":\"" + me + "\""));
+    }
+
+    [Fact]
+    public void withoutADeployTheCountdownStartsTheBattleAndTheTimerEndsIt()
+    {
+        bootToBigMap();
+        sendAndEnter("pve_gold_1", false);
+        UnityHost.frameStep = 0.5f;
+        Assert.True(frames(battle.isBattleStarted, 100));
+        Assert.True(hud.transform.Find("AttackingHUD").gameObject.activeSelf);
+        Assert.True(frames(() => text("AttackingHUD/TimeCounter/Text") == "2m 0s", 200));
+        Assert.False(battle.isBattleEnded());
+        Assert.True(frames(() => hud.transform.Find("EndDialog").gameObject.activeSelf, 400));
+        Assert.Equal(0, battle.getBattleInfo().getCurStars());
+        Assert.Equal("Defeat", text("EndDialog/Dialog/Header/Text"));
+        Assert.True(frames(() => serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.EndBattle + "\""), 300));
     }
 }

@@ -178,11 +178,11 @@ public class BattleMapWorldTests : IDisposable
     [Fact]
     public void anObstacleBeingClearedLeavesWhenItsTimeIsOverAndFreesItsCells()
     {
-        const int StoneID = 31;
+        const int StoneID = 31, ClearSeconds = 30;
         bootToVillage(servedWith(state =>
         {
             JsonNode stone = state["bm"]["e"].AsArray().First(e => num(e["i"]) == StoneID);
-            stone["ct"] = (long.Parse((string)state["meta"]["s"]) + 3).ToString();
+            stone["ct"] = (long.Parse((string)state["meta"]["s"]) + ClearSeconds).ToString();
         }));
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         EnvironmentEntity stone = (EnvironmentEntity)entity(StoneID);
@@ -192,7 +192,7 @@ public class BattleMapWorldTests : IDisposable
         tap(stone.getCenter());
         Assert.True(stone.getController().isSelected());
 
-        Assert.True(runFrames(() => entity(StoneID) == null, 300));
+        Assert.True(runFrames(() => entity(StoneID) == null, ClearSeconds * 40));
         Assert.DoesNotContain(stone, battleMap.getEnvEntities());
         Point size = stone.envModel.getTotalSize();
         for (int x = stone.cell.x; x < stone.cell.x + size.x; x++)

@@ -25,6 +25,8 @@ public class BigMapTests : IDisposable
         Application.dataPath = Path.Combine(repository(), "src", "Assets");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.reload();
+        // UIButton's double-click guard is a static time of the previous game's clock, which ran ahead of this one's
+        typeof(UIButton).GetField("doubleClickTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0d);
     }
 
     public void Dispose()
@@ -73,7 +75,7 @@ public class BigMapTests : IDisposable
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
         Assert.True(frames(GameHost.bootFinished, 6000));
-        EventSystem.Tap(GameObject.Find("MapButton"));
+        tap(GameObject.Find("MapButton"));
         Assert.True(frames(() => map.bigMapOpen && node(PveNode) != null, 300));
     }
 
@@ -97,24 +99,36 @@ public class BigMapTests : IDisposable
         UnityHost.runFrame();
     }
 
-    /// <summary>The player's finger drags the map so that the world point under `from` ends under `to`, then rests and lifts.</summary>
-    static void drag(Vector2 from, Vector2 to, int steps)
+    /// <summary>The player's finger drags the map, stroke by stroke across the screen, until the camera shows target in its middle.</summary>
+    static void dragCameraTo(Vector2 target)
     {
-        Vector3 start = Camera.main.WorldToScreenPoint(from);
-        Vector3 end = Camera.main.WorldToScreenPoint(to);
-        Input.mouse(0, true, start);
-        UnityHost.runFrame();
-        for (int i = 1; i <= steps; i++)
+        for (int stroke = 0; stroke < 20 && Vector2.Distance(Camera.main.transform.position, target) > 0.01f; stroke++)
         {
-            Input.mousePosition = Vector3.Lerp(start, end, i / (float)steps);
+            Vector2 cam = Camera.main.transform.position;
+            Vector3 start = Camera.main.WorldToScreenPoint(cam + Vector2.ClampMagnitude(target - cam, Camera.main.orthographicSize));
+            Vector3 end = Camera.main.WorldToScreenPoint(cam);
+            Input.mouse(0, true, start);
+            UnityHost.runFrame();
+            for (int i = 1; i <= 10; i++)
+            {
+                Input.mousePosition = Vector3.Lerp(start, end, i / 10f);
+                UnityHost.runFrame();
+            }
+            UnityHost.runFrame();
+            Input.mouse(0, false, end);
             UnityHost.runFrame();
         }
-        UnityHost.runFrame();
-        Input.mouse(0, false, end);
-        UnityHost.runFrame();
     }
 
     static GameObject menuButton(string menu, string button) { return GameObject.Find(menu).transform.Find("Buttons/" + button).gameObject; }
+
+    /// <summary>The player's tap on a button shown on the screen, a moment after the last one (UIButton ignores a double click).</summary>
+    static void tap(GameObject button)
+    {
+        framesFor(0.2);
+        Assert.True(EventSystem.Tap(button));
+        UnityHost.runFrame();
+    }
 
     static List<string> shownButtons(string menu)
     {
@@ -128,8 +142,7 @@ public class BigMapTests : IDisposable
     MovableItem sendTheArmy()
     {
         tapAt(node(PveNode).getPos());
-        EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "AttackButton"));
-        UnityHost.runFrame();
+        tap(menuButton("PVEBigMapNodeSelectedGUI", "AttackButton"));
         return map.getMovableItems().Single();
     }
 
@@ -150,8 +163,7 @@ public class BigMapTests : IDisposable
         Assert.Equal("3", node("pvp_sigrun").transform.Search<TextMeshPro>("LevelText").text);
         Assert.False(map.getGraph().isRepresented("pve_gold_2"));
 
-        Vector2 farNode = cellPos(new Point(745, 731));
-        drag(farNode, Camera.main.transform.position, 20);
+        dragCameraTo(cellPos(new Point(745, 731)));
 
         Assert.True(frames(() => map.getGraph().isRepresented("pve_gold_2"), 100));
         Assert.Equal(new Point(745, 731), node("pve_gold_2").getBigMapNodeInfo().cell);
@@ -172,7 +184,7 @@ public class BigMapTests : IDisposable
         Assert.False(node(PveNode).isSelected());
         Assert.Equal(new List<string> { "HomeButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
 
-        EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "HomeButton"));
+        tap(menuButton("PVEBigMapNodeSelectedGUI", "HomeButton"));
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage(), 100));
         Assert.False(map.bigMapOpen);
     }
@@ -220,12 +232,14 @@ public class BigMapTests : IDisposable
         MovableItem march = sendTheArmy();
         BigMapMoveInfo move = march.getMoveInfo();
         framesFor(move.durationMove / 3);
-        tapAt(march.getPos());
+        tapAt(node(player.getPlayerInfo().getPlayerID()).getPos());
+        Assert.False(march.isSelected());
+        tap(GameObject.Find("MarchButtons").transform.Find("BtnsContainer").GetChild(0).gameObject);
+        Assert.True(march.isSelected());
         Vector2 turnedAt = march.getPos();
         double gone = move.elapsedMove;
 
-        EventSystem.Tap(menuButton("PVEMovableItemSelectedGUI", "RecallButton"));
-        UnityHost.runFrame();
+        tap(menuButton("PVEMovableItemSelectedGUI", "RecallButton"));
 
         Assert.True(frames(() => serverGot("DebugRecallMove").Count == 1, 100));
         Assert.True(move.comingBack);
@@ -241,13 +255,15 @@ public class BigMapTests : IDisposable
         bootToBigMap();
         MovableItem march = sendTheArmy();
         BigMapMoveInfo move = march.getMoveInfo();
+        tapAt(node(player.getPlayerInfo().getPlayerID()).getPos());
+        tapAt(march.getPos());
+        Assert.True(march.isSelected());
         int gems = player.getResourceM().getCurrentValue(EResource.GEMS);
         int cost = move.getBigMapMoveInfoCost();
         double arrival = move.completeTime;
         float duration = move.durationMove;
 
-        EventSystem.Tap(menuButton("PVEMovableItemSelectedGUI", "BoostButton"));
-        UnityHost.runFrame();
+        tap(menuButton("PVEMovableItemSelectedGUI", "BoostButton"));
 
         Assert.Equal(gems - cost, player.getResourceM().getCurrentValue(EResource.GEMS));
         float boost = BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_BOOST").FloatValue;
@@ -263,7 +279,7 @@ public class BigMapTests : IDisposable
     static void askToMoveBaseTo(Point cell)
     {
         tapAt(cellPos(cell));
-        EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
+        tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
     }
 
     static GUIConfirmationDialog dialog { get { return Singleton<BothGUIManager>.Instance.getConfirmationDialog(); } }
@@ -271,8 +287,7 @@ public class BigMapTests : IDisposable
     static void accept()
     {
         Assert.True(dialog.isVisible());
-        EventSystem.Tap(dialog.transform.Find("Dialog/Footer/AcceptButton").gameObject);
-        UnityHost.runFrame();
+        tap(dialog.transform.Find("Dialog/Footer/AcceptButton").gameObject);
     }
 
     [Fact]
@@ -285,7 +300,7 @@ public class BigMapTests : IDisposable
 
         tapAt(cellPos(free));
         Assert.Equal(new List<string> { "MoveBaseButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
-        EventSystem.Tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
+        tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
         Assert.Equal("Move your base to (" + free.x + ", " + free.y + ")?", dialog.transform.Find("Dialog/Content/Text").GetComponent<TextMeshProUGUI>().text);
         accept();
 
@@ -307,9 +322,9 @@ public class BigMapTests : IDisposable
     {
         bootToBigMap();
         Point home = player.getPlayerInfo().getMapCell();
-        askToMoveBaseTo(home + new Point(2, 2));
+        askToMoveBaseTo(home + new Point(1, 1));
         accept();
-        Assert.True(frames(() => player.getPlayerInfo().getMapCell().Equals(home + new Point(2, 2)), 3000));
+        Assert.True(frames(() => player.getPlayerInfo().getMapCell().Equals(home + new Point(1, 1)), 3000));
         int gems = player.getResourceM().getCurrentValue(EResource.GEMS);
 
         askToMoveBaseTo(home + new Point(-2, 2));

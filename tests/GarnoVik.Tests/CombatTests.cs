@@ -10,18 +10,15 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 public class CombatTests : IDisposable
 {
     Process _server;
-    readonly ITestOutputHelper _out;
 
     static string testsDirectory([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
-    public CombatTests(ITestOutputHelper output)
+    public CombatTests()
     {
-        _out = output;
         Application.dataPath = Path.GetFullPath(Path.Combine(testsDirectory(), "..", "..", "src", "Assets"));
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.reload();
@@ -71,7 +68,6 @@ public class CombatTests : IDisposable
 
         GameHost.serverAddress = "127.0.0.1:" + port;
         GameHost.start();
-        foreach (string scene in new[] { "AttackScene", "ReplayScene" }) if (!UnityHost.hasScene(scene)) { var m = typeof(GameHost).GetMethod("build" + scene, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static); UnityHost.registerScene(scene, () => m.Invoke(null, null)); } // DEV
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
         Assert.True(frames(GameHost.bootFinished, 6000));
         EventSystem.Tap(GameObject.Find("MapButton"));
@@ -88,37 +84,112 @@ public class CombatTests : IDisposable
         Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
     }
 
-    /// <summary>The deploy bar's button of the unit, then a tap on the cell of the battle map.</summary>
-    static void deploy(TID unit, Point cell)
+    /// <summary>The deploy bar's button of the unit, then a tap on the cell of the battle map; the unit deployed.</summary>
+    static Unit deploy(TID unit, Point cell)
     {
+        List<Unit> onMap = battleMap.getAttackerTeam().getUnits().Where(u => !u.isSpawning()).ToList();
         EventSystem.Tap(Singleton<AttackGUIManager>.Instance.transform.Find("UnitsButtonsManager/List/Spawn" + unit).gameObject);
         tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
+        return battleMap.getAttackerTeam().getUnits().Single(u => !u.isSpawning() && !onMap.Contains(u));
     }
 
-    void dump(BattleMap map, int f)
+    static BattleMap battleMap { get { return Singleton<BattleMap>.Instance; } }
+    static BattleController battle { get { return battleMap.getAttackManager().getBattleController(); } }
+
+    static Building building(string name, int x, int y)
     {
-        string line = "f" + f + " pct=" + map.getAttackManager().getBattleController().getBattleInfo().getCurPercentageDestroyed();
-        foreach (Unit u in map.getAttackerTeam().getUnits()) if (!u.isSpawning()) line += " | " + u.unitModel.Name + u.getID() + "@" + u.cell + " hp" + u.hitPoints;
-        foreach (Unit u in map.getDefenderTeam().getUnits()) line += " | D " + u.unitModel.Name + "@" + u.cell + " hp" + u.hitPoints;
-        _out.WriteLine(line);
-        foreach (Building b in map.getDefenderTeam().getBuildings()) if (b.hitPoints < b.buildingModel.Hitpoints) _out.WriteLine("  B " + b.buildingModel.Name + "@" + b.cell + " hp" + b.hitPoints);
-        foreach (Trap t in map.getAllTraps()) _out.WriteLine("  T " + t.trapModel.Name + "@" + t.cell + " " + t.state);
+        return battleMap.getDefenderTeam().getBuildings().First(b => b.buildingModel.Name == name && b.cell == new Point(x, y));
     }
 
     [Fact]
-    public void explore()
+    public void deployedUnitsDestroyTheBuildingsWhileTheTowerKillsSomeOfThem()
+    {
+        attack("battle");
+        for (int i = 0; i < 5; i++) deploy(TID.TID_FOOTMAN, new Point(76 + i, 92));
+
+        Assert.True(frames(battle.isBattleEnded, 4000));
+        Assert.Equal(1f, battle.getBattleInfo().getCurPercentageDestroyed());
+        foreach (string name in new[] { "Town Hall", "Archer Tower", "Gold Storage" })
+            Assert.False(battleMap.getDefenderTeam().getBuildings().First(b => b.buildingModel.Name == name).isAlive());
+        BattleStadistics stats = battle.getBattleStadistics();
+        Assert.Equal(5, stats.unitsAttackerSpawn[TID.TID_FOOTMAN][1]);
+        int dead = stats.unitsAttackerDeads[TID.TID_FOOTMAN][1];
+        Assert.InRange(dead, 1, 4);
+        Assert.Equal(dead, (int)battle._currentUnits);
+        Assert.Equal(5 - dead, battleMap.getAttackerTeam().getUnits().Count(u => !u.isSpawning()));
+        foreach (TID destroyed in new[] { TID.TID_BUILDING_TOWN_HALL, TID.TID_BUILDING_ARCHER_TOWER, TID.TID_BUILDING_GOLD_STORAGE })
+            Assert.Equal(1, stats.buildingsDestroyed[destroyed][1]);
+        GarnoVik.Replay.ReplayLog replay = new GarnoVik.Replay.ReplayLog(Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys().getMediaRecorder().getLongReplay());
+        Assert.Equal(1f, replay.getBattlePercentage());
+        Assert.Equal(5, replay.getBattleCMDSeq().Count(c => c.cmd == GarnoVik.Game.CMD.SpawnUnit));
+    }
+
+    [Fact]
+    public void unitsWalkAroundAWallThatLeavesAWayShootOverARingAndBreakIt()
     {
         attack("walls");
-        BattleMap map = Singleton<BattleMap>.Instance;
-        foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
-        UnityHost.exceptions.Clear();
         deploy(TID.TID_FOOTMAN, new Point(124, 40));
+        Unit archer = deploy(TID.TID_ARCHER, new Point(32, 40));
         deploy(TID.TID_FOOTMAN, new Point(12, 64));
-        for (int f = 0; f < 2400; f++)
+        List<Building> walls = battleMap.getDefenderTeam().getBuildings().Where(b => b.isWall).ToList();
+        List<Building> ring = walls.Where(w => w.cell.x < 60).ToList();
+
+        Building inRing = building("Gold Storage", 28, 60);
+        Assert.True(frames(() => inRing.hitPoints < inRing.buildingModel.Hitpoints, 600));
+        Assert.All(ring, wall => Assert.Equal(wall.buildingModel.Hitpoints, wall.hitPoints));
+        Assert.True(archer.cell.y < 56);
+
+        Building behindWall = building("Food Storage", 120, 64);
+        Assert.True(frames(() => !behindWall.isAlive(), 3000));
+        Assert.All(walls.Where(w => w.cell.x > 60), wall => Assert.Equal(wall.buildingModel.Hitpoints, wall.hitPoints));
+
+        Assert.True(frames(() => !inRing.isAlive(), 3000));
+        Assert.Equal(new[] { building("Wall", 24, 64) }, walls.Where(w => !w.isAlive()));
+    }
+
+    [Fact]
+    public void aUnitGoesFirstForTheBuildingsItsTypePrefersAndThenForTheNearest()
+    {
+        attack("preference");
+        Unit footman = deploy(TID.TID_FOOTMAN, new Point(60, 120));
+        Unit savage = deploy(TID.TID_SAVAGE, new Point(61, 120));
+
+        Building townHall = building("Town Hall", 64, 148);
+        Building storage = building("Gold Storage", 100, 80);
+        Assert.True(frames(() => storage.hitPoints < storage.buildingModel.Hitpoints, 600));
+        Assert.Equal(townHall, footman.getTargetSys().getTarget());
+        Assert.Equal(storage, savage.getTargetSys().getTarget());
+        Assert.True(frames(() => !storage.isAlive() && savage.getTargetSys().getTarget() != null, 2000));
+        Assert.Equal(townHall, savage.getTargetSys().getTarget());
+    }
+
+    [Fact]
+    public void theDefensesShootWhatComesInTheirRangeHitByHitTillItDies()
+    {
+        attack("defenses");
+        Unit safe = deploy(TID.TID_FOOTMAN, new Point(12, 30));
+        Unit shot = deploy(TID.TID_FOOTMAN, new Point(78, 76));
+        Unit mined = deploy(TID.TID_FOOTMAN, new Point(125, 70));
+        Unit fought = deploy(TID.TID_FOOTMAN, new Point(124, 96));
+        DefenseBuilding tower = (DefenseBuilding)building("Archer Tower", 72, 96);
+        Trap mine = battleMap.getAllTraps()[0];
+
+        List<int> shotHP = new List<int>();
+        Assert.True(frames(() =>
         {
-            UnityHost.runFrame();
-            if (f % 90 == 0) dump(map, f);
-        }
-        foreach (Exception e in UnityHost.exceptions) _out.WriteLine(e.ToString());
+            if (shotHP.Count == 0 || shotHP[shotHP.Count - 1] != shot.hitPoints) shotHP.Add(shot.hitPoints);
+            BattleMapGameEntity target = tower.getTargetSys().getTarget();
+            if (target != null)
+                Assert.True(TileUtils.insideRangeEllipse(tower.getBlockingPivotCell(), tower.cellsCollW, tower.cellsCollH, target.cell, target.cellsCollW, target.cellsCollH, tower.getAttackRange(), Comparation.lessOrEqual));
+            return !shot.isAlive() && !fought.isAlive() && !mine.isAlive();
+        }, 1200));
+        Assert.Equal(Enumerable.Range(0, 6).Select(i => shot.unitModel.Hitpoints - i * tower.buildingModel.Damage), shotHP);
+        Assert.Equal(safe.unitModel.Hitpoints, safe.hitPoints);
+        Assert.Equal(mined.unitModel.Hitpoints - mine.trapModel.Damage, mined.hitPoints);
+        Assert.Equal(2, battle.getBattleStadistics().unitsAttackerDeads[TID.TID_FOOTMAN][1]);
+
+        DefenseArmy squadHome = (DefenseArmy)building("Defense Army", 120, 116);
+        Assert.True(frames(() => squadHome.getSquad().All(g => g.cell == squadHome.getDefenceArmyCell(g.getID()) && squadHome.isAtBuilding(g)), 600));
+        Assert.True(squadHome.FSM.isInState(DetectUnitsDefenesArmyState.Instance));
     }
 }

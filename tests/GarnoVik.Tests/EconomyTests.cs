@@ -272,13 +272,119 @@ public class EconomyTests : IDisposable
     }
 
     [Fact]
-    public void probe()
+    public void anUpgradeFinishesOnItsTimerAndRaisesTheLevelTheStorageAndThePlayer()
     {
         boot();
-        _stdout.WriteLine("BOOT at " + Time.time + " now " + SingletonEntity<GlobalTimePlanner>.Instance.nowSec());
-        int before = _log.ToString().Length;
-        frames(6000);
-        foreach (string l in _log.ToString().Substring(before).Split('\n')) if (l.StartsWith("Error") || l.StartsWith("Exception") || l.StartsWith("Warning")) _stdout.WriteLine(l);
-        foreach (Exception e in UnityHost.exceptions) _stdout.WriteLine("EXC " + e);
+        BuildingResource storage = entity<BuildingResource>(15);
+        BattleMapEntityController controller = storage.getController();
+        Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
+        Assert.True(controller.isUpgrading());
+        Assert.Equal(1, resources().getCurrentValue(EResource.BUILDER));
+        Assert.Contains(Singleton<GUIManager>.Instance.getAllSharedUpgradeBar(), bar => bar.getBattleMapEntity() == storage);
+        double completeTime = controller.getBarHelper().getCompletedTimeSec();
+        int level = player.getPlayerInfo().getPlayerLevel();
+
+        Assert.True(frames(() => !controller.isUpgrading(), 6000));
+
+        Assert.InRange(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() - completeTime, 0, 1.1);
+        Assert.Equal(2, storage.buildingModel.Level);
+        Assert.Equal(storage.buildingModel.MaxMana, resources().getMaxValue(EResource.MANA));
+        Assert.Equal(2, resources().getCurrentValue(EResource.BUILDER));
+        Assert.Equal("2", counterText("BuilderCounter"));
+        Assert.Equal(level + 1, player.getPlayerInfo().getPlayerLevel());
+        Assert.DoesNotContain(Singleton<GUIManager>.Instance.getAllSharedUpgradeBar(), bar => bar.getBattleMapEntity() == storage);
+    }
+
+    [Fact]
+    public void anObstacleBeingClearedLeavesTheMapWhenItsTimeIsOver()
+    {
+        boot();
+        EnvironmentEntity stone = entity<EnvironmentEntity>(31);
+        Assert.True(stone.getController().isRemoving());
+        double completeTime = stone.getController().getBarHelper().getCompletedTimeSec();
+        Point cell = stone.cell;
+
+        Assert.True(frames(() => !Singleton<BattleMap>.Instance.getEnvEntities().Contains(stone), 3000));
+
+        Assert.InRange(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() - completeTime, 0, 1.1);
+        Assert.False(Singleton<BattleMap>.Instance.isEnvEntityAtCell(cell, 1, 1));
+    }
+
+    [Fact]
+    public void finishNowTrainsTheQueueAtOnceAsFarAsTheArmyCampsHaveRoom()
+    {
+        boot();
+        Barrack barrack = entity<Barrack>(13);
+        UnitModel footman = BaseModel<UnitModel>.getByTID(TID.TID_FOOTMAN, 1);
+        for (int i = 0; i < 8; i++) barrack.addUnitToProduction(footman);
+        Productions.UnitProduction queue = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(13);
+        int queued = queue.getUnitInfoController().getCount();
+        int room = resources().getMaxValue(EResource.POBLATION) - resources().getCurrentValue(EResource.POBLATION);
+        Assert.True(queued > room);
+
+        barrack.finishProduction(0);
+
+        Assert.True(resources().isFull(EResource.POBLATION));
+        Assert.Equal(queued - room, queue.getUnitInfoController().getCount());
+        Assert.True(serverGot(CMD.FinishNowTrainUnit, "13"));
+
+        frames(900);
+        Assert.Equal(queued - room, queue.getUnitInfoController().getCount());
+        Assert.True(Singleton<UnitProductionManager>.Instance.isProductionPaused(13));
+        Assert.True(barrack.transform.Find("GUI/BarrackProductionTrainFull").gameObject.activeSelf);
+    }
+
+    static bool canUpgradeShown(int id)
+    {
+        Transform arrow = entity<Building>(id).transform.Find("GUI/CanUpgradeSignal");
+        return arrow != null && arrow.gameObject.activeSelf && arrow.GetComponent<SpriteRenderer>().enabled;
+    }
+
+    [Fact]
+    public void theCanUpgradeArrowShowsOnceTheNextLevelIsAffordable()
+    {
+        boot();
+        Assert.True(canUpgradeShown(8));
+        Assert.False(canUpgradeShown(14));
+        BuildingResource mine = entity<BuildingResource>(8);
+        UnityHost.frameStep = 5f;
+        frames(300);
+        UnityHost.frameStep = 1f / 30f;
+
+        tap(mine);
+
+        Assert.True(resources().getCurrentValue(EResource.GOLD) >= BaseModel<BuildingModel>.getByTID(TID.TID_BUILDING_SPELL_HOUSE, 2).BuildCost);
+        Assert.True(canUpgradeShown(14));
+    }
+
+    [Fact]
+    public void anUpgradeChosenInTheBuildingHUDIsPaidAndFinishesOnItsTimer()
+    {
+        boot();
+        BuildingResource collector = entity<BuildingResource>(9);
+        int gold = resources().getCurrentValue(EResource.GOLD);
+        BuildingModel next = collector.buildingModel.getBMNextLevel();
+        tap(collector);
+        tap(collector);
+        Assert.True(collector.getController().isSelected());
+        GameObject upgradeButton = GameObject.Find("SharedBuildingGUI/BuildingsButtons/UpgradeButton");
+        Assert.True(upgradeButton.activeInHierarchy);
+
+        Assert.True(EventSystem.Tap(upgradeButton));
+        frames(5);
+        Assert.True(EventSystem.Tap(GameObject.Find("GUIManager/BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/UpgradeButton")));
+        frames(5);
+
+        Assert.True(collector.getController().isUpgrading());
+        Assert.Equal(gold - next.BuildCost, resources().getCurrentValue(EResource.GOLD));
+        Assert.Equal(0, resources().getCurrentValue(EResource.BUILDER));
+        Assert.True(serverGot(CMD.UpgradeBuilding, "9"));
+        frames(30);
+        foreach (string l in _log.ToString().Split('\n')) if (l.StartsWith("Error") || l.StartsWith("Warning")) _stdout.WriteLine(l);
+        UnityHost.frameStep = 1f;
+        Assert.True(frames(() => !collector.getController().isUpgrading(), next.getTotalUpgradeInSec() + 5));
+        UnityHost.frameStep = 1f / 30f;
+        Assert.Equal(next.Level, collector.buildingModel.Level);
+        Assert.Equal(next.ResourceMax, collector.getCollector().getMaxCapacity());
     }
 }

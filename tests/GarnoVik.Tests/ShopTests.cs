@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using GarnoVik.Game;
+using PelriTor.IAP;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -23,6 +27,7 @@ public class ShopTests : IDisposable
 
     public void Dispose()
     {
+        IAPHandler.setPaidForTests(false);
         if (_server != null && !_server.HasExited) _server.Kill();
         UnityHost.reset();
     }
@@ -48,17 +53,27 @@ public class ShopTests : IDisposable
         _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
         _server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_serverLines) _serverLines.Add(e.Data); };
         _server.BeginOutputReadLine();
-        Assert.True(SpinWait.SpinUntil(() => serverSaid("GameServer on"), 10000));
+        Assert.True(SpinWait.SpinUntil(() => serverLines().Any(l => l.StartsWith("GameServer on")), 10000));
 
         GameHost.serverAddress = "127.0.0.1:" + port;
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
         Assert.True(frames(GameHost.bootFinished, 6000));
+        // the game time of an earlier game in this process may lie ahead of this one's: its last click must not debounce this one's
+        typeof(UIButton).GetField("doubleClickTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0d);
     }
 
-    bool serverSaid(string text)
+    List<string> serverLines()
     {
-        lock (_serverLines) return _serverLines.Exists(l => l.Contains(text));
+        lock (_serverLines) return new List<string>(_serverLines);
+    }
+
+    /// <summary>The arguments of each command the server received, waiting a while for the first one.</summary>
+    List<string> received(CMD cmd)
+    {
+        string prefix = "POST /api/v1/cmd {\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"";
+        frames(() => serverLines().Any(l => l.StartsWith(prefix)), 300);
+        return serverLines().Where(l => l.StartsWith(prefix)).Select(l => l.Substring(prefix.Length, l.IndexOf('"', prefix.Length) - prefix.Length)).ToList();
     }
 
     static bool frames(Func<bool> until, int maxFrames = 300)
@@ -71,20 +86,72 @@ public class ShopTests : IDisposable
         return until();
     }
 
-    void tap(string path)
+    static void tap(string path)
     {
         GameObject target = GameObject.Find(path);
-        Assert.NotNull(target);
-        Assert.True(EventSystem.Tap(target), path);
+        Assert.True(target != null, "no " + path);
+        tap(target);
+    }
+
+    static void tap(GameObject target)
+    {
+        Assert.True(EventSystem.Tap(target), "no tap on " + target.name);
         frames(() => false, 5);
     }
 
-    static List<string> rows(GUIShopDialog dialog)
+    static void accept()
     {
-        List<string> names = new List<string>();
-        foreach (Transform row in dialog.transform.Find("Dialog/Categories/List")) names.Add(row.name);
-        return names;
+        tap("BothGUIManager/ConfirmationDialog/Dialog/Footer/AcceptButton");
     }
+
+    static bool visible(string path)
+    {
+        return GameObject.Find(path) != null;
+    }
+
+    static void loadTables()
+    {
+        System.Collections.IEnumerator loading = new GarnoVik.Loading.AssetLoaderHelper().loadCSV(p => { });
+        while (loading.MoveNext()) { }
+    }
+
+    static List<string> rows(string list)
+    {
+        return GameObject.Find(list).transform.Cast<Transform>().Select(t => t.name).ToList();
+    }
+
+    static string text(string path)
+    {
+        return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text;
+    }
+
+    static List<TextMeshProUGUI> messages()
+    {
+        return GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TextMeshProUGUI>().ToList();
+    }
+
+    static Player player()
+    {
+        return Singleton<DataPersistent>.Instance.getMainPlayer();
+    }
+
+    static int resource(EResource resource)
+    {
+        return player().getResourceM().getCurrentValue(resource);
+    }
+
+    static int amountBuilt(TID tid)
+    {
+        return Singleton<BattleMap>.Instance.getAllBuidings().Count(b => b.buildingModel.TID == tid);
+    }
+
+    static void openShop(string category)
+    {
+        tap("ShopButton");
+        tap("GUIShop/Dialog/Categories/" + category + "Category");
+    }
+
+    const string ShopRows = "GUIShopDialog/Dialog/Categories/List";
 
     [Fact]
     public void theShopOpensOnEachCategoryWithTheRowsOfTheCSVData()
@@ -92,7 +159,6 @@ public class ShopTests : IDisposable
         boot();
         GUIShop shop = Singleton<GUIManager>.Instance.getGUIShop();
         GUIShopDialog dialog = shop.transform.parent.Find("GUIShopDialog").GetComponent<GUIShopDialog>();
-
         tap("ShopButton");
         Assert.True(shop.isVisible());
 
@@ -102,37 +168,323 @@ public class ShopTests : IDisposable
             tap("GUIShop/Dialog/Categories/" + category + "Category");
             Assert.True(dialog.isVisible());
             Assert.False(shop.isVisible());
-            Console.WriteLine(category + ": " + string.Join(",", rows(dialog)));
-            buildings.AddRange(rows(dialog));
+            Assert.Equal(category, text("GUIShopDialog/Dialog/Header/Text/Text"));
+            buildings.AddRange(rows(ShopRows));
+            if (category == "Defense")
+                Assert.Equal(BuildingModel.getByTID(TID.TID_BUILDING_ARCHER_TOWER, 1).BuildCost.ToString(), text(ShopRows + "/Archer Tower/Cost/Text"));
             tap("GUIShopDialog/Dialog/Header/BackButton");
             Assert.True(shop.isVisible());
         }
-        foreach (string category in new[] { "Treasure", "Shield" })
-        {
-            tap("GUIShop/Dialog/Categories/" + category + "Category");
-            Console.WriteLine(category + ": " + string.Join(",", rows(dialog)));
-            tap("GUIShopDialog/Dialog/Header/BackButton");
-        }
-        foreach (Exception e in UnityHost.exceptions) Console.WriteLine(e);
+        IEnumerable<string> sold = BuildingModel.getAllExcelRowsFirstLevel().Where(m => m.AvailableInShop).Select(m => m.Name)
+            .Concat(TrapModel.getAllExcelRowsFirstLevel().Where(m => m.AvailableInShop).Select(m => m.Name));
+        Assert.Equal(sold.OrderBy(n => n), buildings.OrderBy(n => n));
+
+        tap("GUIShop/Dialog/Categories/ShieldCategory");
+        Assert.Equal(ShieldModel.getAllExcelRows().Where(m => m.ShowInShop).Select(m => m.Name), rows(ShopRows));
+        Assert.Equal(ShieldModel.FindByName("Shield 1 Day").Gems.ToString(), text(ShopRows + "/Shield 1 Day/Cost/Text"));
+        tap("GUIShopDialog/Dialog/Header/BackButton");
+
+        tap("GUIShop/Dialog/Categories/TreasureCategory");
+        List<string> treasure = rows(ShopRows);
+        Assert.Equal(BillingShopModel.getAllExcelRows().Select(m => m.Name), treasure.Take(BillingShopModel.getAllExcelRows().Count));
+        Assert.Contains("Gold 10%", treasure);
     }
 
     [Fact]
-    public void probeBuy()
+    public void aBuildingBoughtInTheShopIsPaidAndPlacedOnTheMap()
     {
         boot();
-        ResourceManager resources = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
-        Console.WriteLine("gold " + resources.getCurrentValue(EResource.GOLD) + " gems " + resources.getCurrentValue(EResource.GEMS));
-        tap("ShopButton");
-        tap("GUIShop/Dialog/Categories/DefenseCategory");
-        foreach (Transform row in GameObject.Find("GUIShopDialog/Dialog/Categories/List").transform)
-            Console.WriteLine(row.name + " cost " + row.Find("Cost/Text").GetComponent<TMPro.TextMeshProUGUI>().text + " amount " + row.Find("Amount/Text").GetComponent<TMPro.TextMeshProUGUI>().text + " locked " + row.Find("Locked").gameObject.activeSelf);
-        tap("GUIShopDialog/Dialog/Categories/List/Archer Tower");
-        Console.WriteLine("accept active " + GameObject.Find("SharedBuildingGUI/ConstructionButtons/AcceptButton"));
+        BuildingModel archerTower = BuildingModel.getByTID(TID.TID_BUILDING_ARCHER_TOWER, 1);
+        int gold = resource(EResource.GOLD);
+        int built = amountBuilt(TID.TID_BUILDING_ARCHER_TOWER);
+
+        openShop("Defense");
+        tap(ShopRows + "/Archer Tower");
+        Assert.False(visible("GUIShopDialog"));
+        Assert.True(visible("SharedBuildingGUI/ConstructionButtons"));
+        Assert.Equal(gold, resource(EResource.GOLD));
+
         tap("SharedBuildingGUI/ConstructionButtons/AcceptButton");
-        frames(() => false, 30);
-        Console.WriteLine("gold " + resources.getCurrentValue(EResource.GOLD));
-        foreach (Building b in Singleton<BattleMap>.Instance.getAllBuidings()) if (b.buildingModel.TID == TID.TID_BUILDING_ARCHER_TOWER) Console.WriteLine("archer " + b.getID() + " " + b.cell);
-        lock (_serverLines) foreach (string l in _serverLines) Console.WriteLine("SERVER " + l);
-        foreach (Exception e in UnityHost.exceptions) Console.WriteLine(e);
+        Assert.Equal(gold - archerTower.BuildCost, resource(EResource.GOLD));
+        Assert.Equal(built + 1, amountBuilt(TID.TID_BUILDING_ARCHER_TOWER));
+        Building placed = Singleton<BattleMap>.Instance.getAllBuidings().Last(b => b.buildingModel.TID == TID.TID_BUILDING_ARCHER_TOWER);
+        Assert.Equal(new[] { (int)TID.TID_BUILDING_ARCHER_TOWER + "," + placed.cell.x + "," + placed.cell.y }, received(CMD.BuyBuilding));
+    }
+
+    [Fact]
+    public void resourcesBoughtWithGemsReachTheStorageAndTheServer()
+    {
+        boot();
+        int gems = resource(EResource.GEMS);
+        int gold = resource(EResource.GOLD);
+
+        openShop("Treasure");
+        string amount = text(ShopRows + "/Gold 10%/Amount/Text");
+        string price = text(ShopRows + "/Gold 10%/Cost/Text");
+        Assert.Equal(player().getResourceM().getMaxValue(EResource.GOLD) / 10, int.Parse(amount));
+        tap(ShopRows + "/Gold 10%");
+        Assert.Equal(price, text("BothGUIManager/ConfirmationDialog/Dialog/Footer/AcceptButton/Amount/Text"));
+        accept();
+
+        Assert.Equal(gems - int.Parse(price), resource(EResource.GEMS));
+        Assert.Equal(gold + int.Parse(amount), resource(EResource.GOLD));
+        Assert.Equal(new[] { (int)TID.TID_GOLD + "," + amount }, received(CMD.BuyResources));
+    }
+
+    [Fact]
+    public void aShieldBoughtWithGemsProtectsTheVillageOnTheServer()
+    {
+        boot();
+        ShieldModel shield = ShieldModel.FindByName("Shield 1 Day");
+        int gems = resource(EResource.GEMS);
+
+        openShop("Shield");
+        tap(ShopRows + "/Shield 1 Day");
+        accept();
+
+        Assert.Equal(gems - shield.Gems, resource(EResource.GEMS));
+        double shieldEnd = player().getPlayerInfo().getShieldCT();
+        Assert.Equal(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + shield.TimeH * 3600, shieldEnd, 1.0);
+        Assert.Equal(new[] { ((int)shield.TID).ToString() }, received(CMD.BuyShield));
+        Assert.Contains(serverLines(), l => l.StartsWith("socket NodeUpdate") && l.Contains("\"sct\":\"" + shieldEnd + "\""));
+    }
+
+    [Fact]
+    public void aGemsPackOfTheStoreIsGrantedOnlyWhenThePurchaseIsPaid()
+    {
+        boot();
+        BillingShopModel pack = BillingShopModel.FindByName("gems_pack_1", 1);
+        int gems = resource(EResource.GEMS);
+
+        openShop("Treasure");
+        tap(ShopRows + "/gems_pack_1");
+        Assert.Equal(gems, resource(EResource.GEMS));
+        Assert.Contains(messages(), m => m.text == TextModel.findByNameAndReplaceLbs(TID.TID_PURCHASE_ERROR) && m.color == Color.red);
+        Assert.Empty(received(CMD.AddResource));
+
+        IAPHandler.setPaidForTests(true);
+        tap("GUIShopDialog/Dialog/Header/BackButton");
+        tap("GUIShop/Dialog/Categories/TreasureCategory");
+        tap(ShopRows + "/gems_pack_1");
+        Assert.Equal(gems + pack.Diamonds, resource(EResource.GEMS));
+        Assert.Equal(new[] { "0,0," + pack.Diamonds }, received(CMD.AddResource));
+    }
+
+    [Fact]
+    public void aPurchaseWithoutEnoughGemsOrPastTheTownHallLimitChangesNothing()
+    {
+        boot();
+        ShieldModel shield = ShieldModel.FindByName("Shield 7 Days");
+        player().getResourceM().setCurrentValue(EResource.GEMS, shield.Gems - 1);
+        double shieldEnd = player().getPlayerInfo().getShieldCT();
+
+        openShop("Shield");
+        tap(ShopRows + "/Shield 7 Days");
+        accept();
+        Assert.True(visible("GemsDialog"));
+        Assert.Equal(shield.Gems - 1, resource(EResource.GEMS));
+        Assert.Equal(shieldEnd, player().getPlayerInfo().getShieldCT());
+        tap("GemsDialog/Dialog/Header/CloseButton");
+        tap("GUIShopDialog/Dialog/Header/CloseButton");
+
+        int gold = resource(EResource.GOLD);
+        int built = amountBuilt(TID.TID_BUILDING_MORTAR);
+        openShop("Defense");
+        Assert.Equal(built + "/" + built, text(ShopRows + "/Mortar/Amount/Text"));
+        tap(ShopRows + "/Mortar");
+        Assert.Contains(messages(), m => m.color == Color.red && m.text == TextModel.findByNameAndReplaceLbs(TID.TID_YOU_HAVE_MAXIMUM_NUMBER_BUILDING));
+        Assert.Equal(built, amountBuilt(TID.TID_BUILDING_MORTAR));
+        Assert.Equal("1/1", text(ShopRows + "/Chicken Trap/Amount/Text"));
+        tap(ShopRows + "/Chicken Trap");
+        Assert.Contains(messages(), m => m.color == Color.red
+            && m.text == TextModel.findByNameAndReplaceLbs(TID.TID_UPGRADE_TOWN_HALL_TO_LEVEL_TO_BUILD_MORE, new KeyValuePair<string, string>("<level>", "3")));
+        Assert.False(visible("SharedBuildingGUI/ConstructionButtons"));
+        Assert.Equal(gold, resource(EResource.GOLD));
+        Assert.Empty(received(CMD.BuyShield).Concat(received(CMD.BuyBuilding)));
+    }
+
+    [Fact]
+    public void theGemPriceOfAResourceAmountFollowsTheGlobalsTable()
+    {
+        loadTables();
+        Assert.Equal(1, GlobalsModel.getGemsForResource(50));
+        Assert.Equal(1, GlobalsModel.getGemsForResource(100));
+        Assert.Equal(5, GlobalsModel.getGemsForResource(1000));
+        Assert.Equal(15, GlobalsModel.getGemsForResource(5500));
+        Assert.Equal(25, GlobalsModel.getGemsForResource(10000));
+    }
+
+    const string ItemCards = "ItemsDialog/Dialog/Content/Scroll/List";
+
+    static void select(string card)
+    {
+        tap(ItemCards + "/" + card);
+        Assert.True(visible("ItemsDialog/Dialog/Content/Selected"));
+    }
+
+    static ItemInventory inventory()
+    {
+        return player().getItemInventory();
+    }
+
+    [Fact]
+    public void theInventoryShowsACardForEachSlotOfTheServedInventory()
+    {
+        boot();
+        tap("InventoryButton");
+        Assert.True(visible("ItemsDialog"));
+
+        SimpleJSON.JSONNode served = SimpleJSON.JSONNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(serverDll()), "data", "gamestate.json")))["ii"];
+        List<string> expected = new List<string>();
+        for (int i = 0; i < served["i"].Count; i++)
+            if (served["i"][i]["ct"].AsInt == 0)
+                expected.Add(ItemModel.getByTID((TID)served["i"][i]["t"].AsInt, served["i"][i]["l"].AsInt).Name);
+        while (expected.Count < served["k"].AsInt) expected.Add("Empty");
+        while (expected.Count < GlobalsModel.FindByName(GlobalsModel.ITEM_MAX_STORAGE).NumberValue) expected.Add("Lock");
+        Assert.Equal(expected, rows(ItemCards));
+
+        select("Units Chest");
+        Assert.Equal(TextModel.findByNameAndReplaceLbs("TID_ITEM_CHEST_UNITS_INFO"), text("ItemsDialog/Dialog/Content/Selected/Description"));
+        Assert.True(visible("ItemsDialog/Dialog/Content/Selected/OpenButton"));
+        Assert.False(visible("ItemsDialog/Dialog/Content/Selected/UseButton"));
+        tap(ItemCards + "/Empty");
+        Assert.False(visible("ItemsDialog/Dialog/Content/Selected"));
+    }
+
+    [Fact]
+    public void aUnitItemUsedFromTheInventoryJoinsTheArmy()
+    {
+        boot();
+        ItemModel savages = ItemModel.getByTID(TID.TID_ITEM_SAVAGES, 1);
+        UnitInfoController army = player().getAttackAvaliableUnitsSys().getUnitInfoController();
+        int before = army.getCount(TID.TID_SAVAGE);
+
+        tap("InventoryButton");
+        select("Savages");
+        tap("ItemsDialog/Dialog/Content/Selected/UseButton");
+
+        Assert.Equal(before + savages.UnitCount, army.getCount(TID.TID_SAVAGE));
+        Assert.DoesNotContain("Savages", rows(ItemCards));
+        Assert.Contains(inventory().getAllActiveItems()[EItemCategory.UNITS].getActiveItems(), i => i.getTID() == TID.TID_ITEM_SAVAGES);
+        Assert.Equal(new[] { "1" }, received(CMD.UseItem));
+    }
+
+    [Fact]
+    public void aBuildingItemUsedFromTheInventoryStandsInTheVillage()
+    {
+        boot();
+        int towers = amountBuilt(TID.TID_BUILDING_ANCIENT_DART_TOWER);
+
+        tap("InventoryButton");
+        select("Ancient Dart Tower");
+        tap("ItemsDialog/Dialog/Content/Selected/UseButton");
+
+        Assert.Equal(towers + 1, amountBuilt(TID.TID_BUILDING_ANCIENT_DART_TOWER));
+        Building tower = Singleton<BattleMap>.Instance.getAllBuidings().Last(b => b.buildingModel.TID == TID.TID_BUILDING_ANCIENT_DART_TOWER);
+        Assert.Equal(new[] { "80," + tower.cell.x + "," + tower.cell.y }, received(CMD.UseItem));
+        Assert.True(frames(() => Singleton<EntityManager>.Instance.getEntityFromID(1000000) == tower));
+    }
+
+    [Fact]
+    public void aChestOpenedFromTheInventoryGivesTheItemItHolds()
+    {
+        boot();
+        Item chest = inventory().getAllItems().First(i => i.getModel().ContainsItem);
+        int slot = inventory().getAllItems().IndexOf(chest);
+
+        tap("InventoryButton");
+        select("Units Chest");
+        tap("ItemsDialog/Dialog/Content/Selected/OpenButton");
+
+        Item opened = inventory().getAllItems()[slot];
+        Assert.Equal(chest.getContainsItemModel(), opened.getModel());
+        Assert.Equal(chest.getID(), opened.getID());
+        Assert.Equal(opened.getName(), text("ItemsDialog/Dialog/Content/Selected/Name"));
+        Assert.Equal(opened.getModel().Name, rows(ItemCards)[slot]);
+        Assert.Equal(new[] { chest.getID().ToString() }, received(CMD.OpenItem));
+    }
+
+    [Fact]
+    public void anItemIsThrownAwayOnlyOnceThePlayerConfirms()
+    {
+        boot();
+        tap("InventoryButton");
+        select("Extra Battle Gold");
+        tap("ItemsDialog/Dialog/Content/Selected/DestroyButton");
+        tap("BothGUIManager/ConfirmationDialog/Dialog/Footer/CancelButton");
+        Assert.Contains("Extra Battle Gold", rows(ItemCards));
+
+        tap("ItemsDialog/Dialog/Content/Selected/DestroyButton");
+        accept();
+        Assert.DoesNotContain("Extra Battle Gold", rows(ItemCards));
+        Assert.DoesNotContain(inventory().getAllItems(), i => i.getTID() == TID.TID_ITEM_EXTRA_BATTLE_GOLD_NORMAL);
+    }
+
+    [Fact]
+    public void theActiveItemsDialogCountsItsItemsAndThrowsAwayTheOneChosen()
+    {
+        boot();
+        ItemCategory buildings = inventory().getAllActiveItems()[EItemCategory.BUILDINGS];
+        Item served = buildings.getActiveItems()[0];
+        tap("InventoryButton");
+        select("Ancient Dart Tower");
+        tap("ItemsDialog/Dialog/Content/Selected/UseButton");
+        Item used = buildings.getActiveItems()[1];
+
+        tap("ItemsDialog/Dialog/Footer/ActiveItemsButton");
+        string list = "ActiveItemDialog/Dialog/Content/BotPanel/buildings/Category/Scroll/List";
+        Assert.Equal("2/" + buildings.getMaxValue(), text("ActiveItemDialog/Dialog/Content/TopPanel/buildings/amount"));
+        Assert.Equal(2, GameObject.Find(list).transform.childCount);
+
+        tap(GameObject.Find(list).transform.GetChild(1).Find("RemoveButton").gameObject);
+        accept();
+        frames(() => false, 2);
+        Assert.Equal("1/" + buildings.getMaxValue(), text("ActiveItemDialog/Dialog/Content/TopPanel/buildings/amount"));
+        Assert.Equal(new List<Item> { served }, buildings.getActiveItems());
+        Assert.Equal(served, GameObject.Find(list).GetComponentInChildren<GUIActiveItemElement>().getItem());
+        Assert.Null(Singleton<EntityManager>.Instance.getEntityFromID(used.getBehavior().getAffectedEntitiesID()[0]));
+    }
+
+    [Fact]
+    public void anItemBeyondTheCapacityOfItsCategoryStaysInTheInventory()
+    {
+        boot();
+        ItemCategory buildings = inventory().getAllActiveItems()[EItemCategory.BUILDINGS];
+        tap("InventoryButton");
+        select("Ancient Dart Tower");
+        tap("ItemsDialog/Dialog/Content/Selected/UseButton");
+        Assert.Equal(buildings.getMaxValue(), buildings.getCurValue());
+        int towers = amountBuilt(TID.TID_BUILDING_ANCIENT_DART_TOWER);
+
+        select("Ancient Dart Tower");
+        tap("ItemsDialog/Dialog/Content/Selected/UseButton");
+        Assert.Contains(messages(), m => m.color == Color.red && m.text == TextModel.findByNameAndReplaceLbs(TID.TID_ITEM_CANNOT_ITEM));
+        Assert.Contains("Ancient Dart Tower", rows(ItemCards));
+        Assert.Equal(towers, amountBuilt(TID.TID_BUILDING_ANCIENT_DART_TOWER));
+        Assert.Single(received(CMD.UseItem));
+    }
+
+    [Fact]
+    public void aNewPlayerWithAChestIsGuidedToTheInventory()
+    {
+        boot();
+        Assert.Equal("0", SaveSys.getString("CHEST_COLLECTED", "0"));
+        tap("InventoryButton");
+        Assert.True(frames(() => SaveSys.getString("CHEST_COLLECTED", "0") == "1", 60));
+    }
+
+    [Fact]
+    public void aChestGivesOnlyValidItemsOfItsCategoryAndLevels()
+    {
+        loadTables();
+        ChestProb chestProb = new ChestProb();
+        foreach (ChestModel chest in ChestModel.getAllExcelRows())
+            for (int i = 0; i < 200; i++)
+            {
+                ItemModel item = chestProb.getBestItemModel(chest);
+                Assert.True(item.Valid && !item.ContainsItem);
+                Assert.Equal(chest.ItemCategory, item.ItemCategory);
+                Assert.InRange(item.Level, chest.MinItemLevel, chest.MaxItemLevel);
+            }
     }
 }

@@ -1,36 +1,83 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
 using System.Threading;
-using GarnoVik.Game;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
+/// <summary>Quests, caravans and chat, played from the start against the server stand-in.</summary>
 public class SocialTests : IDisposable
 {
     static readonly string ServerDirectory = AppContext.BaseDirectory
         .Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer"))
         .Replace(Path.Combine("bin", "GarnoVik.Tests"), Path.Combine("bin", "GameServer"));
     Process _server;
+    readonly List<string> _serverLines = new List<string>();
+
+    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
 
     public SocialTests()
     {
-        Application.dataPath = Path.GetFullPath(Path.Combine(sourceDirectory(), "..", "..", "src", "Assets"));
+        Application.dataPath = Path.Combine(repository(), "src", "Assets");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-social-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.reload();
+        // The game's clock of an earlier test in this process may have run ahead: its last click must not refuse this one's taps.
+        typeof(UIButton).GetField("doubleClickTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0d);
     }
-
-    static string sourceDirectory([CallerFilePath] string path = "") { return Path.GetDirectoryName(path); }
 
     public void Dispose()
     {
         UnityHost.frameStep = 1f / 30f;
         if (_server != null && !_server.HasExited) _server.Kill();
         UnityHost.reset();
+    }
+
+    // ---- start ----
+
+    /// <summary>The served game state changed for one test; the server reads it with the big map beside it.</summary>
+    static string servedWith(Action<JsonNode> change)
+    {
+        string directory = Path.Combine(Path.GetTempPath(), "GarnoVik-social-data-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(directory);
+        JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")));
+        change(state);
+        File.WriteAllText(Path.Combine(directory, "gamestate.json"), state.ToJsonString());
+        File.Copy(Path.Combine(ServerDirectory, "data", "bigmap.json"), Path.Combine(directory, "bigmap.json"));
+        return Path.Combine(directory, "gamestate.json");
+    }
+
+    static long servedSec(JsonNode state, int plus) { return long.Parse((string)state["meta"]["s"]) + plus; }
+
+    void startServer(string dataFile = null)
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        string data = dataFile == null ? "" : " --data \"" + dataFile + "\"";
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(ServerDirectory, "GameServer.dll") + "\" --port " + port + data) { RedirectStandardOutput = true, UseShellExecute = false });
+        _server.StandardOutput.ReadLine();
+        StreamReader output = _server.StandardOutput;
+        new Thread(() => { string line; while ((line = output.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
+        GameHost.serverAddress = "127.0.0.1:" + port;
+    }
+
+    /// <summary>The game starts as the host starts it (again, for the same player, when the server is already up).</summary>
+    void boot()
+    {
+        if (_server == null) startServer();
+        GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+        Assert.True(runFrames(GameHost.bootFinished, 6000));
     }
 
     static bool runFrames(Func<bool> until, int maxFrames)
@@ -43,57 +90,39 @@ public class SocialTests : IDisposable
         return until();
     }
 
-    void boot()
+    bool serverGot(string text)
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(ServerDirectory, "GameServer.dll") + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        GameHost.serverAddress = "127.0.0.1:" + port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(runFrames(GameHost.bootFinished, 6000));
+        lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
     }
 
-    /// <summary>A player's tap, then the frames a button needs before it takes the next one.</summary>
-    static void tap(Transform parent, string path)
+    /// <summary>The request line of a command as the server logs it: its CMD number, then the start of its arguments.</summary>
+    static string command(GarnoVik.Game.CMD cmd, string args = "") { return "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args; }
+
+    // ---- the player's hands ----
+
+    /// <summary>A player's tap on a button, with the frames a button needs between two taps.</summary>
+    static void tap(GameObject go)
     {
-        EventSystem.Tap(parent.Find(path).gameObject);
+        UnityHost.runFrames(5);
+        Assert.True(EventSystem.Tap(go));
         UnityHost.runFrames(5);
     }
 
-    static string[] chatLines()
+    static void tap(Transform parent, string path) { tap(parent.Find(path).gameObject); }
+
+    /// <summary>Taps until what the tap does is done. A test's clock runs ahead of the server's, and a game state load
+    /// sets it back to the server's: the buttons then refuse taps until it passes their last click again.</summary>
+    static bool tapUntil(GameObject go, Func<bool> done)
     {
-        Transform list = GameObject.Find("Chat").transform.Find("FullChat/ChatContent/List");
-        string[] lines = new string[list.childCount];
-        for (int i = 0; i < lines.Length; i++)
-            lines[i] = list.GetChild(i).GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text;
-        return lines;
+        for (int i = 0; i < 600 && !done(); i++)
+        {
+            EventSystem.Tap(go);
+            UnityHost.runFrames(5);
+        }
+        return done();
     }
 
-    [Fact]
-    public void aChatMessageSentComesBackFromTheServerAndIsInTheHistoryOfTheNextStart()
-    {
-        boot();
-        Transform chat = GameObject.Find("Chat").transform;
-        tap(chat, "FullChat/ChatBg/ReduceChat");
-        tap(chat, "FullChat/EnableArea");
-        chat.Find("FullChat/InputField").GetComponent<UnityEngine.UI.InputField>().text = "hello crap village";
-        tap(chat, "FullChat/SendButton");
-
-        Assert.True(runFrames(() => chatLines().Length == 1, 500));
-        string line = chatLines()[0];
-        Assert.Contains("[Aldric]:", line);
-        Assert.EndsWith("hello **** village", line);
-
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(runFrames(() => GameObject.Find("Chat") != null && chatLines().Length == 1, 6000));
-        Assert.EndsWith("hello **** village", chatLines()[0]);
-    }
-
+    /// <summary>The player's tap at a world position: the mouse goes down and up on the screen point under it.</summary>
     static void tapWorld(Vector2 worldPos)
     {
         Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
@@ -103,59 +132,264 @@ public class SocialTests : IDisposable
         UnityHost.runFrame();
     }
 
+    static string text(Transform parent, string path) { return parent.Find(path).GetComponent<TextMeshProUGUI>().text; }
+
+    static string[] messages()
+    {
+        return GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
+    }
+
+    // ---- places ----
+
+    static Player player() { return Singleton<DataPersistent>.Instance.getMainPlayer(); }
+    static QuestSys quests() { return player().getQuestSys(); }
+    static BigMap bigMap() { return Singleton<BigMap>.Instance; }
+
+    static void openBigMap()
+    {
+        tap(GameObject.Find("MapButton"));
+        Assert.True(runFrames(() => bigMap().bigMapOpen && !Singleton<SceneManager>.Instance.isLoadingScene(), 100));
+    }
+
+    /// <summary>On the big map, the HUD's quest button brings the camera to the quest guy, whose node is then tapped.</summary>
+    static BigMapNodeInfo selectTheQuestGuy()
+    {
+        Point cell = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
+        tap(GameObject.Find("QuestGuyButton"));
+        Assert.True(runFrames(() => bigMap().getGraph().getNodeInfo(cell) != null && bigMap().getGraph().getNode(bigMap().getGraph().getNodeInfo(cell).ID) != null, 600));
+        BigMapNodeInfo questGuy = bigMap().getGraph().getNodeInfo(cell);
+        Assert.True(questGuy.model.isQuestGuy());
+        UnityHost.runFrames(30);
+        tapWorld(bigMap().getGraph().getNode(questGuy.ID).getPos());
+        return questGuy;
+    }
+
+    /// <summary>The march of the units sent goes; once it waits at its node it is tapped, then its button.</summary>
+    static void enterWhenArrived(AvaliableUnitsSys units, string button)
+    {
+        Assert.NotNull(units.getMoveInfo());
+        UnityHost.frameStep = 0.5f;
+        Assert.True(runFrames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
+        UnityHost.frameStep = 1f / 30f;
+        tapWorld(bigMap().getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
+        tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/" + button));
+    }
+
+    /// <summary>The quest guy's node is scouted; the scout meets him and his window opens.</summary>
+    static Transform meetTheQuestGuy()
+    {
+        selectTheQuestGuy();
+        tap(GameObject.Find("PVEBigMapNodeSelectedGUI/Buttons/ScoutButton"));
+        enterWhenArrived(player().getScoutAvaliableUnitsSys(), "ScoutButton");
+        Assert.True(runFrames(() => Singleton<SceneManager>.Instance.isQuestGuy() && GameObject.Find("QuestGuyScene") != null, 300));
+        UnityHost.runFrames(30);
+        return GameObject.Find("QuestGuyScene").transform.Find("ChapterInfo/BackgroundWin/Scroll");
+    }
+
+    static Transform[] questCards(Transform window)
+    {
+        return window.Find("Buttons").Cast<Transform>().ToArray();
+    }
+
+    // ---- quests ----
+
     [Fact]
-    public void exploreQuest()
+    public void theQuestGuyOffersHisRoundAndTheAcceptedQuestCountsItsActionUntilItsRewardIsClaimed()
     {
         boot();
-        if (!UnityHost.hasScene("QuestGuyScene")) { var m = typeof(GameHost).GetMethod("buildQuestGuyScene", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static); UnityHost.registerScene("QuestGuyScene", () => m.Invoke(null, null)); } // DEV
-        EventSystem.Tap(GameObject.Find("MapButton"));
-        Assert.True(runFrames(() => Singleton<BigMap>.Instance.bigMapOpen, 100));
-        Point me = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell();
-        Point qg = QuestGuy.getClossestCellTo(me);
-        Console.WriteLine("me " + me.x + "," + me.y + " qg " + qg.x + "," + qg.y);
-        runFrames(() => Singleton<BigMap>.Instance.getGraph().getNodeInfo(qg) != null, 600);
-        BigMapNodeInfo info = Singleton<BigMap>.Instance.getGraph().getNodeInfo(qg);
-        Console.WriteLine("qg node " + (info == null ? "none" : info.ID + " " + info.model.TID));
-        foreach (BigMapNodeInfo n in Singleton<BigMap>.Instance.getGraph().getNodesInfos()) if (n.model.isQuestGuy()) Console.WriteLine("QG at " + n.cell.x + "," + n.cell.y + " " + n.ID);
-        Console.WriteLine("qgbutton " + GameObject.Find("QuestGuyButton") + " cam " + Camera.main.transform.position + " qgpos " + GridExtensions.gridSpaceToWorldSpace(qg, Constants.BIG_MAP_GRID_SPACE));
-        EventSystem.Tap(GameObject.Find("QuestGuyButton"));
-        runFrames(() => false, 60);
-        Console.WriteLine("cam " + Camera.main.transform.position);
-        for (int k = 0; k < 10 && Singleton<BigMap>.Instance.getGraph().getNode(info.ID) == null; k++) { runFrames(() => false, 30); Console.WriteLine("cam " + Camera.main.transform.position + " repr " + Singleton<BigMap>.Instance.getGraph().isRepresented(info.ID) + " " + (Singleton<BigMap>.Instance.getGraph().getNode(info.ID) != null)); }
-        runFrames(() => false, 30);
-        tapWorld(Singleton<BigMap>.Instance.getGraph().getNode(info.ID).getPos());
-        GameObject scoutButton = GameObject.Find("PVEBigMapNodeSelectedGUI/Buttons/ScoutButton");
-        Console.WriteLine("scout button " + (scoutButton != null));
-        EventSystem.Tap(scoutButton);
-        AvaliableUnitsSys units = Singleton<DataPersistent>.Instance.getMainPlayer().getScoutAvaliableUnitsSys();
-        Console.WriteLine("move " + units.getMoveInfo());
-        UnityHost.frameStep = 0.5f;
-        Console.WriteLine("arrived " + runFrames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
-        UnityHost.frameStep = 1f / 30f;
-        MovableItem march = Singleton<BigMap>.Instance.getMovableItemOfMoveInfo(units.getMoveInfo());
-        tapWorld(march.transform.position);
-        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/ScoutButton"));
-        Console.WriteLine("qg scene " + runFrames(() => GameObject.Find("QuestGuyScene") != null && Singleton<SceneManager>.Instance.isQuestGuy() && !Singleton<SceneManager>.Instance.isLoadingScene(), 300));
-        runFrames(() => false, 60);
-        Transform buttons = GameObject.Find("QuestGuyScene").transform.Find("ChapterInfo/BackgroundWin/Scroll/Buttons");
-        foreach (Transform b in buttons) Console.WriteLine("card " + b.Find("Content/TaskText").GetComponent<TMPro.TextMeshProUGUI>().text + " | " + b.Find("Content/StatustText").GetComponent<TMPro.TextMeshProUGUI>().text + " | " + b.Find("Content/RewardText").GetComponent<TMPro.TextMeshProUGUI>().text);
-        foreach (Exception e in UnityHost.exceptions) Console.WriteLine("EXC " + e);
+        openBigMap();
+        Transform window = meetTheQuestGuy();
+        Transform[] cards = questCards(window);
+        Assert.Equal(new[] { "Deploy Footman against Any camps", "Win battles against Any camps", "Steal gold from Player bases" }, cards.Select(c => text(c, "Content/TaskText")));
+        Assert.Equal(new[] { "0/10", "0/1", "0/500" }, cards.Select(c => text(c, "Content/StatustText")));
+        Assert.Equal(new[] { "5", "5", "20" }, cards.Select(c => text(c, "Content/RewardText")));
+
+        tap(cards[0], "Content/Bg");
+        tap(window, "AcceptButton");
+        Assert.True(runFrames(() => Singleton<SceneManager>.Instance.isBigMapScene() && GameObject.Find("QuestGuyScene") == null, 300));
+        Assert.Equal("Deploy Troop", quests().getCurQuest().getName());
+        Assert.True(runFrames(() => serverGot(command(GarnoVik.Game.CMD.DebugQuestStatus, "{\\\"d\\\":\\\"0\\\"")) && serverGot(command(GarnoVik.Game.CMD.EndScout)), 300));
+
+        tap(GameObject.Find("GoToVillage"));
+        Assert.True(runFrames(() => bigMap().getGraph().getNode("pve_gold_1") != null, 300));
+        tapWorld(bigMap().getGraph().getNode("pve_gold_1").getPos());
+        tap(GameObject.Find("PVEBigMapNodeSelectedGUI/Buttons/AttackButton"));
+        enterWhenArrived(player().getAttackAvaliableUnitsSys(), "BattleButton");
+        Assert.True(runFrames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        Transform attackGUI = Singleton<AttackGUIManager>.Instance.transform;
+        tap(attackGUI, "UnitsButtonsManager/List/SpawnTID_FOOTMAN");
+        for (int i = 0; i < 3; i++) tapWorld(GridExtensions.gridSpaceToWorldSpace(new Point(20 + i, 25), Constants.BATTLE_MAP_GRID_SPACE));
+        Assert.Equal(3, quests().getCurQuest().getConditions()[0].getValue());
+        Assert.Equal("3/10", text(GameObject.Find("QuestLogButton").transform, "TaskInfoCounterText"));
+        for (int i = 3; i < 10; i++) tapWorld(GridExtensions.gridSpaceToWorldSpace(new Point(20 + i, 25), Constants.BATTLE_MAP_GRID_SPACE));
+        Assert.True(quests().isThereAnyQuestToClaim());
+
+        tap(attackGUI, "HUD/EndBattleButton");
+        tap(attackGUI, "HUD/EndBattleButton");
+        UnityHost.runFrames(30);
+        tap(GameObject.Find("Dialog/Footer/Exit"));
+        Assert.True(runFrames(() => Singleton<SceneManager>.Instance.isBigMapScene() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        GameObject completed = GameObject.Find("QuestCompletedLogButton");
+        Assert.Equal("10/10", text(completed.transform, "TaskInfoCounterText"));
+        Transform questDialog = Singleton<GUIManager>.Instance.transform.Find("QuestInfoDialog");
+        Assert.True(tapUntil(completed, () => questDialog.gameObject.activeSelf));
+        Assert.False(questDialog.Find("Dialog/Footer/CancelQuestButton").gameObject.activeSelf);
+        Assert.True(tapUntil(questDialog.Find("Dialog/Footer/ClaimQuestButton").gameObject, () => !questDialog.gameObject.activeSelf));
+
+        Assert.True(quests().isWaitingForNextQuestAvaliable());
+        Assert.InRange(quests().getQuestGuyHistory().nextQuestAvaliable - SingletonEntity<GlobalTimePlanner>.Instance.nowSec(), 3590, 3600);
+        Point questGuyCell = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
+        BigMapResourceMoveInfo reward = bigMap().getMovableItems().Select(m => m.getMoveInfo()).OfType<BigMapResourceMoveInfo>().Single(m => m.origin.Equals(questGuyCell));
+        Assert.Equal(5, reward.gemsReward);
+        Assert.Equal(player().getPlayerInfo().getMapCell(), reward.dest);
+        Assert.True(runFrames(() => serverGot(command(GarnoVik.Game.CMD.DebugQuestStatus, "{\\\"d\\\":\\\"-2\\\"")) && serverGot("\"ox\":\"" + questGuyCell.x + "\",\"oy\":\"" + questGuyCell.y + "\""), 300));
     }
 
     [Fact]
-    public void exploreCaravans()
+    public void aQuestCountsOnlyItsActionOnItsSubjectWhileTheNodeIsItsTargetAndKeepsItsCountOverARestart()
+    {
+        startServer(servedWith(state => state["qst"]["d"] = "0"));
+        boot();
+        Assert.Equal("Deploy Troop", quests().getCurQuest().getName());
+
+        quests().doAction(QuestContidion.ActionsE.deploy_troop, "Archer", 1);
+        quests().doAction(QuestContidion.ActionsE.kill_troop, "Footman", 1);
+        quests().doAction(QuestContidion.ActionsE.reach_housing_deployed, string.Empty, 1);
+        quests().setTriggerActionsActive(false);
+        quests().doAction(QuestContidion.ActionsE.deploy_troop, "Footman", 1);
+        quests().setTriggerActionsActive(true);
+        Assert.Equal(0, quests().getCurQuest().getConditions()[0].getValue());
+
+        quests().doAction(QuestContidion.ActionsE.deploy_troop, "Footman", 4);
+        Assert.Equal(4, quests().getCurQuest().getConditions()[0].getValue());
+        Assert.False(quests().isThereAnyQuestToClaim());
+        Assert.True(runFrames(() => serverGot("\\\"c\\\":\\\"4\\\""), 300));
+
+        boot();
+        Assert.Equal(4, quests().getCurQuest().getConditions()[0].getValue());
+        quests().doAction(QuestContidion.ActionsE.deploy_troop, "Footman", 6);
+        Assert.True(quests().isThereAnyQuestToClaim());
+    }
+
+    [Fact]
+    public void whileTheNextQuestIsAwaitedTheQuestGuyTurnsScoutsAwayThenRollsANewRoundForThePlayersLevel()
+    {
+        startServer(servedWith(state => state["qst"] = new JsonObject { ["r"] = new JsonArray(), ["d"] = "-2", ["c"] = "0", ["ct"] = servedSec(state, 60).ToString() }));
+        boot();
+        openBigMap();
+        selectTheQuestGuy();
+        tap(GameObject.Find("PVEBigMapNodeSelectedGUI/Buttons/ScoutButton"));
+        Assert.Null(player().getScoutAvaliableUnitsSys().getMoveInfo());
+        Assert.Contains(messages(), m => m.StartsWith("The next quest is available in"));
+
+        UnityHost.frameStep = 0.5f;
+        Assert.True(runFrames(() => !quests().isWaitingForNextQuestAvaliable(), 300));
+        UnityHost.frameStep = 1f / 30f;
+        Transform window = meetTheQuestGuy();
+        QuestModel[] round = quests().getQuestGuyHistory().questRound;
+        Assert.Equal(3, questCards(window).Length);
+        Assert.Equal(3, round.Length);
+        int level = player().getPlayerInfo().getPlayerLevel();
+        Assert.All(round, q => Assert.InRange(level, q.MinPlayerLevel, q.MaxPlayerLevel));
+        Assert.Equal(3, round.Select(q => q.RewardClass).Distinct().Count());
+        Assert.Equal(new[] { "Destroy", "Deploy", "Destroy" }, round.Select(q => q.QuestClass));
+    }
+
+    // ---- caravans ----
+
+    [Fact]
+    public void theStatesLootCaravanDrivesInAndATapOnItsSignalCollectsItsGoldIntoTheStores()
     {
         boot();
-        CaravanManager carM = Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM();
-        Console.WriteLine("caravans " + carM.getCaravans().Count);
-        foreach (Caravan c in carM.getCaravans()) Console.WriteLine("car " + c.getID() + " moving " + c.isMoving() + " treasure " + c.isTreasureCaravan() + " signal " + c.transform.Find("Signal").gameObject.activeSelf + " time " + c.transform.Find("TimePlanGUI/TimeText").GetComponent<TMPro.TextMeshProUGUI>().text);
-        runFrames(() => false, 150);
-        ResourceManager resM = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
-        foreach (var kv in resM._maxVal) Console.WriteLine("res " + kv.Key + " " + resM._currentVal[kv.Key] + "/" + kv.Value);
-        foreach (Caravan c in carM.getCaravans()) Console.WriteLine("car " + c.getID() + " moving " + c.isMoving() + " treasure " + c.isTreasureCaravan() + " signal " + c.transform.Find("Signal").gameObject.activeSelf + " time " + c.transform.Find("TimePlanGUI/TimeText").GetComponent<TMPro.TextMeshProUGUI>().text);
-        foreach (Caravan c in carM.getCaravans()) { EventSystem.Tap(c.transform.Find("Signal").gameObject); UnityHost.runFrames(5); }
-        runFrames(() => false, 50);
-        Console.WriteLine("gold " + resM.getCurrentValue(EResource.GOLD) + " caravans " + carM.getCaravans().Count + " items " + Singleton<DataPersistent>.Instance.getMainPlayer().getItemInventory().getAllItems().Count);
-        foreach (Exception e in UnityHost.exceptions) Console.WriteLine("EXC " + e);
+        CaravanManager caravans = player().getCaravanM();
+        Caravan cart = caravans.getCaravans().Single(c => !c.isTreasureCaravan());
+        GameObject signal = cart.transform.Find("Signal").gameObject;
+        Assert.True(cart.isMoving());
+        Assert.False(signal.activeSelf);
+        Assert.Matches("^Expires in\n(10h 0m|9h 59m)$", text(cart.transform, "TimePlanGUI/TimeText"));
+
+        Assert.True(runFrames(() => !cart.isMoving() && signal.activeSelf, 300));
+        ResourceManager stores = player().getResourceM();
+        int gold = stores.getCurrentValue(EResource.GOLD);
+        tap(signal);
+
+        Assert.Equal(gold + 300, stores.getCurrentValue(EResource.GOLD));
+        Assert.DoesNotContain(cart, caravans.getCaravans());
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<FloatingElement>(), f => f.GetComponent<TextMeshPro>().text == "300");
+        Assert.True(runFrames(() => serverGot(command(GarnoVik.Game.CMD.CollectCaravan, cart.getID().ToString())), 300));
+
+        boot();
+        Assert.Equal(gold + 300, player().getResourceM().getCurrentValue(EResource.GOLD));
+        Assert.DoesNotContain(player().getCaravanM().getCaravans(), c => !c.isTreasureCaravan());
+    }
+
+    [Fact]
+    public void aCaravanWhoseTimeIsOverIsNotLoadedAndOneWhoseTimeEndsInTheVillageLeavesWithAMessage()
+    {
+        startServer(servedWith(state => state["c"] = new JsonArray(
+            new JsonObject { ["i"] = "5", ["t"] = "100001", ["ct"] = servedSec(state, -60).ToString(), ["g"] = "100", ["f"] = "0", ["ge"] = "0" },
+            new JsonObject { ["i"] = "7", ["t"] = "100001", ["ct"] = servedSec(state, 120).ToString(), ["g"] = "100", ["f"] = "0", ["ge"] = "0" })));
+        boot();
+        CaravanManager caravans = player().getCaravanM();
+        Assert.Equal(new[] { 7 }, caravans.getCaravans().Select(c => c.getID()));
+        int gold = player().getResourceM().getCurrentValue(EResource.GOLD);
+
+        UnityHost.frameStep = 0.5f;
+        Assert.True(runFrames(() => caravans.getCaravans().Count == 0, 400));
+        UnityHost.frameStep = 1f / 30f;
+        Assert.Contains("The caravan has left.", messages());
+        Assert.Equal(gold, player().getResourceM().getCurrentValue(EResource.GOLD));
+    }
+
+    [Fact]
+    public void aTapTakesOnlyTheLootTheStoresHoldAndTheRestStaysInTheCaravan()
+    {
+        startServer(servedWith(state => state["c"] = new JsonArray(
+            new JsonObject { ["i"] = "5", ["t"] = "100001", ["ct"] = servedSec(state, 3600).ToString(), ["g"] = "500", ["f"] = "0", ["ge"] = "0" })));
+        boot();
+        Caravan cart = player().getCaravanM().getCaravans().Single();
+        GameObject signal = cart.transform.Find("Signal").gameObject;
+        Assert.True(runFrames(() => signal.activeSelf, 300));
+        ResourceManager stores = player().getResourceM();
+        int room = stores._maxVal[EResource.GOLD] - stores.getCurrentValue(EResource.GOLD);
+        Assert.InRange(room, 1, 499);
+
+        tap(signal);
+        Assert.True(stores.isFull(EResource.GOLD));
+        Assert.Equal(500 - room, cart.getResourceLoot(EResource.GOLD));
+        Assert.Contains(cart, player().getCaravanM().getCaravans());
+        Assert.Contains("Storage full!", messages());
+        Assert.Equal(Color.red, signal.GetComponent<Image>().color);
+
+        tap(signal);
+        Assert.Equal(500 - room, cart.getResourceLoot(EResource.GOLD));
+    }
+
+    // ---- chat ----
+
+    static string[] chatLines()
+    {
+        Transform list = GameObject.Find("Chat").transform.Find("FullChat/ChatContent/List");
+        return list.Cast<Transform>().Select(m => m.GetComponentInChildren<TextMeshProUGUI>(true).text).ToArray();
+    }
+
+    [Fact]
+    public void aChatMessageSentComesBackFromTheServerFilteredAndIsInTheHistoryOfTheNextStart()
+    {
+        boot();
+        Transform chat = GameObject.Find("Chat").transform;
+        tap(chat, "FullChat/ChatBg/ReduceChat");
+        tap(chat, "FullChat/EnableArea");
+        chat.Find("FullChat/InputField").GetComponent<InputField>().text = "hello crap village";
+        tap(chat, "FullChat/SendButton");
+
+        Assert.True(runFrames(() => chatLines().Length == 1, 500));
+        Assert.Contains("[Aldric]:", chatLines()[0]);
+        Assert.EndsWith("hello **** village", chatLines()[0]);
+
+        GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+        Assert.True(runFrames(() => GameHost.bootFinished() && chatLines().Length == 1, 6000));
+        Assert.EndsWith("hello **** village", chatLines()[0]);
     }
 }

@@ -387,6 +387,7 @@ public class TutorialBattle : MonoBehaviour
 		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow( AdminID.getNextValidID(), _startTextBoxTime, new InvokeTimeFinish( nextText ), _startTextBoxTime );
 
 		_attackItems.setSelectedIndx( -1 );
+		lightingSelected = false;
 	}
 
 	public void finishEvent1()

@@ -73,7 +73,8 @@ public class TacticalPositionSystem
         for (int i = 0; i < combatData.Count; i++)
         {
             CombatCombination.CombatData data = combatData[i];
-            if (pointDb.containsNormalizedPointMTDs(data.ownerSize, data.ownerRange, data.targetSize))
+            //A unit that doesn't attack (range 0) needs no points
+            if (data.ownerRange < 1 || pointDb.containsNormalizedPointMTDs(data.ownerSize, data.ownerRange, data.targetSize))
                 continue;
 
             List<PointMetadata> pointMTDs = generator.generateNormalizedPointMTDs(grid, centerCell, data.targetSize, data.targetSize,

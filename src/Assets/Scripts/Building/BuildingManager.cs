@@ -30,8 +30,25 @@ public class BuildingManager : Singleton<BuildingManager>
         }
     }
 
+    /// <summary>
+    /// The village's buildings and traps are loaded: each one being built or upgraded keeps a builder busy.
+    /// </summary>
     private void onBuildingsWereLoaded()
     {
+        if (Singleton<SceneManager>.Instance.isVillage())
+        {
+            BattleMap battleMap = Singleton<BattleMap>.Instance;
+            List<BattleMapGameEntity> entities = new List<BattleMapGameEntity>(battleMap.getAllBuidings());
+            entities.AddRange(battleMap.getAllTraps());
+            for (int i = 0; i < entities.Count; i++)
+            {
+                if (entities[i].getController().isUpgrading())
+                {
+                    takeBuilder(entities[i]);
+                }
+            }
+        }
+
         if (OnTownLevelChange != null)
         {
             OnTownLevelChange(getMainBaseLevel());

@@ -1,16 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// Village tutorial, recharge mana: the old guy asks to recharge the mana spent in the battle, with an arrow on the
-/// spell house, until its mana production starts.
+/// Village tutorial, recharge mana: the old guy asks to recharge the mana spent in the battle; an arrow shows the spell
+/// house, then its button that brews mana, until the player brews some.
 /// </summary>
 public class TutorialVillageRechargeMana : TutorialVillageStep
 {
+	private const string TRAIN_MANA_BUTTON = "TrainManaButton";
+
 	[Header( "Arrow Spell house" )]
 	public Vector3 _arrowRechargeManaPosOffset = Vector3.zero;
 	public Vector3 _arrowRechargeManaMovOffset = Vector3.zero;
 
 	private Building _spellHouse;
+	private int _manaBrewing;
+	private bool _buttonShown;
 
 	public void startRechargeMana()
 	{
@@ -23,6 +27,8 @@ public class TutorialVillageRechargeMana : TutorialVillageStep
 		showGUIObject("ManaCounter");
 
 		_spellHouse = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE)[0];
+		_manaBrewing = getManaBrewing();
+		_buttonShown = false;
 
 		_tutDir.showOldGuyImage(true);
 		_tutDir.showTextBox(true);
@@ -44,15 +50,39 @@ public class TutorialVillageRechargeMana : TutorialVillageStep
 			return;
 		}
 
-		if (Singleton<UnitProductionManager>.Instance.isProductionOn(_spellHouse.getID()))
+		int brewing = getManaBrewing();
+		if (brewing > _manaBrewing)
 		{
 			_spellHouse = null;
+			_tutDir.setArrowFollow(false, null, Vector3.zero);
 			_tutDir.onFinishRechargeMana();
+			return;
+		}
+		_manaBrewing = brewing;
+		if (_spellHouse.getController().isSelected())
+		{
+			if (!_buttonShown)
+			{
+				_buttonShown = true;
+				Singleton<GUIManager>.Instance.showButtons(_spellHouse, true);
+				_tutDir.setArrowFollow(true, TRAIN_MANA_BUTTON, _arrowRechargeManaPosOffset);
+			}
 		}
 		else
 		{
+			if (_buttonShown)
+			{
+				_buttonShown = false;
+				_tutDir.setArrowFollow(false, null, Vector3.zero);
+			}
 			_tutDir.setArrowPosition(getScreenPosition(_spellHouse) + _arrowRechargeManaPosOffset);
 		}
+	}
+
+	private int getManaBrewing()
+	{
+		Productions.ResourceProduction production = Singleton<UnitProductionManager>.Instance.getProduction(_spellHouse.getID()) as Productions.ResourceProduction;
+		return production == null ? 0 : production.nResourceUnits;
 	}
 
 	public void finishAllTutorial()

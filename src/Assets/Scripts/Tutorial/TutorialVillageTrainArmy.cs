@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Village tutorial, train army: the old guy asks to collect the caravan of the battle loot, then to train units in the
-/// barrack and to finish the training now.
+/// Village tutorial, train army: the old guy asks to collect the caravan of the battle loot, then to select the barrack
+/// and to train a unit with its button.
 /// </summary>
 public class TutorialVillageTrainArmy : TutorialVillageStep
 {
+	private const string TRAIN_BUTTON = "TrainUnitButton";
+
 	private enum State
 	{
 		NONE,
@@ -14,8 +16,7 @@ public class TutorialVillageTrainArmy : TutorialVillageStep
 		COLLECT_CARAVAN,
 		TALK_TRAIN_ARMY,
 		SELECT_BARRACK,
-		TRAIN_UNIT,
-		FINISH_NOW
+		TRAIN_UNIT
 	}
 
 	[Header( "Arrow Barrack dialog" )]
@@ -29,6 +30,7 @@ public class TutorialVillageTrainArmy : TutorialVillageStep
 	private State _state = State.NONE;
 	private int _caravansToCollect;
 	private Building _barrack;
+	private int _unitsQueued;
 
 	public void startTrainArmy()
 	{
@@ -82,6 +84,9 @@ public class TutorialVillageTrainArmy : TutorialVillageStep
 	{
 		_state = State.SELECT_BARRACK;
 		_barrack = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
+		_tutDir.setArrowFollow(false, null, Vector3.zero);
+		_tutDir.showArrow(false, 0, true);
+		_tutDir.showFloatingText(false, 0, true);
 		_tutDir.setHandScreenPosition(getScreenPosition(_barrack) + _handScreenOffsetOnBarrackOffset);
 		_tutDir.startHandScreenAnimation();
 		_tutDir.showHandScreen(true);
@@ -91,24 +96,16 @@ public class TutorialVillageTrainArmy : TutorialVillageStep
 	{
 		_state = State.TRAIN_UNIT;
 		_tutDir.showHandScreen(false);
+		_unitsQueued = getUnitsQueued();
 
-		_tutDir.setArrowPosition(_arrowPosOnBarbarianButton);
+		Singleton<GUIManager>.Instance.showButtons(_barrack, true);
+		_tutDir.setArrowFollow(true, TRAIN_BUTTON, _arrowPosOnBarbarianButton);
 		_tutDir.showArrow(true);
 
 		TutorialEventModel ev_model = TutorialEventModel.FindByName(TutorialEventModel.VILLAGE_OLD_GUY_2_TRAIN_ARMY, 1);
 		_tutDir.setFloatingTextText(TextModel.findByNameAndReplaceLbs(ev_model.TutorialText1));
-		_tutDir.setFloatingTextPosition(_arrowPosOnBarbarianButton + _posTextBarbarianButtonOffset);
+		_tutDir.setFloatingTextPosition(GameObject.Find(TRAIN_BUTTON).transform.position + _posTextBarbarianButtonOffset);
 		_tutDir.showFloatingText(true);
-	}
-
-	private void startFinishNow()
-	{
-		_state = State.FINISH_NOW;
-		_tutDir.showHandScreen(false);
-		_tutDir.showFloatingText(false, 0, true);
-
-		_tutDir.setArrowPosition(_arrowPosOnFinishNowButton);
-		_tutDir.showArrow(true);
 	}
 
 	void Update()
@@ -123,32 +120,39 @@ public class TutorialVillageTrainArmy : TutorialVillageStep
 				}
 				break;
 			case State.SELECT_BARRACK:
-			case State.TRAIN_UNIT:
-				if (Singleton<UnitProductionManager>.Instance.isProductionOn(_barrack.getID()))
+				if (_barrack.getController().isSelected())
 				{
-					startFinishNow();
+					startTrainUnit();
 				}
-				else if (_state == State.SELECT_BARRACK)
+				else
 				{
-					if (_barrack.getController().isSelected())
-					{
-						startTrainUnit();
-					}
-					else
-					{
-						_tutDir.setHandScreenPosition(getScreenPosition(_barrack) + _handScreenOffsetOnBarrackOffset);
-					}
+					_tutDir.setHandScreenPosition(getScreenPosition(_barrack) + _handScreenOffsetOnBarrackOffset);
 				}
 				break;
-			case State.FINISH_NOW:
-				if (!Singleton<UnitProductionManager>.Instance.isProductionOn(_barrack.getID()))
+			case State.TRAIN_UNIT:
+				int queued = getUnitsQueued();
+				if (queued > _unitsQueued)
 				{
 					_state = State.NONE;
+					_tutDir.setArrowFollow(false, null, Vector3.zero);
 					_tutDir.showArrow(false, 0, true);
+					_tutDir.showFloatingText(false, 0, true);
 					_tutDir.onFinishTrainArmy();
+					break;
+				}
+				_unitsQueued = queued;
+				if (!_barrack.getController().isSelected())
+				{
+					startSelectBarrack();
 				}
 				break;
 		}
+	}
+
+	private int getUnitsQueued()
+	{
+		Productions.UnitProduction production = Singleton<UnitProductionManager>.Instance.getProduction(_barrack.getID()) as Productions.UnitProduction;
+		return production == null ? 0 : production.getUnitInfoController().getCount();
 	}
 
 	private Caravan getFirstCaravan()

@@ -234,7 +234,7 @@ public class PathPlanner
 	/// </summary>
 	private bool satisfiesBuilding(Point hrchyCell, Building building, bool includeCorners)
 	{
-		if (!building.isAlive() || (_preferredClass != null && building.buildingModel.BuildingClass != _preferredClass))
+		if (!building.isAlive() || building.isWall || (_preferredClass != null && building.buildingModel.BuildingClass != _preferredClass))
 		{
 			return false;
 		}

@@ -62,6 +62,7 @@ public class GameTrigger
 		bool ownerAttacks = ownerTeamAction == TeamAction.attack;
 		_affectsAttackers = ownerAttacks ? own : enemy;
 		_affectsDefenders = ownerAttacks ? enemy : own;
+		_targetsAllowed = profile.targetsPerSec;
 		_caught = new HashSet<BattleMapGameEntity>();
 		_triggers.Add(this);
 	}
@@ -107,7 +108,7 @@ public class GameTrigger
 			return;
 		}
 
-		_targetsAllowed += _profile.targetsPerSec * dt;
+		_targetsAllowed = Mathf.Min(_targetsAllowed + _profile.targetsPerSec * dt, _profile.targetsPerSec);
 
 		bool units = _profile.affectEntities != AffectToEntities.Buildings;
 		bool buildings = _profile.affectEntities != AffectToEntities.Units;

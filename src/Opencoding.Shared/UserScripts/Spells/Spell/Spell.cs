@@ -1,7 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A spell cast on a cell of the battle map during an attack. Its kinds react to their triggers.
+/// A spell cast on a cell of the battle map during an attack. It lays a trigger as its model says (teams, entities,
+/// radius, delay, duration, targets a second); each entity the trigger catches takes the model's damage for its kind,
+/// and the spell ends with its trigger. Its kinds react to the trigger in their own way.
 /// </summary>
 public class Spell : BattleMapGameEntity
 {
@@ -19,6 +21,11 @@ public class Spell : BattleMapGameEntity
 
         Vector2 pos = getCenter();
         world.addEffectAndPlay(spellModel.DeployEffect, 0, pos.x, pos.y);
+
+        GameTrigger trigger = new GameTrigger(team.getTeamAction(), new GameTrigger.TriggerProfile(spellModel.AffectTeam, spellModel.AffectEntities,
+            spellModel.Shared, spellModel.TID, spellModel.TriggerTargetPerSec, spellModel.StartDelay, spellModel.DurationActive, spellModel.Radius, centerCell));
+        trigger.OnTrigger += onTriggerHandler;
+        trigger.OnRemoveTrigger += onRemoveTriggerHandler;
 
         onSpellSpawn(this);
         return true;
@@ -41,6 +48,11 @@ public class Spell : BattleMapGameEntity
 
     protected virtual void onTriggerHandler(BattleMapGameEntity entity)
     {
+        int damage = entity is Building ? spellModel.BuildingDamage : spellModel.UnitDamage;
+        if (damage > 0)
+        {
+            Singleton<MessageDispatcher>.Instance.DispatchMsg(0, getID(), entity.getID(), MessageType.Msg_TakeHitPoints, damage);
+        }
     }
 
     protected virtual void onRemoveTriggerHandler()

@@ -12,7 +12,7 @@ public class GUIBuildingButton : MonoBehaviour
         return _dialogName;
     }
 
-    public void clickInButton()
+    public virtual void clickInButton()
     {
         Singleton<GUIManager>.Instance.showBuildingDialog(this);
     }

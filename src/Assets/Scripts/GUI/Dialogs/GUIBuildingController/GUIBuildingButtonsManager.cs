@@ -95,6 +95,10 @@ public class GUIBuildingButtonsManager : MonoBehaviour
                 return isArmyCamp;
             case GUIManager.Dialogs.UpgradeDialog:
                 return canBeUpgraded(entity);
+            case GUIBuildingTrainUnitButton.TRAIN_UNIT:
+                return entity is Barrack;
+            case GUIBuildingTrainManaButton.TRAIN_MANA:
+                return entity is SpellHouse;
         }
         return false;
     }

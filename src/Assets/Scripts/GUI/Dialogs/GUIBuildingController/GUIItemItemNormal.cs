@@ -4,7 +4,7 @@ using TMPro;
 
 /// <summary>
 /// An item shown as its card: the card of its kind, its picture, and its name in the colour of its quality. In the
-/// inventory dialog a tap on it selects the item of its slot.
+/// inventory dialog a tap on it selects the item of its slot; an empty or locked slot has no name.
 /// </summary>
 public class GUIItemItemNormal : MonoBehaviour
 {
@@ -29,7 +29,7 @@ public class GUIItemItemNormal : MonoBehaviour
     {
         _card.sprite = SpriteCache.Instance.spriteByName(ResourcePaths.itemsGraphicsFolderRefPath + model.CardTypeImage);
         _image.sprite = SpriteCache.Instance.spriteByName(ResourcePaths.itemsGraphicsFolderRefPath + model.InCardImage);
-        _name.text = model.getName();
+        _name.text = string.IsNullOrEmpty(model.ItemName) ? string.Empty : model.getName();
         _name.color = ItemModel.colorByQuality(model.Type);
     }
 
