@@ -213,8 +213,26 @@ class GameServer
             case CMD.DebugQuestStatus:
                 if (players.TryGetValue(uid ?? "", out gs)) gs["qst"] = JsonNode.Parse(args);
                 return "{}";
+            case CMD.ChangeName:
+                if (players.TryGetValue(uid ?? "", out gs)) gs["pi"]["pn"] = args;
+                return "{}";
+            case CMD.AddResource:
+                return players.TryGetValue(uid ?? "", out gs) ? addResource(gs, args.Split(',')) : "{}";
         }
         return "{}";
+    }
+
+    // The amounts (gold, food, gems; negative ones take) join the player's resources; the reply holds the resources, as
+    // CMDCheck.AddResource compares them with the client's.
+    static string addResource(JsonObject gs, string[] amounts)
+    {
+        JsonNode pi = gs["pi"];
+        string[] keys = { "g", "f", "ge" };
+        for (int i = 0; i < keys.Length && i < amounts.Length; i++)
+            pi[keys[i]] = Math.Max(0, num(pi[keys[i]]) + int.Parse(amounts[i], CultureInfo.InvariantCulture)).ToString();
+        JsonObject resources = new JsonObject();
+        foreach (string key in new[] { "g", "f", "ge", "ma" }) resources[key] = str(pi[key]) ?? "0";
+        return new JsonObject { ["r"] = resources }.ToJsonString();
     }
 
     // The chest gives the item it holds, which takes the chest's place and id in the inventory; the reply holds the item,

@@ -357,6 +357,18 @@ public class EconomyTests : IDisposable
         Assert.True(canUpgradeShown(14));
     }
 
+    /// <summary>The player selects the building (a first tap on a collector with stock collects) and upgrades it
+    /// through its buttons and the upgrade dialog.</summary>
+    static void upgradeThroughTheHUD(BattleMapGameEntity building)
+    {
+        tap(building);
+        if (!building.getController().isSelected()) tap(building);
+        Assert.True(EventSystem.Tap(GameObject.Find("SharedBuildingGUI/BuildingsButtons/UpgradeButton")));
+        frames(5);
+        Assert.True(EventSystem.Tap(GameObject.Find("GUIManager/BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/UpgradeButton")));
+        frames(5);
+    }
+
     [Fact]
     public void anUpgradeChosenInTheBuildingHUDIsPaidAndFinishesOnItsTimer()
     {
@@ -364,27 +376,48 @@ public class EconomyTests : IDisposable
         BuildingResource collector = entity<BuildingResource>(9);
         int gold = resources().getCurrentValue(EResource.GOLD);
         BuildingModel next = collector.buildingModel.getBMNextLevel();
-        tap(collector);
-        tap(collector);
-        Assert.True(collector.getController().isSelected());
-        GameObject upgradeButton = GameObject.Find("SharedBuildingGUI/BuildingsButtons/UpgradeButton");
-        Assert.True(upgradeButton.activeInHierarchy);
+        GameObject upgradeButton = GameObject.Find("SharedBuildingGUI").transform.Find("BuildingsButtons/UpgradeButton").gameObject;
 
-        Assert.True(EventSystem.Tap(upgradeButton));
-        frames(5);
-        Assert.True(EventSystem.Tap(GameObject.Find("GUIManager/BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/UpgradeButton")));
-        frames(5);
+        upgradeThroughTheHUD(collector);
 
         Assert.True(collector.getController().isUpgrading());
         Assert.Equal(gold - next.BuildCost, resources().getCurrentValue(EResource.GOLD));
         Assert.Equal(0, resources().getCurrentValue(EResource.BUILDER));
+        Assert.False(upgradeButton.activeInHierarchy);
+        Assert.Contains(Singleton<GUIManager>.Instance.getAllSharedUpgradeBar(), bar => bar.getBattleMapEntity() == collector);
         Assert.True(serverGot(CMD.UpgradeBuilding, "9"));
-        frames(30);
-        foreach (string l in _log.ToString().Split('\n')) if (l.StartsWith("Error") || l.StartsWith("Warning")) _stdout.WriteLine(l);
+
         UnityHost.frameStep = 1f;
         Assert.True(frames(() => !collector.getController().isUpgrading(), next.getTotalUpgradeInSec() + 5));
         UnityHost.frameStep = 1f / 30f;
+
         Assert.Equal(next.Level, collector.buildingModel.Level);
         Assert.Equal(next.ResourceMax, collector.getCollector().getMaxCapacity());
+        Assert.Equal(resources().getMaxValue(EResource.BUILDER), resources().getCurrentValue(EResource.BUILDER));
+        Assert.True(upgradeButton.activeInHierarchy);
+    }
+
+    [Fact]
+    public void anUpgradeTheTownHallLevelOrTheBuildersDoNotAllowIsRefusedWithItsReason()
+    {
+        boot();
+        ResearchLab lab = entity<ResearchLab>(12);
+
+        upgradeThroughTheHUD(lab);
+
+        Assert.False(lab.getController().isUpgrading());
+        Assert.True(messageShown(TextModel.findByNameAndReplaceLbs(TID.TID_UPGRADE_TOWN_HALL_TO_LEVEL, new KeyValuePair<string, string>("<level>", lab.buildingModel.getBMNextLevel().TownHallLevel.ToString()))));
+
+        upgradeThroughTheHUD(entity<BuildingResource>(9));
+        Assert.Equal(0, resources().getCurrentValue(EResource.BUILDER));
+        int food = resources().getCurrentValue(EResource.FOOD);
+        BuildingResource storage = entity<BuildingResource>(10);
+        upgradeThroughTheHUD(storage);
+
+        Assert.False(storage.getController().isUpgrading());
+        Assert.Equal(food, resources().getCurrentValue(EResource.FOOD));
+        Assert.True(messageShown(TextModel.findByNameAndReplaceLbs(TID.TID_BUILDER_BUSY)));
+        Assert.False(serverGot(CMD.UpgradeBuilding, "12"));
+        Assert.False(serverGot(CMD.UpgradeBuilding, "10"));
     }
 }

@@ -10,19 +10,16 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 public class TutorialTests : IDisposable
 {
     Process _server;
     readonly List<string> _serverLines = new List<string>();
-    readonly ITestOutputHelper _out;
 
     static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
 
-    public TutorialTests(ITestOutputHelper output)
+    public TutorialTests()
     {
-        _out = output;
         Application.dataPath = Path.Combine(repository(), "src", "Assets");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.reload();
@@ -32,16 +29,6 @@ public class TutorialTests : IDisposable
     {
         if (_server != null && !_server.HasExited) _server.Kill();
         UnityHost.reset();
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
     }
 
     void startServer()
@@ -59,6 +46,52 @@ public class TutorialTests : IDisposable
         GameHost.serverAddress = "127.0.0.1:" + port;
     }
 
+    static bool frames(Func<bool> until, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !until(); i++)
+        {
+            UnityHost.runFrame();
+            Thread.Sleep(1);
+        }
+        return until();
+    }
+
+    bool serverGot(GarnoVik.Game.CMD cmd, string args)
+    {
+        string line = "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args + "\"}}";
+        return frames(() => { lock (_serverLines) return _serverLines.Exists(l => l.Contains(line)); }, 300);
+    }
+
+    static TutorialDirector director { get { return Singleton<TutorialDirector>.Instance; } }
+    static Player player { get { return Singleton<DataPersistent>.Instance.getMainPlayer(); } }
+
+    static int savedStep() { return int.Parse(SaveSys.getString("TUTURIAL_STEPS", "0")); }
+
+    static GameObject tutorialObject(string path)
+    {
+        GameObject tutorial = GameObject.Find("Tutorial");
+        Transform t = tutorial == null ? null : tutorial.transform.Find(path);
+        return t == null ? null : t.gameObject;
+    }
+
+    static bool shown(string path)
+    {
+        GameObject go = tutorialObject(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    static string oldGuySays(string box = "TextBox") { return tutorialObject("GUI/Images/" + box + "/Text").GetComponent<TMPro.TextMeshProUGUI>().text; }
+
+    static string eventText(string eventName, int line = 1)
+    {
+        TutorialEventModel model = TutorialEventModel.FindByName(eventName, 1);
+        return TextModel.findByNameAndReplaceLbs(line == 1 ? model.TutorialText1 : model.TutorialText2);
+    }
+
+    /// <summary>Nothing the player does: the step stays as it is for two seconds.</summary>
+    static void waits(Func<bool> advanced) { Assert.False(frames(advanced, 60)); }
+
+    /// <summary>The player taps the screen where the world position is.</summary>
     static void tapWorld(Vector2 worldPos)
     {
         Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
@@ -68,144 +101,245 @@ public class TutorialTests : IDisposable
         UnityHost.runFrame();
     }
 
-    void dump()
+    /// <summary>The player taps the button, and again while nothing happens: a UIButton ignores taps for a moment
+    /// after the game clock is set back to the server's, as it is when the village loads.</summary>
+    static void press(GameObject button, Func<bool> done)
     {
-        TutorialDirector d = Singleton<TutorialDirector>.Instance;
-        string vis = string.Join(",", GameObject.Find("Tutorial").GetComponentsInChildren<Transform>(false).Select(t => t.name));
-        _out.WriteLine("t=" + Time.time + " ev=" + (d.getTutorialBattle().enabled ? d.getTutorialBattle().getCurrentEvent().ToString() : "-") + " text=" + d.getText().GetComponent<TMPro.TextMeshProUGUI>().text + " vis=" + vis + " steps=" + SaveSys.getString("TUTURIAL_STEPS", "0"));
+        for (int i = 0; i < 10 && !done(); i++)
+        {
+            Assert.True(EventSystem.Tap(button), "no tap on " + button.name);
+            frames(done, 30);
+        }
+        Assert.True(done(), button.name + " did nothing");
     }
 
-    void dumpMap()
+    /// <summary>The player taps the dark background until the old guy stops talking.</summary>
+    static void readTheOldGuy()
     {
-        TutorialDirector d = Singleton<TutorialDirector>.Instance;
-        string vis = string.Join(",", GameObject.Find("Tutorial").GetComponentsInChildren<Transform>(false).Select(t => t.name));
-        _out.WriteLine("t=" + Time.time + " ev=" + d.getTutorialBigMap().getCurrentEvent() + " text=" + d.getText().GetComponent<TMPro.TextMeshProUGUI>().text + "|" + GameObject.Find("Tutorial/GUI/Images/TextBoxRight/Text")?.GetComponent<TMPro.TextMeshProUGUI>().text + " vis=" + vis + " steps=" + SaveSys.getString("TUTURIAL_STEPS", "0"));
+        Assert.True(frames(() => shown("GUI/Background") && shown("GUI/Images/TextBox"), 300));
+        for (int i = 0; i < 10 && shown("GUI/Background"); i++)
+        {
+            EventSystem.Tap(tutorialObject("GUI/Background"));
+            frames(() => !shown("GUI/Background"), 30);
+        }
+        Assert.False(shown("GUI/Background"));
     }
 
-    [Theory]
-    [InlineData(2)]
-    [InlineData(3)]
-    [InlineData(4)]
-    [InlineData(5)]
-    public void exploreResume(int step)
+    void startNewPlayer()
     {
         startServer();
         GameHost.start();
-        frames(GameHost.bootFinished, 3000);
-        SaveSys.setString("TUTURIAL_STEPS", step.ToString());
-        GameHost.start();
-        foreach (string scene in new[] { "AttackScene", "ReplayScene" }) if (!UnityHost.hasScene(scene)) { var m = typeof(GameHost).GetMethod("build" + scene, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static); UnityHost.registerScene(scene, () => m.Invoke(null, null)); } // DEV
-        frames(() => false, 300);
-        _out.WriteLine("boot " + GameHost.bootFinished() + " village " + Singleton<SceneManager>.Instance.isVillage() + " loading " + Singleton<SceneManager>.Instance.isLoadingScene());
-        for (int k = 0; k < 6; k++) { frames(() => false, 30); dump(); }
-        foreach (var e in UnityHost.exceptions) _out.WriteLine(e.ToString());
+        Assert.True(frames(GameHost.bootFinished, 3000));
+        Assert.Equal(0, savedStep());
+    }
+
+    /// <summary>From the start of a new player: the caged old guy talks, the arrow and the hand lead to the spell and its
+    /// target, then to the footmen and where they go, until the tutorial base falls; the end dialog leads to the big map.</summary>
+    void playTheBattle()
+    {
+        TutorialBattle battle = director.getTutorialBattle();
+        Assert.True(frames(() => shown("GUI/Images/oldGuyCaged") && oldGuySays() == eventText(TutorialEventModel.BATTLE_CAGED_OLD_GUY_1), 300));
+        Assert.True(Singleton<SceneManager>.Instance.isAttack());
+        Assert.Equal(TutorialBattle.tutorialPlayerID, Singleton<SceneManager>.Instance.getCurScenePlayerID());
+        Assert.Equal(new[] { TID.TID_BUILDING_MINI_ARCHER_TOWER, TID.TID_BUILDING_PVE_DEFENSE_ARMY },
+            Singleton<BattleMap>.Instance.getAllBuidings().Select(b => b.buildingModel.TID).Where(t => t == TID.TID_BUILDING_MINI_ARCHER_TOWER || t == TID.TID_BUILDING_PVE_DEFENSE_ARMY).Distinct());
+        waits(() => battle.getCurrentEvent() != TutorialBattle.Events.EVENT1);
+        AttackItems items = Singleton<BattleMap>.Instance.getAttackManager().getAttackItems();
+
+        EventSystem.Tap(tutorialObject("GUI/Background"));
+        Assert.True(frames(() => oldGuySays() == eventText(TutorialEventModel.BATTLE_CAGED_OLD_GUY_1, 2), 60));
+        readTheOldGuy();
+        Assert.True(frames(() => battle.getCurrentEvent() == TutorialBattle.Events.EVENT2, 60));
+        Assert.True(shown("GUI/Images/arrow"));
+        waits(() => battle.getCurrentEvent() != TutorialBattle.Events.EVENT2);
+
+        EventSystem.Tap(GameObject.Find("SpawnTID_SPELL_EARTH_QUAKE"));
+        Assert.True(frames(() => battle.getCurrentEvent() == TutorialBattle.Events.EVENT3, 10));
+        Assert.True(shown("WorldGUI/Hand"));
+        waits(() => items.getCurrentMana() == 0);
+
+        tapWorld(tutorialObject("WorldGUI/Hand").transform.position);
+        Assert.Equal(0, items.getCurrentMana());
+        Assert.True(frames(() => battle.getCurrentEvent() == TutorialBattle.Events.EVENT4, 10));
+        Assert.True(shown("GUI/Images/arrow"));
+        waits(() => battle.getCurrentEvent() != TutorialBattle.Events.EVENT4);
+
+        EventSystem.Tap(GameObject.Find("SpawnTID_FOOTMAN"));
+        Assert.True(frames(() => battle.getCurrentEvent() == TutorialBattle.Events.EVENT5, 10));
+        Assert.True(shown("WorldGUI/Hand"));
+        Vector2 hand = tutorialObject("WorldGUI/Hand").transform.position;
+        for (int i = 0; i < 10; i++)
+            tapWorld(hand);
+        Assert.True(frames(() => battle.getCurrentEvent() == TutorialBattle.Events.NONE, 10));
+        Assert.False(shown("WorldGUI/Hand"));
+
+        BattleController controller = Singleton<BattleMap>.Instance.getAttackManager().getBattleController();
+        Assert.True(frames(controller.isBattleEnded, 3000));
+        Assert.Equal(3, controller.getBattleInfo().getCurStars());
+        AttackGUIManager hud = Singleton<AttackGUIManager>.Instance;
+        Assert.True(frames(() => hud.transform.Find("EndDialog").gameObject.activeSelf, 300));
+        Assert.Equal(0, savedStep());
+        EventSystem.Tap(hud.transform.Find("EndDialog/Dialog/Footer/Exit").gameObject);
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
+    }
+
+    /// <summary>On the big map the freed old guy thanks the player while the loot goes home, then shows the home button.</summary>
+    void waitForTheLootOnTheBigMap()
+    {
+        Assert.Equal(TutorialDirector.TUTORIAL_STEP_VILLAGE, savedStep());
+        Assert.True(frames(() => shown("GUI/Images/TextBoxRight") && oldGuySays("TextBoxRight") == eventText(TutorialEventModel.BIG_MAP_OLD_GUY_1_THANK_YOU), 300));
+        Assert.Contains(Singleton<BigMap>.Instance.getMovableItems(), item => item.moveInfo.moveTID == TID.TID_BIG_MAP_MOVABLE_RESOURCE);
+        Assert.True(frames(() => oldGuySays("TextBoxRight") == eventText(TutorialEventModel.BIG_MAP_OLD_GUY_2_PREPARE_IN_VILLAGE), 3000));
+        Assert.True(shown("GUI/Images/arrow"));
+        Assert.True(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/HomeButton").gameObject.activeInHierarchy);
     }
 
     [Fact]
-    public void explore()
+    public void aNewPlayerIsLedThroughEveryStepOfTheTutorialToItsEnd()
+    {
+        startNewPlayer();
+        Assert.NotNull(director);
+        Assert.True(Singleton<GameInfo>.Instance.playingTutorial);
+        playTheBattle();
+        waitForTheLootOnTheBigMap();
+        waits(() => Singleton<SceneManager>.Instance.isVillage());
+        press(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/HomeButton").gameObject, () => Singleton<SceneManager>.Instance.isVillage());
+        Assert.True(frames(() => !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        Assert.False(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/MapButton").gameObject.activeInHierarchy);
+
+        // train army: the caravan of the loot, then a unit trained in the barrack
+        Assert.True(frames(() => shown("GUI/Images/TextBox") && oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_1_COLLECT_CARAVAN), 300));
+        readTheOldGuy();
+        Assert.True(shown("WorldGUI/arrow"));
+        CaravanManager caravans = player.getCaravanM();
+        int caravanCount = caravans.getNumCaravans();
+        Vector2 arrow = tutorialObject("WorldGUI/arrow").transform.position;
+        Caravan caravan = caravans.getCaravans().OrderBy(c => Vector2.Distance(c.transform.position, arrow)).First();
+        Assert.InRange(Vector2.Distance(caravan.transform.position, arrow), 0f, 0.6f);
+        waits(() => oldGuySays() != eventText(TutorialEventModel.VILLAGE_OLD_GUY_1_COLLECT_CARAVAN));
+        press(caravan.transform.Find("Signal").gameObject, () => caravans.getNumCaravans() < caravanCount);
+        Assert.True(serverGot(GarnoVik.Game.CMD.CollectCaravan, caravan.getID().ToString()));
+
+        Assert.True(frames(() => oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_2_TRAIN_ARMY), 60));
+        readTheOldGuy();
+        Assert.True(shown("GUI/Images/Hand"));
+        Building barrack = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
+        waits(() => !shown("GUI/Images/Hand"));
+        tapWorld(barrack.getCenter());
+        Assert.True(frames(() => shown("GUI/Images/arrow") && shown("GUI/Images/FloatingText"), 10));
+        GameObject trainButton = GameObject.Find("BuildingsButtons/TrainUnitButton");
+        Assert.True(trainButton.activeInHierarchy);
+        waits(() => savedStep() != TutorialDirector.TUTORIAL_STEP_VILLAGE);
+        press(trainButton, () => savedStep() == TutorialDirector.TUTORIAL_STEP_VILLAGE_RECHARGE_MANA);
+        Assert.True(serverGot(GarnoVik.Game.CMD.TrainUnit, barrack.getID() + "," + (int)TID.TID_FOOTMAN));
+
+        // recharge mana: the spell house, then its button
+        Assert.True(frames(() => shown("GUI/Images/TextBox") && oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_3_RECHARGE_MANA), 300));
+        Assert.True(shown("GUI/Images/arrow"));
+        Building spellHouse = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE)[0];
+        waits(() => savedStep() != TutorialDirector.TUTORIAL_STEP_VILLAGE_RECHARGE_MANA);
+        tapWorld(spellHouse.getCenter());
+        GameObject manaButton = GameObject.Find("BuildingsButtons/TrainManaButton");
+        Assert.True(frames(() => manaButton.activeInHierarchy, 10));
+        int food = player.getResourceM().getCurrentValue(EResource.FOOD);
+        press(manaButton, () => savedStep() == TutorialDirector.TUTORIAL_STEP_VILLAGE_BUILD_TOWER);
+        Console.WriteLine("FOOD " + food + " -> " + player.getResourceM().getCurrentValue(EResource.FOOD) + " max " + player.getResourceM().getMaxValue(EResource.FOOD) + " mana " + player.getResourceM().getCurrentValue(EResource.MANA) + "/" + player.getResourceM().getMaxValue(EResource.MANA));
+        Assert.True(player.getResourceM().getCurrentValue(EResource.FOOD) < food);
+        Assert.True(serverGot(GarnoVik.Game.CMD.TrainMana, spellHouse.getID() + ","));
+
+        // build tower: the arrow goes from the shop button to the defense category, to the tower, and the tower is placed
+        Assert.True(frames(() => shown("GUI/Images/TextBox") && oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_4_BUILD_TOWER), 300));
+        readTheOldGuy();
+        int towers = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER).Count;
+        foreach (string target in new[] { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower" })
+        {
+            Assert.True(frames(() => shown("GUI/Images/arrow"), 30));
+            waits(() => savedStep() != TutorialDirector.TUTORIAL_STEP_VILLAGE_BUILD_TOWER);
+            EventSystem.Tap(GameObject.Find(target));
+            frames(() => false, 5);
+        }
+        Assert.False(shown("GUI/Images/arrow"));
+        EventSystem.Tap(GameObject.Find("SharedBuildingGUI/ConstructionButtons/AcceptButton"));
+        Assert.Equal(towers + 1, Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER).Count);
+        Assert.True(frames(() => savedStep() == TutorialDirector.TUTORIAL_STEP_VILLAGE_SET_NAME, 10));
+
+        // set name: a name too short is refused with a message; a good one reaches the server and ends the tutorial
+        Assert.True(frames(() => shown("GUI/Images/TextBox") && oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_5_CHOSE_A_NAME), 300));
+        readTheOldGuy();
+        Assert.True(frames(() => shown("GUI/TutorialSetNameDialog"), 30));
+        UnityEngine.UI.InputField field = tutorialObject("GUI/TutorialSetNameDialog/Dialog/Content/InputField").GetComponent<UnityEngine.UI.InputField>();
+        GameObject accept = tutorialObject("GUI/TutorialSetNameDialog/Dialog/Content/AcceptButton");
+        EventSystem.Tap(field.gameObject);
+        field.text = "Bo";
+        EventSystem.Tap(accept);
+        Assert.True(shown("GUI/TutorialSetNameDialog"));
+        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_SET_NAME_LESS_THAN_3_CHAR), GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text));
+        field.text = "Brightwater";
+        EventSystem.Tap(accept);
+        Assert.False(shown("GUI/TutorialSetNameDialog"));
+        Assert.True(serverGot(GarnoVik.Game.CMD.ChangeName, "Brightwater"));
+        Assert.Equal("Brightwater", player.getPlayerInfo().getPlayerName());
+
+        Assert.True(frames(() => savedStep() == TutorialDirector.TUTORIAL_FINISHED, 300));
+        Assert.False(Singleton<GameInfo>.Instance.playingTutorial);
+        Assert.True(frames(() => GameObject.Find("Tutorial") == null, 300));
+        Assert.True(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/MapButton").gameObject.activeInHierarchy);
+
+        GameHost.start();
+        Assert.True(frames(GameHost.bootFinished, 3000));
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        frames(() => false, 30);
+        Assert.Null(GameObject.Find("Tutorial"));
+        Assert.Equal("Brightwater", player.getPlayerInfo().getPlayerName());
+    }
+
+    [Fact]
+    public void aRestartResumesTheTutorialAtItsSavedStep()
+    {
+        startNewPlayer();
+        playTheBattle();
+        waitForTheLootOnTheBigMap();
+
+        GameHost.start();
+        Assert.True(frames(GameHost.bootFinished, 3000));
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        Assert.Equal(TutorialDirector.TUTORIAL_STEP_VILLAGE, savedStep());
+        Assert.True(Singleton<GameInfo>.Instance.playingTutorial);
+        Assert.True(frames(() => shown("GUI/Images/TextBox") && oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_1_COLLECT_CARAVAN), 300));
+        Assert.False(director.getTutorialBattle().enabled);
+        Assert.False(shown("GUI/Images/oldGuyCaged"));
+        Assert.False(Singleton<GUIManager>.Instance.transform.Find("HUD/Counters/ShieldCounter").gameObject.activeInHierarchy);
+        readTheOldGuy();
+        Assert.True(shown("WorldGUI/arrow"));
+    }
+
+    [Fact]
+    public void experienceGainedInTheVillageFliesItsIconToTheHUD()
     {
         startServer();
         GameHost.start();
-        foreach (string scene in new[] { "AttackScene", "ReplayScene" }) if (!UnityHost.hasScene(scene)) { var m = typeof(GameHost).GetMethod("build" + scene, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static); UnityHost.registerScene(scene, () => m.Invoke(null, null)); } // DEV
-        frames(() => false, 300);
-        dump();
-        TutorialDirector d = Singleton<TutorialDirector>.Instance;
-        TutorialBattle b = d.getTutorialBattle();
-        for (int k = 0; k < 6 && b.getCurrentEvent() == TutorialBattle.Events.EVENT1; k++) { EventSystem.Tap(GameObject.Find("Tutorial/GUI/Background")); frames(() => false, 30); dump(); }
-        if (b.getCurrentEvent() == TutorialBattle.Events.EVENT2) { EventSystem.Tap(GameObject.Find("SpawnTID_SPELL_EARTH_QUAKE")); frames(() => false, 5); dump(); }
-        Vector3 hand = GameObject.Find("Tutorial/WorldGUI/Hand").transform.position;
-        _out.WriteLine("hand " + hand + " mana " + Singleton<BattleMap>.Instance.getAttackManager().getAttackItems().getCurrentMana());
-        _out.WriteLine("screen " + Camera.main.WorldToScreenPoint(hand) + " size " + Screen.width + "x" + Screen.height + " attack " + Singleton<SceneManager>.Instance.isAttack() + " loading " + Singleton<SceneManager>.Instance.isLoadingScene() + " deploy " + (GameObject.FindObjectOfType<TouchOnBattleMapToDeploy>() != null) + " sel " + Singleton<BattleMap>.Instance.getAttackManager().getAttackItems().getItemSelected() + " tc " + Singleton<TouchController>.Instance.enabled + " cam " + Camera.main.transform.position + " ortho " + Camera.main.orthographicSize);
-        tapWorld(hand); frames(() => false, 30); dump();
-        var msgs = GameObject.Find("BothGUIManager/Messages"); if (msgs != null) _out.WriteLine("msgs " + string.Join("|", msgs.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text)));
-        _out.WriteLine("mana " + Singleton<BattleMap>.Instance.getAttackManager().getAttackItems().getCurrentMana());
-        GameObject arrow = GameObject.Find("Tutorial/GUI/Images/arrow");
-        _out.WriteLine("arrow " + (arrow == null ? "none" : arrow.transform.position.ToString()) + " icon " + GameObject.Find("SpawnTID_FOOTMAN")?.transform.position);
-        EventSystem.Tap(GameObject.Find("SpawnTID_FOOTMAN")); frames(() => false, 5); dump();
-        hand = GameObject.Find("Tutorial/WorldGUI/Hand").transform.position;
-        _out.WriteLine("hand " + hand);
-        for (int k = 0; k < 20; k++) tapWorld(hand);
-        frames(() => false, 30); dump();
-        frames(() => Singleton<BattleMap>.Instance.getAttackManager().getBattleController().isBattleEnded(), 5000); dump();
-        _out.WriteLine("ended " + Singleton<BattleMap>.Instance.getAttackManager().getBattleController().isBattleEnded() + " stars " + Singleton<BattleMap>.Instance.getAttackManager().getBattleController().getBattleInfo().getCurStars());
-        AttackGUIManager hud = Singleton<AttackGUIManager>.Instance;
-        frames(() => hud.transform.Find("EndDialog").gameObject.activeSelf, 200);
-        _out.WriteLine("enddialog " + hud.transform.Find("EndDialog").gameObject.activeSelf);
-        EventSystem.Tap(hud.transform.Find("EndDialog/Dialog/Footer/Exit").gameObject);
-        frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600);
-        _out.WriteLine("bigmap " + Singleton<SceneManager>.Instance.isBigMapScene());
-        for (int k = 0; k < 20; k++) { frames(() => false, 30); dumpMap(); }
-        GameObject home = Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/HomeButton").gameObject;
-        _out.WriteLine("home " + home.activeInHierarchy + " " + home.transform.position + " arrow " + GameObject.Find("Tutorial/GUI/Images/arrow").transform.position);
-        EventSystem.Tap(home);
-        frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600);
-        _out.WriteLine("village " + Singleton<SceneManager>.Instance.isVillage());
-        for (int k = 0; k < 10; k++) { frames(() => false, 30); dump(); }
-        for (int k = 0; k < 4 && GameObject.Find("Tutorial/GUI/Background") != null; k++) { EventSystem.Tap(GameObject.Find("Tutorial/GUI/Background")); frames(() => false, 30); dump(); }
-        CaravanManager carM = Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM();
-        _out.WriteLine("arrowWorld " + GameObject.Find("Tutorial/WorldGUI/arrow")?.transform.position);
-        foreach (Caravan c in carM.getCaravans()) _out.WriteLine("car " + c.getID() + " pos " + c.transform.position + " moving " + c.isMoving() + " signal " + c.transform.Find("Signal").gameObject.activeSelf);
-        Caravan first = carM.getCaravans().First(c => (Vector2)c.transform.position == (Vector2)GameObject.Find("Tutorial/WorldGUI/arrow").transform.position);
-        var sig = first.transform.Find("Signal").gameObject;
-        _out.WriteLine("tap " + EventSystem.Tap(sig) + " img " + sig.GetComponent<UnityEngine.UI.Image>()?.isActiveAndEnabled + " canClick " + first.canClick() + " treasure " + first.isTreasureCaravan());
-        frames(() => false, 5);
-        var resM = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
-        _out.WriteLine("gold " + resM.getCurrentValue(EResource.GOLD) + "/" + resM.getMaxValue(EResource.GOLD) + " food " + resM.getCurrentValue(EResource.FOOD) + "/" + resM.getMaxValue(EResource.FOOD) + " loot " + string.Join(",", first.getLoots().Select(kv => kv.Key + "=" + kv.Value)));
-        var msgs2 = GameObject.Find("BothGUIManager/Messages"); if (msgs2 != null) _out.WriteLine("msgs " + string.Join("|", msgs2.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text)));
-        _out.WriteLine("caravans mid " + carM.getCaravans().Count);
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+        Assert.True(frames(GameHost.bootFinished, 3000));
+        Building storage = (Building)Singleton<EntityManager>.Instance.getEntityFromID(15);
+        Assert.True(storage.getController().isUpgrading());
+        int xp = player.getResourceM().getCurrentValue(EResource.EXPERIENCE);
+
+        GameObject effect = null;
+        Assert.True(frames(() => (effect = GameObject.Find(EffectModel.EXPGain)) != null, 6000));
+        Assert.Equal(xp + storage.buildingModel.ConstructionXP, player.getResourceM().getCurrentValue(EResource.EXPERIENCE));
+        Transform icon = effect.transform.Find("Graphic");
+        Assert.Equal(storage.getCenter(), (Vector2)icon.position);
+        Vector3 hud = Camera.main.ViewportToWorldPoint(new Vector3(.05f, .93f));
+        Assert.True(icon.gameObject.activeInHierarchy);
+        SpriteRenderer sprite = icon.GetComponent<SpriteRenderer>();
+        float alpha = 1f;
+        Assert.True(frames(() =>
         {
-            var ev = sig.GetComponent<UnityEngine.UI.Button>().onClick;
-            var calls = (System.Collections.IList)typeof(UnityEngine.Events.UnityEventBase).GetField("calls", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ev);
-            foreach (var c in calls) { var t = (UnityEngine.Object)c.GetType().GetField("target").GetValue(c); _out.WriteLine("call target " + t + " same " + (t == (UnityEngine.Object)first.gameObject) + " " + (t == (UnityEngine.Object)first)); }
-            _out.WriteLine("now " + SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + " timer " + typeof(UIButton).GetField("doubleClickTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) + " down " + typeof(UIButton).GetField("_buttonDownCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
-            _out.WriteLine("interactable " + sig.GetComponent<UnityEngine.UI.Button>().interactable + " active " + sig.GetComponent<UnityEngine.UI.Button>().isActiveAndEnabled);
-        }
-        carM.clickInCaravan(first); frames(() => false, 5);
-        _out.WriteLine("caravans after " + carM.getCaravans().Count + " " + carM.getNumCaravans());
-        for (int k = 0; k < 6; k++) { frames(() => false, 30); dump(); }
-        for (int k = 0; k < 4 && GameObject.Find("Tutorial/GUI/Background") != null; k++) { EventSystem.Tap(GameObject.Find("Tutorial/GUI/Background")); frames(() => false, 30); dump(); }
-        Building barrack = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
-        _out.WriteLine("handScreen " + GameObject.Find("Tutorial/GUI/Images/Hand")?.transform.position + " barrack " + Camera.main.WorldToScreenPoint(barrack.getCenter()) + " prodOn " + Singleton<UnitProductionManager>.Instance.isProductionOn(barrack.getID()));
-        tapWorld(barrack.getCenter());
-        for (int k = 0; k < 4; k++) { frames(() => false, 30); dump(); }
-        _out.WriteLine("selected " + barrack.getController().isSelected() + " arrow " + GameObject.Find("Tutorial/GUI/Images/arrow")?.transform.position + " buttons " + string.Join(",", GameObject.Find("BuildingsButtons").GetComponentsInChildren<Transform>(false).Select(t => t.name)));
-        GameObject trainBtn = GameObject.Find("TrainUnitButton");
-        _out.WriteLine("train btn " + (trainBtn != null) + " arrow " + GameObject.Find("Tutorial/GUI/Images/arrow")?.transform.position + " btn " + trainBtn?.transform.position + " food " + Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.FOOD));
-        for (int k = 0; k < 10 && SaveSys.getString("TUTURIAL_STEPS", "0") == "2"; k++) { EventSystem.Tap(trainBtn); frames(() => false, 30); }
-        var msgs3 = GameObject.Find("BothGUIManager/Messages"); if (msgs3 != null) _out.WriteLine("msgs " + string.Join("|", msgs3.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text)));
-        for (int k = 0; k < 4; k++) { frames(() => false, 30); dump(); }
-        Building spellHouse = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE)[0];
-        var rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
-        _out.WriteLine("mana " + rm.getCurrentValue(EResource.MANA) + "/" + rm.getMaxValue(EResource.MANA) + " brewing " + (Singleton<UnitProductionManager>.Instance.getProduction(spellHouse.getID()) as Productions.ResourceProduction)?.nResourceUnits);
-        tapWorld(spellHouse.getCenter()); frames(() => false, 10);
-        GameObject manaBtn = GameObject.Find("TrainManaButton");
-        _out.WriteLine("mana btn " + (manaBtn != null) + " arrow " + GameObject.Find("Tutorial/GUI/Images/arrow")?.transform.position + " btn " + manaBtn?.transform.position);
-        for (int k = 0; k < 10 && SaveSys.getString("TUTURIAL_STEPS", "0") == "3"; k++) { EventSystem.Tap(manaBtn); frames(() => false, 30); }
-        if (msgs3 != null) _out.WriteLine("msgs " + string.Join("|", msgs3.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text)));
-        for (int k = 0; k < 6; k++) { frames(() => false, 30); dump(); }
-        _out.WriteLine("spellhouse prod " + Singleton<UnitProductionManager>.Instance.isProductionOn(Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE)[0].getID()));
-        for (int k = 0; k < 4 && GameObject.Find("Tutorial/GUI/Background") != null; k++) { EventSystem.Tap(GameObject.Find("Tutorial/GUI/Background")); frames(() => false, 30); dump(); }
-        _out.WriteLine("arrow " + GameObject.Find("Tutorial/GUI/Images/arrow")?.transform.position + " shop " + GameObject.Find("ShopButton")?.transform.position);
-        string[] path = { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower", "SharedBuildingGUI/ConstructionButtons/AcceptButton" };
-        foreach (string pth in path)
-        {
-            GameObject go = GameObject.Find(pth);
-            _out.WriteLine("tap " + pth + " " + (go != null) + " arrowAt " + GameObject.Find("Tutorial/GUI/Images/arrow")?.transform.position + " go " + go?.transform.position + " ok " + EventSystem.Tap(go));
-            frames(() => false, 10);
-        }
-        for (int k = 0; k < 5; k++) { frames(() => false, 30); dump(); }
-        for (int k = 0; k < 4 && GameObject.Find("Tutorial/GUI/Background") != null; k++) { EventSystem.Tap(GameObject.Find("Tutorial/GUI/Background")); frames(() => false, 30); dump(); }
-        GameObject dlg = GameObject.Find("Tutorial/GUI/TutorialSetNameDialog");
-        _out.WriteLine("dialog " + (dlg != null));
-        GameObject field = GameObject.Find("Tutorial/GUI/TutorialSetNameDialog/Dialog/Content/InputField");
-        EventSystem.Tap(field);
-        field.GetComponent<UnityEngine.UI.InputField>().text = "Bob";
-        EventSystem.Tap(GameObject.Find("Tutorial/GUI/TutorialSetNameDialog/Dialog/Content/AcceptButton"));
-        for (int k = 0; k < 5; k++) { frames(() => false, 30); _out.WriteLine("t=" + Time.time + " steps " + SaveSys.getString("TUTURIAL_STEPS", "0") + " tut " + (GameObject.Find("Tutorial") != null) + " playing " + Singleton<GameInfo>.Instance.playingTutorial); }
-        _out.WriteLine("name " + Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName());
-        _out.WriteLine("hud " + string.Join(",", Singleton<GUIManager>.Instance.transform.Find("HUD").GetComponentsInChildren<Transform>(false).Where(t => t.parent != null && (t.parent.name == "Counters" || t.parent.name == "Buttons")).Select(t => t.name)));
-        _out.WriteLine("boot " + GameHost.bootFinished() + " scene " + Singleton<SceneManager>.Instance.getCurScene());
-        foreach (var e in UnityHost.exceptions) _out.WriteLine(e.ToString());
-        lock (_serverLines) foreach (var l in _serverLines) _out.WriteLine("S: " + l);
+            Assert.True(sprite.color.a <= alpha);
+            alpha = sprite.color.a;
+            return Vector2.Distance(icon.position, hud) < 0.5f;
+        }, 120));
+        Assert.True(sprite.color.a < 1f);
+        Assert.True(frames(() => GameObject.Find(EffectModel.EXPGain) == null, 120));
     }
 }

@@ -46,7 +46,7 @@ namespace GarnoVik.Replay
             IList<AttackItem> atkItems = battleMap.getAttackManager().getAttackItems().getItems();
             for (int i = 0; i < atkItems.Count; i++)
             {
-                atkItemToIndx.Add(atkItems[i].getTID(), i);
+                atkItemToIndx[atkItems[i].getTID()] = i;
             }
         }
 

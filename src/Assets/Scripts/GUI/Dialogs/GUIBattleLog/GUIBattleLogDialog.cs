@@ -165,7 +165,7 @@ public class GUIBattleLogDialog : GUIDialog
             _noDataLeft.SetActive(false);
             generateList(eBattleLogTab, replays);
 
-            clickInReplayElement(_allBattleLog[0]);
+            clickInReplayElement(_tabsByType[eBattleLogTab].transform.GetChild(0).GetComponent<GUIBattleLogElement>());
         }
         else
         {
@@ -187,8 +187,10 @@ public class GUIBattleLogDialog : GUIDialog
             return;
         }
 
-        foreach (Transform t in scroll.transform)
+        _allBattleLog.Clear();
+        for (int i = scroll.transform.childCount - 1; i >= 0; i--)
         {
+            Transform t = scroll.transform.GetChild(i);
             t.SetParent(null);
             GameObject.Destroy(t.gameObject);
         }

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GarnoVik.Replay;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class ReplayTests : IDisposable
+{
+    Process _server;
+    readonly List<string> _serverLines = new List<string>();
+
+    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
+
+    public ReplayTests()
+    {
+        Application.dataPath = Path.Combine(repository(), "src", "Assets");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.reload();
+    }
+
+    public void Dispose()
+    {
+        if (_server != null && !_server.HasExited) _server.Kill();
+        UnityHost.frameStep = 1f / 30f;
+        UnityHost.reset();
+    }
+
+    static string serverDll()
+    {
+        string dir = AppContext.BaseDirectory;
+        string sibling = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
+        return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
+    }
+
+    static bool frames(Func<bool> until, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !until(); i++)
+        {
+            UnityHost.runFrame();
+            Thread.Sleep(1);
+        }
+        return until();
+    }
+
+    bool serverGot(string text)
+    {
+        lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
+    }
+
+    void boot()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
+        _server.StandardOutput.ReadLine();
+        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
+
+        GameHost.serverAddress = "127.0.0.1:" + port;
+        GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+        Assert.True(frames(GameHost.bootFinished, 6000));
+    }
+
+    static void tapWorld(Vector2 worldPos)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
+        Input.mouse(0, true, screen);
+        UnityHost.runFrame();
+        Input.mouse(0, false, screen);
+        UnityHost.runFrame();
+    }
+
+    static void tapBattleMapCell(Point cell)
+    {
+        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
+    }
+
+    /// <summary>From the village: the big map, the node's attack, the march and its battle button.</summary>
+    void attack(string nodeID)
+    {
+        EventSystem.Tap(GameObject.Find("MapButton"));
+        BigMap bigMap = Singleton<BigMap>.Instance;
+        Assert.True(frames(() => bigMap.bigMapOpen && bigMap.getGraph().getNodeInfo(nodeID) != null, 600));
+        tapWorld(GridExtensions.gridSpaceToWorldSpace(bigMap.getGraph().getNodeInfo(nodeID).cell, Constants.BIG_MAP_GRID_SPACE));
+        EventSystem.Tap(GameObject.Find("AttackButton"));
+        AvaliableUnitsSys units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
+        UnityHost.frameStep = 0.5f;
+        Assert.True(frames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
+        UnityHost.frameStep = 1f / 30f;
+        tapWorld(bigMap.getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
+        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/BattleButton"));
+        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+    }
+
+    /// <summary>The player's tap on a button, a moment after the last one (UIButton ignores a double click).</summary>
+    static void tap(GameObject button)
+    {
+        frames(() => false, 10);
+        Assert.True(EventSystem.Tap(button));
+        UnityHost.runFrame();
+    }
+
+    static AttackGUIManager hud { get { return Singleton<AttackGUIManager>.Instance; } }
+    static BattleController battle { get { return Singleton<BattleMap>.Instance.getAttackManager().getBattleController(); } }
+    static ReplaySys replaySys { get { return Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys(); } }
+
+    static void tapHUD(string path)
+    {
+        EventSystem.Tap(hud.transform.Find(path).gameObject);
+    }
+
+    static string text(Transform root, string path)
+    {
+        return root.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+    }
+
+    static List<Point> deployedCells()
+    {
+        return Singleton<BattleMap>.Instance.getAttackerTeam().getUnits().Where(u => u.cell.x >= 0).Select(u => u.cell).ToList();
+    }
+
+    static readonly Point DeployCell = new Point(20, 25);
+    static readonly Point SecondCell = new Point(25, 20);
+
+    [Fact]
+    public void anAttackIsRecordedListedInTheBattleLogAndItsReplayPlaysTheSameDeploys()
+    {
+        boot();
+        attack("pve_gold_1");
+        tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
+        for (int i = 0; i < 3; i++)
+            tapBattleMapCell(DeployCell);
+        frames(() => false, 90);
+        tapHUD("UnitsButtonsManager/List/SpawnTID_ARCHER");
+        tapBattleMapCell(SecondCell);
+        tapHUD("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE");
+        Building townHall = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
+        tapBattleMapCell(townHall.cell);
+        frames(() => false, 150);
+        tapHUD("HUD/EndBattleButton");
+        tapHUD("HUD/EndBattleButton");
+        Assert.True(frames(() => hud.transform.Find("EndDialog").gameObject.activeSelf, 100));
+        Assert.True(frames(() => serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.EndBattle + "\""), 300));
+        ReplayLog recorded = new ReplayLog(SimpleJSON.JSONNode.Parse(replaySys.getMediaRecorder().getLongReplay().ToString()));
+        BattleInfo result = battle.getBattleInfo();
+        List<Point> cells = deployedCells();
+        Assert.Equal(new[] { GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.CastSpell, GarnoVik.Game.CMD.EndBattle },
+            recorded.getBattleCMDSeq().Select(c => c.cmd));
+
+        tapHUD("EndDialog/Dialog/Footer/Exit");
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
+        string me = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+        Assert.True(frames(() => Singleton<BigMap>.Instance.getGraph().getNode(me) != null, 600));
+        tapWorld(Singleton<BigMap>.Instance.getGraph().getNode(me).getPos());
+        frames(() => false, 10);
+        EventSystem.Tap(GameObject.Find("PVEBigMapNodeSelectedGUI").transform.Find("Buttons/HomeButton").gameObject);
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+
+        tap(GameObject.Find("BattleLogButton"));
+        GUIBattleLogDialog dialog = UnityEngine.Object.FindObjectOfType<GUIBattleLogDialog>();
+        Assert.True(dialog.gameObject.activeSelf);
+        tap(dialog.transform.Find("Dialog/Content/Tabs/AttackTab").gameObject);
+        Transform data = dialog.transform.Find("Dialog/Content/Common/RightContaint/Data");
+        Assert.Equal(1, dialog.transform.Find("Dialog/Content/Common/LeftContaint/ScrollAttack/List").childCount);
+        Assert.Equal(result.getCurPercentageDestroyed() * 100 + "%", text(data, "DamageBg/DamagePercentage"));
+        Assert.Equal(result.getCurResourceReward(EResource.GOLD).ToString(), text(data, "Resources/GoldAmount"));
+        Assert.Equal(result.getCurResourceReward(EResource.FOOD).ToString(), text(data, "Resources/FoodAmount"));
+        Assert.Equal(result.getCurStars() >= 1, data.Find("DamageBg/DamageStars/star01").gameObject.activeSelf);
+        Assert.Equal(2, data.Find("UnitList").childCount);
+        Assert.Equal(1, data.Find("SpellList").childCount);
+
+        tap(data.Find("ReplayButton").gameObject);
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isReplay() && !Singleton<SceneManager>.Instance.isLoadingScene() && Singleton<ReplayGUIManager>.Instance != null, 600));
+        Assert.True(serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.GetReplay + "\",\"a\":\"" + recorded.getReplayID() + "\"}} -> 200"));
+        Assert.True(frames(() => battle.isBattleEnded(), 3000));
+        Assert.Equal(cells, deployedCells());
+        Assert.Equal(result.getCurPercentageDestroyed(), battle.getBattleInfo().getCurPercentageDestroyed());
+    }
+}
