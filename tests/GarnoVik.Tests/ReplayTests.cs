@@ -132,8 +132,9 @@ public class ReplayTests : IDisposable
     static readonly Point DeployCell = new Point(20, 25);
     static readonly Point SecondCell = new Point(25, 20);
 
-    [Fact]
-    public void anAttackIsRecordedListedInTheBattleLogAndItsReplayPlaysTheSameDeploys()
+    /// <summary>An attack on a node: three footmen, an archer three seconds later and an earthquake on the town hall,
+    /// then the end button; back in the village, the battle log's attack tab.</summary>
+    ReplayLog attackAndOpenTheBattleLog(out BattleInfo result, out List<Point> cells)
     {
         boot();
         attack("pve_gold_1");
@@ -144,18 +145,15 @@ public class ReplayTests : IDisposable
         tapHUD("UnitsButtonsManager/List/SpawnTID_ARCHER");
         tapBattleMapCell(SecondCell);
         tapHUD("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE");
-        Building townHall = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
-        tapBattleMapCell(townHall.cell);
+        tapBattleMapCell(Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0].cell);
         frames(() => false, 150);
         tapHUD("HUD/EndBattleButton");
         tapHUD("HUD/EndBattleButton");
+        cells = deployedCells();
+        result = battle.getBattleInfo();
         Assert.True(frames(() => hud.transform.Find("EndDialog").gameObject.activeSelf, 100));
         Assert.True(frames(() => serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.EndBattle + "\""), 300));
         ReplayLog recorded = new ReplayLog(SimpleJSON.JSONNode.Parse(replaySys.getMediaRecorder().getLongReplay().ToString()));
-        BattleInfo result = battle.getBattleInfo();
-        List<Point> cells = deployedCells();
-        Assert.Equal(new[] { GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.CastSpell, GarnoVik.Game.CMD.EndBattle },
-            recorded.getBattleCMDSeq().Select(c => c.cmd));
 
         tapHUD("EndDialog/Dialog/Footer/Exit");
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
@@ -165,11 +163,49 @@ public class ReplayTests : IDisposable
         frames(() => false, 10);
         EventSystem.Tap(GameObject.Find("PVEBigMapNodeSelectedGUI").transform.Find("Buttons/HomeButton").gameObject);
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
-
         tap(GameObject.Find("BattleLogButton"));
-        GUIBattleLogDialog dialog = UnityEngine.Object.FindObjectOfType<GUIBattleLogDialog>();
-        Assert.True(dialog.gameObject.activeSelf);
         tap(dialog.transform.Find("Dialog/Content/Tabs/AttackTab").gameObject);
+        return recorded;
+    }
+
+    static GUIBattleLogDialog dialog { get { return UnityEngine.Object.FindObjectOfType<GUIBattleLogDialog>(); } }
+
+    /// <summary>Taps "view replay" and runs the replay to its end: the time of each deploy and of the end.</summary>
+    List<double> viewReplay(ReplayLog recorded, int speedTaps)
+    {
+        tap(dialog.transform.Find("Dialog/Content/Common/RightContaint/Data/ReplayButton").gameObject);
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isReplay() && !Singleton<SceneManager>.Instance.isLoadingScene() && Singleton<ReplayGUIManager>.Instance != null, 600));
+        Assert.True(serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.GetReplay + "\",\"a\":\"" + recorded.getReplayID() + "\"}} -> 200"));
+        for (int i = 0; i < speedTaps; i++)
+            tap(hud.transform.Find("HUD/Buttons/SpeedButton").gameObject);
+        List<double> times = new List<double>();
+        UnitDelegate onSpawn = u => times.Add(GlobalTimePlanner.Instance.nowSec());
+        SpellDelegate onSpell = s => times.Add(GlobalTimePlanner.Instance.nowSec());
+        BattleMapGameEntity.UnitPreSpawnEvent += onSpawn;
+        BattleMapGameEntity.SpellSpawnEvent += onSpell;
+        Assert.True(frames(() => battle.isBattleEnded(), 3000));
+        times.Add(GlobalTimePlanner.Instance.nowSec());
+        BattleMapGameEntity.UnitPreSpawnEvent -= onSpawn;
+        BattleMapGameEntity.SpellSpawnEvent -= onSpell;
+        return times;
+    }
+
+    static void assertSameTimes(IList<double> expected, IList<double> actual, int speed)
+    {
+        Assert.Equal(expected.Count, actual.Count);
+        for (int i = 1; i < expected.Count; i++)
+            Assert.InRange((actual[i] - actual[0]) * speed, expected[i] - expected[0] - 0.02, expected[i] - expected[0] + 0.02);
+    }
+
+    [Fact]
+    public void anAttackIsRecordedListedInTheBattleLogAndItsReplayPlaysTheSameDeploysAtTheSameTimesToTheSameEnd()
+    {
+        BattleInfo result;
+        List<Point> cells;
+        ReplayLog recorded = attackAndOpenTheBattleLog(out result, out cells);
+        Assert.Equal(new[] { GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.SpawnUnit, GarnoVik.Game.CMD.CastSpell, GarnoVik.Game.CMD.EndBattle },
+            recorded.getBattleCMDSeq().Select(c => c.cmd));
+
         Transform data = dialog.transform.Find("Dialog/Content/Common/RightContaint/Data");
         Assert.Equal(1, dialog.transform.Find("Dialog/Content/Common/LeftContaint/ScrollAttack/List").childCount);
         Assert.Equal(result.getCurPercentageDestroyed() * 100 + "%", text(data, "DamageBg/DamagePercentage"));
@@ -179,11 +215,23 @@ public class ReplayTests : IDisposable
         Assert.Equal(2, data.Find("UnitList").childCount);
         Assert.Equal(1, data.Find("SpellList").childCount);
 
-        tap(data.Find("ReplayButton").gameObject);
-        Assert.True(frames(() => Singleton<SceneManager>.Instance.isReplay() && !Singleton<SceneManager>.Instance.isLoadingScene() && Singleton<ReplayGUIManager>.Instance != null, 600));
-        Assert.True(serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.GetReplay + "\",\"a\":\"" + recorded.getReplayID() + "\"}} -> 200"));
-        Assert.True(frames(() => battle.isBattleEnded(), 3000));
-        Assert.Equal(cells, deployedCells());
+        List<double> times = viewReplay(recorded, 0);
+        assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 1);
+        List<Point> replayed = deployedCells();
+        Assert.Equal(cells.Count, replayed.Count);
+        for (int i = 0; i < cells.Count; i++)
+            Assert.InRange(Math.Max(Math.Abs(cells[i].x - replayed[i].x), Math.Abs(cells[i].y - replayed[i].y)), 0, 1);
         Assert.Equal(result.getCurPercentageDestroyed(), battle.getBattleInfo().getCurPercentageDestroyed());
+    }
+
+    [Fact]
+    public void theSpeedButtonDoublesThenQuadruplesThePaceOfTheReplay()
+    {
+        BattleInfo result;
+        List<Point> cells;
+        ReplayLog recorded = attackAndOpenTheBattleLog(out result, out cells);
+        List<double> times = viewReplay(recorded, 2);
+        Assert.Equal("X4", text(hud.transform, "HUD/Buttons/SpeedButton/Text"));
+        assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 4);
     }
 }

@@ -242,25 +242,29 @@ public class TutorialTests : IDisposable
         GameObject manaButton = GameObject.Find("BuildingsButtons/TrainManaButton");
         Assert.True(frames(() => manaButton.activeInHierarchy, 10));
         int food = player.getResourceM().getCurrentValue(EResource.FOOD);
+        int brewing = ((Productions.ResourceProduction)Singleton<UnitProductionManager>.Instance.getProduction(spellHouse.getID())).nResourceUnits;
+        int missing = player.getResourceM().getMaxValue(EResource.MANA) - player.getResourceM().getCurrentValue(EResource.MANA) - brewing;
         press(manaButton, () => savedStep() == TutorialDirector.TUTORIAL_STEP_VILLAGE_BUILD_TOWER);
-        Console.WriteLine("FOOD " + food + " -> " + player.getResourceM().getCurrentValue(EResource.FOOD) + " max " + player.getResourceM().getMaxValue(EResource.FOOD) + " mana " + player.getResourceM().getCurrentValue(EResource.MANA) + "/" + player.getResourceM().getMaxValue(EResource.MANA));
-        Assert.True(player.getResourceM().getCurrentValue(EResource.FOOD) < food);
-        Assert.True(serverGot(GarnoVik.Game.CMD.TrainMana, spellHouse.getID() + ","));
+        Assert.Equal(food - missing * spellHouse.buildingModel.ManaTrainingCost, player.getResourceM().getCurrentValue(EResource.FOOD));
+        Assert.Equal(brewing + missing, ((Productions.ResourceProduction)Singleton<UnitProductionManager>.Instance.getProduction(spellHouse.getID())).nResourceUnits);
+        Assert.True(serverGot(GarnoVik.Game.CMD.TrainMana, spellHouse.getID() + "," + missing));
 
         // build tower: the arrow goes from the shop button to the defense category, to the tower, and the tower is placed
         Assert.True(frames(() => shown("GUI/Images/TextBox") && oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_4_BUILD_TOWER), 300));
         readTheOldGuy();
         int towers = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER).Count;
-        foreach (string target in new[] { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower" })
+        GUIShop shop = Singleton<GUIManager>.Instance.getGUIShop();
+        string[] targets = { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower", "SharedBuildingGUI/ConstructionButtons/AcceptButton" };
+        Func<bool>[] done = { shop.isVisible, () => GameObject.Find(targets[2]) != null, () => GameObject.Find(targets[3]) != null,
+            () => Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER).Count > towers };
+        for (int i = 0; i < targets.Length; i++)
         {
             Assert.True(frames(() => shown("GUI/Images/arrow"), 30));
             waits(() => savedStep() != TutorialDirector.TUTORIAL_STEP_VILLAGE_BUILD_TOWER);
-            EventSystem.Tap(GameObject.Find(target));
-            frames(() => false, 5);
+            press(GameObject.Find(targets[i]), done[i]);
         }
-        Assert.False(shown("GUI/Images/arrow"));
-        EventSystem.Tap(GameObject.Find("SharedBuildingGUI/ConstructionButtons/AcceptButton"));
-        Assert.Equal(towers + 1, Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER).Count);
+        Building tower = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER).Last();
+        Assert.True(serverGot(GarnoVik.Game.CMD.BuyBuilding, (int)TID.TID_BUILDING_ARCHER_TOWER + "," + tower.cell.x + "," + tower.cell.y));
         Assert.True(frames(() => savedStep() == TutorialDirector.TUTORIAL_STEP_VILLAGE_SET_NAME, 10));
 
         // set name: a name too short is refused with a message; a good one reaches the server and ends the tutorial
@@ -341,5 +345,33 @@ public class TutorialTests : IDisposable
         }, 120));
         Assert.True(sprite.color.a < 1f);
         Assert.True(frames(() => GameObject.Find(EffectModel.EXPGain) == null, 120));
+    }
+    [Fact]
+    public void exploreDebug()
+    {
+        GameHost.localMode = true;
+        GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+        Console.WriteLine("DBG boot " + frames(() => GameHost.bootFinished() || GameHost.bootFailed(), 3000) + " " + GameHost.bootFinished() + " " + Singleton<SceneManager>.Instance.getCurSceneBattleMapName());
+        frames(() => false, 30);
+        GameHost.loadDebugScene();
+        frames(() => false, 5);
+        GUIDebugMenu menu = Singleton<GUIDebugMenu>.Instance;
+        Console.WriteLine("DBG menu " + (menu != null) + " exc " + UnityHost.exceptions.Count);
+        foreach (string label in new[] { "MENU", "Enable Editing", "MENU", "Save (Ctrl+S)" })
+        {
+            GUI.click(label); frames(() => false, 3);
+            Console.WriteLine("DBG after " + label + " editing " + menu.isEditing() + " touch " + Singleton<TouchController>.Instance.enabled + " cwd " + Directory.GetCurrentDirectory() + " exists " + Directory.Exists("Assets/_maps/recently_saved") + " files " + (Directory.Exists("Assets/_maps/recently_saved") ? string.Join(",", Directory.GetFiles("Assets/_maps/recently_saved")) : ""));
+        }
+        GUI.click("Test Map (Ctrl+T)");
+        GUI.click("MENU");
+        frames(() => false, 3);
+        frames(() => false, 600);
+        Console.WriteLine("DBG attack " + Singleton<SceneManager>.Instance.isAttack() + " testing " + GUIDebugMenu.testingMap + " scene " + Singleton<SceneManager>.Instance.getCurScenePlayerID());
+        GUI.click("MENU"); frames(() => false, 3);
+        GUI.click("Cancel Test"); frames(() => false, 600);
+        Console.WriteLine("DBG village " + Singleton<SceneManager>.Instance.isVillage() + " testing " + GUIDebugMenu.testingMap + " scene " + Singleton<SceneManager>.Instance.getCurScenePlayerID() + " buildings " + Singleton<BattleMap>.Instance.getAllBuidings().Count);
+        foreach (var e in UnityHost.exceptions) Console.WriteLine("DBG EXC " + e);
+        GameHost.localMode = false;
     }
 }

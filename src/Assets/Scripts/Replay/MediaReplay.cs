@@ -77,7 +77,6 @@ namespace GarnoVik.Replay
             }
 
             dt = dt * timeScale;
-            elapsed += dt;
             while (!endBattle && elapsed >= battleCMDs[cmdIndx].timeStamp)
             {
                 switch (battleCMDs[cmdIndx].cmd)
@@ -94,11 +93,12 @@ namespace GarnoVik.Replay
                         break;
                     case CMD.EndBattle:
                         endBattle = true;
-                        stopReplay();
+                        battleMap.getAttackManager().getBattleController().endTheBattle();
                         break;
                 }
                 cmdIndx++;
             }
+            elapsed += dt;
         }
 
         private void onEndBattle()

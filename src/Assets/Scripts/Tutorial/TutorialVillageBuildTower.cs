@@ -2,12 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// Village tutorial, build tower: the shop only sells the tower, and an arrow leads from the shop button to the defense
-/// category and to the tower, until the tower is placed.
+/// category, to the tower and to the button that builds it where it is placed, until it is built.
 /// </summary>
 public class TutorialVillageBuildTower : TutorialVillageStep
 {
 	private const string SHOP_BUTTON = "ShopButton";
 	private const string DEFENSE_BUTTON = "DefenseCategory";
+	private const string PLACE_BUTTON = "ConstructionButtons/AcceptButton";
 
 	public TID _towerTID = TID.TID_BUILDING_ARCHER_TOWER;
 
@@ -78,9 +79,9 @@ public class TutorialVillageBuildTower : TutorialVillageStep
 		{
 			pointArrowTo(DEFENSE_BUTTON, _arrowDefenseButtonPosOffset, _arrowDefenseButtonMovOffset);
 		}
-		else if (isPlacingTower())
+		else if (GameObject.Find(PLACE_BUTTON) != null)
 		{
-			pointArrowTo(null, Vector3.zero, Vector3.zero);
+			pointArrowTo(PLACE_BUTTON, _arrowShopButtonPosOffset, _arrowShopButtonMovOffset);
 		}
 		else
 		{
@@ -133,19 +134,6 @@ public class TutorialVillageBuildTower : TutorialVillageStep
 			}
 		}
 		return placed;
-	}
-
-	private bool isPlacingTower()
-	{
-		System.Collections.Generic.IList<Building> towers = Singleton<BattleMap>.Instance.getAllBuidingsByType(_towerTID);
-		for (int i = 0; i < towers.Count; i++)
-		{
-			if (towers[i].getController().isPreCreating())
-			{
-				return true;
-			}
-		}
-		return false;
 	}
 
 	public void finishAllTutorial()

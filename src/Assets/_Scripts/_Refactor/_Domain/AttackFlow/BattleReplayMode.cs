@@ -20,7 +20,7 @@ public class BattleReplayMode : BattleMode
 		
 		double before = log.getBattleStartTime();
 		double startBattleTime = log.getBattleCompleteTime();
-		int battleSec = Mathf.CeilToInt((float)(startBattleTime - before));
+		int battleSec = Mathf.CeilToInt((float)(startBattleTime - before)) + 2;
 
 		battleCtrl.getBattleInfo().setTotalSec(battleSec);
 		loadUnitInBattleCount ();

@@ -1,0 +1,26 @@
+// The host's builder of DebugScene: the developer's debug menu (GUIDebugMenu, an IMGUI menu with its save-map window
+// and battle map editor), its switches, the army it tests maps with and the game's time scale. Unity's project kept them
+// in a scene of their own, loaded beside the game's scenes once the game data is loaded.
+using UnityEngine;
+
+public static partial class GameHost
+{
+    /// <summary>Loads the debug menu beside the game's scenes (the host's --debug, once the boot has finished).</summary>
+    public static void loadDebugScene()
+    {
+        UnityHost.registerScene("DebugScene", buildDebugScene);
+        UnityHost.loadScene("DebugScene", true);
+    }
+
+    static void buildDebugScene()
+    {
+        new GameObject("DebugConstants", typeof(DebugConstants));
+        new GameObject("TimeScale", typeof(TimeScale));
+        new GameObject("DebugSquads").AddComponent<DebugSquads>().squads.Add(new DebugSquads.Squad { numUnits = 10 });
+
+        GameObject menu = new GameObject("GUIDebugMenu");
+        child(menu.transform, "SaveMapWin").AddComponent<GUIDebugSaveMapWin>();
+        child(menu.transform, "BattleMapEditor").AddComponent<BattleMapEditor>();
+        menu.AddComponent<GUIDebugMenu>().debugEditingStyle = new GUIStyle();
+    }
+}
