@@ -218,6 +218,8 @@ class GameServer
                 return "{}";
             case CMD.AddResource:
                 return players.TryGetValue(uid ?? "", out gs) ? addResource(gs, args.Split(',')) : "{}";
+            case CMD.SetReplaysState:
+                return players.TryGetValue(uid ?? "", out gs) ? setReplaysState(gs, args.Split(',')) : "{}";
         }
         return "{}";
     }
@@ -273,6 +275,18 @@ class GameServer
         return reply.ToJsonString();
     }
 
+    /// <summary>Replays in state from move to state to; the reply lists every replay with its state.</summary>
+    static string setReplaysState(JsonObject gs, string[] args)
+    {
+        JsonArray reply = new JsonArray();
+        foreach (JsonNode replay in gs["ry"] as JsonArray ?? new JsonArray())
+        {
+            if (str(replay["s"]) == args[0] && args.Length > 1) replay["s"] = args[1];
+            reply.Add(new JsonObject { ["i"] = str(replay["i"]), ["s"] = str(replay["s"]) });
+        }
+        return new JsonObject { ["ry"] = reply }.ToJsonString();
+    }
+
     void endBattle(JsonNode battle)
     {
         JsonNode longReplay = battle["ry"]?["lry"];
@@ -286,7 +300,9 @@ class GameServer
             JsonObject gs;
             if (pid == null || !players.TryGetValue(pid, out gs)) continue;
             if (!(gs["ry"] is JsonArray)) gs["ry"] = new JsonArray();
-            gs["ry"].AsArray().Add(shortReplay.DeepClone());
+            JsonNode copy = shortReplay.DeepClone();
+            if (pid != str(battle["ai"])) copy["s"] = "0";
+            gs["ry"].AsArray().Add(copy);
         }
     }
 

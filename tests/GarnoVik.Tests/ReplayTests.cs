@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -55,7 +56,15 @@ public class ReplayTests : IDisposable
         lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
     }
 
+    int _port;
+
     void boot()
+    {
+        startServer();
+        startGame();
+    }
+
+    void startServer()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -64,8 +73,12 @@ public class ReplayTests : IDisposable
         _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
         _server.StandardOutput.ReadLine();
         new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
+        _port = port;
+    }
 
-        GameHost.serverAddress = "127.0.0.1:" + port;
+    void startGame()
+    {
+        GameHost.serverAddress = "127.0.0.1:" + _port;
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
         Assert.True(frames(GameHost.bootFinished, 6000));
@@ -190,11 +203,12 @@ public class ReplayTests : IDisposable
         return times;
     }
 
+    /// <summary>Each replayed command comes as long after the first as it did in the attack, divided by the speed (within a frame).</summary>
     static void assertSameTimes(IList<double> expected, IList<double> actual, int speed)
     {
         Assert.Equal(expected.Count, actual.Count);
         for (int i = 1; i < expected.Count; i++)
-            Assert.InRange((actual[i] - actual[0]) * speed, expected[i] - expected[0] - 0.02, expected[i] - expected[0] + 0.02);
+            Assert.InRange((actual[i] - actual[0]) * speed, expected[i] - expected[0] - UnityHost.frameStep * speed, expected[i] - expected[0] + UnityHost.frameStep * speed);
     }
 
     [Fact]
@@ -233,5 +247,78 @@ public class ReplayTests : IDisposable
         List<double> times = viewReplay(recorded, 2);
         Assert.Equal("X4", text(hud.transform, "HUD/Buttons/SpeedButton/Text"));
         assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 4);
+    }
+
+    [Fact]
+    public void aReplayLogSavedToJSONReadsBackTheSameItemsAndCommands()
+    {
+        IEnumerator loading = new GarnoVik.Loading.AssetLoaderHelper().loadCSV(p => { });
+        while (loading.MoveNext()) { }
+        ICommonModel footman = BaseModel<UnitModel>.getByTID(TID.TID_FOOTMAN, 2);
+        ICommonModel earthquake = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_EARTH_QUAKE, 1);
+        ReplayLog log = new ReplayLog(SimpleJSON.JSONNode.Parse("{\"i\":\"7\",\"bi\":{}}"));
+        log.saveBattleItems(new List<BattleItem> { new BattleItem { model = footman, count = 10, spawn = 3 }, new BattleItem { model = earthquake, count = 0, spawn = 1 } });
+        log.saveBattleCmdsSeq(new List<BattleCMD>
+        {
+            new BattleCMD { cmd = GarnoVik.Game.CMD.SpawnUnit, cell = new Point(20, 25), model = footman, timeStamp = 1796931927.6666613 },
+            new BattleCMD { cmd = GarnoVik.Game.CMD.CastSpell, cell = new Point(72, 92), model = earthquake, timeStamp = 1796931930.933278 },
+            new BattleCMD { cmd = GarnoVik.Game.CMD.EndBattle, timeStamp = 1796931936.066533 },
+        });
+
+        ReplayLog read = new ReplayLog(SimpleJSON.JSONNode.Parse(log.getReplayData().ToString()));
+        Assert.Equal("7", read.getReplayID());
+        Assert.Equal(log.getBattleItems().Select(b => (b.model.getTID(), b.model.getLevel(), b.count, b.spawn)), read.getBattleItems().Select(b => (b.model.getTID(), b.model.getLevel(), b.count, b.spawn)));
+        Assert.Equal(log.getBattleCMDSeq().Select(c => (c.cmd, c.cell, c.model?.getTID(), c.model?.getLevel(), c.timeStamp)),
+            read.getBattleCMDSeq().Select(c => (c.cmd, c.cell, c.model?.getTID(), c.model?.getLevel(), c.timeStamp)));
+    }
+
+    /// <summary>What another player's game sends to the server: its sign-up, then the end of an attack between it and the
+    /// player, by the other (attacked false) or by the player (attacked true; the player's own game was closed meanwhile).</summary>
+    void anotherPlayerFights(string me, bool attacked)
+    {
+        using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+        {
+            string otherID = System.Text.Json.Nodes.JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/api/v1/users/signup").Result)["uid"].ToString();
+            string attackerID = attacked ? me : otherID, defenderID = attacked ? otherID : me;
+            string battle = "{\"ai\":\"" + attackerID + "\",\"di\":\"" + defenderID + "\",\"ry\":{\"sry\":{\"i\":\"" + (attacked ? 4243 : 4242) + "\",\"s\":\"2\",\"ex\":\"0\",\"ai\":{\"pi\":{\"pid\":\"" + attackerID
+                + "\",\"pn\":\"Raider\",\"l\":\"3\"}},\"dgs\":{\"pi\":{\"pid\":\"" + defenderID + "\",\"pn\":\"Victim\",\"l\":\"2\"}},\"bi\":{\"ts\":{\"st\":\"0\",\"ct\":\"30\"},\"r\":{\"g\":\"120\",\"f\":\"80\"},\"d\":\"0.5\",\"ai\":[]}}}}";
+            System.Net.Http.HttpRequestMessage request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1:" + _port + "/api/v1/cmd");
+            request.Headers.Add("uid", attackerID);
+            request.Content = new System.Net.Http.StringContent(new System.Text.Json.Nodes.JsonObject { ["cmd"] = new System.Text.Json.Nodes.JsonObject { ["c"] = ((int)GarnoVik.Game.CMD.EndBattle).ToString(), ["a"] = battle } }.ToJsonString());
+            Assert.True(http.SendAsync(request).Result.IsSuccessStatusCode);
+        }
+    }
+
+    [Fact]
+    public void aDefenseMarkedNewRaisesTheAlertAndTheBadgeUntilSeenAndEachTabShowsItsOwnReplay()
+    {
+        boot();
+        string me = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+        Assert.False(GameObject.Find("BattleLogButton").transform.Find("NotificationBadge").gameObject.activeSelf);
+        anotherPlayerFights(me, false);
+        anotherPlayerFights(me, true);
+        UnityHost.reset();
+        PlayerPrefs.reload();
+        startGame();
+
+        Assert.Equal(me, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID());
+        GUIAlertBattleLog alert = UnityEngine.Object.FindObjectOfType<GUIAlertBattleLog>();
+        Assert.True(alert.gameObject.activeSelf);
+        Transform list = alert.transform.Find("Dialog/Content/ListContainer/Scroll/List");
+        Assert.Equal(1, list.childCount);
+        Assert.Equal("Raider", text(list.GetChild(0), "Containt/PlayerNameText"));
+        Transform button = GameObject.Find("BattleLogButton").transform;
+        Assert.True(button.Find("NotificationBadge").gameObject.activeSelf);
+        Assert.Equal("1", text(button, "NotificationText"));
+
+        tap(alert.transform.Find("Dialog/Footer/OkButton").gameObject);
+        Assert.False(alert.gameObject.activeSelf);
+        Assert.True(frames(() => serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.SetReplaysState + "\",\"a\":\"0,1\"}} -> 200"), 100));
+        tap(button.gameObject);
+        Transform data = dialog.transform.Find("Dialog/Content/Common/RightContaint/Data");
+        Assert.Equal("Raider", text(data, "PlayerName"));
+        Assert.False(button.Find("NotificationBadge").gameObject.activeSelf);
+        tap(dialog.transform.Find("Dialog/Content/Tabs/AttackTab").gameObject);
+        Assert.Equal("Victim", text(data, "PlayerName"));
     }
 }

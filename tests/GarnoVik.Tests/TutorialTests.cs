@@ -194,20 +194,13 @@ public class TutorialTests : IDisposable
         Assert.True(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/HomeButton").gameObject.activeInHierarchy);
     }
 
-    [Fact]
-    public void aNewPlayerIsLedThroughEveryStepOfTheTutorialToItsEnd()
+    /// <summary>Home from the big map: the old guy asks to collect the caravan the world arrow shows, and the player
+    /// taps it. The loot it carried.</summary>
+    Dictionary<EResource, int> goHomeAndCollectTheCaravan()
     {
-        startNewPlayer();
-        Assert.NotNull(director);
-        Assert.True(Singleton<GameInfo>.Instance.playingTutorial);
-        playTheBattle();
-        waitForTheLootOnTheBigMap();
         waits(() => Singleton<SceneManager>.Instance.isVillage());
         press(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/HomeButton").gameObject, () => Singleton<SceneManager>.Instance.isVillage());
         Assert.True(frames(() => !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
-        Assert.False(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/MapButton").gameObject.activeInHierarchy);
-
-        // train army: the caravan of the loot, then a unit trained in the barrack
         Assert.True(frames(() => shown("GUI/Images/TextBox") && oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_1_COLLECT_CARAVAN), 300));
         readTheOldGuy();
         Assert.True(shown("WorldGUI/arrow"));
@@ -216,10 +209,25 @@ public class TutorialTests : IDisposable
         Vector2 arrow = tutorialObject("WorldGUI/arrow").transform.position;
         Caravan caravan = caravans.getCaravans().OrderBy(c => Vector2.Distance(c.transform.position, arrow)).First();
         Assert.InRange(Vector2.Distance(caravan.transform.position, arrow), 0f, 0.6f);
+        Dictionary<EResource, int> loot = new Dictionary<EResource, int>(caravan.getLoots());
         waits(() => oldGuySays() != eventText(TutorialEventModel.VILLAGE_OLD_GUY_1_COLLECT_CARAVAN));
         press(caravan.transform.Find("Signal").gameObject, () => caravans.getNumCaravans() < caravanCount);
         Assert.True(serverGot(GarnoVik.Game.CMD.CollectCaravan, caravan.getID().ToString()));
+        return loot;
+    }
 
+    [Fact]
+    public void aNewPlayerIsLedThroughEveryStepOfTheTutorialToItsEnd()
+    {
+        startNewPlayer();
+        Assert.NotNull(director);
+        Assert.True(Singleton<GameInfo>.Instance.playingTutorial);
+        playTheBattle();
+        waitForTheLootOnTheBigMap();
+        goHomeAndCollectTheCaravan();
+        Assert.False(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/MapButton").gameObject.activeInHierarchy);
+
+        // train army: the barrack, then its button that trains a footman
         Assert.True(frames(() => oldGuySays() == eventText(TutorialEventModel.VILLAGE_OLD_GUY_2_TRAIN_ARMY), 60));
         readTheOldGuy();
         Assert.True(shown("GUI/Images/Hand"));
@@ -346,32 +354,84 @@ public class TutorialTests : IDisposable
         Assert.True(sprite.color.a < 1f);
         Assert.True(frames(() => GameObject.Find(EffectModel.EXPGain) == null, 120));
     }
-    [Fact]
-    public void exploreDebug()
+    static void menu(string label)
     {
-        GameHost.localMode = true;
+        GUI.click(label);
+        frames(() => false, 2);
+    }
+
+    [Fact]
+    public void theDebugMenuButtonsDoWhatTheirCodeSays()
+    {
+        startServer();
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Console.WriteLine("DBG boot " + frames(() => GameHost.bootFinished() || GameHost.bootFailed(), 3000) + " " + GameHost.bootFinished() + " " + Singleton<SceneManager>.Instance.getCurSceneBattleMapName());
-        frames(() => false, 30);
+        Assert.True(frames(GameHost.bootFinished, 3000));
         GameHost.loadDebugScene();
-        frames(() => false, 5);
-        GUIDebugMenu menu = Singleton<GUIDebugMenu>.Instance;
-        Console.WriteLine("DBG menu " + (menu != null) + " exc " + UnityHost.exceptions.Count);
-        foreach (string label in new[] { "MENU", "Enable Editing", "MENU", "Save (Ctrl+S)" })
-        {
-            GUI.click(label); frames(() => false, 3);
-            Console.WriteLine("DBG after " + label + " editing " + menu.isEditing() + " touch " + Singleton<TouchController>.Instance.enabled + " cwd " + Directory.GetCurrentDirectory() + " exists " + Directory.Exists("Assets/_maps/recently_saved") + " files " + (Directory.Exists("Assets/_maps/recently_saved") ? string.Join(",", Directory.GetFiles("Assets/_maps/recently_saved")) : ""));
-        }
-        GUI.click("Test Map (Ctrl+T)");
-        GUI.click("MENU");
-        frames(() => false, 3);
-        frames(() => false, 600);
-        Console.WriteLine("DBG attack " + Singleton<SceneManager>.Instance.isAttack() + " testing " + GUIDebugMenu.testingMap + " scene " + Singleton<SceneManager>.Instance.getCurScenePlayerID());
-        GUI.click("MENU"); frames(() => false, 3);
-        GUI.click("Cancel Test"); frames(() => false, 600);
-        Console.WriteLine("DBG village " + Singleton<SceneManager>.Instance.isVillage() + " testing " + GUIDebugMenu.testingMap + " scene " + Singleton<SceneManager>.Instance.getCurScenePlayerID() + " buildings " + Singleton<BattleMap>.Instance.getAllBuidings().Count);
-        foreach (var e in UnityHost.exceptions) Console.WriteLine("DBG EXC " + e);
-        GameHost.localMode = false;
+        GUIDebugMenu debugMenu = Singleton<GUIDebugMenu>.Instance;
+        TouchController touch = Singleton<TouchController>.Instance;
+        frames(() => false, 2);
+        Assert.True(touch.enabled);
+
+        menu("MENU");
+        Assert.False(touch.enabled);
+        menu("Enable Editing");
+        Assert.True(debugMenu.isEditing());
+        Assert.True(touch.enabled);
+        menu("MENU");
+        menu("Disable Editing");
+        Assert.False(debugMenu.isEditing());
+
+        string mapName = Singleton<SceneManager>.Instance.getCurSceneBattleMapName();
+        string mapFile = OthersPaths.RecentLevelFolderPathWithAssets + mapName + ".json";
+        menu("MENU");
+        menu("Save (Ctrl+S)");
+        Assert.True(File.Exists(mapFile));
+        SimpleJSON.JSONNode saved = SimpleJSON.JSONNode.Parse(File.ReadAllText(mapFile));
+        Assert.Equal(Singleton<BattleMap>.Instance.getAllBuidings().Count, saved["bm"]["b"].Count);
+        Assert.Equal(mapFile, NPCModel.FindByName(mapName).LevelFile);
+
+        menu("MENU");
+        menu("Delete Map");
+        GUI.select(NPCModel.getAllExcelRows().FindIndex(m => m.Name == mapName));
+        menu("Delete Map");
+        Assert.False(File.Exists(mapFile));
+        menu("Close");
+        Assert.False(touch.enabled);
+        menu("Close");
+        Assert.True(touch.enabled);
+
+        menu("MENU");
+        menu("Go To Big map");
+        Assert.True(touch.enabled);
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
+
+        menu("MENU");
+        menu("HIDE GUI");
+        Assert.False(Singleton<DebugConstants>.Instance.drawGUI);
+        Assert.True(touch.enabled);
+    }
+
+    [Fact]
+    public void resettingTheGameFromTheDebugMenuCutsTheTutorialShortAndTakesBackItsLoot()
+    {
+        startNewPlayer();
+        playTheBattle();
+        waitForTheLootOnTheBigMap();
+        Dictionary<EResource, int> loot = goHomeAndCollectTheCaravan();
+
+        GameHost.loadDebugScene();
+        menu("MENU");
+        menu("Reset Game State");
+        Assert.Null(GameObject.Find("Tutorial"));
+        Assert.False(Singleton<GameInfo>.Instance.playingTutorial);
+        Assert.Equal("none", SaveSys.getString("TUTURIAL_STEPS", "none"));
+        int gold, food, gems;
+        loot.TryGetValue(EResource.GOLD, out gold);
+        loot.TryGetValue(EResource.FOOD, out food);
+        loot.TryGetValue(EResource.GEMS, out gems);
+        Assert.True(serverGot(GarnoVik.Game.CMD.AddResource, -gold + "," + -food + "," + -gems));
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        Assert.Equal(NPCModel.getEmptyBase().Name, Singleton<SceneManager>.Instance.getCurSceneBattleMapName());
     }
 }

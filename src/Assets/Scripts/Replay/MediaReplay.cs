@@ -21,7 +21,7 @@ namespace GarnoVik.Replay
         private int timeScale;
         private int timeScaleOnPaused;
         private int cmdIndx;
-        private IDictionary<TID, int> atkItemToIndx;
+        private IDictionary<(TID, int), int> atkItemToIndx;
         private BattleMap battleMap;
         private double elapsed;
         private bool firstFrame, endBattle;
@@ -42,11 +42,11 @@ namespace GarnoVik.Replay
 
         private void initAtkItemsToIndx()
         {
-            atkItemToIndx = new Dictionary<TID, int>();
+            atkItemToIndx = new Dictionary<(TID, int), int>();
             IList<AttackItem> atkItems = battleMap.getAttackManager().getAttackItems().getItems();
             for (int i = 0; i < atkItems.Count; i++)
             {
-                atkItemToIndx[atkItems[i].getTID()] = i;
+                atkItemToIndx.Add((atkItems[i].getTID(), atkItems[i].getLevel()), i);
             }
         }
 
@@ -82,12 +82,12 @@ namespace GarnoVik.Replay
                 switch (battleCMDs[cmdIndx].cmd)
                 {
                     case CMD.SpawnUnit:
-                        int auIndx = atkItemToIndx[battleCMDs[cmdIndx].model.getTID()];
+                        int auIndx = atkItemToIndx[(battleCMDs[cmdIndx].model.getTID(), battleCMDs[cmdIndx].model.getLevel())];
                         battleMap.getAttackManager().getAttackItems().performAction(auIndx);
                         battleMap.tryToSpawnUnit(battleCMDs[cmdIndx].cell);
                         break;
                     case CMD.CastSpell:
-                        int asIndx = atkItemToIndx[battleCMDs[cmdIndx].model.getTID()];
+                        int asIndx = atkItemToIndx[(battleCMDs[cmdIndx].model.getTID(), battleCMDs[cmdIndx].model.getLevel())];
                         battleMap.getAttackManager().getAttackItems().performAction(asIndx);
                         battleMap.tryToSpawnSpell(battleCMDs[cmdIndx].cell);
                         break;

@@ -785,10 +785,14 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 		if (Singleton<GameInfo>.Instance != null && Singleton<GameInfo>.Instance.playingTutorial) {
 			Singleton<GameInfo>.Instance.playingTutorial = false;
 			if(_dictionary != null) {
+				int gold, food, gems;
+				_dictionary.TryGetValue(EResource.GOLD, out gold);
+				_dictionary.TryGetValue(EResource.FOOD, out food);
+				_dictionary.TryGetValue(EResource.GEMS, out gems);
 				Client.sendCmd(GarnoVik.Game.CMD.AddResource, this, 
-				               (-_dictionary[EResource.GOLD]).ToString(),
-				               (-_dictionary[EResource.FOOD]).ToString(),
-				               (-_dictionary[EResource.GEMS]).ToString()
+				               (-gold).ToString(),
+				               (-food).ToString(),
+				               (-gems).ToString()
 				               );
 			}
 		}

@@ -790,6 +790,7 @@ public class GUIDebugMenu : Singleton<GUIDebugMenu> {
             try
             {
                  NPCModel aux = mapsInfos[pos];
+                 mapsInfos.RemoveAt(pos);
                  mapsInfos.Insert(0, aux);
             }
             catch (System.Exception e)
