@@ -63,7 +63,11 @@ public class EconomyTests : IDisposable
 
     static bool frames(Func<bool> until, int maxFrames)
     {
-        for (int i = 0; i < maxFrames && !until(); i++) UnityHost.runFrame();
+        for (int i = 0; i < maxFrames && !until(); i++)
+        {
+            UnityHost.runFrame();
+            Thread.Sleep(1);
+        }
         return until();
     }
 

@@ -3,106 +3,23 @@ using UnityEngine;
 /// <summary>
 /// The "train" signal over an idle barrack: nothing in training while the army camps have room.
 /// </summary>
-public class BHUDBarrackProductionTrain : BHUD
+public class BHUDBarrackProductionTrain : BHUDProductionTrain
 {
-	public override void init()
+	protected override EResource getProducedResource()
 	{
-		base.init();
-		hide();
-		setPositionInMiddleTop();
+		return EResource.POBLATION;
 	}
 
-	protected override void registerAllListeners()
+	protected override void listenToBuilding(bool listen)
 	{
 		Barrack barrack = (Barrack)_bmEntity;
-		barrack.OnRegisterListenersHandler += onRegisterListenersHandler;
-		barrack.OnUnRegisterListenersHandler += onRemoveListenersHandler;
-		onRegisterListenersHandler();
-	}
-
-	private void onRegisterListenersHandler()
-	{
-		onRemoveListenersHandler();
-
-		_bmEntity.getListenersInterface().addSelectedListener(setSelected, 1);
-		_bmEntity.getListenersInterface().addStartUpgradeListener(startUpgrade);
-		_bmEntity.getListenersInterface().addFinishUpgradeListener(finishUpgrade);
-		Singleton<UnitProductionManager>.Instance.OnProductionStart += onProductionUpdated;
-		Singleton<UnitProductionManager>.Instance.OnProductionFinish += onProductionUpdated;
-		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().addListener(EResource.POBLATION, changeInPoblation);
-
-		setSelected(_bmEntity.getController().isSelected());
-	}
-
-	private void onRemoveListenersHandler()
-	{
-		_bmEntity.getListenersInterface().removeSelectedListener(setSelected);
-		_bmEntity.getListenersInterface().removeStartUpgradeListener(startUpgrade);
-		_bmEntity.getListenersInterface().removeFinishUpgradeListener(finishUpgrade);
-		if (Singleton<UnitProductionManager>.Instance != null)
+		if (listen)
 		{
-			Singleton<UnitProductionManager>.Instance.OnProductionStart -= onProductionUpdated;
-			Singleton<UnitProductionManager>.Instance.OnProductionFinish -= onProductionUpdated;
+			barrack.OnRegisterListenersHandler += onRegisterListenersHandler;
+			barrack.OnUnRegisterListenersHandler += onRemoveListenersHandler;
 		}
-		if (Singleton<DataPersistent>.Instance != null && Singleton<DataPersistent>.Instance.getMainPlayer() != null)
+		else
 		{
-			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(EResource.POBLATION, changeInPoblation);
-		}
-	}
-
-	private void onProductionUpdated(int buildingID, Productions.Production production)
-	{
-		if (buildingID == _bmEntity.getID())
-		{
-			setSelected(_bmEntity.getController().isSelected());
-		}
-	}
-
-	private void changeInPoblation(int currentValue, int maxValue)
-	{
-		setSelected(_bmEntity.getController().isSelected());
-	}
-
-	public void startUpgrade()
-	{
-		setShow(false);
-	}
-
-	public void finishUpgrade(bool ok)
-	{
-		setSelected(_bmEntity.getController().isSelected());
-	}
-
-	/// <summary>
-	/// Hidden while selected, placed, built or upgraded; else shown when nothing trains and the army camps have room.
-	/// </summary>
-	public bool setSelected(bool selected)
-	{
-		BattleMapEntityController controller = _bmEntity.getController();
-		if (selected || controller.isPreCreating() || controller.isUpgrading())
-		{
-			setShow(false);
-			return true;
-		}
-
-		bool training = Singleton<UnitProductionManager>.Instance.isProductionOn(_bmEntity.getID());
-		setShow(!training && !Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().isFull(EResource.POBLATION));
-		return true;
-	}
-
-	public void setShow(bool showGraphic)
-	{
-		if (showGraphic) show();
-		else hide();
-	}
-
-	protected override void OnDestroy()
-	{
-		base.OnDestroy();
-		if (_bmEntity != null)
-		{
-			onRemoveListenersHandler();
-			Barrack barrack = (Barrack)_bmEntity;
 			barrack.OnRegisterListenersHandler -= onRegisterListenersHandler;
 			barrack.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
 		}
