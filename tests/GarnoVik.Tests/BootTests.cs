@@ -24,6 +24,7 @@ public class BootTests : IDisposable
     public void Dispose()
     {
         if (_server != null && !_server.HasExited) _server.Kill();
+        GameHost.localMode = false;
         UnityHost.reset();
     }
 
@@ -64,8 +65,25 @@ public class BootTests : IDisposable
         Assert.True(runFrames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000));
         Assert.True(GameHost.bootFinished());
         Assert.True(Client.getSocketClientSingleton().IsConnected);
+        assertVillageOf(Path.Combine(ServerDirectory, "data", "gamestate.json"));
+    }
 
-        JSONNode served = JSONNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")));
+    [Fact]
+    public void theLocalModeBootsFromTheStreamingAssetsWithoutAServer()
+    {
+        GameHost.serverAddress = "127.0.0.1:" + freePort();
+        GameHost.localMode = true;
+        GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+
+        Assert.True(runFrames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000));
+        Assert.True(GameHost.bootFinished());
+        assertVillageOf(Path.Combine(Application.streamingAssetsPath, "level", "gamestates", "local_player.json"));
+    }
+
+    static void assertVillageOf(string gameStateFile)
+    {
+        JSONNode served = JSONNode.Parse(File.ReadAllText(gameStateFile));
         JSONArray buildings = served["bm"]["b"].AsArray;
         Assert.Equal(buildings.Count, Singleton<BattleMap>.Instance.getAllBuidings().Count);
         for (int i = 0; i < buildings.Count; i++)

@@ -417,6 +417,22 @@ namespace GarnoVik.Game
         }
     }
 
+    public class LocalGetServerStatus : GetServerStatus
+    {
+        public LocalGetServerStatus(GameClient client, ActionComplete onCmdComplete) : base(client, onCmdComplete) { }
+
+        public override void send()
+        {
+            JSONNode j = JSONNode.Parse("{}").AsObject;
+            j["v"] = GameInfo.gameVersion;
+            j["mct"] = "0";
+            j["s"] = ((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds()).ToString();
+
+            setResponseWWW(Common.HttpStatusOK, j.ToString());
+            onCmdComplete();
+        }
+    }
+
     public class LocalLogin : ClientAction
     {
         public LocalLogin(GameClient client, ActionComplete onCmdComplete) : base(client, onCmdComplete) { }
@@ -538,6 +554,9 @@ namespace GarnoVik.Game
 
                         client.GET(gameStatePath, null, onRequestCompleteHandlerForGetPlayerGameState);
                     }
+                    break;
+                case CMD.GetTutorialGameState:
+                    client.GET(InputOutputString.getConcatPath("level/gamestates/tutorial.json"), null, onRequestCompleteHandlerForGetPlayerGameState);
                     break;
                 case CMD.GetReplay:
                     string replayID = args[0];

@@ -15,6 +15,7 @@ namespace GarnoVik.Game
         const string TOKEN_KEY = "token";
         const string UID_KEY = "uid";
         const string SESSION_KEY = "session";
+        const string LOCAL_UID = "local_player";
         const int LATENCY_SAMPLES = 10;
 
         /// <summary>host:port of the game server, put in place of the fixed address the actions name</summary>
@@ -73,7 +74,7 @@ namespace GarnoVik.Game
 
         public ClientAction getServerStatus(ClientAction.ActionComplete onCmdComplete)
         {
-            ClientAction action = new GetServerStatus(this, onCmdComplete);
+            ClientAction action = localMode ? (ClientAction)new LocalGetServerStatus(this, onCmdComplete) : new GetServerStatus(this, onCmdComplete);
             action.send();
             return action;
         }
@@ -114,7 +115,7 @@ namespace GarnoVik.Game
 
         public string getUID()
         {
-            return PlayerPrefs.GetString(UID_KEY, null);
+            return localMode ? LOCAL_UID : PlayerPrefs.GetString(UID_KEY, null);
         }
 
         public bool hasSessionId()

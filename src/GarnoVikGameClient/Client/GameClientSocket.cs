@@ -25,6 +25,11 @@ namespace GarnoVik.Game
 
         public void connectEvent()
         {
+            if (Client.getClientSingleton().localMode)
+            {
+                onConnect(null);
+                return;
+            }
             url = "ws://" + Client.getClientSingleton().serverAddress + "/socket.io/";
             Connect();
         }
@@ -33,6 +38,14 @@ namespace GarnoVik.Game
         {
             turnServerNotificationsOn(false);
             Close();
+        }
+
+        public new void Emit(string ev)
+        {
+            if (!Client.getClientSingleton().localMode)
+                base.Emit(ev);
+            else if (ev == CMD.AllMoves.ToString())
+                _gameUpdate.onAllMoves(new SocketIOEvent(ev, new JSONObject("[]")));
         }
 
         public void Emit(string ev, string data)
