@@ -1,5 +1,6 @@
 // The host's builder of DebugScene: the developer's debug menu (GUIDebugMenu, an IMGUI menu with its save-map window
-// and battle map editor), its switches, the army it tests maps with and the game's time scale. Unity's project kept them
+// and battle map editor), its switches, the army it tests maps with, the game's time scale and the big map's node creator
+// (BigMapNodeCreator, with BigMapNodeCreator.debugOn, and its save-node window). Unity's project kept them
 // in a scene of their own, loaded beside the game's scenes once the game data is loaded.
 using UnityEngine;
 
@@ -22,5 +23,9 @@ public static partial class GameHost
         child(menu.transform, "SaveMapWin").AddComponent<GUIDebugSaveMapWin>();
         child(menu.transform, "BattleMapEditor").AddComponent<BattleMapEditor>();
         menu.AddComponent<GUIDebugMenu>().debugEditingStyle = new GUIStyle();
+
+        BigMapNodeCreator nodeCreator = new GameObject("BigMapNodeCreator").AddComponent<BigMapNodeCreator>();
+        nodeCreator._saveWin = child(nodeCreator.transform, "SaveNodeWin").AddComponent<BMNodeSaveWinDebug>();
+        nodeCreator._saveWin.gameObject.SetActive(false);
     }
 }

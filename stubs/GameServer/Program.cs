@@ -7,6 +7,8 @@
 // the players' nodes, plus the nodes that bigmap.json beside the data file lists ({"c":[cell..]}, as the cells are sent);
 // such a node, attacked, defends a copy of the data file's village.
 // The tutorial's first battle is fought against the base in tutorial.json beside the data file.
+// A battle map the debug menu opens by name is the level file of that name the menu saved (Assets/_maps/recently_saved/
+// under the working directory, as the client writes it) or else the one in npc/ beside the data file (the NPC table's).
 // usage: GameServer [--port N] [--data FILE]   (port 18001 and the data file beside the program by default)
 using System.Globalization;
 using System.Net;
@@ -28,6 +30,7 @@ string bigMapFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile
 var server = new GameServer(File.ReadAllText(dataFile), File.Exists(bigMapFile) ? File.ReadAllText(bigMapFile) : "{\"c\":[]}");
 string tutorialFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile)), "tutorial.json");
 if (File.Exists(tutorialFile)) server.tutorial = File.ReadAllText(tutorialFile);
+server.levels = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile)), "npc");
 var listener = new HttpListener();
 listener.Prefixes.Add($"http://127.0.0.1:{port}/");
 listener.Start();
@@ -38,7 +41,7 @@ while (true)
     _ = Task.Run(() => server.handle(context));
 }
 
-class GameServer
+partial class GameServer
 {
     const string GameVersion = "0.0.6";
     const int ChatHistorySize = 100;
@@ -50,6 +53,8 @@ class GameServer
     readonly string seed;
     // the enemy base of the tutorial's first battle (data/tutorial.json)
     public string tutorial = "{}";
+    // the NPC table's level files (npc/ beside the data file)
+    public string levels;
     readonly Dictionary<string, JsonObject> players = new Dictionary<string, JsonObject>();
     readonly Dictionary<string, string> onlineUntil = new Dictionary<string, string>();
     readonly Dictionary<string, JsonNode> replays = new Dictionary<string, JsonNode>();
@@ -104,6 +109,14 @@ class GameServer
         gs["pi"]["pn"] = str(node["n"]);
         gs["pi"]["m"] = node["m"].DeepClone();
         return gs;
+    }
+
+    // The battle map of a level file: one the debug menu saved, else the NPC table's.
+    JsonObject levelGameState(string name)
+    {
+        foreach (string file in new[] { Path.Combine("Assets", "_maps", "recently_saved", name + ".json"), Path.Combine(levels, name + ".json") })
+            if (File.Exists(file)) return JsonNode.Parse(File.ReadAllText(file)).AsObject();
+        return null;
     }
 
     // The seed's times count from its meta.s; a new player's count from the moment it signs up.
@@ -184,14 +197,17 @@ class GameServer
         CMD cmd = (CMD)int.Parse(cmdN["c"].ToString());
         string args = str(cmdN["a"]) ?? "";
         string firstArg = args.Split(',')[0];
+        string villageReply = villageCommand(cmd, uid, args.Split(','));
+        if (villageReply != null) return villageReply;
         switch (cmd)
         {
             case CMD.GetPlayerGameState:
                 JsonObject gs;
-                if (!players.TryGetValue(firstArg, out gs) && (gs = nodeGameState(firstArg)) == null) { status = 404; return "{}"; }
+                if (!players.TryGetValue(firstArg, out gs) && (gs = nodeGameState(firstArg)) == null && (gs = levelGameState(firstArg)) == null) { status = 404; return "{}"; }
+                caravansArrived(firstArg, gs, null);
                 JsonObject sent = gs.DeepClone().AsObject();
                 if (sent["meta"] == null) sent["meta"] = new JsonObject { ["vp"] = "4.00", ["sd"] = "0" };
-                sent["meta"]["s"] = now().ToString();
+                sent["meta"]["s"] = startClock(uid).ToString();
                 return sent.ToJsonString();
             case CMD.GetTutorialGameState:
                 return tutorial;
@@ -209,7 +225,8 @@ class GameServer
             case CMD.UseItem:
                 return useItem(args.Split(','));
             case CMD.CollectCaravan:
-                return players.TryGetValue(uid ?? "", out gs) ? collectCaravan(gs, firstArg) : "{}";
+                if (players.TryGetValue(uid ?? "", out gs)) caravansArrived(uid, gs, firstArg);
+                return gs != null ? collectCaravan(gs, firstArg) : "{}";
             case CMD.DebugQuestStatus:
                 if (players.TryGetValue(uid ?? "", out gs)) gs["qst"] = JsonNode.Parse(args);
                 return "{}";
@@ -254,6 +271,23 @@ class GameServer
     {
         if (args.Length < 3) return "{}";
         return new JsonObject { ["b"] = new JsonObject { ["i"] = (nextEntityID++).ToString() } }.ToJsonString();
+    }
+
+    // A loot march home (a resource move) that has arrived leaves a caravan in the player's game state under the move's id,
+    // as the client puts it in the village when the march arrives; one the client collects has arrived by its clock.
+    // A Resource Kart caravan lasts 12h (CartModel).
+    void caravansArrived(string uid, JsonObject gs, string collectedID)
+    {
+        if (!(gs["c"] is JsonArray)) gs["c"] = new JsonArray();
+        foreach (JsonNode move in moves.Values.Where(m => num(m["t"]) == (int)TID.TID_BIG_MAP_MOVABLE_RESOURCE && str(m["did"]) == uid
+            && (num(m["ct"]) <= now() || str(m["i"]) == collectedID)).ToList())
+        {
+            moves.Remove(str(move["i"]));
+            JsonNode loot = move["r"];
+            if (num(loot?["g"]) + num(loot?["f"]) + num(loot?["ge"]) <= 0) continue;
+            gs["c"].AsArray().Add(new JsonObject { ["i"] = str(move["i"]), ["t"] = ((int)TID.TID_RESOURCE_KART).ToString(), ["ct"] = (num(move["ct"]) + 12 * 3600).ToString(),
+                ["g"] = num(loot["g"]).ToString(), ["f"] = num(loot["f"]).ToString(), ["ge"] = num(loot["ge"]).ToString() });
+        }
     }
 
     // The caravan leaves the game state, its loot going into the player's resources; the reply holds the resources and

@@ -181,6 +181,7 @@ public class AttackTests : IDisposable
         tapHUD("EndDialog/Dialog/Footer/Exit");
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
         Assert.Null(GameObject.Find("AttackGUIManager"));
+        Assert.Equal(BigMapMoveInfo.MoveState.GoToOrigin, Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getMoveInfo().moveState);
         string home = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
         BigMapResourceMoveInfo caravan = Singleton<BigMap>.Instance.getMoveController().getMovesThatInvolve("pve_gold_1", home).OfType<BigMapResourceMoveInfo>().Single();
         Assert.Equal(gold + result.getCurExtraLootPerStarReward(EResource.GOLD), caravan.goldReward);
@@ -188,9 +189,27 @@ public class AttackTests : IDisposable
         Assert.True(frames(() => serverGot("socket DebugCreateMove {\"i\":\"" + caravan.moveID + "\""), 300));
 
         Assert.Equal(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell(), caravan.dest);
+        Assert.True(frames(() => Singleton<BigMap>.Instance.getGraph().getNode(home) != null, 600));
+        tapWorld(Singleton<BigMap>.Instance.getGraph().getNode(home).getPos());
+        frames(() => false, 10);
+        EventSystem.Tap(GameObject.Find("PVEBigMapNodeSelectedGUI").transform.Find("Buttons/HomeButton").gameObject);
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        CaravanManager caravans = Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM();
+        Assert.DoesNotContain(caravans.getCaravans(), c => c.getID() == caravan.moveID);
         UnityHost.frameStep = 0.5f;
-        Assert.True(frames(() => !Singleton<BigMap>.Instance.getMoveController().getMovesThatInvolve("pve_gold_1", home).Contains(caravan), 200));
-        Assert.True(SingletonEntity<GlobalTimePlanner>.Instance.isComplete(caravan.completeTime));
+        Assert.True(frames(() => caravans.getCaravans().Any(c => c.getID() == caravan.moveID), 200));
+        UnityHost.frameStep = 1f / 30f;
+
+        Caravan cart = caravans.getCaravans().Single(c => c.getID() == caravan.moveID);
+        Assert.Equal(caravan.goldReward, cart.getResourceLoot(EResource.GOLD));
+        Assert.Equal(caravan.foodReward, cart.getResourceLoot(EResource.FOOD));
+        GameObject signal = cart.transform.Find("Signal").gameObject;
+        Assert.True(frames(() => !cart.isMoving() && signal.activeSelf, 300));
+        ResourceManager stores = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+        int storedGold = stores.getCurrentValue(EResource.GOLD);
+        EventSystem.Tap(signal);
+        Assert.Equal(Math.Min(stores.getMaxValue(EResource.GOLD), storedGold + caravan.goldReward), stores.getCurrentValue(EResource.GOLD));
+        Assert.True(frames(() => serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.CollectCaravan + "\",\"a\":\"" + caravan.moveID + "\""), 300));
     }
 
     [Fact]

@@ -164,6 +164,18 @@ public class CombatTests : IDisposable
     }
 
     [Fact]
+    public void theUnitDiedEventTellsOfAUnitKilledInBattle()
+    {
+        attack("defenses");
+        List<BattleMapGameEntity> died = new List<BattleMapGameEntity>();
+        BattleMapGameEntity.UnitDiedEvent += died.Add;
+        Unit shot = deploy(TID.TID_FOOTMAN, new Point(78, 76));
+
+        Assert.True(frames(() => !shot.isAlive(), 1200));
+        Assert.Equal(new BattleMapGameEntity[] { shot }, died);
+    }
+
+    [Fact]
     public void theDefensesShootWhatComesInTheirRangeHitByHitTillItDies()
     {
         attack("defenses");

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
 using System.Threading;
 using GarnoVik.Game;
 using UnityEngine;
@@ -44,13 +45,25 @@ public class EconomyTests : IDisposable
         return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
     }
 
-    void boot()
+    /// <summary>The game started as the host does against a server seeded with the served game state, changed by change.</summary>
+    void boot(Action<JsonNode> change = null)
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
+        string data = "";
+        if (change != null)
+        {
+            JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(serverDll()), "data", "gamestate.json")));
+            change(state);
+            data = Path.Combine(Application.persistentDataPath, "gamestate.json");
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(data, state.ToJsonString());
+            File.Copy(Path.Combine(Path.GetDirectoryName(serverDll()), "data", "bigmap.json"), Path.Combine(Application.persistentDataPath, "bigmap.json"));
+            data = " --data \"" + data + "\"";
+        }
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port + data) { RedirectStandardOutput = true, UseShellExecute = false });
         _server.StandardOutput.ReadLine();
         StreamReader output = _server.StandardOutput;
         new Thread(() => { string line; while ((line = output.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
@@ -94,7 +107,11 @@ public class EconomyTests : IDisposable
     /// <summary>The player taps the screen where the entity stands.</summary>
     static void tap(BattleMapGameEntity target)
     {
-        Vector2 center = target.getCenter();
+        tap(target.getCenter());
+    }
+
+    static void tap(Vector2 center)
+    {
         Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(center.x, center.y, 0f));
         Input.mouse(0, true, screen);
         UnityHost.runFrame();
@@ -130,6 +147,25 @@ public class EconomyTests : IDisposable
         Assert.Equal((gold + stock).ToString(), counterText("GoldCounter"));
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<FloatingElement>(), e => e.GetComponent<TMPro.TextMeshPro>().text == stock.ToString());
         Assert.True(serverGot(CMD.CollectResources, "8"));
+    }
+
+    [Fact]
+    public void aGoldMineBoostUsedFromTheInventoryDoublesWhatTheGoldMinesProduce()
+    {
+        boot(state => state["ii"]["i"].AsArray().Add(new JsonObject { ["i"] = "90", ["t"] = ((int)TID.TID_ITEM_BOOST_COLLECTOR_GOLD_NORMAL).ToString(), ["l"] = "1", ["ct"] = "0" }));
+        BuildingResource mine = entity<BuildingResource>(8);
+        foreach (string button in new[] { "InventoryButton", "ItemsDialog/Dialog/Content/Scroll/List/Gold Mine Boost", "ItemsDialog/Dialog/Content/Selected/UseButton" })
+        {
+            Assert.True(EventSystem.Tap(GameObject.Find(button)), "no " + button);
+            frames(5);
+        }
+
+        Assert.True(mine.transform.Find("GUI/BoostSignalSprite").gameObject.activeSelf);
+        Assert.False(entity<BuildingResource>(9).transform.Find("GUI/BoostSignalSprite").gameObject.activeSelf);
+        Assert.True(serverGot(CMD.BoostBuilding, "8"));
+        int stock = mine.getCollector().getAmount();
+        frames(900);
+        Assert.InRange(mine.getCollector().getAmount() - stock, 6, 7);
     }
 
     static bool messageShown(string text)
@@ -249,6 +285,13 @@ public class EconomyTests : IDisposable
         Assert.Equal(Color.red, signal.color);
     }
 
+    /// <summary>The player taps the button of the selected building's bar.</summary>
+    static void press(string button)
+    {
+        Assert.True(EventSystem.Tap(GameObject.Find("SharedBuildingGUI/BuildingsButtons/" + button)), "no " + button);
+        frames(5);
+    }
+
     [Fact]
     public void aUnitTrainedInTheBarrackIsPaidAndItsCancelRefundsIt()
     {
@@ -259,15 +302,16 @@ public class EconomyTests : IDisposable
         int food = resources().getCurrentValue(EResource.FOOD);
         int queued = queue.getUnitInfoController().getCount();
         int housing = barrack.getCapacity().getCapacity();
+        tap(barrack);
 
-        barrack.addUnitToProduction(footman);
+        press("TrainUnitButton");
 
         Assert.Equal(food - footman.TrainingCost, resources().getCurrentValue(EResource.FOOD));
         Assert.Equal(queued + 1, queue.getUnitInfoController().getCount());
         Assert.Equal(housing + footman.HousingSpace, barrack.getCapacity().getCapacity());
         Assert.True(serverGot(CMD.TrainUnit, "13,90000"));
 
-        barrack.removeUnitToProduction(footman);
+        press("CancelUnitButton");
 
         Assert.Equal(food, resources().getCurrentValue(EResource.FOOD));
         Assert.Equal(queued, queue.getUnitInfoController().getCount());
@@ -300,18 +344,31 @@ public class EconomyTests : IDisposable
     }
 
     [Fact]
-    public void anObstacleBeingClearedLeavesTheMapWhenItsTimeIsOver()
+    public void anObstacleTheRemoveButtonPaysForLeavesTheMapWhenItsTimeIsOverAndFreesItsCells()
     {
         boot();
-        EnvironmentEntity stone = entity<EnvironmentEntity>(31);
-        Assert.True(stone.getController().isRemoving());
-        double completeTime = stone.getController().getBarHelper().getCompletedTimeSec();
-        Point cell = stone.cell;
+        EnvironmentEntity tree = entity<EnvironmentEntity>(29);
+        int gold = resources().getCurrentValue(EResource.GOLD);
+        tap(tree);
+        Assert.True(tree.getController().isSelected());
 
-        Assert.True(frames(() => !Singleton<BattleMap>.Instance.getEnvEntities().Contains(stone), 3000));
+        press("RemoveButton");
+
+        Assert.True(tree.getController().isRemoving());
+        Assert.Null(GameObject.Find("SharedBuildingGUI/BuildingsButtons/RemoveButton"));
+        Assert.Equal(gold - tree.envModel.ClearCost, resources().getCurrentValue(EResource.GOLD));
+        Assert.Contains(Singleton<GUIManager>.Instance.getAllSharedRemoveBar(), bar => bar.getBattleMapEntity() == tree);
+        double completeTime = tree.getController().getBarHelper().getCompletedTimeSec();
+        Assert.True(serverGot(CMD.ClearObstacle, "29"));
+
+        Assert.True(frames(() => !Singleton<BattleMap>.Instance.getEnvEntities().Contains(tree), 3000));
 
         Assert.InRange(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() - completeTime, 0, 1.1);
-        Assert.False(Singleton<BattleMap>.Instance.isEnvEntityAtCell(cell, 1, 1));
+        Point size = tree.envModel.getTotalSize();
+        for (int x = tree.cell.x; x < tree.cell.x + size.x; x++)
+            for (int y = tree.cell.y; y < tree.cell.y + size.y; y++)
+                Assert.Equal((int)TID.TID_NONE, Singleton<BattleMap>.Instance.map.navGrid.getValue(x, y));
+        Assert.DoesNotContain(Singleton<GUIManager>.Instance.getAllSharedRemoveBar(), bar => ReferenceEquals(bar.getBattleMapEntity(), tree));
     }
 
     [Fact]
@@ -319,20 +376,26 @@ public class EconomyTests : IDisposable
     {
         boot();
         Barrack barrack = entity<Barrack>(13);
-        UnitModel footman = BaseModel<UnitModel>.getByTID(TID.TID_FOOTMAN, 1);
-        for (int i = 0; i < 8; i++) barrack.addUnitToProduction(footman);
+        tap(barrack);
+        for (int i = 0; i < 8; i++) press("TrainUnitButton");
         Productions.UnitProduction queue = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(13);
         int queued = queue.getUnitInfoController().getCount();
         int room = resources().getMaxValue(EResource.POBLATION) - resources().getCurrentValue(EResource.POBLATION);
+        int units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getUnitsCount();
+        int gems = resources().getCurrentValue(EResource.GEMS) - resources().gemsForTime(queue.remainingSec);
         Assert.True(queued > room);
 
-        barrack.finishProduction(0);
+        press("FinishNowButton");
 
+        Assert.Equal(gems, resources().getCurrentValue(EResource.GEMS));
         Assert.True(resources().isFull(EResource.POBLATION));
+        Assert.Equal(units + room, Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getUnitsCount());
         Assert.Equal(queued - room, queue.getUnitInfoController().getCount());
         Assert.True(serverGot(CMD.FinishNowTrainUnit, "13"));
 
         frames(900);
+        tap(new Point(70, 92).gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE));
+        Assert.False(barrack.getController().isSelected());
         Assert.Equal(queued - room, queue.getUnitInfoController().getCount());
         Assert.True(Singleton<UnitProductionManager>.Instance.isProductionPaused(13));
         Assert.True(barrack.transform.Find("GUI/BarrackProductionTrainFull").gameObject.activeSelf);

@@ -176,7 +176,8 @@ public class ReplayTests : IDisposable
         frames(() => false, 10);
         EventSystem.Tap(GameObject.Find("PVEBigMapNodeSelectedGUI").transform.Find("Buttons/HomeButton").gameObject);
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
-        tap(GameObject.Find("BattleLogButton"));
+        // the village's clock restarts from the server's time, behind the battle's faster one: taps wait for the double-click guard
+        Assert.True(frames(() => EventSystem.Tap(GameObject.Find("BattleLogButton")) && dialog != null, 900));
         tap(dialog.transform.Find("Dialog/Content/Tabs/AttackTab").gameObject);
         return recorded;
     }

@@ -44,13 +44,13 @@ public class ShopTests : IDisposable
         return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
     }
 
-    void boot()
+    void boot(string dataFile = null)
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port + (dataFile == null ? "" : " --data \"" + dataFile + "\"")) { RedirectStandardOutput = true, UseShellExecute = false });
         _server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_serverLines) _serverLines.Add(e.Data); };
         _server.BeginOutputReadLine();
         Assert.True(SpinWait.SpinUntil(() => serverLines().Any(l => l.StartsWith("GameServer on")), 10000));
@@ -469,6 +469,32 @@ public class ShopTests : IDisposable
     {
         boot();
         Assert.Equal("0", SaveSys.getString("CHEST_COLLECTED", "0"));
+        tap("InventoryButton");
+        Assert.True(frames(() => SaveSys.getString("CHEST_COLLECTED", "0") == "1", 60));
+    }
+
+    [Fact]
+    public void aNewPlayerWhoseFirstChestArrivesByCaravanIsGuidedToCollectItThenToTheInventory()
+    {
+        string served = Path.Combine(Path.GetTempPath(), "GarnoVik-shop-data-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(served);
+        System.Text.Json.Nodes.JsonNode state = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(serverDll()), "data", "gamestate.json")));
+        state["ii"]["i"].AsArray().Remove(state["ii"]["i"].AsArray().First(i => i["c"] != null));
+        File.WriteAllText(Path.Combine(served, "gamestate.json"), state.ToJsonString());
+        boot(Path.Combine(served, "gamestate.json"));
+        Assert.DoesNotContain(inventory().getAllItems(), i => i.getModel().ContainsItem);
+
+        CaravanManager caravans = player().getCaravanM();
+        Caravan caravan = caravans.getCaravans().Single(c => c.isTreasureCaravan());
+        Assert.True(frames(() => !caravan.isMoving(), 600));
+        tap("InventoryButton");
+        Assert.False(frames(() => SaveSys.getString("CHEST_COLLECTED", "0") == "1", 60));
+        tap("ItemsDialog/Dialog/Header/CloseButton");
+
+        tap(caravan.transform.Find("Signal").gameObject);
+        Assert.Contains(inventory().getAllItems(), i => i.getModel().ContainsItem);
+        Assert.Equal(new[] { caravan.getID().ToString() }, received(CMD.CollectCaravan));
+        Assert.False(frames(() => SaveSys.getString("CHEST_COLLECTED", "0") == "1", 60));
         tap("InventoryButton");
         Assert.True(frames(() => SaveSys.getString("CHEST_COLLECTED", "0") == "1", 60));
     }

@@ -413,7 +413,7 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
-    public void resettingTheGameFromTheDebugMenuCutsTheTutorialShortAndTakesBackItsLoot()
+    public void resettingTheGameFromTheDebugMenuCutsTheTutorialShortAndTakesBackItsLootAndPlayTutorialStartsItAgain()
     {
         startNewPlayer();
         playTheBattle();
@@ -433,5 +433,12 @@ public class TutorialTests : IDisposable
         Assert.True(serverGot(GarnoVik.Game.CMD.AddResource, -gold + "," + -food + "," + -gems));
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
         Assert.Equal(NPCModel.getEmptyBase().Name, Singleton<SceneManager>.Instance.getCurSceneBattleMapName());
+
+        menu("MENU");
+        menu("Play Tutorial");
+        Assert.True(frames(() => shown("GUI/Images/oldGuyCaged") && oldGuySays() == eventText(TutorialEventModel.BATTLE_CAGED_OLD_GUY_1), 600));
+        Assert.True(Singleton<SceneManager>.Instance.isAttack());
+        Assert.Equal(5, Singleton<BattleMap>.Instance.getAllBuidings().Count);
+        lock (_serverLines) Assert.Equal(2, _serverLines.Count(l => l.Contains("{\"c\":\"" + (int)GarnoVik.Game.CMD.GetTutorialGameState + "\"")));
     }
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Makes the environment entities of the battle map (stones, trees, forests, water) from pooled prefabs.
+/// Makes the environment entities of the battle map (stones, trees, forests, water) from pooled prefabs; in the village
+/// an obstacle gets the GUI the buildings share (its buttons, name and remove bar).
 /// </summary>
 public class EnvironmentFactory
 {
@@ -32,6 +33,15 @@ public class EnvironmentFactory
         if (env.getController() != null)
         {
             env.getController().init();
+        }
+        BHUDSharedBuildingGUI sharedGUI = envGO.GetComponentInChildren<BHUDSharedBuildingGUI>(true);
+        if (sharedGUI != null)
+        {
+            sharedGUI.unRegisterAllListeners();
+            if (Singleton<SceneManager>.Instance.isVillage())
+            {
+                sharedGUI.setBuildingAndRegisterListeners(env);
+            }
         }
         if (id >= 0)
         {

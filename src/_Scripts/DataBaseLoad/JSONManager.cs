@@ -27,6 +27,7 @@ public class JSONManager : Singleton<JSONManager>
     public IEnumerator chooseFromAndLoadGameState(string gameStateID, System.Action<int> onComplete)
     {
         enabled = true;
+        tutDownloaded &= Singleton<GameInfo>.Instance.playingTutorial;
 
         // notify observers of this event
         if (OnMapStartLoading != null)

@@ -57,6 +57,7 @@ public class GUIManager : Singleton<GUIManager>
         Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded += finishLoad;
         Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded += onBattleMapWasLoaded;
         Singleton<SceneManager>.Instance.OnQuestGuySceneWasLoaded += onQuestGuySceneWasLoadedHandler;
+        Singleton<UnitProductionManager>.Instance.OnProductionFinish += handleFinishAnyProduction;
         initSharedBuildingGUI();
     }
 
@@ -757,6 +758,10 @@ public class GUIManager : Singleton<GUIManager>
         {
             Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapWasLoaded;
             Singleton<SceneManager>.Instance.OnQuestGuySceneWasLoaded -= onQuestGuySceneWasLoadedHandler;
+        }
+        if (Singleton<UnitProductionManager>.Instance != null)
+        {
+            Singleton<UnitProductionManager>.Instance.OnProductionFinish -= handleFinishAnyProduction;
         }
     }
 }

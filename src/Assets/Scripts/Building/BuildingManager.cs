@@ -274,6 +274,40 @@ public class BuildingManager : Singleton<BuildingManager>
     }
 
     /// <summary>
+    /// Starts the removal of the obstacle if it is not being removed: a forest not closed in by others, the town hall
+    /// level it needs and its clear cost paid (with gems for the resources missing when buyMissingResource, after the
+    /// player says so), it tells the server.
+    /// </summary>
+    public bool checkRemoveEntity(BattleMapGameEntity entity, bool buyMissingResource)
+    {
+        if (entity.getController().isRemoving())
+        {
+            return false;
+        }
+        if (!Singleton<Requirements>.Instance.canRemoveEntityForestFull(entity))
+        {
+            showMessage(TID.TID_CANT_REMOVE_FOREST_BLOCKED);
+            return false;
+        }
+        if (!Singleton<Requirements>.Instance.canRemoveEntityForestTHLevel(entity, getMainBaseLevel()))
+        {
+            showMessage(TID.TID_CANT_REMOVE_REQUIRES_TOWNHALL_LEVEL,
+                new KeyValuePair<string, string>("<level>", ((EnvironmentEntity)entity).envModel.TownHallLevel.ToString()));
+            return false;
+        }
+
+        ICommonModel model = entity.getCommonModel();
+        if (!pay(model.getResourceCost(), model.getCost(), buyMissingResource, () => checkRemoveEntity(entity, true)))
+        {
+            return false;
+        }
+
+        entity.getController().startRemove();
+        Client.sendCmd(CMD.ClearObstacle, entity, entity.getID().ToString());
+        return true;
+    }
+
+    /// <summary>
     /// Pays cost of the resource. When some is missing, the player is first asked to buy it with gems (buyAndRetry
     /// does it); with buyMissingResource the gems are spent and the missing resource added.
     /// </summary>

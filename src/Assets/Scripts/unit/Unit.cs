@@ -33,6 +33,8 @@ public class Unit : BattleMapGameEntity
     private Vector2 _velocity;
     private bool _searchingTarget;
     private bool _returningToBuilding;
+    private bool _movingToArea;
+    private Unit _transformedFrom;
     private int _tacticalTargetID = -1;
     private int _tacticalPointIndx;
 
@@ -48,6 +50,7 @@ public class Unit : BattleMapGameEntity
         _spawned = false;
         _static = false;
         _buildingAssociated = null;
+        _transformedFrom = null;
 
         Transform spriteTransform = myTransform.Find("Sprite");
         _spriteRenderer = spriteTransform.GetComponent<SpriteRenderer>();
@@ -201,7 +204,12 @@ public class Unit : BattleMapGameEntity
         updatePosFromCell(Constants.BATTLE_MAP_GRID_SPACE);
 
         onUnitPreSpawn(this);
+        putOnMap();
+        onUnitPostSpawn(this);
+    }
 
+    private void putOnMap()
+    {
         if (!_spawned)
         {
             battleMap.getSpatialHashGrid().addUnit(this);
@@ -210,8 +218,6 @@ public class Unit : BattleMapGameEntity
         state = Status.alive;
         gameObject.SetActive(true);
         _unitAnimSys.setAllowUpdate(true);
-
-        onUnitPostSpawn(this);
     }
 
     public bool isSpawning()
@@ -402,6 +408,10 @@ public class Unit : BattleMapGameEntity
 
     protected virtual void die()
     {
+        if (_transformedFrom != null)
+        {
+            _transformedFrom.die();
+        }
         state = Status.dead;
         hideHpBar();
         battleMap.addEffectAndPlay(unitModel.DieEffect);
@@ -525,7 +535,7 @@ public class Unit : BattleMapGameEntity
             }
             return;
         }
-        if (_goal != null || _searchingTarget || _returningToBuilding)
+        if (_goal != null || _searchingTarget || _returningToBuilding || _movingToArea)
         {
             return;
         }
@@ -557,6 +567,7 @@ public class Unit : BattleMapGameEntity
             _pathPlanner.cancelSearch();
         }
         _searchingTarget = false;
+        _movingToArea = false;
 
         if (_goal == null)
         {
@@ -619,13 +630,14 @@ public class Unit : BattleMapGameEntity
                     Building building = (Building)msg.extraInfo;
                     setGoal(PoolSystem.GAttackTargetPool.newObject().init(this, building, _pathPlanner.getPath()));
                 }
-                else if (_returningToBuilding)
+                else if (_returningToBuilding || _movingToArea)
                 {
                     setGoal(PoolSystem.GFPathCheckAttackPool.newObject().init(this, _pathPlanner.getPath(), null));
                 }
                 return true;
 
             case MessageType.Msg_NoPathAvailable:
+                _movingToArea = false;
                 if (_searchingTarget)
                 {
                     _searchingTarget = false;
@@ -640,6 +652,24 @@ public class Unit : BattleMapGameEntity
             case MessageType.Msg_PathHasBeenCancelled:
                 _searchingTarget = false;
                 _returningToBuilding = false;
+                _movingToArea = false;
+                return true;
+
+            case MessageType.Msg_AffectedByABTrigger:
+                setGoal(PoolSystem.GAttackTargetPool.newObject().init(this, (Building)msg.extraInfo, null));
+                return true;
+
+            case MessageType.Msg_AffectedByMoveToAreaTrigger:
+                endGoal();
+                _movingToArea = _pathPlanner.requestPathToPosition((Point)msg.extraInfo);
+                return true;
+
+            case MessageType.Msg_TransformTo:
+                transformTo((IUnitTransform)msg.extraInfo);
+                return true;
+
+            case MessageType.Msg_ReverseTransform:
+                reverseTransform();
                 return true;
 
             case MessageType.Msg_UnitRemoved:
@@ -700,6 +730,55 @@ public class Unit : BattleMapGameEntity
                 return true;
         }
         return false;
+    }
+    #endregion
+
+    #region transformation
+    /// <summary>
+    /// The unit turns, for the model's time, into the unit the model names: that one takes its place on the map and
+    /// the opponents aiming at it aim at the new one (Msg_IveBeenTransformed). When the time is over
+    /// (Msg_ReverseTransform) the unit is back where the other one stands; if the other one dies, the unit dies.
+    /// </summary>
+    private void transformTo(IUnitTransform transform)
+    {
+        if (!_spawned || !isAlive() || _transformedFrom != null)
+        {
+            return;
+        }
+        UnitModel model = BaseModel<UnitModel>.FindByName(transform.getUnitName(), transform.getUnitLevel());
+        Unit transformed = battleMap.fillSquad(AdminID.getNextValidID(), model, team);
+        transformed._transformedFrom = this;
+        transformed.spawn(cell);
+        replaceBy(transformed);
+        Singleton<MessageDispatcher>.Instance.DispatchMsg(transform.getTransfDuration(), getID(), transformed.getID(), MessageType.Msg_ReverseTransform);
+    }
+
+    private void reverseTransform()
+    {
+        if (_transformedFrom == null || !isAlive())
+        {
+            return;
+        }
+        Unit original = _transformedFrom;
+        _transformedFrom = null;
+        original.setCell(cell);
+        original.updatePosFromCell(Constants.BATTLE_MAP_GRID_SPACE);
+        original.putOnMap();
+        replaceBy(original);
+        team.removeUnitAtGamePlay(this, true);
+    }
+
+    private void replaceBy(Unit other)
+    {
+        Team opponents = team == battleMap.getAttackerTeam() ? battleMap.getDefenderTeam() : battleMap.getAttackerTeam();
+        foreach (Building building in opponents.getBuildings())
+        {
+            Singleton<MessageDispatcher>.Instance.DispatchMsg(0, getID(), building.getID(), MessageType.Msg_IveBeenTransformed, other);
+        }
+        battleMap.notifyAllUnitsOfUnitRemoval(this);
+        endGoal();
+        clearCell();
+        gameObject.SetActive(false);
     }
     #endregion
 

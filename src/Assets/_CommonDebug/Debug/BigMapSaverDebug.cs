@@ -31,7 +31,7 @@ public class BigMapSaverDebug
             {
             }
             string jsonContent = reader.text;
-            jsonContent = cellEx.Replace(LBLId, i.ToString());
+            jsonContent = cellEx.Replace(LBLId, i.ToString()).Replace(LBLtype, TID.TID_OPEN_SECTOR_01.ToStringAsInt());
             InputOutputString.saveFile(completeFileName, jsonContent);
         }
     }

@@ -84,7 +84,7 @@ public class MovableItem : BaseGameEntity
 		switch (moveInfo.moveState)
 		{
 		case BigMapMoveInfo.MoveState.NotStarted: {
-			bool startAction = ( (moveInfo.actionOnStart == BigMapMoveInfo.Action.ReadyToSend) ||
+			bool startAction = ( (moveInfo.actionOnStart == BigMapMoveInfo.Action.ReadyToSend) || (moveInfo.actionOnStart == BigMapMoveInfo.Action.SendInmediate) ||
 				( (moveInfo.actionOnStart == BigMapMoveInfo.Action.SendWhenBigMapLoads) && bigMap.bigMapOpen));
 			if (startAction) {
 				if (bigMap.bigMapOpen && moveController.needToSelect(moveInfo.moveID) && moveInfo.isMainPlayer()) {
@@ -441,6 +441,29 @@ public class MovableItem : BaseGameEntity
 		if (bigMapMoveInfo.moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY) {
 			var unitMoveInfo = (BigMapUnitMoveInfo) bigMapMoveInfo;
 			updateUnitsForAttackFrom(unitMoveInfo);
+		}
+		if (bigMapMoveInfo.moveTID == TID.TID_BIG_MAP_MOVABLE_RESOURCE) {
+			addCaravansFrom((BigMapResourceMoveInfo) bigMapMoveInfo);
+		}
+	}
+
+	private void addCaravansFrom(BigMapResourceMoveInfo resMoveInfo) {
+		CaravanManager caravanM = Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM();
+		Dictionary<EResource, int> loot = new Dictionary<EResource, int>();
+		if (resMoveInfo.hasGoldReward())
+			loot.Add(EResource.GOLD, resMoveInfo.goldReward);
+		if (resMoveInfo.hasFoodReward())
+			loot.Add(EResource.FOOD, resMoveInfo.foodReward);
+		if (resMoveInfo.hasGemsReward())
+			loot.Add(EResource.GEMS, resMoveInfo.gemsReward);
+		if (loot.Count > 0) {
+			caravanM.addCaravan(resMoveInfo.cartModel, loot, resMoveInfo.moveID, SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + resMoveInfo.cartModel.getLifeTimeSec());
+		}
+		if (resMoveInfo.chestsModels != null) {
+			for (int i = 0; i < resMoveInfo.chestsModels.Count; i++) {
+				ChestModel chestM = resMoveInfo.chestsModels[i];
+				caravanM.addCaravanTreasure(BaseModel<CartModel>.getByTID(chestM.chestTIDtoChestTIDCart(), 1), chestM.TID, chestM.Level);
+			}
 		}
 	}
 	

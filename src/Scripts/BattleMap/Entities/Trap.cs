@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// A trap hidden on the battle map by the defender; once triggered it is no longer alive.
 /// In an attack or a replay its GameTrigger waits for an attacker unit inside its TriggerRadius: then the trap goes off,
-/// and after HitDelay seconds its Damage falls on the attacker units inside its DamageRadius.
+/// and after HitDelay seconds its Damage falls on the attacker units inside its DamageRadius; a trap that names a Unit
+/// turns up to HitCnt of them into that unit for its Duration (Msg_TransformTo).
 /// </summary>
 public class Trap : BattleMapGameEntity
 {
@@ -52,11 +53,13 @@ public class Trap : BattleMapGameEntity
         SpriteInfo spriteInfo = SpriteCache.Instance.spriteInfo(trapModel.ExportNameBase);
         spriteRenderer.sprite = SpriteCache.Instance.spriteFrameByName(trapModel.ExportNameTriggered, spriteInfo.fileName);
 
-        if (trapModel.Damage <= 0)
+        bool transforms = !string.IsNullOrEmpty(trapModel.getUnitName());
+        if (trapModel.Damage <= 0 && !transforms)
         {
             return;
         }
         Point center = getCenterCell();
+        List<Unit> victims = new List<Unit>();
         IList<Unit> units = battleMap.getAttackerTeam().getUnits();
         for (int i = 0; i < units.Count; i++)
         {
@@ -64,7 +67,18 @@ public class Trap : BattleMapGameEntity
             if (!unit.isSpawning() && unit.isAlive()
                 && TileUtils.insideRangeEllipse(center.x, center.y, 1, 1, unit.cell.x, unit.cell.y, unit.cellsCollW, unit.cellsCollH, trapModel.DamageRadius, Comparation.lessOrEqual))
             {
-                Singleton<MessageDispatcher>.Instance.DispatchMsg(trapModel.HitDelay, getID(), unit.getID(), MessageType.Msg_TakeHitPoints, trapModel.Damage);
+                victims.Add(unit);
+            }
+        }
+        for (int i = 0; i < victims.Count; i++)
+        {
+            if (trapModel.Damage > 0)
+            {
+                Singleton<MessageDispatcher>.Instance.DispatchMsg(trapModel.HitDelay, getID(), victims[i].getID(), MessageType.Msg_TakeHitPoints, trapModel.Damage);
+            }
+            if (transforms && i < trapModel.getMaxUnits())
+            {
+                Singleton<MessageDispatcher>.Instance.DispatchMsg(trapModel.HitDelay, getID(), victims[i].getID(), MessageType.Msg_TransformTo, trapModel);
             }
         }
     }

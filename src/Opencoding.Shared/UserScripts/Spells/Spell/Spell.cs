@@ -3,7 +3,9 @@ using UnityEngine;
 /// <summary>
 /// A spell cast on a cell of the battle map during an attack. It lays a trigger as its model says (teams, entities,
 /// radius, delay, duration, targets a second); each entity the trigger catches takes the model's damage for its kind,
-/// and the spell ends with its trigger. Its kinds react to the trigger in their own way.
+/// and the spell ends with its trigger. A spell cast on a building sends the units it catches against it
+/// (Msg_AffectedByABTrigger); the move to area spell sends them to its cell (Msg_AffectedByMoveToAreaTrigger).
+/// Its kinds react to the trigger in their own way.
 /// </summary>
 public class Spell : BattleMapGameEntity
 {
@@ -52,6 +54,14 @@ public class Spell : BattleMapGameEntity
         if (damage > 0)
         {
             Singleton<MessageDispatcher>.Instance.DispatchMsg(0, getID(), entity.getID(), MessageType.Msg_TakeHitPoints, damage);
+        }
+        if (targetBuilding != null)
+        {
+            Singleton<MessageDispatcher>.Instance.DispatchMsg(0, getID(), entity.getID(), MessageType.Msg_AffectedByABTrigger, targetBuilding);
+        }
+        else if (spellModel.TID == TID.TID_SPELL_MOVE_TO_AREA)
+        {
+            Singleton<MessageDispatcher>.Instance.DispatchMsg(0, getID(), entity.getID(), MessageType.Msg_AffectedByMoveToAreaTrigger, cell);
         }
     }
 

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The button bar of the selected building (its children, GUIBuildingButtons named by the dialog they open): info
-/// (the army camp's own info for an army camp) and upgrade while the building can be upgraded. While the tutorial is
+/// (the army camp's own info for an army camp) and upgrade while the building can be upgraded; remove for an obstacle;
+/// cancel of a unit and finish now while a barrack trains. While the tutorial is
 /// played the bar shows only when a step forces it, and its buttons do nothing, until the tutorial gives them back.
 /// </summary>
 public class GUIBuildingButtonsManager : MonoBehaviour
@@ -49,7 +50,7 @@ public class GUIBuildingButtonsManager : MonoBehaviour
         for (int i = 0; i < _buttons.Count; i++)
         {
             GUIBuildingButton button = _buttons[i];
-            bool show = hasButton(entity, button.getDialogName());
+            bool show = hasButton(entity, button);
             button.gameObject.SetActive(show);
             if (show)
             {
@@ -84,13 +85,13 @@ public class GUIBuildingButtonsManager : MonoBehaviour
         }
     }
 
-    private bool hasButton(BattleMapGameEntity entity, string dialogName)
+    private bool hasButton(BattleMapGameEntity entity, GUIBuildingButton button)
     {
         bool isArmyCamp = entity.getCommonModel().getTID() == TID.TID_BUILDING_ARMY_CAMP;
-        switch (dialogName)
+        switch (button.getDialogName())
         {
             case GUIManager.Dialogs.InfoDialog:
-                return !isArmyCamp;
+                return !isArmyCamp && !(entity is EnvironmentEntity);
             case GUIManager.Dialogs.ArmyCampInfoDialog:
                 return isArmyCamp;
             case GUIManager.Dialogs.UpgradeDialog:
@@ -99,6 +100,12 @@ public class GUIBuildingButtonsManager : MonoBehaviour
                 return entity is Barrack;
             case GUIBuildingTrainManaButton.TRAIN_MANA:
                 return entity is SpellHouse;
+            case GUIBuildingRemoveButton.REMOVE:
+                return entity is EnvironmentEntity && !entity.getController().isRemoving();
+            case GUIBuildingCancelUnitButton.CANCEL_UNIT:
+                return entity is Barrack && ((GUIBuildingCancelUnitButton)button).isQueuedIn((Barrack)entity);
+            case GUIBuildingFinishNowButton.FINISH_NOW:
+                return entity is Barrack && Singleton<UnitProductionManager>.Instance.isProductionOn(entity.getID());
         }
         return false;
     }

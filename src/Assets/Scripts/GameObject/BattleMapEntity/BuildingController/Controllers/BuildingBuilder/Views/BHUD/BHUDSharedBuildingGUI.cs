@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Ties a village building to the GUI that GUIManager shares among the buildings: its buttons, name, level and move
+/// Ties a village building (or obstacle) to the GUI that GUIManager shares among the buildings: its buttons, name, level and move
 /// arrows while it is selected, a time bar while it is built, upgraded or removed.
 /// </summary>
 public class BHUDSharedBuildingGUI : BHUD
@@ -93,6 +93,10 @@ public class BHUDSharedBuildingGUI : BHUD
 		if (Singleton<SceneManager>.Instance.isLoadingScene()) return;
 
 		Singleton<GUIManager>.Instance.showSharedRemoveBar(_bmEntity, true);
+		if (_bmEntity.getController().isSelected())
+		{
+			Singleton<GUIManager>.Instance.resetButtons();
+		}
 	}
 
 	protected override void OnDestroy()

@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GarnoVik.Game;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The debug menu's buttons, clicked by the developer once the game has started; the files they write go to a
+/// copy of the streaming assets.</summary>
+public class DebugMenuTests : IDisposable
+{
+    Process _server;
+    readonly List<string> _serverLines = new List<string>();
+    readonly string _data = Path.Combine(Path.GetTempPath(), "GarnoVik-debug-" + Guid.NewGuid().ToString("N"));
+    readonly List<string> _savedMaps = new List<string>();
+
+    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
+
+    public DebugMenuTests()
+    {
+        string assets = Path.Combine(repository(), "src", "Assets");
+        Directory.CreateDirectory(_data);
+        Directory.CreateSymbolicLink(Path.Combine(_data, "Resources"), Path.Combine(assets, "Resources"));
+        foreach (string file in Directory.GetFiles(Path.Combine(assets, "StreamingAssets"), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(_data, Path.GetRelativePath(assets, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        Application.dataPath = _data;
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.reload();
+    }
+
+    public void Dispose()
+    {
+        if (_server != null && !_server.HasExited) _server.Kill();
+        UnityHost.reset();
+        BigMapNodeCreator.debugOn = false;
+        foreach (string map in _savedMaps) File.Delete(mapFile(map));
+        Directory.Delete(_data, true);
+        Application.dataPath = Path.Combine(repository(), "src", "Assets");
+    }
+
+    void boot()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        string dir = AppContext.BaseDirectory;
+        string dll = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
+        if (!File.Exists(dll)) dll = Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
+        _server.StandardOutput.ReadLine();
+        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
+        GameHost.serverAddress = "127.0.0.1:" + port;
+
+        GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
+        Assert.True(frames(GameHost.bootFinished, 3000));
+        GameHost.loadDebugScene();
+        frames(() => false, 2);
+    }
+
+    static bool frames(Func<bool> until, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !until(); i++)
+        {
+            UnityHost.runFrame();
+            Thread.Sleep(1);
+        }
+        return until();
+    }
+
+    static void menu(string label)
+    {
+        GUI.click(label);
+        frames(() => false, 2);
+    }
+
+    /// <summary>The server answered the game state of this player or map.</summary>
+    bool serverSent(string gameStateID)
+    {
+        string line = "{\"cmd\":{\"c\":\"" + (int)CMD.GetPlayerGameState + "\",\"a\":\"" + gameStateID + "\"}} -> 200";
+        return frames(() => { lock (_serverLines) return _serverLines.Exists(l => l.Contains(line)); }, 300);
+    }
+
+    static SceneManager scenes { get { return Singleton<SceneManager>.Instance; } }
+    static int buildings { get { return Singleton<BattleMap>.Instance.getAllBuidings().Count; } }
+    static bool loaded(string mapName, bool village)
+    {
+        return frames(() => !scenes.isLoadingScene() && scenes.isVillage() == village && scenes.getCurSceneBattleMapName() == mapName, 600);
+    }
+
+    static string mapFile(string mapName) { return OthersPaths.RecentLevelFolderPathWithAssets + mapName + ".json"; }
+    static string cellFile(int cellID) { return Path.Combine(Application.streamingAssetsPath, "level", "bigmap", "bm_cell_id" + cellID.ToString("00000") + ".json"); }
+    static JSONNode cellState(int cellID) { return JSONNode.Parse(File.ReadAllText(cellFile(cellID))); }
+
+    [Fact]
+    public void theMapButtonsOpenTheMapsOfTheNPCTableAndTestTheOneEdited()
+    {
+        boot();
+        menu("MENU");
+        menu("New map");
+        Assert.True(serverSent(NPCModel.getEmptyBase().Name));
+        Assert.True(frames(() => Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID() == "empty", 300));
+        Assert.True(loaded(NPCModel.getEmptyBase().Name, true));
+        Assert.Equal(0, buildings);
+        Assert.True(Singleton<GUIDebugMenu>.Instance.isEditing());
+
+        string mapName = NPCModel.getMainPlayerBase().Name;
+        menu("MENU");
+        menu("Load map");
+        GUI.select(NPCModel.getAllExcelRows().FindIndex(m => m.Name == mapName));
+        menu("Load Map");
+        Assert.True(loaded(mapName, true));
+        Assert.True(serverSent(mapName));
+        Assert.Equal(1, buildings);
+        Assert.Equal(1f, Time.timeScale);
+
+        _savedMaps.Add(mapName);
+        menu("MENU");
+        menu("Test Map (Ctrl+T)");
+        Assert.True(File.Exists(mapFile(mapName)));
+        Assert.True(loaded(mapName, false));
+        Assert.True(scenes.isAttack());
+        Assert.Equal(1, buildings);
+        Assert.Equal(10, Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getMoveInfo().unitInfoController.getCount());
+
+        menu("MENU");
+        menu("Cancel Test");
+        Assert.True(loaded(mapName, true));
+        Assert.Equal(1, buildings);
+    }
+
+    [Fact]
+    public void theSaveWindowsSaveTheMapUnderItsNewNameAndTheBigMapNodeInItsCellFile()
+    {
+        boot();
+        int villageBuildings = buildings;
+        const string mapName = "debug_test_map";
+        int nodeModel = BigMapNodeModel.getAllExcelRows().FindIndex(m => m.TID == TID.TID_BIG_MAP_NODE_PVE_GOLDFOOD_A);
+        _savedMaps.Add(mapName);
+        menu("MENU");
+        menu("Save Map As..");
+        GUIDebugSaveMapWin saveMapWin = GameObject.Find("GUIDebugMenu").GetComponentInChildren<GUIDebugSaveMapWin>(true);
+        Assert.True(saveMapWin.isOpen);
+        GUI.type(mapName);
+        GUI.select(nodeModel);
+        menu("Save");
+        Assert.False(saveMapWin.isOpen);
+        Assert.True(File.Exists(mapFile(mapName)));
+        Assert.Equal(mapFile(mapName), NPCModel.FindByName(mapName).LevelFile);
+        Assert.Same(BigMapNodeModel.getAllExcelRows()[nodeModel], saveMapWin.getBigMapNodeModelSel());
+        Assert.True(loaded(mapName, true));
+        Assert.True(serverSent(mapName));
+        Assert.Equal(villageBuildings, buildings);
+
+        menu("MENU");
+        menu("Go To Big map");
+        Assert.True(frames(() => scenes.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
+        BigMapNodeCreator.debugOn = true;
+        Point cell = new Point(729, 725);
+        Vector3 screen = Camera.main.WorldToScreenPoint(cell.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
+        Input.mouse(0, true, screen);
+        UnityHost.runFrame();
+        Input.mouse(0, false, screen);
+        UnityHost.runFrame();
+        GameObject saveNodeWin = GameObject.Find("BigMapNodeCreator").transform.Find("SaveNodeWin").gameObject;
+        Assert.True(saveNodeWin.activeSelf);
+        Assert.True(Singleton<BigMap>.Instance.isNodeAt(cell.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE)));
+        GUI.type("Ragnar");
+        GUI.type("North");
+        menu("Save Node");
+        Assert.False(saveNodeWin.activeSelf);
+        JSONArray nodes = cellState(4900)["n"].AsArray;
+        JSONNode saved = nodes.Single(n => n["n"].Value == "Ragnar");
+        Assert.Equal("North", saved["ai"].Value);
+        Assert.Equal(new[] { "729", "725" }, new[] { saved["m"]["x"].Value, saved["m"]["y"].Value });
+        Assert.Contains(nodes, n => n["_id"].Value == "pve_gold_1");
+    }
+
+    [Fact]
+    public void theBigMapJSONButtonsRewriteTheCellFileOfEverySector()
+    {
+        boot();
+        int sectors = Constants.BIG_MAP_SECTOR_TILES_PER_COL * Constants.BIG_MAP_SECTOR_TILES_PER_ROW;
+        string bigMapFolder = Path.GetDirectoryName(cellFile(0));
+        string open = TID.TID_OPEN_SECTOR_01.ToStringAsInt(), closed = TID.TID_CLOSED_SECTOR_01.ToStringAsInt();
+        menu("MENU");
+        menu("Close BigMap Sec with 0 nodes and save it to Json File");
+        Assert.Equal(sectors, Directory.GetFiles(bigMapFolder).Length);
+        Assert.Equal(closed, cellState(0)["t"].Value);
+        Assert.Equal(closed, cellState(4800)["t"].Value);
+        Assert.Equal(open, cellState(4900)["t"].Value);
+        Assert.Equal(2, cellState(4901)["n"].Count);
+
+        menu("Clear BigMap and save it to Json File");
+        Assert.Equal(sectors, Directory.GetFiles(bigMapFolder).Length);
+        foreach (int cellID in new[] { 0, 4800, 4900, sectors - 1 })
+            Assert.Equal("{\"i\":\"" + cellID + "\",\"t\":\"" + open + "\",\"n\":[]}", File.ReadAllText(cellFile(cellID)).Trim());
+
+        menu("Generate rand BigMap & save it to Json File");
+        Assert.Equal(sectors, Directory.GetFiles(bigMapFolder).Length);
+        Assert.Equal("1", SaveSys.getString(SaveSys.MAIN_PLAYER_NODE_ID_CHANGED, "0"));
+        Assert.True(Singleton<TouchController>.Instance.enabled);
+    }
+}
