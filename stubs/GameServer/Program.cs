@@ -275,7 +275,8 @@ partial class GameServer
 
     // A loot march home (a resource move) that has arrived leaves a caravan in the player's game state under the move's id,
     // as the client puts it in the village when the march arrives; one the client collects has arrived by its clock.
-    // A Resource Kart caravan lasts 12h (CartModel).
+    // Each chest of the loot (the move's ch) leaves a chest kart caravan of its own, under a new id.
+    // A Resource Kart caravan lasts 12h, a chest kart 1 day (CartModel).
     void caravansArrived(string uid, JsonObject gs, string collectedID)
     {
         if (!(gs["c"] is JsonArray)) gs["c"] = new JsonArray();
@@ -283,6 +284,10 @@ partial class GameServer
             && (num(m["ct"]) <= now() || str(m["i"]) == collectedID)).ToList())
         {
             moves.Remove(str(move["i"]));
+            foreach (JsonNode chest in move["ch"] as JsonArray ?? new JsonArray())
+                gs["c"].AsArray().Add(new JsonObject { ["i"] = (nextEntityID++).ToString(), ["ct"] = (num(move["ct"]) + 24 * 3600).ToString(),
+                    ["t"] = ((int)(num(chest["t"]) == (int)TID.TID_CHEST_UNITS ? TID.TID_CHEST_UNITS_KART : TID.TID_CHEST_BUILDING_KART)).ToString(),
+                    ["tt"] = str(chest["t"]), ["cl"] = str(chest["l"]) });
             JsonNode loot = move["r"];
             if (num(loot?["g"]) + num(loot?["f"]) + num(loot?["ge"]) <= 0) continue;
             gs["c"].AsArray().Add(new JsonObject { ["i"] = str(move["i"]), ["t"] = ((int)TID.TID_RESOURCE_KART).ToString(), ["ct"] = (num(move["ct"]) + 12 * 3600).ToString(),

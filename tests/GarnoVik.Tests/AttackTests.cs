@@ -1,85 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class AttackTests : IDisposable
+public class AttackTests : GameTest
 {
-    Process _server;
-    readonly List<string> _serverLines = new List<string>();
-
-    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
-
-    public AttackTests()
-    {
-        Application.dataPath = Path.Combine(repository(), "src", "Assets");
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-    }
-
-    public void Dispose()
-    {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.frameStep = 1f / 30f;
-        UnityHost.reset();
-    }
-
-    static string serverDll()
-    {
-        string dir = AppContext.BaseDirectory;
-        string sibling = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
-    bool serverGot(string text)
-    {
-        lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
-    }
-
     void bootToBigMap()
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
-
-        GameHost.serverAddress = "127.0.0.1:" + port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 6000));
+        boot();
         EventSystem.Tap(GameObject.Find("MapButton"));
         Assert.True(frames(() => Singleton<BigMap>.Instance.bigMapOpen, 100));
-    }
-
-    /// <summary>The player's tap at a world position: the mouse goes down and up on the screen point under it.</summary>
-    static void tapWorld(Vector2 worldPos)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
-        Input.mouse(0, true, screen);
-        UnityHost.runFrame();
-        Input.mouse(0, false, screen);
-        UnityHost.runFrame();
     }
 
     static void tapBigMapCell(Point cell)

@@ -1,82 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class BattleMapWorldTests : IDisposable
+public class BattleMapWorldTests : GameTest
 {
-    static readonly string ServerDirectory = AppContext.BaseDirectory.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")).Replace("GarnoVik.Tests", "GameServer");
     static readonly string ServedGameState = Path.Combine(ServerDirectory, "data", "gamestate.json");
     static readonly Vector2 ScreenCenter = new Vector2(Screen.width / 2, Screen.height / 2);
-    Process _server;
-
-    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
-
-    public BattleMapWorldTests()
-    {
-        Application.dataPath = Path.Combine(repository(), "src", "Assets");
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-world-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-    }
-
-    public void Dispose()
-    {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.reset();
-    }
-
-    static bool runFrames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
-    static void runFrames(int frames)
-    {
-        for (int i = 0; i < frames; i++) UnityHost.runFrame();
-    }
-
-    /// <summary>The game started as the host does against a server seeded from dataFile, run until the village is loaded; atStart runs once the game is started.</summary>
-    void bootToVillage(string dataFile = null, Action atStart = null)
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        string data = dataFile == null ? "" : " --data \"" + dataFile + "\"";
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(ServerDirectory, "GameServer.dll") + "\" --port " + port + data) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        GameHost.serverAddress = "127.0.0.1:" + port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        if (atStart != null) atStart();
-        Assert.True(runFrames(GameHost.bootFinished, 6000));
-    }
-
-    /// <summary>A data file for the server: the served game state after change.</summary>
-    static string servedWith(Action<JsonNode> change)
-    {
-        JsonNode state = JsonNode.Parse(File.ReadAllText(ServedGameState));
-        change(state);
-        string directory = Path.Combine(Application.persistentDataPath, "served");
-        Directory.CreateDirectory(directory);
-        File.Copy(Path.Combine(ServerDirectory, "data", "bigmap.json"), Path.Combine(directory, "bigmap.json"));
-        File.WriteAllText(Path.Combine(directory, "gamestate.json"), state.ToJsonString());
-        return Path.Combine(directory, "gamestate.json");
-    }
 
     static Vector2 screenPos(Vector2 worldPos) { return Camera.main.WorldToScreenPoint(worldPos); }
 
@@ -89,18 +23,10 @@ public class BattleMapWorldTests : IDisposable
             Input.mouse(0, true, ScreenCenter + step);
             UnityHost.runFrame();
             Input.mousePosition = ScreenCenter;
-            runFrames(2);
+            frames(2);
             Input.mouse(0, false, ScreenCenter);
             UnityHost.runFrame();
         }
-    }
-
-    static void tap(Vector2 worldPos)
-    {
-        Input.mouse(0, true, screenPos(worldPos));
-        UnityHost.runFrame();
-        Input.mouse(0, false, screenPos(worldPos));
-        UnityHost.runFrame();
     }
 
     static BaseGameEntity entity(int id) { return Singleton<EntityManager>.Instance.getEntityFromID(id); }
@@ -112,7 +38,7 @@ public class BattleMapWorldTests : IDisposable
     [Fact]
     public void theServedVillageStandsOnItsCellsWithTheArmyInItsCamp()
     {
-        bootToVillage();
+        boot();
 
         JsonNode served = JsonNode.Parse(File.ReadAllText(ServedGameState));
         BattleMap battleMap = Singleton<BattleMap>.Instance;
@@ -152,13 +78,13 @@ public class BattleMapWorldTests : IDisposable
     [Fact]
     public void aTapOnABuildingSelectsItSoItBlinksWithItsNameAndLevelOverIt()
     {
-        bootToVillage();
+        boot();
         Building townHall = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
         BuildingGraphic graphic = townHall.GetComponentInChildren<BuildingGraphic>();
         GUIManager gui = Singleton<GUIManager>.Instance;
 
         lookAt(townHall.getCenter());
-        tap(townHall.getCenter());
+        tapWorld(townHall.getCenter());
 
         Assert.True(townHall.getController().isSelected());
         Assert.True(graphic.isBlink());
@@ -167,7 +93,7 @@ public class BattleMapWorldTests : IDisposable
         Assert.True(name._bHUDName.isVisible());
         Assert.Contains(gui._sharedBHUDLevelText, l => l.getBattleMapEntity() == townHall);
 
-        tap(new Point(townHall.cell.x - 2, townHall.cell.y).gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE));
+        tapWorld(new Point(townHall.cell.x - 2, townHall.cell.y).gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE));
 
         Assert.False(townHall.getController().isSelected());
         Assert.False(graphic.isBlink());
@@ -179,7 +105,7 @@ public class BattleMapWorldTests : IDisposable
     public void anObstacleBeingClearedLeavesWhenItsTimeIsOverAndFreesItsCells()
     {
         const int StoneID = 31, ClearSeconds = 30;
-        bootToVillage(servedWith(state =>
+        boot(servedWith(state =>
         {
             JsonNode stone = state["bm"]["e"].AsArray().First(e => num(e["i"]) == StoneID);
             stone["ct"] = (long.Parse((string)state["meta"]["s"]) + ClearSeconds).ToString();
@@ -189,10 +115,10 @@ public class BattleMapWorldTests : IDisposable
         Assert.True(stone.getController().isRemoving());
 
         lookAt(stone.getCenter());
-        tap(stone.getCenter());
+        tapWorld(stone.getCenter());
         Assert.True(stone.getController().isSelected());
 
-        Assert.True(runFrames(() => entity(StoneID) == null, ClearSeconds * 40));
+        Assert.True(frames(() => entity(StoneID) == null, ClearSeconds * 40));
         Assert.DoesNotContain(stone, battleMap.getEnvEntities());
         Point size = stone.envModel.getTotalSize();
         for (int x = stone.cell.x; x < stone.cell.x + size.x; x++)
@@ -204,7 +130,7 @@ public class BattleMapWorldTests : IDisposable
     [Fact]
     public void aBuildingTakesTheCellsOfItsModelsSizeBlocksThoseInItsMiddleAndNothingMovesOffTheMap()
     {
-        bootToVillage();
+        boot();
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         Building townHall = battleMap.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
         Point cell = townHall.cell;
@@ -232,7 +158,7 @@ public class BattleMapWorldTests : IDisposable
     public void aNewBuildingFromTheShopGoesOnTheFirstFreeCellsInsideTheLimitsAndNotOnATrap()
     {
         LimitSpace limit = Constants.BUILDING_LIMIT_SPACE;
-        bootToVillage(servedWith(state =>
+        boot(servedWith(state =>
         {
             state["bm"]["t"][0]["x"] = limit.minX.ToString();
             state["bm"]["t"][0]["y"] = limit.minY.ToString();
@@ -260,7 +186,7 @@ public class BattleMapWorldTests : IDisposable
         List<BattleMapGameEntity> buildingsSpawned = new List<BattleMapGameEntity>(), buildingsHit = new List<BattleMapGameEntity>(), buildingsDestroyed = new List<BattleMapGameEntity>();
         List<BattleMapGameEntity> unitsPreSpawned = new List<BattleMapGameEntity>(), unitsPostSpawned = new List<BattleMapGameEntity>(), unitsDied = new List<BattleMapGameEntity>();
         List<BattleMapGameEntity> spells = new List<BattleMapGameEntity>();
-        bootToVillage(atStart: () =>
+        boot(atStart: () =>
         {
             BattleMapGameEntity.BuildingSpawnEvent += buildingsSpawned.Add;
             BattleMapGameEntity.BuildingTakeHitPointsEvent += buildingsHit.Add;

@@ -1,56 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class BigMapTests : IDisposable
+public class BigMapTests : GameTest
 {
     const string PveNode = "pve_gold_1";
-    Process _server;
-    readonly List<string> _serverLines = new List<string>();
-
-    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
-
-    public BigMapTests()
-    {
-        Application.dataPath = Path.Combine(repository(), "src", "Assets");
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-        // UIButton's double-click guard is a static time of the previous game's clock, which ran ahead of this one's
-        typeof(UIButton).GetField("doubleClickTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0d);
-    }
-
-    public void Dispose()
-    {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.reset();
-    }
-
-    static string serverDll()
-    {
-        string dir = AppContext.BaseDirectory;
-        string sibling = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
 
     static void framesFor(double seconds)
     {
@@ -63,23 +21,12 @@ public class BigMapTests : IDisposable
     /// <summary>Boots as the host does against a fresh server stand-in, then taps the village's map button.</summary>
     void bootToBigMap()
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
-
-        GameHost.serverAddress = "127.0.0.1:" + port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 6000));
+        boot();
         tap(GameObject.Find("MapButton"));
         Assert.True(frames(() => map.bigMapOpen && node(PveNode) != null, 300));
     }
 
-    List<string> serverGot(string socketEvent)
+    List<string> socketEvents(string socketEvent)
     {
         lock (_serverLines) return _serverLines.Where(l => l.StartsWith("socket " + socketEvent + " ")).ToList();
     }
@@ -88,16 +35,6 @@ public class BigMapTests : IDisposable
     static Player player { get { return Singleton<DataPersistent>.Instance.getMainPlayer(); } }
     static BigMapGraphNode node(string id) { return map.getGraph().getNode(id); }
     static Vector2 cellPos(Point cell) { return cell.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE); }
-
-    /// <summary>The player's finger down and up at a world position of the map.</summary>
-    static void tapAt(Vector2 worldPos)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
-        Input.mouse(0, true, screen);
-        UnityHost.runFrame();
-        Input.mouse(0, false, screen);
-        UnityHost.runFrame();
-    }
 
     /// <summary>The player's finger drags the map, stroke by stroke across the screen, until the camera shows target in its middle.</summary>
     static void dragCameraTo(Vector2 target)
@@ -141,7 +78,7 @@ public class BigMapTests : IDisposable
 
     MovableItem sendTheArmy()
     {
-        tapAt(node(PveNode).getPos());
+        tapWorld(node(PveNode).getPos());
         tap(menuButton("PVEBigMapNodeSelectedGUI", "AttackButton"));
         return map.getMovableItems().Single();
     }
@@ -154,7 +91,7 @@ public class BigMapTests : IDisposable
         Point home = player.getPlayerInfo().getMapCell();
         Assert.Equal(cellPos(home), (Vector2)Camera.main.transform.position);
         string[] window = { "4800", "4801", "4802", "4899", "4900", "4901", "4998", "4999", "5000" };
-        Assert.Equal("[\"" + string.Join("\",\"", window) + "\"]", serverGot("GetBigMapCellState").Single().Split(' ')[2]);
+        Assert.Equal("[\"" + string.Join("\",\"", window) + "\"]", socketEvents("GetBigMapCellState").Single().Split(' ')[2]);
         Assert.Equal(home, node(player.getPlayerInfo().getPlayerID()).getBigMapNodeInfo().cell);
         BigMapGraphNode borin = node("pvp_borin");
         Assert.Equal(new Point(721, 722), borin.getBigMapNodeInfo().cell);
@@ -167,8 +104,8 @@ public class BigMapTests : IDisposable
 
         Assert.True(frames(() => map.getGraph().isRepresented("pve_gold_2"), 100));
         Assert.Equal(new Point(745, 731), node("pve_gold_2").getBigMapNodeInfo().cell);
-        Assert.True(frames(() => serverGot("GetBigMapCellState").Count == 2, 100));
-        Assert.Equal("[\"4803\",\"4902\",\"5001\"]", serverGot("GetBigMapCellState")[1].Split(' ')[2]);
+        Assert.True(frames(() => socketEvents("GetBigMapCellState").Count == 2, 100));
+        Assert.Equal("[\"4803\",\"4902\",\"5001\"]", socketEvents("GetBigMapCellState")[1].Split(' ')[2]);
     }
 
     [Fact]
@@ -176,11 +113,11 @@ public class BigMapTests : IDisposable
     {
         bootToBigMap();
 
-        tapAt(node(PveNode).getPos());
+        tapWorld(node(PveNode).getPos());
         Assert.True(node(PveNode).isSelected());
         Assert.Equal(new List<string> { "AttackButton", "ScoutButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
 
-        tapAt(node(player.getPlayerInfo().getPlayerID()).getPos());
+        tapWorld(node(player.getPlayerInfo().getPlayerID()).getPos());
         Assert.False(node(PveNode).isSelected());
         Assert.Equal(new List<string> { "HomeButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
 
@@ -197,8 +134,8 @@ public class BigMapTests : IDisposable
 
         MovableItem march = sendTheArmy();
         BigMapMoveInfo move = march.getMoveInfo();
-        Assert.True(frames(() => serverGot("DebugCreateMove").Count == 1, 100));
-        Assert.Contains("\"i\":\"" + move.moveID + "\"", serverGot("DebugCreateMove")[0]);
+        Assert.True(frames(() => socketEvents("DebugCreateMove").Count == 1, 100));
+        Assert.Contains("\"i\":\"" + move.moveID + "\"", socketEvents("DebugCreateMove")[0]);
         Assert.Equal(TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, move.moveTID);
         Assert.Equal(BigMapMoveInfo.MoveState.GoToDest, move.moveState);
         Assert.Equal(units, ((BigMapUnitMoveInfo)move).unitInfoController.getCount());
@@ -232,7 +169,7 @@ public class BigMapTests : IDisposable
         MovableItem march = sendTheArmy();
         BigMapMoveInfo move = march.getMoveInfo();
         framesFor(move.durationMove / 3);
-        tapAt(node(player.getPlayerInfo().getPlayerID()).getPos());
+        tapWorld(node(player.getPlayerInfo().getPlayerID()).getPos());
         Assert.False(march.isSelected());
         tap(GameObject.Find("MarchButtons").transform.Find("BtnsContainer").GetChild(0).gameObject);
         Assert.True(march.isSelected());
@@ -241,7 +178,7 @@ public class BigMapTests : IDisposable
 
         tap(menuButton("PVEMovableItemSelectedGUI", "RecallButton"));
 
-        Assert.True(frames(() => serverGot("DebugRecallMove").Count == 1, 100));
+        Assert.True(frames(() => socketEvents("DebugRecallMove").Count == 1, 100));
         Assert.True(move.comingBack);
         Assert.Equal(BigMapMoveInfo.MoveState.GoToOrigin, move.moveState);
         Assert.True(Vector2.Distance(turnedAt, march.getPos()) < 0.2f);
@@ -255,8 +192,8 @@ public class BigMapTests : IDisposable
         bootToBigMap();
         MovableItem march = sendTheArmy();
         BigMapMoveInfo move = march.getMoveInfo();
-        tapAt(node(player.getPlayerInfo().getPlayerID()).getPos());
-        tapAt(march.getPos());
+        tapWorld(node(player.getPlayerInfo().getPlayerID()).getPos());
+        tapWorld(march.getPos());
         Assert.True(march.isSelected());
         int gems = player.getResourceM().getCurrentValue(EResource.GEMS);
         int cost = move.getBigMapMoveInfoCost();
@@ -269,8 +206,8 @@ public class BigMapTests : IDisposable
         float boost = BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_BOOST").FloatValue;
         Assert.Equal(duration * boost, move.durationMove, 3);
         Assert.Equal(arrival - duration * (1 - boost), move.completeTime, 3);
-        Assert.True(frames(() => serverGot("BoostMove").Count == 1, 100));
-        Assert.Contains(move.moveID.ToString(), serverGot("BoostMove")[0]);
+        Assert.True(frames(() => socketEvents("BoostMove").Count == 1, 100));
+        Assert.Contains(move.moveID.ToString(), socketEvents("BoostMove")[0]);
         Assert.True(frames(() => move.moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
         Assert.True(now() < arrival - BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC").FloatValue - 1);
     }
@@ -278,7 +215,7 @@ public class BigMapTests : IDisposable
     /// <summary>Taps a cell, its menu's move-base button and the dialogs' accept buttons as they come.</summary>
     static void askToMoveBaseTo(Point cell)
     {
-        tapAt(cellPos(cell));
+        tapWorld(cellPos(cell));
         tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
     }
 
@@ -298,7 +235,7 @@ public class BigMapTests : IDisposable
         Point free = player.getPlayerInfo().getMapCell() + new Point(2, 2);
         Assert.Null(map.getGraph().getNodeInfo(free));
 
-        tapAt(cellPos(free));
+        tapWorld(cellPos(free));
         Assert.Equal(new List<string> { "MoveBaseButton" }, shownButtons("PVEBigMapNodeSelectedGUI"));
         tap(menuButton("PVEBigMapNodeSelectedGUI", "MoveBaseButton"));
         Assert.Equal("Move your base to (" + free.x + ", " + free.y + ")?", dialog.transform.Find("Dialog/Content/Text").GetComponent<TextMeshProUGUI>().text);

@@ -1,68 +1,21 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using GarnoVik.Game;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class BootTests : IDisposable
+public class BootTests : GameTest
 {
-    static readonly string ServerDirectory = AppContext.BaseDirectory.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer"));
-    Process _server;
-
-    public BootTests()
-    {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-    }
-
-    public void Dispose()
-    {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        GameHost.localMode = false;
-        UnityHost.reset();
-    }
-
-    static int freePort()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    void startServer(int port)
-    {
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(ServerDirectory, "GameServer.dll") + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-    }
-
-    static bool runFrames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
     [Fact]
     public void bootsToTheVillageTheServerServes()
     {
-        int port = freePort();
-        startServer(port);
-        GameHost.serverAddress = "127.0.0.1:" + port;
+        startServer();
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
 
-        Assert.True(runFrames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000));
+        Assert.True(frames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000));
         Assert.True(GameHost.bootFinished());
         Assert.True(Client.getSocketClientSingleton().IsConnected);
         assertVillageOf(Path.Combine(ServerDirectory, "data", "gamestate.json"));
@@ -76,7 +29,7 @@ public class BootTests : IDisposable
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
 
-        Assert.True(runFrames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000));
+        Assert.True(frames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000));
         Assert.True(GameHost.bootFinished());
         assertVillageOf(Path.Combine(Application.streamingAssetsPath, "level", "gamestates", "local_player.json"));
     }
@@ -107,13 +60,13 @@ public class BootTests : IDisposable
         GameHost.serverAddress = "127.0.0.1:" + freePort();
         GameHost.start();
 
-        Assert.True(runFrames(GameHost.bootFailed, 3000));
+        Assert.True(frames(GameHost.bootFailed, 3000));
         ModalPanel modal = Singleton<ModalPanel>.Instance;
         Assert.False(string.IsNullOrEmpty(modal.titleText.text));
         GarnoVik.Loading.StartGameFlow firstFlow = Singleton<GarnoVik.Loading.StartGameFlow>.Instance;
 
         EventSystem.Tap(modal.button.gameObject);
-        Assert.True(runFrames(() => Singleton<GarnoVik.Loading.StartGameFlow>.Instance != firstFlow && Singleton<GarnoVik.Loading.StartGameFlow>.Instance != null, 100));
-        Assert.True(runFrames(GameHost.bootFailed, 3000));
+        Assert.True(frames(() => Singleton<GarnoVik.Loading.StartGameFlow>.Instance != firstFlow && Singleton<GarnoVik.Loading.StartGameFlow>.Instance != null, 100));
+        Assert.True(frames(GameHost.bootFailed, 3000));
     }
 }

@@ -1,87 +1,19 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class CombatTests : IDisposable
+public class CombatTests : GameTest
 {
-    Process _server;
-
-    static string testsDirectory([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
-
-    public CombatTests()
-    {
-        Application.dataPath = Path.GetFullPath(Path.Combine(testsDirectory(), "..", "..", "src", "Assets"));
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-    }
-
-    public void Dispose()
-    {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.frameStep = 1f / 30f;
-        UnityHost.reset();
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
-    static void tapWorld(Vector2 worldPos)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
-        Input.mouse(0, true, screen);
-        UnityHost.runFrame();
-        Input.mouse(0, false, screen);
-        UnityHost.runFrame();
-    }
-
     /// <summary>Boots against a server whose data is the village file, and attacks the node of its big map as the player
     /// does: the node, its attack button, the march waits there, the march's battle button.</summary>
-    void attack(string village)
+    void attackTheNodeOf(string village)
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        string dir = AppContext.BaseDirectory;
-        string dll = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        if (!File.Exists(dll)) dll = Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-        string data = Path.Combine(testsDirectory(), "data", "combat", village + ".json");
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + data + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        new Thread(() => { while (_server.StandardOutput.ReadLine() != null) { } }) { IsBackground = true }.Start();
-
-        GameHost.serverAddress = "127.0.0.1:" + port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 6000));
-        EventSystem.Tap(GameObject.Find("MapButton"));
-        BigMap bigMap = Singleton<BigMap>.Instance;
-        Assert.True(frames(() => bigMap.bigMapOpen && bigMap.getGraph().getNodeInfo("pve_combat") != null, 600));
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(bigMap.getGraph().getNodeInfo("pve_combat").cell, Constants.BIG_MAP_GRID_SPACE));
-        EventSystem.Tap(GameObject.Find("AttackButton"));
-        AvaliableUnitsSys units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
-        UnityHost.frameStep = 0.5f;
-        Assert.True(frames(() => units.getMoveInfo() != null && units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
-        UnityHost.frameStep = 1f / 30f;
-        tapWorld(bigMap.getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
-        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/BattleButton"));
-        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        boot(Path.Combine(Repository, "tests", "GarnoVik.Tests", "data", "combat", village + ".json"));
+        attack("pve_combat");
     }
 
     /// <summary>The deploy bar's button of the unit, then a tap on the cell of the battle map; the unit deployed.</summary>
@@ -104,7 +36,7 @@ public class CombatTests : IDisposable
     [Fact]
     public void deployedUnitsDestroyTheBuildingsWhileTheTowerKillsSomeOfThem()
     {
-        attack("battle");
+        attackTheNodeOf("battle");
         for (int i = 0; i < 5; i++) deploy(TID.TID_FOOTMAN, new Point(76 + i, 92));
 
         Assert.True(frames(battle.isBattleEnded, 4000));
@@ -127,7 +59,7 @@ public class CombatTests : IDisposable
     [Fact]
     public void unitsWalkAroundAWallThatLeavesAWayShootOverARingAndBreakIt()
     {
-        attack("walls");
+        attackTheNodeOf("walls");
         deploy(TID.TID_FOOTMAN, new Point(124, 40));
         Unit archer = deploy(TID.TID_ARCHER, new Point(32, 40));
         deploy(TID.TID_FOOTMAN, new Point(12, 64));
@@ -150,7 +82,7 @@ public class CombatTests : IDisposable
     [Fact]
     public void aUnitGoesFirstForTheBuildingsItsTypePrefersAndThenForTheNearest()
     {
-        attack("preference");
+        attackTheNodeOf("preference");
         Unit footman = deploy(TID.TID_FOOTMAN, new Point(60, 120));
         Unit savage = deploy(TID.TID_SAVAGE, new Point(61, 120));
 
@@ -166,7 +98,7 @@ public class CombatTests : IDisposable
     [Fact]
     public void theUnitDiedEventTellsOfAUnitKilledInBattle()
     {
-        attack("defenses");
+        attackTheNodeOf("defenses");
         List<BattleMapGameEntity> died = new List<BattleMapGameEntity>();
         BattleMapGameEntity.UnitDiedEvent += died.Add;
         Unit shot = deploy(TID.TID_FOOTMAN, new Point(78, 76));
@@ -178,7 +110,7 @@ public class CombatTests : IDisposable
     [Fact]
     public void theDefensesShootWhatComesInTheirRangeHitByHitTillItDies()
     {
-        attack("defenses");
+        attackTheNodeOf("defenses");
         Unit safe = deploy(TID.TID_FOOTMAN, new Point(12, 30));
         Unit shot = deploy(TID.TID_FOOTMAN, new Point(78, 76));
         Unit mined = deploy(TID.TID_FOOTMAN, new Point(125, 70));

@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using GarnoVik.Game;
 using SimpleJSON;
 using UnityEngine;
@@ -14,18 +9,14 @@ using Xunit;
 
 /// <summary>The debug menu's buttons, clicked by the developer once the game has started; the files they write go to a
 /// copy of the streaming assets.</summary>
-public class DebugMenuTests : IDisposable
+public class DebugMenuTests : GameTest
 {
-    Process _server;
-    readonly List<string> _serverLines = new List<string>();
     readonly string _data = Path.Combine(Path.GetTempPath(), "GarnoVik-debug-" + Guid.NewGuid().ToString("N"));
     readonly List<string> _savedMaps = new List<string>();
 
-    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
-
     public DebugMenuTests()
     {
-        string assets = Path.Combine(repository(), "src", "Assets");
+        string assets = Application.dataPath;
         Directory.CreateDirectory(_data);
         Directory.CreateSymbolicLink(Path.Combine(_data, "Resources"), Path.Combine(assets, "Resources"));
         foreach (string file in Directory.GetFiles(Path.Combine(assets, "StreamingAssets"), "*", SearchOption.AllDirectories))
@@ -35,49 +26,22 @@ public class DebugMenuTests : IDisposable
             File.Copy(file, copy);
         }
         Application.dataPath = _data;
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.reset();
+        base.Dispose();
         BigMapNodeCreator.debugOn = false;
         foreach (string map in _savedMaps) File.Delete(mapFile(map));
         Directory.Delete(_data, true);
-        Application.dataPath = Path.Combine(repository(), "src", "Assets");
+        Application.dataPath = Path.Combine(Repository, "src", "Assets");
     }
 
-    void boot()
+    void bootWithTheMenu()
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        string dir = AppContext.BaseDirectory;
-        string dll = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        if (!File.Exists(dll)) dll = Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
-        GameHost.serverAddress = "127.0.0.1:" + port;
-
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 3000));
+        boot();
         GameHost.loadDebugScene();
-        frames(() => false, 2);
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
+        frames(2);
     }
 
     static void menu(string label)
@@ -107,7 +71,7 @@ public class DebugMenuTests : IDisposable
     [Fact]
     public void theMapButtonsOpenTheMapsOfTheNPCTableAndTestTheOneEdited()
     {
-        boot();
+        bootWithTheMenu();
         menu("MENU");
         menu("New map");
         Assert.True(serverSent(NPCModel.getEmptyBase().Name));
@@ -116,14 +80,14 @@ public class DebugMenuTests : IDisposable
         Assert.Equal(0, buildings);
         Assert.True(Singleton<GUIDebugMenu>.Instance.isEditing());
 
-        string mapName = NPCModel.getMainPlayerBase().Name;
+        string mapName = NPCModel.getStartingTutorial().Name;
         menu("MENU");
         menu("Load map");
         GUI.select(NPCModel.getAllExcelRows().FindIndex(m => m.Name == mapName));
         menu("Load Map");
         Assert.True(loaded(mapName, true));
         Assert.True(serverSent(mapName));
-        Assert.Equal(1, buildings);
+        Assert.Equal(5, buildings);
         Assert.Equal(1f, Time.timeScale);
 
         _savedMaps.Add(mapName);
@@ -132,19 +96,19 @@ public class DebugMenuTests : IDisposable
         Assert.True(File.Exists(mapFile(mapName)));
         Assert.True(loaded(mapName, false));
         Assert.True(scenes.isAttack());
-        Assert.Equal(1, buildings);
+        Assert.Equal(5, buildings);
         Assert.Equal(10, Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getMoveInfo().unitInfoController.getCount());
 
         menu("MENU");
         menu("Cancel Test");
         Assert.True(loaded(mapName, true));
-        Assert.Equal(1, buildings);
+        Assert.Equal(5, buildings);
     }
 
     [Fact]
     public void theSaveWindowsSaveTheMapUnderItsNewNameAndTheBigMapNodeInItsCellFile()
     {
-        boot();
+        bootWithTheMenu();
         int villageBuildings = buildings;
         const string mapName = "debug_test_map";
         int nodeModel = BigMapNodeModel.getAllExcelRows().FindIndex(m => m.TID == TID.TID_BIG_MAP_NODE_PVE_GOLDFOOD_A);
@@ -191,7 +155,7 @@ public class DebugMenuTests : IDisposable
     [Fact]
     public void theBigMapJSONButtonsRewriteTheCellFileOfEverySector()
     {
-        boot();
+        bootWithTheMenu();
         int sectors = Constants.BIG_MAP_SECTOR_TILES_PER_COL * Constants.BIG_MAP_SECTOR_TILES_PER_ROW;
         string bigMapFolder = Path.GetDirectoryName(cellFile(0));
         string open = TID.TID_OPEN_SECTOR_01.ToStringAsInt(), closed = TID.TID_CLOSED_SECTOR_01.ToStringAsInt();

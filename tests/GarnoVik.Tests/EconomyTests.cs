@@ -1,94 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
-using System.Threading;
 using GarnoVik.Game;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class EconomyTests : IDisposable
+public class EconomyTests : GameTest
 {
-    Process _server;
-    readonly List<string> _serverLines = new List<string>();
-    readonly StringWriter _log = new StringWriter();
-    readonly TextWriter _stdout = Console.Out;
-
-    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
-
-    public EconomyTests()
-    {
-        Application.dataPath = Path.Combine(repository(), "src", "Assets");
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-        Console.SetOut(_log);
-    }
-
-    public void Dispose()
-    {
-        UnityHost.frameStep = 1f / 30f;
-        Console.SetOut(_stdout);
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.reset();
-    }
-
-    static string serverDll()
-    {
-        string dir = AppContext.BaseDirectory;
-        string sibling = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-    }
-
-    /// <summary>The game started as the host does against a server seeded with the served game state, changed by change.</summary>
-    void boot(Action<JsonNode> change = null)
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        string data = "";
-        if (change != null)
-        {
-            JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(serverDll()), "data", "gamestate.json")));
-            change(state);
-            data = Path.Combine(Application.persistentDataPath, "gamestate.json");
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(data, state.ToJsonString());
-            File.Copy(Path.Combine(Path.GetDirectoryName(serverDll()), "data", "bigmap.json"), Path.Combine(Application.persistentDataPath, "bigmap.json"));
-            data = " --data \"" + data + "\"";
-        }
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port + data) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        StreamReader output = _server.StandardOutput;
-        new Thread(() => { string line; while ((line = output.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
-
-        GameHost.serverAddress = "127.0.0.1:" + port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 6000), _log.ToString());
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
-    static void frames(int count)
-    {
-        for (int i = 0; i < count; i++) UnityHost.runFrame();
-    }
-
     static T entity<T>(int id) where T : BattleMapGameEntity
     {
         return (T)Singleton<EntityManager>.Instance.getEntityFromID(id);
@@ -119,12 +39,6 @@ public class EconomyTests : IDisposable
         UnityHost.runFrame();
     }
 
-    bool serverGot(CMD cmd, string args)
-    {
-        string line = "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args + "\"}}";
-        return frames(() => { lock (_serverLines) return _serverLines.Exists(l => l.Contains(line)); }, 300);
-    }
-
     [Fact]
     public void aCollectorFillsOverTimeAndATapCollectsItIntoTheStorage()
     {
@@ -152,7 +66,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void aGoldMineBoostUsedFromTheInventoryDoublesWhatTheGoldMinesProduce()
     {
-        boot(state => state["ii"]["i"].AsArray().Add(new JsonObject { ["i"] = "90", ["t"] = ((int)TID.TID_ITEM_BOOST_COLLECTOR_GOLD_NORMAL).ToString(), ["l"] = "1", ["ct"] = "0" }));
+        boot(servedWith(state => state["ii"]["i"].AsArray().Add(new JsonObject { ["i"] = "90", ["t"] = ((int)TID.TID_ITEM_BOOST_COLLECTOR_GOLD_NORMAL).ToString(), ["l"] = "1", ["ct"] = "0" })));
         BuildingResource mine = entity<BuildingResource>(8);
         foreach (string button in new[] { "InventoryButton", "ItemsDialog/Dialog/Content/Scroll/List/Gold Mine Boost", "ItemsDialog/Dialog/Content/Selected/UseButton" })
         {

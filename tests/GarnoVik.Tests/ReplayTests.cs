@@ -1,118 +1,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using GarnoVik.Replay;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class ReplayTests : IDisposable
+public class ReplayTests : GameTest
 {
-    Process _server;
-    readonly List<string> _serverLines = new List<string>();
-
-    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
-
-    public ReplayTests()
-    {
-        Application.dataPath = Path.Combine(repository(), "src", "Assets");
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-    }
-
-    public void Dispose()
-    {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.frameStep = 1f / 30f;
-        UnityHost.reset();
-    }
-
-    static string serverDll()
-    {
-        string dir = AppContext.BaseDirectory;
-        string sibling = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
-    bool serverGot(string text)
-    {
-        lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
-    }
-
-    int _port;
-
-    void boot()
-    {
-        startServer();
-        startGame();
-    }
-
-    void startServer()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
-        _port = port;
-    }
-
-    void startGame()
-    {
-        GameHost.serverAddress = "127.0.0.1:" + _port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 6000));
-    }
-
-    static void tapWorld(Vector2 worldPos)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
-        Input.mouse(0, true, screen);
-        UnityHost.runFrame();
-        Input.mouse(0, false, screen);
-        UnityHost.runFrame();
-    }
-
     static void tapBattleMapCell(Point cell)
     {
         tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
-    }
-
-    /// <summary>From the village: the big map, the node's attack, the march and its battle button.</summary>
-    void attack(string nodeID)
-    {
-        EventSystem.Tap(GameObject.Find("MapButton"));
-        BigMap bigMap = Singleton<BigMap>.Instance;
-        Assert.True(frames(() => bigMap.bigMapOpen && bigMap.getGraph().getNodeInfo(nodeID) != null, 600));
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(bigMap.getGraph().getNodeInfo(nodeID).cell, Constants.BIG_MAP_GRID_SPACE));
-        EventSystem.Tap(GameObject.Find("AttackButton"));
-        AvaliableUnitsSys units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
-        UnityHost.frameStep = 0.5f;
-        Assert.True(frames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
-        UnityHost.frameStep = 1f / 30f;
-        tapWorld(bigMap.getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
-        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/BattleButton"));
-        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
     }
 
     /// <summary>The player's tap on a button, a moment after the last one (UIButton ignores a double click).</summary>
@@ -279,11 +178,11 @@ public class ReplayTests : IDisposable
     {
         using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
         {
-            string otherID = System.Text.Json.Nodes.JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/api/v1/users/signup").Result)["uid"].ToString();
+            string otherID = System.Text.Json.Nodes.JsonNode.Parse(http.GetStringAsync("http://" + GameHost.serverAddress + "/api/v1/users/signup").Result)["uid"].ToString();
             string attackerID = attacked ? me : otherID, defenderID = attacked ? otherID : me;
             string battle = "{\"ai\":\"" + attackerID + "\",\"di\":\"" + defenderID + "\",\"ry\":{\"sry\":{\"i\":\"" + (attacked ? 4243 : 4242) + "\",\"s\":\"2\",\"ex\":\"0\",\"ai\":{\"pi\":{\"pid\":\"" + attackerID
                 + "\",\"pn\":\"Raider\",\"l\":\"3\"}},\"dgs\":{\"pi\":{\"pid\":\"" + defenderID + "\",\"pn\":\"Victim\",\"l\":\"2\"}},\"bi\":{\"ts\":{\"st\":\"0\",\"ct\":\"30\"},\"r\":{\"g\":\"120\",\"f\":\"80\"},\"d\":\"0.5\",\"ai\":[]}}}}";
-            System.Net.Http.HttpRequestMessage request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1:" + _port + "/api/v1/cmd");
+            System.Net.Http.HttpRequestMessage request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://" + GameHost.serverAddress + "/api/v1/cmd");
             request.Headers.Add("uid", attackerID);
             request.Content = new System.Net.Http.StringContent(new System.Text.Json.Nodes.JsonObject { ["cmd"] = new System.Text.Json.Nodes.JsonObject { ["c"] = ((int)GarnoVik.Game.CMD.EndBattle).ToString(), ["a"] = battle } }.ToJsonString());
             Assert.True(http.SendAsync(request).Result.IsSuccessStatusCode);
@@ -300,7 +199,7 @@ public class ReplayTests : IDisposable
         anotherPlayerFights(me, true);
         UnityHost.reset();
         PlayerPrefs.reload();
-        startGame();
+        start();
 
         Assert.Equal(me, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID());
         GUIAlertBattleLog alert = UnityEngine.Object.FindObjectOfType<GUIAlertBattleLog>();

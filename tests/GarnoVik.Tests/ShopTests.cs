@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using GarnoVik.Game;
 using PelriTor.IAP;
 using TMPro;
@@ -13,54 +9,12 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class ShopTests : IDisposable
+public class ShopTests : GameTest
 {
-    Process _server;
-    readonly List<string> _serverLines = new List<string>();
-
-    public ShopTests()
-    {
-        Application.dataPath = Path.GetFullPath(Path.Combine(sourceDirectory(), "..", "..", "src", "Assets"));
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-    }
-
-    public void Dispose()
+    public override void Dispose()
     {
         IAPHandler.setPaidForTests(false);
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.reset();
-    }
-
-    static string sourceDirectory([System.Runtime.CompilerServices.CallerFilePath] string file = "")
-    {
-        return Path.GetDirectoryName(file);
-    }
-
-    static string serverDll()
-    {
-        string dir = AppContext.BaseDirectory;
-        string sibling = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        return File.Exists(sibling) ? sibling : Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-    }
-
-    void boot(string dataFile = null)
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + serverDll() + "\" --port " + port + (dataFile == null ? "" : " --data \"" + dataFile + "\"")) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_serverLines) _serverLines.Add(e.Data); };
-        _server.BeginOutputReadLine();
-        Assert.True(SpinWait.SpinUntil(() => serverLines().Any(l => l.StartsWith("GameServer on")), 10000));
-
-        GameHost.serverAddress = "127.0.0.1:" + port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 6000));
-        // the game time of an earlier game in this process may lie ahead of this one's: its last click must not debounce this one's
-        typeof(UIButton).GetField("doubleClickTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0d);
+        base.Dispose();
     }
 
     List<string> serverLines()
@@ -74,16 +28,6 @@ public class ShopTests : IDisposable
         string prefix = "POST /api/v1/cmd {\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"";
         frames(() => serverLines().Any(l => l.StartsWith(prefix)), 300);
         return serverLines().Where(l => l.StartsWith(prefix)).Select(l => l.Substring(prefix.Length, l.IndexOf('"', prefix.Length) - prefix.Length)).ToList();
-    }
-
-    static bool frames(Func<bool> until, int maxFrames = 300)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
     }
 
     static void tap(string path)
@@ -334,7 +278,7 @@ public class ShopTests : IDisposable
         tap("InventoryButton");
         Assert.True(visible("ItemsDialog"));
 
-        SimpleJSON.JSONNode served = SimpleJSON.JSONNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(serverDll()), "data", "gamestate.json")))["ii"];
+        SimpleJSON.JSONNode served = SimpleJSON.JSONNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")))["ii"];
         List<string> expected = new List<string>();
         for (int i = 0; i < served["i"].Count; i++)
             if (served["i"][i]["ct"].AsInt == 0)
@@ -478,7 +422,7 @@ public class ShopTests : IDisposable
     {
         string served = Path.Combine(Path.GetTempPath(), "GarnoVik-shop-data-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(served);
-        System.Text.Json.Nodes.JsonNode state = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(serverDll()), "data", "gamestate.json")));
+        System.Text.Json.Nodes.JsonNode state = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")));
         state["ii"]["i"].AsArray().Remove(state["ii"]["i"].AsArray().First(i => i["c"] != null));
         File.WriteAllText(Path.Combine(served, "gamestate.json"), state.ToJsonString());
         boot(Path.Combine(served, "gamestate.json"));

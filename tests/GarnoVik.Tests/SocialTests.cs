@@ -1,13 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
-using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,85 +8,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Quests, caravans and chat, played from the start against the server stand-in.</summary>
-public class SocialTests : IDisposable
+public class SocialTests : GameTest
 {
-    static readonly string ServerDirectory = AppContext.BaseDirectory
-        .Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer"))
-        .Replace(Path.Combine("bin", "GarnoVik.Tests"), Path.Combine("bin", "GameServer"));
-    Process _server;
-    readonly List<string> _serverLines = new List<string>();
-
-    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
-
-    public SocialTests()
-    {
-        Application.dataPath = Path.Combine(repository(), "src", "Assets");
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-social-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-        // The game's clock of an earlier test in this process may have run ahead: its last click must not refuse this one's taps.
-        typeof(UIButton).GetField("doubleClickTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0d);
-    }
-
-    public void Dispose()
-    {
-        UnityHost.frameStep = 1f / 30f;
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.reset();
-    }
-
-    // ---- start ----
-
-    /// <summary>The served game state changed for one test; the server reads it with the big map beside it.</summary>
-    static string servedWith(Action<JsonNode> change)
-    {
-        string directory = Path.Combine(Path.GetTempPath(), "GarnoVik-social-data-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(directory);
-        JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")));
-        change(state);
-        File.WriteAllText(Path.Combine(directory, "gamestate.json"), state.ToJsonString());
-        File.Copy(Path.Combine(ServerDirectory, "data", "bigmap.json"), Path.Combine(directory, "bigmap.json"));
-        return Path.Combine(directory, "gamestate.json");
-    }
-
     static long servedSec(JsonNode state, int plus) { return long.Parse((string)state["meta"]["s"]) + plus; }
-
-    void startServer(string dataFile = null)
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        string data = dataFile == null ? "" : " --data \"" + dataFile + "\"";
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(ServerDirectory, "GameServer.dll") + "\" --port " + port + data) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        StreamReader output = _server.StandardOutput;
-        new Thread(() => { string line; while ((line = output.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
-        GameHost.serverAddress = "127.0.0.1:" + port;
-    }
-
-    /// <summary>The game starts as the host starts it (again, for the same player, when the server is already up).</summary>
-    void boot()
-    {
-        if (_server == null) startServer();
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(runFrames(GameHost.bootFinished, 6000));
-    }
-
-    static bool runFrames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
-    bool serverGot(string text)
-    {
-        lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
-    }
 
     /// <summary>The request line of a command as the server logs it: its CMD number, then the start of its arguments.</summary>
     static string command(GarnoVik.Game.CMD cmd, string args = "") { return "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args; }
@@ -122,16 +39,6 @@ public class SocialTests : IDisposable
         return done();
     }
 
-    /// <summary>The player's tap at a world position: the mouse goes down and up on the screen point under it.</summary>
-    static void tapWorld(Vector2 worldPos)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
-        Input.mouse(0, true, screen);
-        UnityHost.runFrame();
-        Input.mouse(0, false, screen);
-        UnityHost.runFrame();
-    }
-
     static string text(Transform parent, string path) { return parent.Find(path).GetComponent<TextMeshProUGUI>().text; }
 
     static string[] messages()
@@ -148,7 +55,7 @@ public class SocialTests : IDisposable
     static void openBigMap()
     {
         tap(GameObject.Find("MapButton"));
-        Assert.True(runFrames(() => bigMap().bigMapOpen && !Singleton<SceneManager>.Instance.isLoadingScene(), 100));
+        Assert.True(frames(() => bigMap().bigMapOpen && !Singleton<SceneManager>.Instance.isLoadingScene(), 100));
     }
 
     /// <summary>On the big map, the HUD's quest button brings the camera to the quest guy, whose node is then tapped.</summary>
@@ -156,7 +63,7 @@ public class SocialTests : IDisposable
     {
         Point cell = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
         tap(GameObject.Find("QuestGuyButton"));
-        Assert.True(runFrames(() => bigMap().getGraph().getNodeInfo(cell) != null && bigMap().getGraph().getNode(bigMap().getGraph().getNodeInfo(cell).ID) != null, 600));
+        Assert.True(frames(() => bigMap().getGraph().getNodeInfo(cell) != null && bigMap().getGraph().getNode(bigMap().getGraph().getNodeInfo(cell).ID) != null, 600));
         BigMapNodeInfo questGuy = bigMap().getGraph().getNodeInfo(cell);
         Assert.True(questGuy.model.isQuestGuy());
         UnityHost.runFrames(30);
@@ -169,7 +76,7 @@ public class SocialTests : IDisposable
     {
         Assert.NotNull(units.getMoveInfo());
         UnityHost.frameStep = 0.5f;
-        Assert.True(runFrames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
+        Assert.True(frames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
         UnityHost.frameStep = 1f / 30f;
         tapWorld(bigMap().getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
         tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/" + button));
@@ -181,7 +88,7 @@ public class SocialTests : IDisposable
         selectTheQuestGuy();
         tap(GameObject.Find("PVEBigMapNodeSelectedGUI/Buttons/ScoutButton"));
         enterWhenArrived(player().getScoutAvaliableUnitsSys(), "ScoutButton");
-        Assert.True(runFrames(() => Singleton<SceneManager>.Instance.isQuestGuy() && GameObject.Find("QuestGuyScene") != null, 300));
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isQuestGuy() && GameObject.Find("QuestGuyScene") != null, 300));
         UnityHost.runFrames(30);
         return GameObject.Find("QuestGuyScene").transform.Find("ChapterInfo/BackgroundWin/Scroll");
     }
@@ -206,16 +113,16 @@ public class SocialTests : IDisposable
 
         tap(cards[0], "Content/Bg");
         tap(window, "AcceptButton");
-        Assert.True(runFrames(() => Singleton<SceneManager>.Instance.isBigMapScene() && GameObject.Find("QuestGuyScene") == null, 300));
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && GameObject.Find("QuestGuyScene") == null, 300));
         Assert.Equal("Deploy Troop", quests().getCurQuest().getName());
-        Assert.True(runFrames(() => serverGot(command(GarnoVik.Game.CMD.DebugQuestStatus, "{\\\"d\\\":\\\"0\\\"")) && serverGot(command(GarnoVik.Game.CMD.EndScout)), 300));
+        Assert.True(frames(() => serverGot(command(GarnoVik.Game.CMD.DebugQuestStatus, "{\\\"d\\\":\\\"0\\\"")) && serverGot(command(GarnoVik.Game.CMD.EndScout)), 300));
 
         tap(GameObject.Find("GoToVillage"));
-        Assert.True(runFrames(() => bigMap().getGraph().getNode("pve_gold_1") != null, 300));
+        Assert.True(frames(() => bigMap().getGraph().getNode("pve_gold_1") != null, 300));
         tapWorld(bigMap().getGraph().getNode("pve_gold_1").getPos());
         tap(GameObject.Find("PVEBigMapNodeSelectedGUI/Buttons/AttackButton"));
         enterWhenArrived(player().getAttackAvaliableUnitsSys(), "BattleButton");
-        Assert.True(runFrames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
         Transform attackGUI = Singleton<AttackGUIManager>.Instance.transform;
         tap(attackGUI, "UnitsButtonsManager/List/SpawnTID_FOOTMAN");
         for (int i = 0; i < 3; i++) tapWorld(GridExtensions.gridSpaceToWorldSpace(new Point(20 + i, 25), Constants.BATTLE_MAP_GRID_SPACE));
@@ -228,7 +135,7 @@ public class SocialTests : IDisposable
         tap(attackGUI, "HUD/EndBattleButton");
         UnityHost.runFrames(30);
         tap(GameObject.Find("Dialog/Footer/Exit"));
-        Assert.True(runFrames(() => Singleton<SceneManager>.Instance.isBigMapScene() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
         GameObject completed = GameObject.Find("QuestCompletedLogButton");
         Assert.Equal("10/10", text(completed.transform, "TaskInfoCounterText"));
         Transform questDialog = Singleton<GUIManager>.Instance.transform.Find("QuestInfoDialog");
@@ -242,14 +149,13 @@ public class SocialTests : IDisposable
         BigMapResourceMoveInfo reward = bigMap().getMovableItems().Select(m => m.getMoveInfo()).OfType<BigMapResourceMoveInfo>().Single(m => m.origin.Equals(questGuyCell));
         Assert.Equal(5, reward.gemsReward);
         Assert.Equal(player().getPlayerInfo().getMapCell(), reward.dest);
-        Assert.True(runFrames(() => serverGot(command(GarnoVik.Game.CMD.DebugQuestStatus, "{\\\"d\\\":\\\"-2\\\"")) && serverGot("\"ox\":\"" + questGuyCell.x + "\",\"oy\":\"" + questGuyCell.y + "\""), 300));
+        Assert.True(frames(() => serverGot(command(GarnoVik.Game.CMD.DebugQuestStatus, "{\\\"d\\\":\\\"-2\\\"")) && serverGot("\"ox\":\"" + questGuyCell.x + "\",\"oy\":\"" + questGuyCell.y + "\""), 300));
     }
 
     [Fact]
     public void aQuestCountsOnlyItsActionOnItsSubjectWhileTheNodeIsItsTargetAndKeepsItsCountOverARestart()
     {
-        startServer(servedWith(state => state["qst"]["d"] = "0"));
-        boot();
+        boot(servedWith(state => state["qst"]["d"] = "0"));
         Assert.Equal("Deploy Troop", quests().getCurQuest().getName());
 
         quests().doAction(QuestContidion.ActionsE.deploy_troop, "Archer", 1);
@@ -263,9 +169,9 @@ public class SocialTests : IDisposable
         quests().doAction(QuestContidion.ActionsE.deploy_troop, "Footman", 4);
         Assert.Equal(4, quests().getCurQuest().getConditions()[0].getValue());
         Assert.False(quests().isThereAnyQuestToClaim());
-        Assert.True(runFrames(() => serverGot("\\\"c\\\":\\\"4\\\""), 300));
+        Assert.True(frames(() => serverGot("\\\"c\\\":\\\"4\\\""), 300));
 
-        boot();
+        start();
         Assert.Equal(4, quests().getCurQuest().getConditions()[0].getValue());
         quests().doAction(QuestContidion.ActionsE.deploy_troop, "Footman", 6);
         Assert.True(quests().isThereAnyQuestToClaim());
@@ -274,8 +180,7 @@ public class SocialTests : IDisposable
     [Fact]
     public void whileTheNextQuestIsAwaitedTheQuestGuyTurnsScoutsAwayThenRollsANewRoundForThePlayersLevel()
     {
-        startServer(servedWith(state => state["qst"] = new JsonObject { ["r"] = new JsonArray(), ["d"] = "-2", ["c"] = "0", ["ct"] = servedSec(state, 60).ToString() }));
-        boot();
+        boot(servedWith(state => state["qst"] = new JsonObject { ["r"] = new JsonArray(), ["d"] = "-2", ["c"] = "0", ["ct"] = servedSec(state, 60).ToString() }));
         openBigMap();
         selectTheQuestGuy();
         tap(GameObject.Find("PVEBigMapNodeSelectedGUI/Buttons/ScoutButton"));
@@ -283,7 +188,7 @@ public class SocialTests : IDisposable
         Assert.Contains(messages(), m => m.StartsWith("The next quest is available in"));
 
         UnityHost.frameStep = 0.5f;
-        Assert.True(runFrames(() => !quests().isWaitingForNextQuestAvaliable(), 300));
+        Assert.True(frames(() => !quests().isWaitingForNextQuestAvaliable(), 300));
         UnityHost.frameStep = 1f / 30f;
         Transform window = meetTheQuestGuy();
         QuestModel[] round = quests().getQuestGuyHistory().questRound;
@@ -308,7 +213,7 @@ public class SocialTests : IDisposable
         Assert.False(signal.activeSelf);
         Assert.Matches("^Expires in\n(10h 0m|9h 59m)$", text(cart.transform, "TimePlanGUI/TimeText"));
 
-        Assert.True(runFrames(() => !cart.isMoving() && signal.activeSelf, 300));
+        Assert.True(frames(() => !cart.isMoving() && signal.activeSelf, 300));
         ResourceManager stores = player().getResourceM();
         int gold = stores.getCurrentValue(EResource.GOLD);
         tap(signal);
@@ -316,9 +221,9 @@ public class SocialTests : IDisposable
         Assert.Equal(gold + 300, stores.getCurrentValue(EResource.GOLD));
         Assert.DoesNotContain(cart, caravans.getCaravans());
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<FloatingElement>(), f => f.GetComponent<TextMeshPro>().text == "300");
-        Assert.True(runFrames(() => serverGot(command(GarnoVik.Game.CMD.CollectCaravan, cart.getID().ToString())), 300));
+        Assert.True(frames(() => serverGot(command(GarnoVik.Game.CMD.CollectCaravan, cart.getID().ToString())), 300));
 
-        boot();
+        start();
         Assert.Equal(gold + 300, player().getResourceM().getCurrentValue(EResource.GOLD));
         Assert.DoesNotContain(player().getCaravanM().getCaravans(), c => !c.isTreasureCaravan());
     }
@@ -326,16 +231,15 @@ public class SocialTests : IDisposable
     [Fact]
     public void aCaravanWhoseTimeIsOverIsNotLoadedAndOneWhoseTimeEndsInTheVillageLeavesWithAMessage()
     {
-        startServer(servedWith(state => state["c"] = new JsonArray(
+        boot(servedWith(state => state["c"] = new JsonArray(
             new JsonObject { ["i"] = "5", ["t"] = "100001", ["ct"] = servedSec(state, -60).ToString(), ["g"] = "100", ["f"] = "0", ["ge"] = "0" },
             new JsonObject { ["i"] = "7", ["t"] = "100001", ["ct"] = servedSec(state, 120).ToString(), ["g"] = "100", ["f"] = "0", ["ge"] = "0" })));
-        boot();
         CaravanManager caravans = player().getCaravanM();
         Assert.Equal(new[] { 7 }, caravans.getCaravans().Select(c => c.getID()));
         int gold = player().getResourceM().getCurrentValue(EResource.GOLD);
 
         UnityHost.frameStep = 0.5f;
-        Assert.True(runFrames(() => caravans.getCaravans().Count == 0, 400));
+        Assert.True(frames(() => caravans.getCaravans().Count == 0, 400));
         UnityHost.frameStep = 1f / 30f;
         Assert.Contains("The caravan has left.", messages());
         Assert.Equal(gold, player().getResourceM().getCurrentValue(EResource.GOLD));
@@ -344,12 +248,11 @@ public class SocialTests : IDisposable
     [Fact]
     public void aTapTakesOnlyTheLootTheStoresHoldAndTheRestStaysInTheCaravan()
     {
-        startServer(servedWith(state => state["c"] = new JsonArray(
+        boot(servedWith(state => state["c"] = new JsonArray(
             new JsonObject { ["i"] = "5", ["t"] = "100001", ["ct"] = servedSec(state, 3600).ToString(), ["g"] = "500", ["f"] = "0", ["ge"] = "0" })));
-        boot();
         Caravan cart = player().getCaravanM().getCaravans().Single();
         GameObject signal = cart.transform.Find("Signal").gameObject;
-        Assert.True(runFrames(() => signal.activeSelf, 300));
+        Assert.True(frames(() => signal.activeSelf, 300));
         ResourceManager stores = player().getResourceM();
         int room = stores._maxVal[EResource.GOLD] - stores.getCurrentValue(EResource.GOLD);
         Assert.InRange(room, 1, 499);
@@ -383,13 +286,13 @@ public class SocialTests : IDisposable
         chat.Find("FullChat/InputField").GetComponent<InputField>().text = "hello crap village";
         tap(chat, "FullChat/SendButton");
 
-        Assert.True(runFrames(() => chatLines().Length == 1, 500));
+        Assert.True(frames(() => chatLines().Length == 1, 500));
         Assert.Contains("[Aldric]:", chatLines()[0]);
         Assert.EndsWith("hello **** village", chatLines()[0]);
 
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(runFrames(() => GameHost.bootFinished() && chatLines().Length == 1, 6000));
+        Assert.True(frames(() => GameHost.bootFinished() && chatLines().Length == 1, 6000));
         Assert.EndsWith("hello **** village", chatLines()[0]);
     }
 }

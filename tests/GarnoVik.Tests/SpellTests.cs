@@ -1,95 +1,26 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>The spells of the deploy bar and the chicken trap, in an attack on the base of data/combat/spells.json.</summary>
-public class SpellTests : IDisposable
+public class SpellTests : GameTest
 {
-    Process _server;
-
-    static string testsDirectory([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
-
-    public SpellTests()
-    {
-        Application.dataPath = Path.GetFullPath(Path.Combine(testsDirectory(), "..", "..", "src", "Assets"));
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-    }
-
-    public void Dispose()
-    {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.frameStep = 1f / 30f;
-        UnityHost.reset();
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
     static void tapCell(Point cell)
     {
-        Vector3 screen = Camera.main.WorldToScreenPoint(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
-        Input.mouse(0, true, screen);
-        UnityHost.runFrame();
-        Input.mouse(0, false, screen);
-        UnityHost.runFrame();
+        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
     }
 
-    /// <summary>Boots against the server seeded with the spells base and attacks its big-map node as the player does.</summary>
-    void attack()
+    /// <summary>Boots against the server seeded with the spells base and attacks its big-map node as the player does;
+    /// a spell given is equipped in the last of the four slots first.</summary>
+    void attackTheNode(TID equip = TID.TID_NONE)
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        string dir = AppContext.BaseDirectory;
-        string dll = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        if (!File.Exists(dll)) dll = Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-        string data = Path.Combine(testsDirectory(), "data", "combat", "spells.json");
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + data + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        new Thread(() => { while (_server.StandardOutput.ReadLine() != null) { } }) { IsBackground = true }.Start();
-
-        GameHost.serverAddress = "127.0.0.1:" + port;
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 6000));
-        EventSystem.Tap(GameObject.Find("MapButton"));
-        BigMap bigMap = Singleton<BigMap>.Instance;
-        Assert.True(frames(() => bigMap.bigMapOpen && bigMap.getGraph().getNodeInfo("pve_combat") != null, 600));
-        Vector3 node = Camera.main.WorldToScreenPoint(GridExtensions.gridSpaceToWorldSpace(bigMap.getGraph().getNodeInfo("pve_combat").cell, Constants.BIG_MAP_GRID_SPACE));
-        Input.mouse(0, true, node);
-        UnityHost.runFrame();
-        Input.mouse(0, false, node);
-        UnityHost.runFrame();
-        EventSystem.Tap(GameObject.Find("AttackButton"));
-        AvaliableUnitsSys units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
-        UnityHost.frameStep = 0.5f;
-        Assert.True(frames(() => units.getMoveInfo() != null && units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
-        UnityHost.frameStep = 1f / 30f;
-        Vector3 march = Camera.main.WorldToScreenPoint(bigMap.getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
-        Input.mouse(0, true, march);
-        UnityHost.runFrame();
-        Input.mouse(0, false, march);
-        UnityHost.runFrame();
-        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/BattleButton"));
-        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        boot(Path.Combine(Repository, "tests", "GarnoVik.Tests", "data", "combat", "spells.json"));
+        if (equip != TID.TID_NONE) Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped().equipSpell(equip, SpellEquipped.MAX_SPELLS_EQUIPPED - 1);
+        attack("pve_combat");
     }
 
     static BattleMap battleMap { get { return Singleton<BattleMap>.Instance; } }
@@ -123,7 +54,7 @@ public class SpellTests : IDisposable
     [Fact]
     public void summonDogsPutsItsDogsOnTheCellForTheirTime()
     {
-        attack();
+        attackTheNode();
         SpellModel dogs = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_SUMMON_DOGS, 1);
         Point cell = new Point(30, 150);
         deploy(TID.TID_SPELL_SUMMON_DOGS, cell);
@@ -140,7 +71,7 @@ public class SpellTests : IDisposable
     [Fact]
     public void undetectableBuildingHidesTheBuildingsAroundTheCellForItsTime()
     {
-        attack();
+        attackTheNode();
         SpellModel spell = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_UNDETECTABLE_BUILDING, 1);
         Building storage = building(TID.TID_BUILDING_GOLD_STORAGE);
         Building townHall = building(TID.TID_BUILDING_TOWN_HALL);
@@ -155,7 +86,7 @@ public class SpellTests : IDisposable
     [Fact]
     public void attackBuildingSendsTheUnitsAroundAgainstTheBuilding()
     {
-        attack();
+        attackTheNode();
         Building townHall = building(TID.TID_BUILDING_TOWN_HALL);
         Building storage = building(TID.TID_BUILDING_GOLD_STORAGE);
         Unit savage = deployUnit(TID.TID_SAVAGE, new Point(84, 100));
@@ -168,7 +99,7 @@ public class SpellTests : IDisposable
     [Fact]
     public void moveToAreaSendsTheUnitsAroundToItsCell()
     {
-        attack();
+        attackTheNode();
         Unit footman = deployUnit(TID.TID_FOOTMAN, new Point(30, 150));
         Point area = new Point(30, 155);
         deploy(TID.TID_SPELL_MOVE_TO_AREA, area);
@@ -176,9 +107,26 @@ public class SpellTests : IDisposable
     }
 
     [Fact]
+    public void unitTransformTurnsTheEnemyUnitsInItsAreaIntoChickensForItsTime()
+    {
+        attackTheNode(TID.TID_SPELL_UNIT_TRANSFORM);
+        SpellModel spell = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_UNIT_TRANSFORM, 1);
+        Func<TID, List<Unit>> defenders = tid => battleMap.getDefenderTeam().getUnits().Where(u => u.unitModel.TID == tid && !u.isSpawning()).ToList();
+        List<Unit> guardians = defenders(TID.TID_GUARDIAN);
+        Assert.Equal(3, guardians.Count);
+        deploy(TID.TID_SPELL_UNIT_TRANSFORM, building(TID.TID_BUILDING_DEFENSE_ARMY).getCenterCell());
+        seconds(spell.StartDelay + 1);
+        Assert.Equal(guardians.Count, defenders(TID.TID_CHICKEN).Count);
+        Assert.Empty(defenders(TID.TID_GUARDIAN));
+        seconds(spell.UnitDuration);
+        Assert.Empty(defenders(TID.TID_CHICKEN));
+        Assert.All(guardians, guardian => Assert.True(guardian.isAlive() && !guardian.isSpawning()));
+    }
+
+    [Fact]
     public void theChickenTrapTurnsTheUnitSteppingOnItIntoAChickenForItsTime()
     {
-        attack();
+        attackTheNode();
         Trap trap = battleMap.getAllTraps()[0];
         Unit footman = deployUnit(TID.TID_FOOTMAN, new Point(121, 152));
         Assert.True(frames(() => footman.isSpawning(), 300));

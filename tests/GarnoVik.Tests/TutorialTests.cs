@@ -1,67 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class TutorialTests : IDisposable
+public class TutorialTests : GameTest
 {
-    Process _server;
-    readonly List<string> _serverLines = new List<string>();
-
-    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
-
-    public TutorialTests()
-    {
-        Application.dataPath = Path.Combine(repository(), "src", "Assets");
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
-        PlayerPrefs.reload();
-    }
-
-    public void Dispose()
-    {
-        if (_server != null && !_server.HasExited) _server.Kill();
-        UnityHost.reset();
-    }
-
-    void startServer()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        string dir = AppContext.BaseDirectory;
-        string dll = Path.Combine(dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer")), "GameServer.dll");
-        if (!File.Exists(dll)) dll = Path.Combine(dir.Replace("GarnoVik.Tests", "GameServer"), "GameServer.dll");
-        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port) { RedirectStandardOutput = true, UseShellExecute = false });
-        _server.StandardOutput.ReadLine();
-        new Thread(() => { string line; while ((line = _server.StandardOutput.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
-        GameHost.serverAddress = "127.0.0.1:" + port;
-    }
-
-    static bool frames(Func<bool> until, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !until(); i++)
-        {
-            UnityHost.runFrame();
-            Thread.Sleep(1);
-        }
-        return until();
-    }
-
-    bool serverGot(GarnoVik.Game.CMD cmd, string args)
-    {
-        string line = "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args + "\"}}";
-        return frames(() => { lock (_serverLines) return _serverLines.Exists(l => l.Contains(line)); }, 300);
-    }
-
     static TutorialDirector director { get { return Singleton<TutorialDirector>.Instance; } }
     static Player player { get { return Singleton<DataPersistent>.Instance.getMainPlayer(); } }
 
@@ -91,16 +37,6 @@ public class TutorialTests : IDisposable
     /// <summary>Nothing the player does: the step stays as it is for two seconds.</summary>
     static void waits(Func<bool> advanced) { Assert.False(frames(advanced, 60)); }
 
-    /// <summary>The player taps the screen where the world position is.</summary>
-    static void tapWorld(Vector2 worldPos)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
-        Input.mouse(0, true, screen);
-        UnityHost.runFrame();
-        Input.mouse(0, false, screen);
-        UnityHost.runFrame();
-    }
-
     /// <summary>The player taps the button, and again while nothing happens: a UIButton ignores taps for a moment
     /// after the game clock is set back to the server's, as it is when the village loads.</summary>
     static void press(GameObject button, Func<bool> done)
@@ -127,9 +63,7 @@ public class TutorialTests : IDisposable
 
     void startNewPlayer()
     {
-        startServer();
-        GameHost.start();
-        Assert.True(frames(GameHost.bootFinished, 3000));
+        boot(tutorial: true);
         Assert.Equal(0, savedStep());
     }
 
@@ -297,8 +231,7 @@ public class TutorialTests : IDisposable
         Assert.True(frames(() => GameObject.Find("Tutorial") == null, 300));
         Assert.True(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/MapButton").gameObject.activeInHierarchy);
 
-        GameHost.start();
-        Assert.True(frames(GameHost.bootFinished, 3000));
+        start(tutorial: true);
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
         frames(() => false, 30);
         Assert.Null(GameObject.Find("Tutorial"));
@@ -312,8 +245,7 @@ public class TutorialTests : IDisposable
         playTheBattle();
         waitForTheLootOnTheBigMap();
 
-        GameHost.start();
-        Assert.True(frames(GameHost.bootFinished, 3000));
+        start(tutorial: true);
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
         Assert.Equal(TutorialDirector.TUTORIAL_STEP_VILLAGE, savedStep());
         Assert.True(Singleton<GameInfo>.Instance.playingTutorial);
@@ -328,10 +260,7 @@ public class TutorialTests : IDisposable
     [Fact]
     public void experienceGainedInTheVillageFliesItsIconToTheHUD()
     {
-        startServer();
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 3000));
+        boot();
         Building storage = (Building)Singleton<EntityManager>.Instance.getEntityFromID(15);
         Assert.True(storage.getController().isUpgrading());
         int xp = player.getResourceM().getCurrentValue(EResource.EXPERIENCE);
@@ -363,10 +292,7 @@ public class TutorialTests : IDisposable
     [Fact]
     public void theDebugMenuButtonsDoWhatTheirCodeSays()
     {
-        startServer();
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(GameHost.bootFinished, 3000));
+        boot();
         GameHost.loadDebugScene();
         GUIDebugMenu debugMenu = Singleton<GUIDebugMenu>.Instance;
         TouchController touch = Singleton<TouchController>.Instance;

@@ -48,22 +48,22 @@ public class SpellModel : BaseModel<SpellModel>, ICommonModel, IUnitTransform
 
 	string IUnitTransform.getUnitName()
 	{
-        throw new System.NotImplementedException();
+        return getUnitName();
 	}
 	
 	int IUnitTransform.getUnitLevel()
 	{
-        throw new System.NotImplementedException();
+        return getUnitLevel();
 	}
 	
 	float IUnitTransform.getTransfDuration()
 	{
-        throw new System.NotImplementedException();
+        return getTransfDuration();
 	}
 	
 	int IUnitTransform.getMaxUnits()
 	{
-        throw new System.NotImplementedException();
+        return getMaxUnits();
 	}
 
 	public static List<SpellModel> getAllSharedTriggerInfo()

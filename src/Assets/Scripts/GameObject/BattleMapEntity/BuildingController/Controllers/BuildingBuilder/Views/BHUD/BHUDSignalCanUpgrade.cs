@@ -55,6 +55,7 @@ public class BHUDSignalCanUpgrade : BHUD
 			_bmEntity.getListenersInterface().addStartUpgradeListener(handleStartUpgrade);
 			_bmEntity.getListenersInterface().addFinishUpgradeListener(handleFinishUpgrade);
 			_bmEntity.getListenersInterface().addCanBuildListener(canBuildHandler);
+			Singleton<BuildingManager>.Instance.OnTownLevelChange -= handleTownLevelChange;
 			Singleton<BuildingManager>.Instance.OnTownLevelChange += handleTownLevelChange;
 			
 			checkIfShow();

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+/// <summary>
+/// The base of the tests that start the game as the host does: each test has its own saves and, once it boots, its own
+/// server stand-in on a free port, whose printed lines it keeps.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected static readonly string Repository = repository();
+    protected static readonly string ServerDirectory = serverDirectory();
+    protected Process _server;
+    protected readonly List<string> _serverLines = new List<string>();
+
+    static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
+
+    static string serverDirectory()
+    {
+        string dir = AppContext.BaseDirectory;
+        string sibling = dir.Replace(Path.Combine("tests", "GarnoVik.Tests"), Path.Combine("stubs", "GameServer"));
+        return File.Exists(Path.Combine(sibling, "GameServer.dll")) ? sibling : dir.Replace("GarnoVik.Tests", "GameServer");
+    }
+
+    protected GameTest()
+    {
+        Application.dataPath = Path.Combine(Repository, "src", "Assets");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.reload();
+    }
+
+    public virtual void Dispose()
+    {
+        if (_server != null && !_server.HasExited) _server.Kill();
+        UnityHost.frameStep = 1f / 30f;
+        GameHost.localMode = false;
+        UnityHost.reset();
+    }
+
+    protected static int freePort()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    /// <summary>The server stand-in on a free port, seeded from dataFile when given; the host is pointed at it.</summary>
+    protected void startServer(string dataFile = null)
+    {
+        int port = freePort();
+        string data = dataFile == null ? "" : " --data \"" + dataFile + "\"";
+        _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(ServerDirectory, "GameServer.dll") + "\" --port " + port + data) { RedirectStandardOutput = true, UseShellExecute = false });
+        _server.StandardOutput.ReadLine();
+        StreamReader output = _server.StandardOutput;
+        new Thread(() => { string line; while ((line = output.ReadLine()) != null) lock (_serverLines) _serverLines.Add(line); }) { IsBackground = true }.Start();
+        GameHost.serverAddress = "127.0.0.1:" + port;
+    }
+
+    /// <summary>The server stand-in, then the game started as the host does, without the tutorial unless asked; atStart
+    /// runs once the game is started; it runs until the boot has finished.</summary>
+    protected void boot(string dataFile = null, bool tutorial = false, Action atStart = null)
+    {
+        startServer(dataFile);
+        start(tutorial, atStart);
+    }
+
+    /// <summary>The game started again as the host does, against the server already up.</summary>
+    protected void start(bool tutorial = false, Action atStart = null)
+    {
+        GameHost.start();
+        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = tutorial;
+        if (atStart != null) atStart();
+        Assert.True(frames(GameHost.bootFinished, 6000));
+    }
+
+    /// <summary>A data file for the server: the served game state after change.</summary>
+    protected static string servedWith(Action<JsonNode> change)
+    {
+        JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")));
+        change(state);
+        string directory = Path.Combine(Application.persistentDataPath, "served");
+        Directory.CreateDirectory(directory);
+        File.Copy(Path.Combine(ServerDirectory, "data", "bigmap.json"), Path.Combine(directory, "bigmap.json"));
+        File.WriteAllText(Path.Combine(directory, "gamestate.json"), state.ToJsonString());
+        return Path.Combine(directory, "gamestate.json");
+    }
+
+    /// <summary>From the village: the big map, the node's attack button, the march waits at the node, its battle button.</summary>
+    protected static void attack(string nodeID)
+    {
+        EventSystem.Tap(GameObject.Find("MapButton"));
+        BigMap bigMap = Singleton<BigMap>.Instance;
+        Assert.True(frames(() => bigMap.bigMapOpen && bigMap.getGraph().getNodeInfo(nodeID) != null, 600));
+        tapWorld(GridExtensions.gridSpaceToWorldSpace(bigMap.getGraph().getNodeInfo(nodeID).cell, Constants.BIG_MAP_GRID_SPACE));
+        EventSystem.Tap(GameObject.Find("AttackButton"));
+        AvaliableUnitsSys units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
+        UnityHost.frameStep = 0.5f;
+        Assert.True(frames(() => units.getMoveInfo() != null && units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
+        UnityHost.frameStep = 1f / 30f;
+        tapWorld(bigMap.getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
+        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/BattleButton"));
+        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+    }
+
+    /// <summary>Frames until the condition holds, at most maxFrames; whether it holds.</summary>
+    protected static bool frames(Func<bool> until, int maxFrames = 300)
+    {
+        for (int i = 0; i < maxFrames && !until(); i++)
+        {
+            UnityHost.runFrame();
+            Thread.Sleep(1);
+        }
+        return until();
+    }
+
+    protected static void frames(int count)
+    {
+        for (int i = 0; i < count; i++) UnityHost.runFrame();
+    }
+
+    protected bool serverGot(string text)
+    {
+        lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
+    }
+
+    /// <summary>The server received the command with these arguments, waiting a while for it.</summary>
+    protected bool serverGot(GarnoVik.Game.CMD cmd, string args)
+    {
+        string line = "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args + "\"}}";
+        return frames(() => serverGot(line), 300);
+    }
+
+    /// <summary>The player's tap at a world position: the finger goes down and up on the screen point under it.</summary>
+    protected static void tapWorld(Vector2 worldPos)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
+        Input.mouse(0, true, screen);
+        UnityHost.runFrame();
+        Input.mouse(0, false, screen);
+        UnityHost.runFrame();
+    }
+}
