@@ -130,7 +130,7 @@ public class DebugMenuTests : GameTest
 
         menu("MENU");
         menu("Go To Big map");
-        Assert.True(frames(() => scenes.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
+        Assert.True(frames(() => scenes.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen && Singleton<BigMap>.Instance.getGraph().getNode("pve_gold_1") != null, 600));
         BigMapNodeCreator.debugOn = true;
         Point cell = new Point(729, 725);
         Vector3 screen = Camera.main.WorldToScreenPoint(cell.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE));
