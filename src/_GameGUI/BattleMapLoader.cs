@@ -28,7 +28,7 @@ public class BattleMapLoader : SceneLoader
 		IScene				prevScene		= sceneManager.getCurScene();
 
 		sceneManager.onBattleMapSceneStartLoading(scene);
-		if (!sceneManager.isLoadingForTheFirstTime())
+		if (!sceneManager.isLoadingForTheFirstTime() || SaveSys.resetingTheGame)
 		{
 			Singleton<BattleMap>.Instance.onGameClose();
 		}
