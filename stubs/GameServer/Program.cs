@@ -182,7 +182,9 @@ partial class GameServer
                 return new JsonObject { ["token"] = Guid.NewGuid().ToString("N"), ["uid"] = uid }.ToJsonString();
             case "/api/v1/users/login":
                 string loginUid = request.Headers["uid"];
-                if (loginUid == null || !players.ContainsKey(loginUid)) status = 404;
+                // players live in memory only: one signed up before a restart of the server is seeded again
+                if (loginUid == null) status = 404;
+                else if (!players.ContainsKey(loginUid)) newPlayer(loginUid);
                 return "{}";
             case "/api/v1/cmd":
                 return command(JsonNode.Parse(body)["cmd"], request.Headers["uid"], out status);
