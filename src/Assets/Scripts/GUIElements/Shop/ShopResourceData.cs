@@ -2,41 +2,26 @@
 /// A resource pack of the shop: CapacityPercentage of the player's storage capacity of its resource, no more than
 /// the storages still hold.
 /// </summary>
-public class ShopResourceData : IShopElementData
+public class ShopResourceData : ShopModelData
 {
     private ResourceShopModel _model;
 
-    public ShopResourceData(ResourceShopModel model)
+    public ShopResourceData(ResourceShopModel model) : base(model)
     {
         _model = model;
     }
 
-    public TID getTID()
-    {
-        return _model.getTID();
-    }
-
-    public ICommonModel getCommonModel()
-    {
-        return _model;
-    }
-
-    public ESHOP_TYPE_ELEMNT getType()
+    public override ESHOP_TYPE_ELEMNT getType()
     {
         return ESHOP_TYPE_ELEMNT.RESOURCE;
     }
 
-    public string getName()
-    {
-        return _model.getName();
-    }
-
-    public bool needShow()
+    public override bool needShow()
     {
         return getReward() > 0;
     }
 
-    public int getReward()
+    public override int getReward()
     {
         ResourceManager resourceM = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
         EResource resource = getResourceReward();
@@ -46,12 +31,12 @@ public class ShopResourceData : IShopElementData
         return amount < room ? amount : room;
     }
 
-    public EResource getResourceReward()
+    public override EResource getResourceReward()
     {
         return ParseUtils.parseEnum<EResource>(_model.Resource.ToUpper(), EResource.GOLD);
     }
 
-    public float getTimeBuilt()
+    public override float getTimeBuilt()
     {
         return 0f;
     }

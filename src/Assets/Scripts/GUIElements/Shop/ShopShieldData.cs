@@ -1,51 +1,26 @@
 /// <summary>
 /// A shield of the shop, bought with gems; it lasts getTimeBuilt() seconds.
 /// </summary>
-public class ShopShieldData : IShopElementData
+public class ShopShieldData : ShopModelData
 {
     private ShieldModel _model;
 
-    public ShopShieldData(ShieldModel model)
+    public ShopShieldData(ShieldModel model) : base(model)
     {
         _model = model;
     }
 
-    public TID getTID()
-    {
-        return _model.getTID();
-    }
-
-    public ICommonModel getCommonModel()
-    {
-        return _model;
-    }
-
-    public ESHOP_TYPE_ELEMNT getType()
+    public override ESHOP_TYPE_ELEMNT getType()
     {
         return ESHOP_TYPE_ELEMNT.SHIELD;
     }
 
-    public string getName()
-    {
-        return _model.getName();
-    }
-
-    public bool needShow()
+    public override bool needShow()
     {
         return _model.ShowInShop;
     }
 
-    public int getReward()
-    {
-        return 0;
-    }
-
-    public EResource getResourceReward()
-    {
-        return EResource.SIZE;
-    }
-
-    public float getTimeBuilt()
+    public override float getTimeBuilt()
     {
         return _model.getDuration();
     }
