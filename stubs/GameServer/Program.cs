@@ -62,8 +62,9 @@ partial class GameServer
     readonly List<JsonNode> chat = new List<JsonNode>();
     readonly List<Socket> sockets = new List<Socket>();
     readonly Dictionary<int, JsonNode> bigMapCells = new Dictionary<int, JsonNode>();
-    // ids the server gives to what the client makes, far above the ids of the game states
-    int nextEntityID = 1000000;
+    // ids the server gives to what the client makes, far above the ids of the game states and of the client's battle
+    // units (AdminID's, from 1000000)
+    int nextEntityID = 100000000;
 
     public GameServer(string seedGameState, string bigMap)
     {

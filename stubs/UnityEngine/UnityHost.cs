@@ -116,7 +116,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets scenes, coroutines and timers: a fresh player.</summary>
         public static void reset()
         {
-            foreach (GameObject go in _objects.ToList()) if (go.transform.parent == null) destroyNow(go);
+            foreach (GameObject go in Enumerable.Reverse(_objects).ToList()) if (go.transform.parent == null) destroyNow(go);
             _objects.Clear(); _behaviours.Clear(); _deferred.Clear(); _coroutines.Clear(); _invocations.Clear();
             _toDestroy.Clear(); _sceneBuilders.Clear(); _sceneOrder.Clear(); _pendingScenes.Clear(); exceptions.Clear();
             _deferDepth = 0; currentSceneName = ""; loadedLevelName = "";

@@ -326,7 +326,7 @@ public class ShopTests : GameTest
         Assert.Equal(towers + 1, amountBuilt(TID.TID_BUILDING_ANCIENT_DART_TOWER));
         Building tower = Singleton<BattleMap>.Instance.getAllBuidings().Last(b => b.buildingModel.TID == TID.TID_BUILDING_ANCIENT_DART_TOWER);
         Assert.Equal(new[] { "80," + tower.cell.x + "," + tower.cell.y }, received(CMD.UseItem));
-        Assert.True(frames(() => Singleton<EntityManager>.Instance.getEntityFromID(1000000) == tower));
+        Assert.True(frames(() => Singleton<EntityManager>.Instance.getEntityFromID(100000000) == tower));
     }
 
     [Fact]
