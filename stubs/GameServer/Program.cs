@@ -240,6 +240,8 @@ partial class GameServer
                 return players.TryGetValue(uid ?? "", out gs) ? addResource(gs, args.Split(',')) : "{}";
             case CMD.SetReplaysState:
                 return players.TryGetValue(uid ?? "", out gs) ? setReplaysState(gs, args.Split(',')) : "{}";
+            case CMD.MoveBuilding:
+                return players.TryGetValue(uid ?? "", out gs) ? moveBuilding(gs, args.Split(',')) : "{}";
         }
         return "{}";
     }

@@ -292,6 +292,16 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
+    /// <summary>The building (or trap) stands on the cell x, y: the reply holds it, as CMDCheck.MoveBuilding reads it.</summary>
+    static string moveBuilding(JsonObject gs, string[] args)
+    {
+        JsonNode building = find(array(gs["bm"], "b"), args[0]) ?? find(array(gs["bm"], "t"), args[0]);
+        if (building == null) return "{}";
+        building["x"] = args[1];
+        building["y"] = args[2];
+        return new JsonObject { ["b"] = building.DeepClone() }.ToJsonString();
+    }
+
     /// <summary>The obstacle is cleared, paid, until its clear time is over.</summary>
     string clearObstacle(JsonObject gs, double time, string id)
     {

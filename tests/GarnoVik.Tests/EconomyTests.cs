@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 using GarnoVik.Game;
 using UnityEngine;
@@ -400,5 +401,85 @@ public class EconomyTests : GameTest
         Assert.True(messageShown(TextModel.findByNameAndReplaceLbs(TID.TID_BUILDER_BUSY)));
         Assert.False(serverGot(CMD.UpgradeBuilding, "12"));
         Assert.False(serverGot(CMD.UpgradeBuilding, "10"));
+    }
+
+    static Vector3 screen(Vector2 world)
+    {
+        return Camera.main.WorldToScreenPoint(new Vector3(world.x, world.y, 0f));
+    }
+
+    /// <summary>The player's finger goes down on the entity and drags it by cells, frame after frame, while still down.</summary>
+    static void drag(BattleMapGameEntity target, Point by)
+    {
+        Vector2 from = target.getCenter();
+        Vector2 to = from + (by.gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE) - new Point().gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE));
+        Input.mouse(0, true, screen(from));
+        UnityHost.runFrame();
+        for (int i = 1; i <= 4; i++)
+        {
+            Input.mousePosition = screen(Vector2.Lerp(from, to, i / 4f));
+            UnityHost.runFrame();
+        }
+    }
+
+    static void release()
+    {
+        Input.mouse(0, false, Input.mousePosition);
+        UnityHost.runFrame();
+    }
+
+    static bool blocked(BattleMapGameEntity target, Point cell)
+    {
+        Point pivot = cell + target.calculateAndGetCollisionPivot() - target.cell;
+        return Singleton<BattleMap>.Instance.map.navGrid.getValue(pivot.x, pivot.y) == (int)target.getCommonModel().getTID();
+    }
+
+    [Fact]
+    public void aSelectedBuildingDraggedToFreeCellsMovesThereWithItsSquadAndBackFromCellsTaken()
+    {
+        boot();
+        DefenseArmy army = entity<DefenseArmy>(19);
+        Building townHall = entity<Building>(7);
+        Point origin = army.cell;
+        List<Point> squad = army.getHoldedUnits().Select(u => u.cell - origin).ToList();
+        tap(army);
+        Assert.True(army.getController().isSelected());
+
+        drag(army, townHall.cell - origin);
+        Assert.Equal(TouchController.TouchState.MOVING_BUILDING, Singleton<TouchController>.Instance.getState());
+        Assert.Equal(townHall.cell, army.cell);
+        release();
+        Assert.Equal(origin, army.cell);
+        Assert.True(blocked(army, origin));
+
+        Point target = new Point(104, 40);
+        drag(army, target - origin);
+        release();
+        Assert.Equal(target, army.cell);
+        Assert.False(blocked(army, origin));
+        Assert.True(blocked(army, target));
+        Assert.Equal(squad, army.getHoldedUnits().Select(u => u.cell - target));
+        Assert.True(serverGot(CMD.MoveBuilding, "19,104,40"));
+
+        foreach (string button in new[] { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower" })
+        {
+            Assert.True(EventSystem.Tap(GameObject.Find(button)), "no " + button);
+            frames(5);
+        }
+        Button accept = GameObject.Find("SharedBuildingGUI/ConstructionButtons/AcceptButton").GetComponent<Button>();
+        Building tower = (Building)Singleton<GUIManager>.Instance.getCurrentEntity();
+        Assert.True(accept.interactable);
+        drag(tower, townHall.cell - tower.cell);
+        release();
+        Assert.Equal(townHall.cell, tower.cell);
+        Assert.False(accept.interactable);
+        drag(tower, new Point(120, 40) - tower.cell);
+        release();
+        Assert.True(accept.interactable);
+        Assert.True(EventSystem.Tap(accept.gameObject));
+        Assert.True(serverGot(CMD.BuyBuilding, (int)TID.TID_BUILDING_ARCHER_TOWER + ",120,40"));
+
+        start();
+        Assert.Equal(target, entity<DefenseArmy>(19).cell);
     }
 }

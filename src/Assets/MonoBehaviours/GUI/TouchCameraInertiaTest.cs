@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The main camera under the player's finger: dragging one finger (or the mouse) moves it, and it keeps sliding
-/// a little when the finger leaves; two fingers zoom when zoom is enabled. The game also moves it to a position,
-/// at once or in a transition.
+/// The main camera under the player's finger: dragging one finger (or the mouse) moves it, unless the finger moves a
+/// building, and it keeps sliding a little when the finger leaves; two fingers zoom when zoom is enabled. The game also
+/// moves it to a position, at once or in a transition.
 /// </summary>
 public class TouchCameraInertiaTest : MonoBehaviour
 {
@@ -41,11 +41,11 @@ public class TouchCameraInertiaTest : MonoBehaviour
             return;
         }
 
-        if (Input.touchCount == 2)
+        if (Input.touchCount == 2 || Singleton<TouchController>.Instance.getState() == TouchController.TouchState.MOVING_BUILDING)
         {
             _dragging = false;
             _velocity = Vector2.zero;
-            if (_zoomEnabled)
+            if (_zoomEnabled && Input.touchCount == 2)
             {
                 zoom(Input.GetTouch(0), Input.GetTouch(1));
             }

@@ -3,6 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The player's finger (or mouse) on the screen: a touch that ends near where it began is a tap, told with its
 /// world position to who listens (TouchOnBattleMapEntity...); one that moves away or a second finger is not.
+/// In the village a finger that goes down on the selected building (or on the new one being placed) and moves away
+/// moves that building cell by cell, and leaves it where the finger goes up.
 /// </summary>
 public class TouchController : Singleton<TouchController>
 {
@@ -23,6 +25,9 @@ public class TouchController : Singleton<TouchController>
 
     private TouchState _state = TouchState.NONE;
     private Vector2 _startScreenPos;
+    private BattleMapGameEntity _movingEntity;
+    // the finger's cell less the cell of the building it moves
+    private Point _grabCell;
 
     public TouchState getState()
     {
@@ -56,7 +61,7 @@ public class TouchController : Singleton<TouchController>
                     end(touch.position);
                     break;
                 case TouchPhase.Canceled:
-                    _state = TouchState.NONE;
+                    release();
                     break;
             }
             return;
@@ -80,26 +85,53 @@ public class TouchController : Singleton<TouchController>
     {
         _state = TouchState.TOUCHING;
         _startScreenPos = screenPos;
+        Point cell = cellAt(screenPos);
+        _movingEntity = Singleton<BuildingManager>.Instance.grabEntityToMove(cell);
+        if (_movingEntity != null)
+        {
+            _grabCell = cell - _movingEntity.cell;
+        }
     }
 
     private void move(Vector2 screenPos)
     {
         if (_state == TouchState.TOUCHING && Vector2.Distance(_startScreenPos, screenPos) > _maxTapDistance)
         {
-            _state = TouchState.DRAGGING;
+            _state = _movingEntity != null ? TouchState.MOVING_BUILDING : TouchState.DRAGGING;
         }
+        if (_state == TouchState.MOVING_BUILDING)
+        {
+            Singleton<BuildingManager>.Instance.moveEntity(_movingEntity, cellAt(screenPos) - _grabCell);
+        }
+    }
+
+    private Point cellAt(Vector2 screenPos)
+    {
+        Vector2 worldPos = Camera.main.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y, 0f));
+        return worldPos.worldSpaceToGridSpace(Constants.BATTLE_MAP_GRID_SPACE);
     }
 
     private void end(Vector2 screenPos)
     {
         move(screenPos);
         bool tap = _state == TouchState.TOUCHING;
-        _state = TouchState.NONE;
+        release();
 
         if (tap && OnTap != null)
         {
             Vector2 worldPos = Camera.main.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y, 0f));
             OnTap(worldPos);
         }
+    }
+
+    private void release()
+    {
+        bool moving = _state == TouchState.MOVING_BUILDING;
+        _state = TouchState.NONE;
+        if (moving)
+        {
+            Singleton<BuildingManager>.Instance.dropEntity(_movingEntity);
+        }
+        _movingEntity = null;
     }
 }

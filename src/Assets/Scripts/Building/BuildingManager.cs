@@ -17,6 +17,10 @@ public class BuildingManager : Singleton<BuildingManager>
     // the new building (or trap) the player is placing, not built yet
     private BattleMapGameEntity _creatingEntity;
 
+    // the cell the building the player moves comes from, and whether it can be built on the cells it stands on now
+    private Point _movingFromCell;
+    private bool _movingCanBuild;
+
     private void Awake()
     {
         Singleton<JSONManager>.Instance.OnBuildingsWereLoaded += onBuildingsWereLoaded;
@@ -229,6 +233,98 @@ public class BuildingManager : Singleton<BuildingManager>
     }
 
     /// <summary>
+    /// The entity a finger down on the cell of the village takes to move it: the new one being placed, else the
+    /// selected building standing there; null if none.
+    /// </summary>
+    public BattleMapGameEntity grabEntityToMove(Point cell)
+    {
+        SceneManager sceneManager = Singleton<SceneManager>.Instance;
+        if (sceneManager.isLoadingScene() || !sceneManager.isVillage())
+        {
+            return null;
+        }
+
+        BattleMapGameEntity entity = Singleton<BattleMap>.Instance.getBuildingAtCell(cell);
+        if (_creatingEntity != null)
+        {
+            Point size = _creatingEntity.getCommonModel().getTotalSize();
+            bool onIt = TileUtils.cellInCellGroupEqual(cell.x, cell.y, _creatingEntity.cell.x, _creatingEntity.cell.y, size.x - 1, size.y - 1);
+            entity = onIt ? _creatingEntity : null;
+        }
+        if (entity == null || !entity.getController().isSelected())
+        {
+            return null;
+        }
+
+        _movingFromCell = entity.cell;
+        _movingCanBuild = entity != _creatingEntity || isFreePlace(Singleton<BattleMap>.Instance, entity.cell, entity.getCommonModel().getTotalSize(), entity);
+        return entity;
+    }
+
+    /// <summary>
+    /// Moves the entity the player holds to the big tile of the cell inside the building limits. A building of the
+    /// village frees the cells it leaves and takes the new ones if they are free; the listeners hear whether it can be
+    /// built there.
+    /// </summary>
+    public void moveEntity(BattleMapGameEntity entity, Point cell)
+    {
+        LimitSpace limit = Constants.BUILDING_LIMIT_SPACE;
+        int step = Constants.SMALL_TILE_PER_BIG_TILE;
+        Point size = entity.getCommonModel().getTotalSize();
+        cell = new Point(Mathf.Clamp(Mathf.RoundToInt((float)cell.x / step) * step, limit.minX, limit.maxX - size.x),
+            Mathf.Clamp(Mathf.RoundToInt((float)cell.y / step) * step, limit.minY, limit.maxY - size.y));
+        if (cell == entity.cell)
+        {
+            return;
+        }
+
+        BattleMap battleMap = Singleton<BattleMap>.Instance;
+        bool placed = entity != _creatingEntity;
+        if (placed && _movingCanBuild)
+        {
+            battleMap.map.unblockFromCenter(entity, true);
+        }
+        Vector2 center = entity.getCenter();
+        entity.setCell(cell);
+        entity.transform.position += (Vector3)(entity.getCenter() - center);
+        entity.GetComponentInChildren<BuildingGraphic>().setSoringOrder(TileUtils.calculateLayerSortingOrder(entity.calculateAndGetCollisionPivot(), 160));
+
+        _movingCanBuild = isFreePlace(battleMap, cell, size, entity);
+        if (placed && _movingCanBuild)
+        {
+            battleMap.map.blockFromCenter(entity, true);
+        }
+        entity.getListenersInterface().notifyCanBuild(_movingCanBuild);
+    }
+
+    /// <summary>
+    /// The finger leaves the entity it moved. A building of the village on free cells stays there, and the server is
+    /// told; on cells taken it goes back where it was. The new one being placed stays: its accept button is off while
+    /// it can't be built there.
+    /// </summary>
+    public void dropEntity(BattleMapGameEntity entity)
+    {
+        bool placed = entity != _creatingEntity;
+        if (placed && !_movingCanBuild)
+        {
+            moveEntity(entity, _movingFromCell);
+        }
+        else
+        {
+            entity.getListenersInterface().notifyCanBuild(_movingCanBuild);
+        }
+
+        if (_movingCanBuild)
+        {
+            entity.getListenersInterface().notifyBuildingLeftInARightPosition();
+        }
+        if (placed && entity.cell != _movingFromCell)
+        {
+            Client.sendCmd(CMD.MoveBuilding, entity, entity.getID().ToString(), entity.cell.x.ToString(), entity.cell.y.ToString());
+        }
+    }
+
+    /// <summary>
     /// Starts the upgrade of the entity to its next level if it can: not busy nor at its last level, town hall level
     /// enough, a free builder and the cost paid (with gems for the resources missing when buyMissingResource, after
     /// the player says so). It tells the player what is missing otherwise.
@@ -395,19 +491,21 @@ public class BuildingManager : Singleton<BuildingManager>
     }
 
     /// <summary>
-    /// No building, obstacle or trap on the cells of the given size from cell.
+    /// No building, obstacle or trap but the entity itself (if given) on the cells of the given size from cell.
     /// </summary>
-    private bool isFreePlace(BattleMap battleMap, Point cell, Point size)
+    private bool isFreePlace(BattleMap battleMap, Point cell, Point size, BattleMapGameEntity entity = null)
     {
-        if (battleMap.isBuildingAtCells(cell, size.x, size.y) || battleMap.isEnvEntityAtCell(cell, size.x, size.y))
+        if (battleMap.isEnvEntityAtCell(cell, size.x, size.y))
         {
             return false;
         }
-        IList<Trap> traps = battleMap.getAllTraps();
-        for (int i = 0; i < traps.Count; i++)
+        List<BattleMapGameEntity> entities = new List<BattleMapGameEntity>(battleMap.getAllBuidings());
+        entities.AddRange(battleMap.getAllTraps());
+        for (int i = 0; i < entities.Count; i++)
         {
-            Point trapSize = traps[i].trapModel.getTotalSize();
-            if (TileUtils.cellGroupInCellGroupEqual(cell.x, cell.y, size.x - 1, size.y - 1, traps[i].cell.x, traps[i].cell.y, trapSize.x - 1, trapSize.y - 1))
+            Point otherSize = entities[i].getCommonModel().getTotalSize();
+            if (entities[i] != entity && TileUtils.cellGroupInCellGroupEqual(cell.x, cell.y, size.x - 1, size.y - 1,
+                entities[i].cell.x, entities[i].cell.y, otherSize.x - 1, otherSize.y - 1))
             {
                 return false;
             }
