@@ -185,6 +185,12 @@ partial class GameServer
                 b["l"] = (num(b["l"]) + 1).ToString();
                 b["ct"] = "0";
             }
+        foreach (JsonNode t in array(gs["bm"], "t"))
+            if (num(t["ct"]) > 0 && num(t["ct"]) <= time)
+            {
+                t["l"] = (num(t["l"]) + 1).ToString();
+                t["ct"] = "0";
+            }
         JsonArray obstacles = array(gs["bm"], "e");
         foreach (JsonNode e in obstacles.Where(e => num(e["ct"]) > 0 && num(e["ct"]) <= time).ToList()) obstacles.Remove(e);
         if (gs["pq"] == null) gs["pq"] = new JsonObject();
@@ -270,6 +276,8 @@ partial class GameServer
     /// running in the research lab waits for the upgrade.</summary>
     string upgradeBuilding(JsonObject gs, double time, string id)
     {
+        JsonNode trap = find(array(gs["bm"], "t"), id);
+        if (trap != null) return upgradeTrap(gs, time, trap);
         JsonNode building = find(array(gs["bm"], "b"), id);
         if (building == null) return "{}";
         Dictionary<string, string> next = model("BuildingModel", num(building["t"]), num(building["l"]) + 1);
@@ -290,6 +298,15 @@ partial class GameServer
         if (army != null) reply["du"] = army.DeepClone();
         addArmyQueue(gs, time, id, reply);
         return reply.ToJsonString();
+    }
+
+    /// <summary>The trap upgrades to its next level, paid, until its build time is over.</summary>
+    string upgradeTrap(JsonObject gs, double time, JsonNode trap)
+    {
+        Dictionary<string, string> next = model("TrapModel", num(trap["t"]), num(trap["l"]) + 1);
+        pay(gs, next["BuildResource"], col(next, "BuildCost"));
+        trap["ct"] = ((long)Math.Floor(time + seconds(next, "BuildTime"))).ToString();
+        return new JsonObject { ["b"] = trap.DeepClone(), ["r"] = resources(gs) }.ToJsonString();
     }
 
     /// <summary>The obstacle is cleared, paid, until its clear time is over.</summary>

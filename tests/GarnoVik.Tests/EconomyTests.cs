@@ -401,4 +401,90 @@ public class EconomyTests : GameTest
         Assert.False(serverGot(CMD.UpgradeBuilding, "12"));
         Assert.False(serverGot(CMD.UpgradeBuilding, "10"));
     }
+
+    static bool buttonShown(string button)
+    {
+        return GameObject.Find("SharedBuildingGUI/BuildingsButtons").transform.Find(button).gameObject.activeSelf;
+    }
+
+    void restart()
+    {
+        UnityHost.reset();
+        PlayerPrefs.reload();
+        start();
+    }
+
+    [Fact]
+    public void aBarrackOffersTheUnitsItsLevelUnlocksAndTrainsAndCancelsThem()
+    {
+        boot(servedWith(state => state["bm"]["b"].AsArray().Add(new JsonObject { ["i"] = "60", ["t"] = ((int)TID.TID_BUILDING_BARRACK).ToString(), ["l"] = "1", ["x"] = "120", ["y"] = "92", ["u"] = "0", ["ct"] = "0" })));
+        tap(entity<Barrack>(60));
+        Assert.True(buttonShown("TrainUnitButton"));
+        Assert.False(buttonShown("TrainArcherButton"));
+
+        tap(entity<Barrack>(13));
+        UnitModel archer = BaseModel<UnitModel>.getByTID(TID.TID_ARCHER, 1);
+        Func<int> archers = () => ((Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(13)).getUnitInfoController().getCount(TID.TID_ARCHER, 1)
+            + Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys().getUnitInfoController().getCount(TID.TID_ARCHER, 1);
+        int food = resources().getCurrentValue(EResource.FOOD);
+        int trained = archers();
+        press("TrainArcherButton");
+        press("TrainArcherButton");
+        Assert.Equal(food - 2 * archer.TrainingCost, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(trained + 2, archers());
+        Assert.True(serverGot(CMD.TrainUnit, "13,90001"));
+
+        press("CancelArcherButton");
+
+        Assert.Equal(food - archer.TrainingCost, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(trained + 1, archers());
+        Assert.True(serverGot(CMD.CancelUnitProduction, "13,90001,1"));
+
+        restart();
+        Assert.Equal(food - archer.TrainingCost, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(trained + 1, archers());
+    }
+
+    [Fact]
+    public void aTrapTappedShowsItsBarAndIsUpgradedFromIt()
+    {
+        boot();
+        Trap mine = entity<Trap>(26);
+        int gold = resources().getCurrentValue(EResource.GOLD) - BaseModel<TrapModel>.getByTID(TID.TID_TRAP_MINE, 2).BuildCost;
+        GUIManager gui = Singleton<GUIManager>.Instance;
+        tap(mine);
+        Assert.Equal(TextModel.findByNameAndReplaceLbs(mine.trapModel.getNameTID()), Array.Find(gui._sharedBHUDNameText, n => n.getBattleMapEntity() == mine)._bHUDName.GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("Level 1", Array.Find(gui._sharedBHUDLevelText, n => n.getBattleMapEntity() == mine)._bHUDLevel.GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.True(buttonShown("UpgradeButton"));
+
+        upgradeThroughTheHUD(mine);
+
+        Assert.Equal(gold, resources().getCurrentValue(EResource.GOLD));
+        Assert.True(serverGot(CMD.UpgradeBuilding, "26"));
+        Assert.True(frames(() => mine.trapModel.Level == 2, 100));
+
+        restart();
+        Assert.True(frames(() => entity<Trap>(26).trapModel.Level == 2, 100));
+        Assert.Equal(gold, resources().getCurrentValue(EResource.GOLD));
+    }
+
+    [Fact]
+    public void trainingAUnitShowsItsCancelAndFinishNowButtonsAtOnce()
+    {
+        boot(servedWith(state => state["pq"]["aq"] = new JsonArray()));
+        tap(entity<Barrack>(13));
+        Assert.False(buttonShown("CancelUnitButton"));
+        Assert.False(buttonShown("FinishNowButton"));
+
+        press("TrainUnitButton");
+
+        Assert.True(buttonShown("CancelUnitButton"));
+        Assert.True(buttonShown("FinishNowButton"));
+        Assert.False(buttonShown("CancelArcherButton"));
+
+        press("TrainArcherButton");
+
+        Assert.True(buttonShown("CancelArcherButton"));
+        Assert.True(serverGot(CMD.TrainUnit, "13,90001"));
+    }
 }

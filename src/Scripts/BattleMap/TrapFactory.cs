@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Makes the traps of the battle map from the trap prefab: sprite, graphic listeners and render order.
+/// Makes the traps of the battle map from the trap prefab: sprite, graphic listeners, render order and construction
+/// posts; in the village a trap gets the village GUI of the buildings.
 /// </summary>
 public class TrapFactory
 {
@@ -39,6 +40,11 @@ public class TrapFactory
         graphic.setSoringOrder(TileUtils.calculateLayerSortingOrder(trap.calculateAndGetCollisionPivot(), 160));
 
         trap.getController().init();
+        _world.getComplementFactory().initConstructionPost(trap);
+        if (Singleton<SceneManager>.Instance.isVillage())
+        {
+            ComplementFactory.attachVillageEntityGUI(trapGO, trap);
+        }
         if (id >= 0)
         {
             Singleton<EntityManager>.Instance.registerEntity(trap);

@@ -57,6 +57,8 @@ public class GUIManager : Singleton<GUIManager>
         Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded += finishLoad;
         Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded += onBattleMapWasLoaded;
         Singleton<SceneManager>.Instance.OnQuestGuySceneWasLoaded += onQuestGuySceneWasLoadedHandler;
+        Singleton<UnitProductionManager>.Instance.OnProductionStart += handleFinishAnyProduction;
+        Singleton<UnitProductionManager>.Instance.OnProductionChanged += handleFinishAnyProduction;
         Singleton<UnitProductionManager>.Instance.OnProductionFinish += handleFinishAnyProduction;
         initSharedBuildingGUI();
     }
@@ -761,6 +763,8 @@ public class GUIManager : Singleton<GUIManager>
         }
         if (Singleton<UnitProductionManager>.Instance != null)
         {
+            Singleton<UnitProductionManager>.Instance.OnProductionStart -= handleFinishAnyProduction;
+            Singleton<UnitProductionManager>.Instance.OnProductionChanged -= handleFinishAnyProduction;
             Singleton<UnitProductionManager>.Instance.OnProductionFinish -= handleFinishAnyProduction;
         }
     }

@@ -38,7 +38,7 @@ public class ComplementFactory
     /// <summary>
     /// Adds the (hidden) construction posts that show while the building is upgraded or removed.
     /// </summary>
-    public void initConstructionPost(Building building)
+    public void initConstructionPost(BattleMapGameEntity building)
     {
         if (_constructingPostsRef == null)
         {
@@ -89,7 +89,7 @@ public class ComplementFactory
     /// <summary>
     /// Adds the village GUI of the entity ("GUI": its signals) and binds its HUD elements to it.
     /// </summary>
-    public static void attachVillageEntityGUI(GameObject entityGO, Building building)
+    public static void attachVillageEntityGUI(GameObject entityGO, BattleMapGameEntity building)
     {
         GameObject gui = attachGUI(entityGO, building, ResourcePaths.villageEntityGUIRefPath);
         BHUD[] huds = gui.GetComponentsInChildren<BHUD>(true);
@@ -104,7 +104,7 @@ public class ComplementFactory
         attachGUI(entityGO, building, ResourcePaths.attackEntityGUIRefPath);
     }
 
-    private static GameObject attachGUI(GameObject entityGO, Building building, string path)
+    private static GameObject attachGUI(GameObject entityGO, BattleMapGameEntity building, string path)
     {
         GameObject gui = Object.Instantiate(Resources.Load<GameObject>(path));
         gui.name = "GUI";

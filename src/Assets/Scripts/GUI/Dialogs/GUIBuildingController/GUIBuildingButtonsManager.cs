@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The button bar of the selected building (its children, GUIBuildingButtons named by the dialog they open): info
-/// (the army camp's own info for an army camp) and upgrade while the building can be upgraded; remove for an obstacle;
-/// cancel of a unit and finish now while a barrack trains. While the tutorial is
-/// played the bar shows only when a step forces it, and its buttons do nothing, until the tutorial gives them back.
+/// (the army camp's own info for an army camp) and upgrade while the building or trap can be upgraded; remove for an
+/// obstacle; train of each unit the barrack's level unlocks, cancel of a unit and finish now while it trains. While the
+/// tutorial is played the bar shows only when a step forces it, and its buttons do nothing, until the tutorial gives them back.
 /// </summary>
 public class GUIBuildingButtonsManager : MonoBehaviour
 {
@@ -97,7 +97,7 @@ public class GUIBuildingButtonsManager : MonoBehaviour
             case GUIManager.Dialogs.UpgradeDialog:
                 return canBeUpgraded(entity);
             case GUIBuildingTrainUnitButton.TRAIN_UNIT:
-                return entity is Barrack;
+                return entity is Barrack && ((GUIBuildingTrainUnitButton)button).isUnlockedIn((Barrack)entity);
             case GUIBuildingTrainManaButton.TRAIN_MANA:
                 return entity is SpellHouse;
             case GUIBuildingRemoveButton.REMOVE:

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A button of the selected barrack: it puts one unit of its kind, at the level the player researched, in the
-/// barrack's queue, when the queue has room and the player can pay the training.
+/// A button of the selected barrack whose level unlocks its unit: it puts one unit of its kind, at the level the player
+/// researched, in the barrack's queue, when the queue has room and the player can pay the training.
 /// </summary>
 public class GUIBuildingTrainUnitButton : GUIBuildingButton
 {
@@ -27,5 +27,10 @@ public class GUIBuildingTrainUnitButton : GUIBuildingButton
         {
             barrack.addUnitToProduction(unit);
         }
+    }
+
+    public bool isUnlockedIn(Barrack barrack)
+    {
+        return Singleton<Requirements>.Instance.canBuildUnit(_unitTID, Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(_unitTID), barrack.buildingModel.Level);
     }
 }
