@@ -1,8 +1,9 @@
-// The village commands of the game server stand-in: buying, upgrading and boosting buildings, clearing obstacles and
-// the barracks' training queues. Each one changes the player's game state and answers in the shape the client's
-// CMDCheck reads, with the costs and times of the game's CSV tables (data/cvs1 beside the program). The game time of a
-// player is the server time sent with the last game state it loaded plus the time passed since; what finished by then
-// (upgrades, clearings, trained units, brewed mana) is settled into the game state before each command.
+// The village commands of the game server stand-in: buying, upgrading and boosting buildings, clearing obstacles, the
+// barracks' training queues, the research lab's researches, and finishing now or cancelling constructions and clearings.
+// Each one changes the player's game state and answers in the shape the client's CMDCheck reads, with the costs and
+// times of the game's CSV tables (data/cvs1 beside the program). The game time of a player is the server time sent with
+// the last game state it loaded plus the time passed since; what finished by then (upgrades, clearings, researches,
+// trained units, brewed mana) is settled into the game state before each command.
 using System.Diagnostics;
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -187,6 +188,7 @@ partial class GameServer
             }
         JsonArray obstacles = array(gs["bm"], "e");
         foreach (JsonNode e in obstacles.Where(e => num(e["ct"]) > 0 && num(e["ct"]) <= time).ToList()) obstacles.Remove(e);
+        foreach (JsonNode research in array(gs, "rq").Where(r => num(r["ct"]) <= time).ToList()) endResearch(gs, research);
         if (gs["pq"] == null) gs["pq"] = new JsonObject();
         foreach (JsonNode queue in array(gs["pq"], "aq"))
         {
@@ -221,6 +223,14 @@ partial class GameServer
             case CMD.TrainUnit:
             case CMD.CancelUnitProduction:
             case CMD.FinishNowTrainUnit:
+            case CMD.UpgradeUnit:
+            case CMD.UpgradeSpell:
+            case CMD.FinishNowUpgradeUnit:
+            case CMD.FinishNowUpgradeSpell:
+            case CMD.FinishNowBuilding:
+            case CMD.CancelConstruction:
+            case CMD.FinishNowClearing:
+            case CMD.CancelClearing:
                 if (!players.TryGetValue(uid ?? "", out gs)) return "{}";
                 break;
             default:
@@ -236,6 +246,14 @@ partial class GameServer
             case CMD.ClearObstacle: return clearObstacle(gs, time, args[0]);
             case CMD.TrainUnit: return trainUnit(gs, time, args[0], int.Parse(args[1]));
             case CMD.CancelUnitProduction: return cancelUnits(gs, time, args[0], int.Parse(args[1]), int.Parse(args[2]));
+            case CMD.UpgradeUnit: return research(gs, time, "UnitModel", args[0], int.Parse(args[1]));
+            case CMD.UpgradeSpell: return research(gs, time, "SpellModel", args[0], int.Parse(args[1]));
+            case CMD.FinishNowUpgradeUnit:
+            case CMD.FinishNowUpgradeSpell: return finishNowResearch(gs, time, args[0]);
+            case CMD.FinishNowBuilding: return finishNowBuilding(gs, time, args[0]);
+            case CMD.CancelConstruction: return cancelConstruction(gs, time, args[0]);
+            case CMD.FinishNowClearing: return finishNowClearing(gs, time, args[0]);
+            case CMD.CancelClearing: return cancelClearing(gs, args[0]);
             default: return finishNowTraining(gs, time, args[0]);
         }
     }
@@ -384,5 +402,116 @@ partial class GameServer
         JsonObject reply = resources(gs);
         reply["au"] = array(gs, "au").DeepClone();
         return reply.ToJsonString();
+    }
+
+    /// <summary>The research raises the level of its unit or spell and leaves the lab.</summary>
+    static void endResearch(JsonObject gs, JsonNode research)
+    {
+        JsonNode known = array(gs, "ri").FirstOrDefault(r => num(r["t"]) == num(research["t"]));
+        if (known == null) array(gs, "ri").Add(known = new JsonObject { ["t"] = str(research["t"]) });
+        known["l"] = (num(research["l"]) + 1).ToString();
+        array(gs, "rq").Remove(research);
+    }
+
+    /// <summary>The lab researches the next level of the unit or spell, paid as its table's row of the level researched
+    /// says, until its upgrade time is over; a research the lab ran before is over, as the client starts one only in a
+    /// free lab.</summary>
+    string research(JsonObject gs, double time, string table, string id, int tid)
+    {
+        JsonNode before = find(array(gs, "rq"), id);
+        if (before != null) endResearch(gs, before);
+        int level = researchLevel(gs, tid);
+        Dictionary<string, string> row = model(table, tid, level);
+        pay(gs, row["UpgradeResource"], col(row, "UpgradeCost"));
+        array(gs, "rq").Add(new JsonObject
+        {
+            ["i"] = id, ["t"] = tid.ToString(), ["l"] = level.ToString(), ["ct"] = ((long)Math.Floor(time + col(row, "UpgradeTimeH") * 3600)).ToString(),
+        });
+        JsonObject reply = resources(gs);
+        reply["i"] = id;
+        reply["rq"] = array(gs, "rq").DeepClone();
+        return reply.ToJsonString();
+    }
+
+    /// <summary>For the gems its remaining time costs, the lab's research is over at once.</summary>
+    string finishNowResearch(JsonObject gs, double time, string id)
+    {
+        JsonNode research = find(array(gs, "rq"), id);
+        if (research != null)
+        {
+            give(gs, "Gems", -gemsForTime(Math.Max(0f, (float)(num(research["ct"]) - time))));
+            endResearch(gs, research);
+        }
+        JsonObject reply = resources(gs);
+        reply["i"] = id;
+        reply["ri"] = array(gs, "ri").DeepClone();
+        return reply.ToJsonString();
+    }
+
+    /// <summary>For the gems its remaining time costs, the building's creation or upgrade is over at once.</summary>
+    string finishNowBuilding(JsonObject gs, double time, string id)
+    {
+        JsonNode building = find(array(gs["bm"], "b"), id);
+        if (building == null) return "{}";
+        if (num(building["ct"]) > 0)
+        {
+            give(gs, "Gems", -gemsForTime(Math.Max(0f, (float)(num(building["ct"]) - time))));
+            building["l"] = (num(building["l"]) + 1).ToString();
+            building["ct"] = "0";
+        }
+        JsonObject reply = resources(gs);
+        foreach (string key in new[] { "i", "t", "l", "ct" }) reply[key] = str(building[key]);
+        addArmyQueue(gs, time, id, reply);
+        return reply.ToJsonString();
+    }
+
+    /// <summary>The building's creation or upgrade stops and its cost is given back; a building being created (at level 0)
+    /// is deleted.</summary>
+    string cancelConstruction(JsonObject gs, double time, string id)
+    {
+        JsonNode building = find(array(gs["bm"], "b"), id);
+        if (building == null) return "{}";
+        if (num(building["ct"]) > 0)
+        {
+            Dictionary<string, string> next = model("BuildingModel", num(building["t"]), num(building["l"]) + 1);
+            give(gs, next["BuildResource"], col(next, "BuildCost"));
+            building["ct"] = "0";
+        }
+        if (num(building["l"]) == 0)
+        {
+            array(gs["bm"], "b").Remove(building);
+            JsonNode army = find(array(gs["bm"], "du"), id);
+            if (army != null) array(gs["bm"], "du").Remove(army);
+        }
+        JsonObject reply = new JsonObject { ["b"] = building.DeepClone(), ["r"] = resources(gs) };
+        addArmyQueue(gs, time, id, reply);
+        return reply.ToJsonString();
+    }
+
+    /// <summary>For the gems its remaining time costs, the obstacle is cleared at once.</summary>
+    string finishNowClearing(JsonObject gs, double time, string id)
+    {
+        JsonArray obstacles = array(gs["bm"], "e");
+        JsonNode obstacle = find(obstacles, id);
+        if (obstacle != null && num(obstacle["ct"]) > 0)
+        {
+            give(gs, "Gems", -gemsForTime(Math.Max(0f, (float)(num(obstacle["ct"]) - time))));
+            obstacles.Remove(obstacle);
+        }
+        return resources(gs).ToJsonString();
+    }
+
+    /// <summary>The obstacle's clearing stops and its clear cost is given back.</summary>
+    string cancelClearing(JsonObject gs, string id)
+    {
+        JsonNode obstacle = find(array(gs["bm"], "e"), id);
+        if (obstacle == null) return "{}";
+        if (num(obstacle["ct"]) > 0)
+        {
+            Dictionary<string, string> env = model("EnvironmentModel", num(obstacle["t"]), 1);
+            give(gs, env["ClearResource"], col(env, "ClearCost"));
+            obstacle["ct"] = "0";
+        }
+        return new JsonObject { ["r"] = resources(gs), ["e"] = obstacle.DeepClone() }.ToJsonString();
     }
 }

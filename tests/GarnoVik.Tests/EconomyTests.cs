@@ -401,4 +401,131 @@ public class EconomyTests : GameTest
         Assert.False(serverGot(CMD.UpgradeBuilding, "12"));
         Assert.False(serverGot(CMD.UpgradeBuilding, "10"));
     }
+
+    static void accept()
+    {
+        Assert.True(EventSystem.Tap(GameObject.Find("BothGUIManager/ConfirmationDialog/Dialog/Footer/AcceptButton")));
+        frames(5);
+    }
+
+    static string[] researchOffered()
+    {
+        List<string> offered = new List<string>();
+        foreach (Transform button in GameObject.Find("SharedBuildingGUI/BuildingsButtons").transform)
+            if (button.gameObject.activeSelf && button.name.StartsWith("Research")) offered.Add(button.name);
+        return offered.ToArray();
+    }
+
+    [Fact]
+    public void theLabResearchesWhatItsLevelAllowsPaidOnItsTimerOrAtOnceForGems()
+    {
+        boot();
+        ResearchLab lab = entity<ResearchLab>(12);
+        ResearchInfo research = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo();
+        UnityHost.frameStep = 1f;
+        Assert.True(frames(() => research.getLevel(TID.TID_FOOTMAN) == 2, 200));
+        UnityHost.frameStep = 1f / 30f;
+        int food = resources().getCurrentValue(EResource.FOOD);
+        tap(lab);
+        Assert.Equal(new[] { "ResearchGuardianButton", "ResearchEarthquakeButton" }, researchOffered());
+
+        press("ResearchGuardianButton");
+
+        food -= BaseModel<UnitModel>.getByTID(TID.TID_GUARDIAN, 1).UpgradeCost;
+        Assert.Equal(food, resources().getCurrentValue(EResource.FOOD));
+        Assert.True(lab.isResearchingOn());
+        Assert.Empty(researchOffered());
+        Assert.True(lab.transform.Find("GUI/BHUDResearchLabTimeBar").gameObject.activeSelf);
+        double completeTime = SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(lab.getTimePlanningID()).completeTimeSec;
+        Assert.InRange(completeTime - SingletonEntity<GlobalTimePlanner>.Instance.nowSec(), 3 * 3600 - 1, 3 * 3600);
+        Assert.True(serverGot(CMD.UpgradeUnit, "12,90015"));
+        UnityHost.frameStep = 10f;
+        Assert.True(frames(() => research.getLevel(TID.TID_GUARDIAN) == 2, 1200));
+        UnityHost.frameStep = 1f / 30f;
+        Assert.InRange(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() - completeTime, 0, 10.1);
+        Assert.Equal(new[] { "ResearchEarthquakeButton" }, researchOffered());
+
+        press("ResearchEarthquakeButton");
+        food -= BaseModel<SpellModel>.getByTID(TID.TID_SPELL_EARTH_QUAKE, 1).UpgradeCost;
+        int gems = resources().getCurrentValue(EResource.GEMS) - resources().gemsForTime(2 * 3600);
+        press("FinishNowButton");
+        accept();
+
+        Assert.Equal(2, research.getLevel(TID.TID_SPELL_EARTH_QUAKE));
+        Assert.False(lab.isResearchingOn());
+        Assert.Equal(gems, resources().getCurrentValue(EResource.GEMS));
+        Assert.True(serverGot(CMD.UpgradeSpell, "12,30000"));
+        Assert.True(serverGot(CMD.FinishNowUpgradeSpell, "12"));
+
+        start();
+        research = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo();
+        Assert.Equal(new[] { 2, 2, 2 }, new[] { research.getLevel(TID.TID_FOOTMAN), research.getLevel(TID.TID_GUARDIAN), research.getLevel(TID.TID_SPELL_EARTH_QUAKE) });
+        Assert.False(entity<ResearchLab>(12).isResearchingOn());
+        Assert.Equal(food, resources().getCurrentValue(EResource.FOOD));
+        Assert.Equal(gems, resources().getCurrentValue(EResource.GEMS));
+    }
+
+    [Fact]
+    public void aConstructionOrAClearingIsFinishedNowForGemsOrCancelledForItsCost()
+    {
+        boot();
+        BuildingResource storage = entity<BuildingResource>(15);
+        EnvironmentEntity stone = entity<EnvironmentEntity>(31);
+        int gems = resources().getCurrentValue(EResource.GEMS) - resources().gemsForTime((float)storage.getController().getBarHelper().getRemainingTime())
+            - resources().gemsForTime((float)stone.getController().getBarHelper().getRemainingTime());
+        tap(storage);
+        press("FinishNowButton");
+        accept();
+        tap(stone);
+        press("FinishNowButton");
+        accept();
+
+        Assert.False(storage.getController().isUpgrading());
+        Assert.Equal(2, storage.buildingModel.Level);
+        Assert.DoesNotContain(stone, Singleton<BattleMap>.Instance.getEnvEntities());
+        Assert.Equal(gems, resources().getCurrentValue(EResource.GEMS));
+        Assert.True(serverGot(CMD.FinishNowBuilding, "15"));
+        Assert.True(serverGot(CMD.FinishNowClearing, "31"));
+
+        int gold = resources().getCurrentValue(EResource.GOLD);
+        BuildingResource farm = entity<BuildingResource>(9);
+        upgradeThroughTheHUD(farm);
+        press("CancelButton");
+        accept();
+        EnvironmentEntity tree = entity<EnvironmentEntity>(29);
+        tap(tree);
+        press("RemoveButton");
+        press("CancelButton");
+        accept();
+        foreach (string button in new[] { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower", "SharedBuildingGUI/ConstructionButtons/AcceptButton" })
+        {
+            Assert.True(EventSystem.Tap(GameObject.Find(button)), "no " + button);
+            frames(5);
+        }
+        Building tower = Singleton<BattleMap>.Instance.getAllBuidings()[Singleton<BattleMap>.Instance.getAllBuidings().Count - 1];
+        int placedID = tower.getID();
+        Assert.True(frames(() => tower.getID() != placedID, 300));
+        tap(tower);
+        press("CancelButton");
+        accept();
+
+        Assert.False(farm.getController().isUpgrading());
+        Assert.Equal(1, farm.buildingModel.Level);
+        Assert.False(tree.getController().isRemoving());
+        Assert.DoesNotContain(tower, Singleton<BattleMap>.Instance.getAllBuidings());
+        Assert.Equal(gold, resources().getCurrentValue(EResource.GOLD));
+        Assert.Equal(2, resources().getCurrentValue(EResource.BUILDER));
+        Assert.True(serverGot(CMD.CancelConstruction, "9"));
+        Assert.True(serverGot(CMD.CancelClearing, "29"));
+        Assert.True(serverGot(CMD.CancelConstruction, tower.getID().ToString()));
+
+        start();
+        Assert.Equal(2, entity<BuildingResource>(15).buildingModel.Level);
+        Assert.False(entity<BuildingResource>(15).getController().isUpgrading());
+        Assert.Null(Singleton<EntityManager>.Instance.getEntityFromID(31));
+        Assert.False(entity<BuildingResource>(9).getController().isUpgrading());
+        Assert.False(entity<EnvironmentEntity>(29).getController().isRemoving());
+        Assert.Single(Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_ARCHER_TOWER));
+        Assert.Equal(new[] { gold, gems }, new[] { resources().getCurrentValue(EResource.GOLD), resources().getCurrentValue(EResource.GEMS) });
+    }
 }

@@ -308,6 +308,58 @@ public class BuildingManager : Singleton<BuildingManager>
     }
 
     /// <summary>
+    /// Ends now the creation, upgrade or removal of the entity (its gems are paid) and tells the server.
+    /// </summary>
+    public void finishNowEntity(BattleMapGameEntity entity)
+    {
+        BattleMapEntityController controller = entity.getController();
+        if (controller.isRemoving())
+        {
+            controller.finishRemove();
+            Client.sendCmd(CMD.FinishNowClearing, (object)null, entity.getID().ToString());
+        }
+        else
+        {
+            controller.finishUpgrade(true);
+            Client.sendCmd(CMD.FinishNowBuilding, entity, entity.getID().ToString());
+        }
+    }
+
+    /// <summary>
+    /// Stops the creation, upgrade or removal of the entity and gives its cost back; a new building or trap leaves the
+    /// map. It tells the server.
+    /// </summary>
+    public void cancelEntity(BattleMapGameEntity entity)
+    {
+        BattleMapEntityController controller = entity.getController();
+        ICommonModel model = entity.getCommonModel();
+        ResourceManager resM = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+        if (controller.isRemoving())
+        {
+            resM.modifyCurrentValue(model.getResourceCost(), model.getCost());
+            controller.finishRemove(false);
+            Client.sendCmd(CMD.CancelClearing, entity, entity.getID().ToString());
+            Singleton<GUIManager>.Instance.resetButtons();
+            return;
+        }
+        if (!controller.isUpgrading())
+        {
+            return;
+        }
+
+        bool creating = controller.isCreating();
+        resM.modifyCurrentValue(model.getResourceCost(), creating ? model.getCost() : model.getUpgradeCost());
+        controller.finishUpgrade(false);
+        if (creating)
+        {
+            controller.setSelected(false, 0f);
+            Singleton<BattleMap>.Instance.removeEntity(entity);
+            Singleton<GUIManager>.Instance.updateShopData();
+        }
+        Client.sendCmd(CMD.CancelConstruction, entity, entity.getID().ToString());
+    }
+
+    /// <summary>
     /// Pays cost of the resource. When some is missing, the player is first asked to buy it with gems (buyAndRetry
     /// does it); with buyMissingResource the gems are spent and the missing resource added.
     /// </summary>

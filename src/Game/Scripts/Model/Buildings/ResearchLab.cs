@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GarnoVik.Game;
 
 /// <summary>
 /// The building where units and spells are researched to their next level, one at a time.
@@ -162,56 +163,74 @@ public class ResearchLab : Building
         {
             OnResearchFinish();
         }
+        if (getController().isSelected())
+        {
+            Singleton<GUIManager>.Instance.resetButtons();
+        }
     }
 
     public bool canResearchSomething()
     {
-        if (_researching)
+        List<ICommonModel> kinds = new List<ICommonModel>(BaseModel<UnitModel>.getAllExcelRowsFirstLevel());
+        kinds.AddRange(BaseModel<SpellModel>.getAllExcelRowsFirstLevel());
+        for (int i = 0; i < kinds.Count; i++)
         {
-            return false;
-        }
-
-        ResearchInfo researchInfo = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo();
-        int labLevel = buildingModel.Level;
-        Requirements requirements = Singleton<Requirements>.Instance;
-
-        IList<UnitModel> units = BaseModel<UnitModel>.getAllExcelRows();
-        for (int i = 0; i < units.Count; i++)
-        {
-            UnitModel unit = units[i];
-            int curLevel = researchInfo.getLevel(unit.TID);
-            if (unit.Level != curLevel + 1 || unit.ResearchLabLevel <= 0 || unit.ResearchLabLevel > labLevel)
-            {
-                continue;
-            }
-            UnitModel current = BaseModel<UnitModel>.getByTID(unit.TID, curLevel);
-            if (current != null && requirements.haveEnoughResource(ParseUtils.parseEnum<EResource>(current.UpgradeResource.ToUpper(), string.Empty), current.UpgradeCost))
+            ICommonModel current = getResearchable(kinds[i].getTID());
+            if (current != null && Singleton<Requirements>.Instance.haveEnoughResource(current.getResourceCost(), current.getUpgradeCost()))
             {
                 return true;
             }
         }
-
-        IList<SpellModel> spells = BaseModel<SpellModel>.getAllExcelRows();
-        for (int i = 0; i < spells.Count; i++)
-        {
-            SpellModel spell = spells[i];
-            if (!spell.ShowInResearchLab)
-            {
-                continue;
-            }
-            int curLevel = researchInfo.getLevel(spell.TID);
-            if (spell.Level != curLevel + 1 || spell.LaboratoryLevel <= 0 || spell.LaboratoryLevel > labLevel)
-            {
-                continue;
-            }
-            SpellModel current = BaseModel<SpellModel>.getByTID(spell.TID, curLevel);
-            if (current != null && requirements.haveEnoughResource(ParseUtils.parseEnum<EResource>(current.UpgradeResource.ToUpper(), string.Empty), current.UpgradeCost))
-            {
-                return true;
-            }
-        }
-
         return false;
+    }
+
+    /// <summary>
+    /// The unit or spell at the player's level, when the lab, free and not upgrading, can research its next level:
+    /// the lab shows it and has the level the next one asks for. Null otherwise.
+    /// </summary>
+    public ICommonModel getResearchable(TID tid)
+    {
+        if (_researching || getController().isUpgrading())
+        {
+            return null;
+        }
+
+        int level = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(tid);
+        UnitModel unit = BaseModel<UnitModel>.getByTID(tid, level);
+        SpellModel spell = BaseModel<SpellModel>.getByTID(tid, level);
+        ICommonModel current = unit != null && unit.showInResearchLab() ? (ICommonModel)unit : spell != null && spell.ShowInResearchLab ? spell : null;
+        ICommonModel next = current == null ? null : current.getNextLevel();
+        return next != null && next.getTHLevel() > 0 && next.getTHLevel() <= buildingModel.Level ? current : null;
+    }
+
+    /// <summary>
+    /// Pays the research of the unit or spell from its level and starts it now; the lab's time planner finishes it.
+    /// </summary>
+    public void startResearch(ICommonModel current)
+    {
+        if (current is UnitModel)
+        {
+            setUnitResearching((UnitModel)current);
+        }
+        else
+        {
+            setSpellResearching((SpellModel)current);
+        }
+        Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(current.getResourceCost(), -current.getUpgradeCost());
+        SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(getTimePlanningID(), current.getTotalUpgradeInSec(), new ResearchLabTimeFinish(this));
+        setResearching(true);
+        Client.sendCmd(current is UnitModel ? CMD.UpgradeUnit : CMD.UpgradeSpell, this, getID().ToString(), current.getTID().ToStringAsInt());
+    }
+
+    /// <summary>
+    /// The research ends now (its gems are paid).
+    /// </summary>
+    public void finishResearchNow()
+    {
+        CMD cmd = _unitResearching != null ? CMD.FinishNowUpgradeUnit : CMD.FinishNowUpgradeSpell;
+        SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(getTimePlanningID());
+        finishResearch();
+        Client.sendCmd(cmd, this, getID().ToString());
     }
 
     private void OnDestroy()

@@ -5,8 +5,10 @@ using System.Collections.Generic;
 /// <summary>
 /// The button bar of the selected building (its children, GUIBuildingButtons named by the dialog they open): info
 /// (the army camp's own info for an army camp) and upgrade while the building can be upgraded; remove for an obstacle;
-/// cancel of a unit and finish now while a barrack trains. While the tutorial is
-/// played the bar shows only when a step forces it, and its buttons do nothing, until the tutorial gives them back.
+/// cancel of a unit and finish now while a barrack trains; research of what the research lab can research next and
+/// finish now while it researches; finish now and cancel while an entity is built, upgraded or cleared. While the
+/// tutorial is played the bar shows only when a step forces it, and its buttons do nothing, until the tutorial gives
+/// them back.
 /// </summary>
 public class GUIBuildingButtonsManager : MonoBehaviour
 {
@@ -104,8 +106,13 @@ public class GUIBuildingButtonsManager : MonoBehaviour
                 return entity is EnvironmentEntity && !entity.getController().isRemoving();
             case GUIBuildingCancelUnitButton.CANCEL_UNIT:
                 return entity is Barrack && ((GUIBuildingCancelUnitButton)button).isQueuedIn((Barrack)entity);
+            case GUIBuildingResearchButton.RESEARCH:
+                return entity is ResearchLab && ((GUIBuildingResearchButton)button).isOfferedBy((ResearchLab)entity);
+            case GUIBuildingCancelButton.CANCEL:
+                return entity.getController().getBarHelper() != null;
             case GUIBuildingFinishNowButton.FINISH_NOW:
-                return entity is Barrack && Singleton<UnitProductionManager>.Instance.isProductionOn(entity.getID());
+                return entity.getController().getBarHelper() != null || entity is ResearchLab && ((ResearchLab)entity).isResearchingOn()
+                    || entity is Barrack && Singleton<UnitProductionManager>.Instance.isProductionOn(entity.getID());
         }
         return false;
     }

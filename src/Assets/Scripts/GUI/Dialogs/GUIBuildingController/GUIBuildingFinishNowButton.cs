@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A button of the selected barrack while it trains: for the gems its remaining training time costs, the units
-/// of its queue are trained at once, as many as the army camps have room for.
+/// A button of the selected entity while it is built, upgraded or cleared, of the research lab while it researches
+/// and of the barrack while it trains: for the gems the remaining time costs (once the player says so for the work
+/// and the research) it ends at once; the barrack's units are trained as many as the army camps have room for.
 /// </summary>
 public class GUIBuildingFinishNowButton : GUIBuildingButton
 {
@@ -10,7 +11,24 @@ public class GUIBuildingFinishNowButton : GUIBuildingButton
 
     public override void clickInButton()
     {
-        Barrack barrack = (Barrack)Singleton<GUIManager>.Instance.getCurrentEntity();
+        BattleMapGameEntity entity = Singleton<GUIManager>.Instance.getCurrentEntity();
+        BarHelper work = entity.getController().getBarHelper();
+        if (work != null)
+        {
+            askToFinish(TID.TID_FINISH_NOW_HEADER, entity.getController().isRemoving() ? TID.TID_FINISH_NOW_REMOVE : TID.TID_FINISH_NOW_UPGRADE,
+                work.getRemainingTime, () => Singleton<BuildingManager>.Instance.finishNowEntity(entity));
+            return;
+        }
+        ResearchLab lab = entity as ResearchLab;
+        if (lab != null)
+        {
+            TimePlanner research = SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(lab.getTimePlanningID());
+            askToFinish(TID.TID_TEXT_RESEARCH_LAB_FINISH_NOW_DIALOG_HEADER, TID.TID_TEXT_RESEARCH_LAB_FINISH_NOW_DIALOG_CONTAIN,
+                () => research.remainingTotalTimeSec, lab.finishResearchNow);
+            return;
+        }
+
+        Barrack barrack = (Barrack)entity;
         Productions.UnitProduction production = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(barrack.getID());
         UnitPrototypeHelper.UnitPrototype inProgress = production.getUnitProtoypeInProgress();
         if (!Singleton<Requirements>.Instance.haveEnoughEmptyResource(EResource.POBLATION, BaseModel<UnitModel>.getByTID(inProgress.tid, inProgress.unitLevel).HousingSpace))
@@ -24,5 +42,24 @@ public class GUIBuildingFinishNowButton : GUIBuildingButton
         {
             barrack.finishProduction(gems);
         }
+    }
+
+    /// <summary>
+    /// Asks the player to pay the gems of the remaining time; when they are paid while time remains, finish runs.
+    /// </summary>
+    private void askToFinish(TID header, TID text, System.Func<double> remainingSec, GUIConfirmationDialogInfo.ButtonMethod finish)
+    {
+        GUIConfirmationDialogInfo info = new GUIConfirmationDialogInfo();
+        info.headerText = header;
+        info.mainText = text;
+        info.buttonAmountMethod = () => Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForTime((float)remainingSec());
+        info.acceptMethod = () =>
+        {
+            if (remainingSec() > 0 && Singleton<GUIManager>.Instance.spendGems(info.buttonAmountMethod()))
+            {
+                finish();
+            }
+        };
+        Singleton<GUIManager>.Instance.showConfirmationDialog(info);
     }
 }

@@ -221,9 +221,10 @@ public class BattleMapEntityController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The removal is over: the entity leaves the battle map and frees its cells.
+	/// Ends the removal: ok when it is over, the entity leaves the battle map and frees its cells; not ok when it
+	/// is cancelled, the entity stays.
 	/// </summary>
-	public void finishRemove()
+	public void finishRemove(bool ok = true)
 	{
 		if (!_removing)
 		{
@@ -232,12 +233,18 @@ public class BattleMapEntityController : MonoBehaviour
 
 		_removing = false;
 		stopTimer();
-		select(false);
+		if (ok)
+		{
+			select(false);
+		}
 
 		_listeners.notifyFinishRemove();
 
-		BattleMapGameEntity entity = getBattleMapGameEntity();
-		entity.battleMap.removeEntity(entity);
+		if (ok)
+		{
+			BattleMapGameEntity entity = getBattleMapGameEntity();
+			entity.battleMap.removeEntity(entity);
+		}
 	}
 
 	private void onRemoveTimeComplete()
