@@ -478,7 +478,7 @@ partial class GameServer
     /// <summary>For the gems its remaining time costs, the building's creation or upgrade is over at once.</summary>
     string finishNowBuilding(JsonObject gs, double time, string id)
     {
-        JsonNode building = find(array(gs["bm"], "b"), id);
+        JsonNode building = find(array(gs["bm"], "b"), id) ?? find(array(gs["bm"], "t"), id);
         if (building == null) return "{}";
         if (num(building["ct"]) > 0)
         {
@@ -496,17 +496,18 @@ partial class GameServer
     /// is deleted.</summary>
     string cancelConstruction(JsonObject gs, double time, string id)
     {
-        JsonNode building = find(array(gs["bm"], "b"), id);
+        JsonArray entities = find(array(gs["bm"], "b"), id) != null ? array(gs["bm"], "b") : array(gs["bm"], "t");
+        JsonNode building = find(entities, id);
         if (building == null) return "{}";
         if (num(building["ct"]) > 0)
         {
-            Dictionary<string, string> next = model("BuildingModel", num(building["t"]), num(building["l"]) + 1);
+            Dictionary<string, string> next = model(entities == array(gs["bm"], "b") ? "BuildingModel" : "TrapModel", num(building["t"]), num(building["l"]) + 1);
             give(gs, next["BuildResource"], col(next, "BuildCost"));
             building["ct"] = "0";
         }
         if (num(building["l"]) == 0)
         {
-            array(gs["bm"], "b").Remove(building);
+            entities.Remove(building);
             JsonNode army = find(array(gs["bm"], "du"), id);
             if (army != null) array(gs["bm"], "du").Remove(army);
         }
