@@ -202,12 +202,16 @@ partial class GameServer
         string firstArg = args.Split(',')[0];
         string villageReply = villageCommand(cmd, uid, args.Split(','));
         if (villageReply != null) return villageReply;
+        string stockReply = stockCommand(cmd, uid, args.Split(','));
+        if (stockReply != null) return stockReply;
         switch (cmd)
         {
             case CMD.GetPlayerGameState:
                 JsonObject gs;
                 if (!players.TryGetValue(firstArg, out gs) && (gs = nodeGameState(firstArg)) == null && (gs = levelGameState(firstArg)) == null) { status = 404; return "{}"; }
                 caravansArrived(firstArg, gs, null);
+                basesMoved();
+                if (players.ContainsKey(firstArg)) produce(gs, now());
                 JsonObject sent = gs.DeepClone().AsObject();
                 if (sent["meta"] == null) sent["meta"] = new JsonObject { ["vp"] = "4.00", ["sd"] = "0" };
                 sent["meta"]["s"] = startClock(uid).ToString();
@@ -223,13 +227,6 @@ partial class GameServer
             case CMD.EndBattle:
                 endBattle(JsonNode.Parse(args));
                 return "{}";
-            case CMD.OpenItem:
-                return players.TryGetValue(uid ?? "", out gs) ? openItem(gs, firstArg) : "{}";
-            case CMD.UseItem:
-                return useItem(args.Split(','));
-            case CMD.CollectCaravan:
-                if (players.TryGetValue(uid ?? "", out gs)) caravansArrived(uid, gs, firstArg);
-                return gs != null ? collectCaravan(gs, firstArg) : "{}";
             case CMD.DebugQuestStatus:
                 if (players.TryGetValue(uid ?? "", out gs)) gs["qst"] = JsonNode.Parse(args);
                 return "{}";
@@ -257,29 +254,10 @@ partial class GameServer
         return new JsonObject { ["r"] = resources }.ToJsonString();
     }
 
-    // The chest gives the item it holds, which takes the chest's place and id in the inventory; the reply holds the item,
-    // as CMDCheck.OpenItem compares it with the client's.
-    static string openItem(JsonObject gs, string itemID)
-    {
-        JsonArray items = gs["ii"]?["i"] as JsonArray;
-        JsonNode chest = items?.FirstOrDefault(i => str(i["i"]) == itemID);
-        if (chest?["c"] == null) return "{}";
-        JsonObject item = new JsonObject { ["i"] = itemID, ["t"] = str(chest["c"]["t"]), ["l"] = str(chest["c"]["l"]), ["ct"] = "0" };
-        items[items.IndexOf(chest)] = item;
-        return new JsonObject { ["i"] = item.DeepClone() }.ToJsonString();
-    }
-
-    // An item that puts a building in the village (its cell follows the item's id) gets the building's id from here.
-    string useItem(string[] args)
-    {
-        if (args.Length < 3) return "{}";
-        return new JsonObject { ["b"] = new JsonObject { ["i"] = (nextEntityID++).ToString() } }.ToJsonString();
-    }
-
     // A loot march home (a resource move) that has arrived leaves a caravan in the player's game state under the move's id,
     // as the client puts it in the village when the march arrives; one the client collects has arrived by its clock.
     // Each chest of the loot (the move's ch) leaves a chest kart caravan of its own, under a new id.
-    // A Resource Kart caravan lasts 12h, a chest kart 1 day (CartModel).
+    // A caravan lasts its cart's LifeTime (CartModel), a Resource Kart's by the resources it carries.
     void caravansArrived(string uid, JsonObject gs, string collectedID)
     {
         if (!(gs["c"] is JsonArray)) gs["c"] = new JsonArray();
@@ -288,33 +266,16 @@ partial class GameServer
         {
             moves.Remove(str(move["i"]));
             foreach (JsonNode chest in move["ch"] as JsonArray ?? new JsonArray())
-                gs["c"].AsArray().Add(new JsonObject { ["i"] = (nextEntityID++).ToString(), ["ct"] = (num(move["ct"]) + 24 * 3600).ToString(),
-                    ["t"] = ((int)(num(chest["t"]) == (int)TID.TID_CHEST_UNITS ? TID.TID_CHEST_UNITS_KART : TID.TID_CHEST_BUILDING_KART)).ToString(),
-                    ["tt"] = str(chest["t"]), ["cl"] = str(chest["l"]) });
+            {
+                TID kart = num(chest["t"]) == (int)TID.TID_CHEST_UNITS ? TID.TID_CHEST_UNITS_KART : TID.TID_CHEST_BUILDING_KART;
+                gs["c"].AsArray().Add(new JsonObject { ["i"] = (nextEntityID++).ToString(), ["ct"] = (num(move["ct"]) + lifeTime(kart, null)).ToString(),
+                    ["t"] = ((int)kart).ToString(), ["tt"] = str(chest["t"]), ["cl"] = str(chest["l"]) });
+            }
             JsonNode loot = move["r"];
             if (num(loot?["g"]) + num(loot?["f"]) + num(loot?["ge"]) <= 0) continue;
-            gs["c"].AsArray().Add(new JsonObject { ["i"] = str(move["i"]), ["t"] = ((int)TID.TID_RESOURCE_KART).ToString(), ["ct"] = (num(move["ct"]) + 12 * 3600).ToString(),
+            gs["c"].AsArray().Add(new JsonObject { ["i"] = str(move["i"]), ["t"] = ((int)TID.TID_RESOURCE_KART).ToString(), ["ct"] = (num(move["ct"]) + lifeTime(TID.TID_RESOURCE_KART, loot)).ToString(),
                 ["g"] = num(loot["g"]).ToString(), ["f"] = num(loot["f"]).ToString(), ["ge"] = num(loot["ge"]).ToString() });
         }
-    }
-
-    // The caravan leaves the game state, its loot going into the player's resources; the reply holds the resources and
-    // the caravans left, as CMDCheck.CollectCaravan compares them with the client's.
-    static string collectCaravan(JsonObject gs, string caravanID)
-    {
-        if (!(gs["c"] is JsonArray)) gs["c"] = new JsonArray();
-        JsonArray caravans = gs["c"].AsArray();
-        JsonNode pi = gs["pi"];
-        JsonNode caravan = caravans.FirstOrDefault(c => str(c["i"]) == caravanID);
-        if (caravan != null)
-        {
-            caravans.Remove(caravan);
-            foreach (string key in new[] { "g", "f", "ge" })
-                if (caravan[key] != null) pi[key] = (num(pi[key]) + num(caravan[key])).ToString();
-        }
-        JsonObject reply = new JsonObject { ["c"] = caravans.DeepClone() };
-        foreach (string key in new[] { "g", "f", "ge", "ma" }) reply[key] = str(pi[key]) ?? "0";
-        return reply.ToJsonString();
     }
 
     /// <summary>Replays in state from move to state to; the reply lists every replay with its state.</summary>
@@ -357,6 +318,7 @@ partial class GameServer
 
     JsonArray cells(IEnumerable<string> cellIDs)
     {
+        basesMoved();
         JsonArray cellsA = new JsonArray();
         foreach (string cellID in cellIDs)
         {
@@ -467,8 +429,9 @@ partial class GameServer
                 {
                     case CMD.AllMoves:
                         JsonArray movesA = new JsonArray();
+                        // the client loads unit and resource moves (GameStateVP400.getBigMapMoveInfoFromJSON), not a base's
                         foreach (JsonNode move in moves.Values)
-                            if (num(move["ct"]) > now()) movesA.Add(move.DeepClone());
+                            if (num(move["ct"]) > now() && num(move["t"]) != (int)TID.TID_BIG_MAP_MOVABLE_BASE) movesA.Add(move.DeepClone());
                         outgoing.Add(new KeyValuePair<Socket, string>(socket, socketEvent(name, movesA)));
                         break;
                     case CMD.NodeUpdate:
@@ -484,6 +447,9 @@ partial class GameServer
                     case CMD.DebugCancelMove:
                     case CMD.DebugRecallMove:
                         if (data?["i"] != null) moves.Remove(str(data["i"]));
+                        break;
+                    case CMD.BoostMove:
+                        boostMove(str(data));
                         break;
                     case CMD.ChatOpened:
                         JsonArray msgs = new JsonArray();

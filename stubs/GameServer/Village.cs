@@ -179,6 +179,7 @@ partial class GameServer
     /// A queue trains its units kind after kind, in the order the kinds joined it, as the client's production does.</summary>
     void settle(JsonObject gs, double time)
     {
+        produce(gs, time);
         foreach (JsonNode b in array(gs["bm"], "b"))
             if (num(b["ct"]) > 0 && num(b["ct"]) <= time)
             {

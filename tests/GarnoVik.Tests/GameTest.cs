@@ -22,6 +22,19 @@ public abstract class GameTest : IDisposable
     protected static readonly string ServerDirectory = serverDirectory();
     protected Process _server;
     protected readonly List<string> _serverLines = new List<string>();
+    protected readonly GameLog _gameLog = new GameLog();
+
+    /// <summary>The game's log (Debug.Log writes a line to standard output), kept as it goes on to the console.</summary>
+    protected class GameLog : StringWriter
+    {
+        public readonly TextWriter console = Console.Out;
+
+        public override void WriteLine(string line)
+        {
+            base.WriteLine(line);
+            console.WriteLine(line);
+        }
+    }
 
     static string repository([CallerFilePath] string file = "") { return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..")); }
 
@@ -37,11 +50,13 @@ public abstract class GameTest : IDisposable
         Application.dataPath = Path.Combine(Repository, "src", "Assets");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GarnoVik-tests-" + Guid.NewGuid().ToString("N"));
         PlayerPrefs.reload();
+        Console.SetOut(_gameLog);
     }
 
     public virtual void Dispose()
     {
         if (_server != null && !_server.HasExited) _server.Kill();
+        Console.SetOut(_gameLog.console);
         UnityHost.frameStep = 1f / 30f;
         GameHost.localMode = false;
         UnityHost.reset();
@@ -128,6 +143,12 @@ public abstract class GameTest : IDisposable
     protected static void frames(int count)
     {
         for (int i = 0; i < count; i++) UnityHost.runFrame();
+    }
+
+    /// <summary>The mismatches the game's reply checks (CMDCheck) logged.</summary>
+    protected string[] mismatches()
+    {
+        return _gameLog.ToString().Split('\n').Where(l => l.StartsWith("Error: ") && (l.Contains(" failed: ") || l.Contains("::"))).ToArray();
     }
 
     protected bool serverGot(string text)

@@ -311,6 +311,7 @@ public class ShopTests : GameTest
         Assert.DoesNotContain("Savages", rows(ItemCards));
         Assert.Contains(inventory().getAllActiveItems()[EItemCategory.UNITS].getActiveItems(), i => i.getTID() == TID.TID_ITEM_SAVAGES);
         Assert.Equal(new[] { "1" }, received(CMD.UseItem));
+        Assert.True(frames(() => Singleton<EntityManager>.Instance.getEntityFromID(100000000) != null));
     }
 
     [Fact]
@@ -346,6 +347,8 @@ public class ShopTests : GameTest
         Assert.Equal(opened.getName(), text("ItemsDialog/Dialog/Content/Selected/Name"));
         Assert.Equal(opened.getModel().Name, rows(ItemCards)[slot]);
         Assert.Equal(new[] { chest.getID().ToString() }, received(CMD.OpenItem));
+        frames(10);
+        Assert.Empty(mismatches());
     }
 
     [Fact]

@@ -222,6 +222,7 @@ public class SocialTests : GameTest
         Assert.DoesNotContain(cart, caravans.getCaravans());
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<FloatingElement>(), f => f.GetComponent<TextMeshPro>().text == "300");
         Assert.True(frames(() => serverGot(command(GarnoVik.Game.CMD.CollectCaravan, cart.getID().ToString())), 300));
+        Assert.Empty(mismatches());
 
         start();
         Assert.Equal(gold + 300, player().getResourceM().getCurrentValue(EResource.GOLD));
@@ -246,10 +247,11 @@ public class SocialTests : GameTest
     }
 
     [Fact]
-    public void aTapTakesOnlyTheLootTheStoresHoldAndTheRestStaysInTheCaravan()
+    public void aCollectorAndACaravanGiveOnlyWhatTheStoresHoldAndTheNextStartShowsWhatIsLeft()
     {
         boot(servedWith(state => state["c"] = new JsonArray(
             new JsonObject { ["i"] = "5", ["t"] = "100001", ["ct"] = servedSec(state, 3600).ToString(), ["g"] = "500", ["f"] = "0", ["ge"] = "0" })));
+        tapWorld(((BuildingResource)Singleton<EntityManager>.Instance.getEntityFromID(8)).getCenter());
         Caravan cart = player().getCaravanM().getCaravans().Single();
         GameObject signal = cart.transform.Find("Signal").gameObject;
         Assert.True(frames(() => signal.activeSelf, 300));
@@ -266,6 +268,12 @@ public class SocialTests : GameTest
 
         tap(signal);
         Assert.Equal(500 - room, cart.getResourceLoot(EResource.GOLD));
+        Assert.Empty(mismatches());
+
+        start();
+        Assert.True(player().getResourceM().isFull(EResource.GOLD));
+        Assert.InRange(((BuildingResource)Singleton<EntityManager>.Instance.getEntityFromID(8)).getCollector().getAmount(), 0, 1);
+        Assert.Equal(500 - room, player().getCaravanM().getCaravans().Single().getResourceLoot(EResource.GOLD));
     }
 
     // ---- chat ----

@@ -139,16 +139,19 @@ public class ItemInventory {
 	}
 
 	/// <summary>
-	/// Opens a chest: the item it holds (chosen now by the chest probabilities if it wasn't yet) takes its slot and its ID.
+	/// Opens a chest: the item it holds takes its slot and its ID. One chosen now by the chest probabilities (the chest
+	/// did not hold one yet) is told to the server with the chest's ID.
 	/// </summary>
 	public Item openChest(Item chest) {
 		ItemModel containsModel = chest.getContainsItemModel();
+		string[] args = { chest.getID().ToString() };
 		if (containsModel == null) {
 			ChestProb chestProb = new ChestProb();
 			containsModel = chestProb.getBestItemModel(BaseModel<ChestModel>.getByTID(chest.getChestTID(), chest.getlevel()));
+			args = new string[] { args[0], ((int)containsModel.TID).ToString(), containsModel.Level.ToString() };
 		}
 		Item item = Singleton<BattleMap>.Instance.createItemAtPosition(chest.getID(), _items.IndexOf(chest), containsModel.TID, containsModel.Level);
-		Client.sendCmd(CMD.OpenItem, item, chest.getID().ToString());
+		Client.sendCmd(CMD.OpenItem, item, args);
 		return item;
 	}
 

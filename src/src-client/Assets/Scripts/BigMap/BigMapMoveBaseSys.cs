@@ -144,6 +144,7 @@ public class BigMapMoveBaseSys
                                                                                             unitInfoController,
                                                                                             true,
                                                                                             null);
+        GarnoVik.Game.Client.emitCmd(GarnoVik.Game.CMD.DebugCreateMove, GameStateVP400.getBigMapMoveInfoAsJSON(moveInfo));
 
         removeMoveBaseNode();
         createNodeFlag(destCell);
