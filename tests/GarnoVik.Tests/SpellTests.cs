@@ -69,6 +69,19 @@ public class SpellTests : GameTest
     }
 
     [Fact]
+    public void earthquakeDamagesTheBuildingItIsCastOn()
+    {
+        attackTheNode(TID.TID_SPELL_EARTH_QUAKE);
+        SpellModel earthquake = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_EARTH_QUAKE, 1);
+        Building storage = building(TID.TID_BUILDING_MANA_STORAGE);
+        Building spellHouse = building(TID.TID_BUILDING_SPELL_HOUSE);
+        deploy(TID.TID_SPELL_EARTH_QUAKE, storage.cell);
+        seconds(earthquake.StartDelay + earthquake.DurationActive + 1);
+        Assert.Equal(storage.buildingModel.Hitpoints - earthquake.BuildingDamage, storage.hitPoints);
+        Assert.Equal(spellHouse.buildingModel.Hitpoints, spellHouse.hitPoints);
+    }
+
+    [Fact]
     public void undetectableBuildingHidesTheBuildingsAroundTheCellForItsTime()
     {
         attackTheNode();

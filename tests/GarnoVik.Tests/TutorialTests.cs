@@ -226,6 +226,9 @@ public class TutorialTests : GameTest
         Assert.True(serverGot(GarnoVik.Game.CMD.ChangeName, "Brightwater"));
         Assert.Equal("Brightwater", player.getPlayerInfo().getPlayerName());
 
+        Assert.True(frames(() => shown("GUI/Images/TextBox") && oldGuySays() == eventText(TutorialEventModel.TID_ENDING_TUTORIAL_1), 300));
+        waits(() => savedStep() == TutorialDirector.TUTORIAL_FINISHED);
+        readTheOldGuy();
         Assert.True(frames(() => savedStep() == TutorialDirector.TUTORIAL_FINISHED, 300));
         Assert.False(Singleton<GameInfo>.Instance.playingTutorial);
         Assert.True(frames(() => GameObject.Find("Tutorial") == null, 300));

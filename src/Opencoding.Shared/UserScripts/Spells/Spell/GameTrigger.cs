@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// A trigger laid on a cell of the battle map by a spell or a trap. Once its start delay is over, and while it lasts,
-/// it catches the entities of the teams and kinds it affects that are inside its radius (in tiles), at most
+/// it catches the entities of the teams and kinds it affects that are inside its radius (in tiles), nearest first, at most
 /// targetsPerSec of them a second (any number with 0), each once, and tells its owner (OnTrigger). When its time is
 /// over, or its owner removes it, it leaves (OnRemoveTrigger). A shared trigger does not catch the entities another
 /// trigger of the same TID caught. Map.updateGameTriggerSystem runs them all.
@@ -112,37 +112,55 @@ public class GameTrigger
 
 		bool units = _profile.affectEntities != AffectToEntities.Buildings;
 		bool buildings = _profile.affectEntities != AffectToEntities.Units;
+		List<BattleMapGameEntity> inReach = new List<BattleMapGameEntity>();
 		if (units && _affectsAttackers)
 		{
-			catchUnits(atkUnits);
+			addUnits(atkUnits, inReach);
 		}
 		if (units && _affectsDefenders)
 		{
-			catchUnits(defUnits);
+			addUnits(defUnits, inReach);
 		}
 		if (buildings && _affectsDefenders)
 		{
-			for (int i = 0; i < defBuildings.Count && !_removed; i++)
+			foreach (Building building in defBuildings)
 			{
-				Building building = defBuildings[i];
 				if (building.isAlive())
 				{
-					tryToCatch(building, building.getBlockingPivotCell());
+					inReach.Add(building);
 				}
+			}
+		}
+		inReach.Sort((a, b) => distanceSqr(a).CompareTo(distanceSqr(b)));
+		for (int i = 0; i < inReach.Count && !_removed; i++)
+		{
+			tryToCatch(inReach[i], pivot(inReach[i]));
+		}
+	}
+
+	private static void addUnits(IList<Unit> units, List<BattleMapGameEntity> inReach)
+	{
+		foreach (Unit unit in units)
+		{
+			if (!unit.isSpawning() && unit.isAlive())
+			{
+				inReach.Add(unit);
 			}
 		}
 	}
 
-	private void catchUnits(IList<Unit> units)
+	private static Point pivot(BattleMapGameEntity entity)
 	{
-		for (int i = 0; i < units.Count && !_removed; i++)
-		{
-			Unit unit = units[i];
-			if (!unit.isSpawning() && unit.isAlive())
-			{
-				tryToCatch(unit, unit.cell);
-			}
-		}
+		Building building = entity as Building;
+		return building != null ? building.getBlockingPivotCell() : entity.cell;
+	}
+
+	private float distanceSqr(BattleMapGameEntity entity)
+	{
+		Point p = pivot(entity);
+		float dx = p.x + entity.cellsCollW / 2f - (_profile.cell.x + 0.5f);
+		float dy = p.y + entity.cellsCollH / 2f - (_profile.cell.y + 0.5f);
+		return dx * dx + dy * dy;
 	}
 
 	private void tryToCatch(BattleMapGameEntity entity, Point pivot)
