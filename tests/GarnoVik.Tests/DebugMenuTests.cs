@@ -5,6 +5,7 @@ using System.Linq;
 using GarnoVik.Game;
 using SimpleJSON;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>The debug menu's buttons, clicked by the developer once the game has started; the files they write go to a
@@ -153,9 +154,12 @@ public class DebugMenuTests : GameTest
     }
 
     [Fact]
-    public void theBigMapJSONButtonsRewriteTheCellFileOfEverySector()
+    public void theBigMapJSONButtonsRewriteTheCellFileOfEverySectorAndTheLocalMapShowsTheGeneratedNodes()
     {
-        bootWithTheMenu();
+        GameHost.localMode = true;
+        start();
+        GameHost.loadDebugScene();
+        frames(2);
         int sectors = Constants.BIG_MAP_SECTOR_TILES_PER_COL * Constants.BIG_MAP_SECTOR_TILES_PER_ROW;
         string bigMapFolder = Path.GetDirectoryName(cellFile(0));
         string open = TID.TID_OPEN_SECTOR_01.ToStringAsInt(), closed = TID.TID_CLOSED_SECTOR_01.ToStringAsInt();
@@ -169,12 +173,22 @@ public class DebugMenuTests : GameTest
 
         menu("Clear BigMap and save it to Json File");
         Assert.Equal(sectors, Directory.GetFiles(bigMapFolder).Length);
-        foreach (int cellID in new[] { 0, 4800, 4900, sectors - 1 })
+        foreach (int cellID in new[] { 0, 4800, 4901, sectors - 1 })
             Assert.Equal("{\"i\":\"" + cellID + "\",\"t\":\"" + open + "\",\"n\":[]}", File.ReadAllText(cellFile(cellID)).Trim());
+        Assert.Equal(1, cellState(4900)["n"].Count);
+        Assert.Equal("local_player", cellState(4900)["n"][0]["_id"].Value);
 
         menu("Generate rand BigMap & save it to Json File");
-        Assert.Equal(sectors, Directory.GetFiles(bigMapFolder).Length);
         Assert.Equal("1", SaveSys.getString(SaveSys.MAIN_PLAYER_NODE_ID_CHANGED, "0"));
         Assert.True(Singleton<TouchController>.Instance.enabled);
+        Assert.Equal("local_player", cellState(4900)["n"][0]["_id"].Value);
+        JSONNode generated = cellState(4801)["n"][0];
+        Assert.True(BigMapNodeModel.isPVE((TID)generated["t"].AsInt));
+        Assert.All(new[] { 4800, 4802, 4899, 4901, 4998, 4999, 5000 }, cellID => Assert.Equal(1, cellState(cellID)["n"].Count));
+
+        start();
+        EventSystem.Tap(GameObject.Find("MapButton"));
+        Assert.True(frames(() => Singleton<BigMap>.Instance.bigMapOpen && Singleton<BigMap>.Instance.getGraph().getNodeInfo(generated["_id"].Value) != null, 600));
+        Assert.Equal(new Point(generated["m"]["x"].AsInt, generated["m"]["y"].AsInt), Singleton<BigMap>.Instance.getGraph().getNodeInfo(generated["_id"].Value).cell);
     }
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Linq;
 using SocketIO;
 
 namespace GarnoVik.Game
@@ -50,7 +51,11 @@ namespace GarnoVik.Game
 
         public void Emit(string ev, string data)
         {
-            Emit(ev, new JSONObject(data));
+            if (Client.getClientSingleton().localMode && ev == CMD.GetBigMapCellState.ToString())
+                Client.sendCmd(CMD.GetBigMapCellState, a => _gameUpdate.onBigMapCellState(new SocketIOEvent(ev, new JSONObject(a.getResponse().ToString()))),
+                    SimpleJSON.JSONNode.Parse(data).AsArray.Select(c => c.Value).ToArray());
+            else
+                Emit(ev, new JSONObject(data));
         }
 
         public void Emit(string ev, string data, Action<JSONObject> action)

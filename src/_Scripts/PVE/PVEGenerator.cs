@@ -32,11 +32,38 @@ public class PVEGenerator
 
 		Point tmp = new Point (basePlayerPos.x, basePlayerPos.y);
 		cellsWithPlayer.Add(tmp);
+		createNodeInfo(bigMapInfoHelper.nodeInfos, BigMapNodeModel.getByTID(TID.TID_BIG_MAP_NODE_PVP, 1), TID.TID_NONE, basePlayerPos, 1, 1, true);
+
+		List<BigMapNodeModel> pveModels = BigMapNodeModel.getAllExcelRows().FindAll(m => m.isPVE());
+		Point homeSector = basePlayerPos.gridSpaceToGridSpace(Constants.BIG_MAP_GRID_SPACE, Constants.BIG_MAP_SECTOR_GRID_SPACE);
+		for (int x = -1; x <= 1; x++)
+		{
+			for (int y = -1; y <= 1; y++)
+			{
+				if (x == 0 && y == 0)
+				{
+					continue;
+				}
+				Point sectorCenter = (homeSector + new Point(x, y)).gridSpaceToGridSpace(Constants.BIG_MAP_SECTOR_GRID_SPACE, Constants.BIG_MAP_GRID_SPACE);
+				for (int i = 0; i < numPlayersInCell; i++)
+				{
+					BigMapNodeModel model = pveModels[Random.Range(0, pveModels.Count)];
+					createNodeInfo(bigMapInfoHelper.nodeInfos, model, model.TID, sectorCenter + new Point(i, 0), model.Level, 1);
+				}
+			}
+		}
 
         return bigMapInfoHelper;
     }
 
     private void createNodeInfo(IList<BigMapNodeInfo> graphList, BigMapNodeModel newModel, TID difficulty, Point position, int difficultyLvl, int mapCycle, bool home = false)
     {
+        Player.PlayerInfo playerInfo = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo();
+        BigMapNodeInfo nodeInfo = new BigMapNodeInfo();
+        nodeInfo.ID = home ? playerInfo.getPlayerID() : newModel.ExportName + "_" + position.x + "_" + position.y;
+        nodeInfo.playerName = home ? playerInfo.getPlayerName() : string.Empty;
+        nodeInfo.cell = position;
+        nodeInfo.model = newModel;
+        graphList.Add(nodeInfo);
     }
 }

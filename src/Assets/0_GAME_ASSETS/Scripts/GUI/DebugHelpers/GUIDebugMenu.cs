@@ -329,6 +329,7 @@ public class GUIDebugMenu : Singleton<GUIDebugMenu> {
             if (GUILayout.Button("Clear BigMap and save it to Json File", GUILayout.Height(sizey)))
             {
                 new BigMapSaverDebug().saveEmpty();
+                clearBigMapButHome(true);
             }
 
             if (GUILayout.Button("Close BigMap Sec with 0 nodes and save it to Json File", GUILayout.Height(sizey)))
