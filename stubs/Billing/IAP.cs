@@ -1,6 +1,6 @@
 // Stand-in for the app-store billing plugin (PelriTor.IAP: vg_IAPManagers and IAPHandler): no store is reached and every
-// purchase ends unpaid; only a test's own call to IAPHandler.setPaidForTests(true) lets purchases be paid. The end of a
-// purchase reaches the game as the plugin's scene object tells it: IAPHandler's onPurchaseFinish(paid, product).
+// purchase ends unpaid. The end of a purchase reaches the game as the plugin's scene object tells it: IAPHandler's
+// onPurchaseFinish(paid, product).
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -21,7 +21,6 @@ namespace PelriTor.IAP
 
         public static readonly vg_IAPManagers instance = new vg_IAPManagers();
 
-        bool _initialized;
         internal IAPHandler _handler;
 
         public static vg_IAPManagers GetInstance()
@@ -36,16 +35,14 @@ namespace PelriTor.IAP
 
         public void InitializePurchasing(bool debug)
         {
-            _initialized = true;
         }
 
-        /// <summary>Buys the product: paid never, unless a test set the stand-in paid. The handler hears how it ended.</summary>
+        /// <summary>Buys the product: never paid. The handler hears how it ended.</summary>
         public bool BuyProduct(string productID)
         {
-            bool paid = _initialized && IAPHandler._paid;
             if (_handler != null)
-                _handler.onPurchaseFinish.Invoke(paid, new IAPProduct(productID));
-            return paid;
+                _handler.onPurchaseFinish.Invoke(false, new IAPProduct(productID));
+            return false;
         }
     }
 
@@ -54,14 +51,7 @@ namespace PelriTor.IAP
         [Serializable]
         public class PurchaseFinishEvent : UnityEvent<bool, vg_IAPManagers.IAPProduct> { }
 
-        internal static bool _paid;
-
         public PurchaseFinishEvent onPurchaseFinish = new PurchaseFinishEvent();
-
-        public static void setPaidForTests(bool paid)
-        {
-            _paid = paid;
-        }
 
         void Awake()
         {

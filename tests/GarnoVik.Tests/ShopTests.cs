@@ -11,12 +11,6 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-    public override void Dispose()
-    {
-        IAPHandler.setPaidForTests(false);
-        base.Dispose();
-    }
-
     List<string> serverLines()
     {
         lock (_serverLines) return new List<string>(_serverLines);
@@ -206,10 +200,8 @@ public class ShopTests : GameTest
         Assert.Contains(messages(), m => m.text == TextModel.findByNameAndReplaceLbs(TID.TID_PURCHASE_ERROR) && m.color == Color.red);
         Assert.Empty(received(CMD.AddResource));
 
-        IAPHandler.setPaidForTests(true);
-        tap("GUIShopDialog/Dialog/Header/BackButton");
-        tap("GUIShop/Dialog/Categories/TreasureCategory");
-        tap(ShopRows + "/gems_pack_1");
+        IAPHandler store = GameObject.Find("IAPHandler").GetComponent<IAPHandler>();
+        store.onPurchaseFinish.Invoke(true, store.getProductByID(pack.Name));
         Assert.Equal(gems + pack.Diamonds, resource(EResource.GEMS));
         Assert.Equal(new[] { "0,0," + pack.Diamonds }, received(CMD.AddResource));
     }
@@ -228,7 +220,8 @@ public class ShopTests : GameTest
         Assert.True(visible("GemsDialog"));
         Assert.Equal(shield.Gems - 1, resource(EResource.GEMS));
         Assert.Equal(shieldEnd, player().getPlayerInfo().getShieldCT());
-        tap("GemsDialog/Dialog/Header/CloseButton");
+        tap("GemsDialog/Dialog/Footer/GoToShopButton");
+        Assert.True(visible(ShopRows + "/gems_pack_1"));
         tap("GUIShopDialog/Dialog/Header/CloseButton");
 
         int gold = resource(EResource.GOLD);

@@ -29,6 +29,7 @@ public class GUIGemsDialog : GUIElement
     public void clickInGoToShop()
     {
         hide();
+        _GUIManager.getGUIShop().hideAll();
         _GUIManager.showShop(SHOP_GEMS_CATEGORY);
     }
 }
