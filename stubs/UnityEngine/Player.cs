@@ -96,6 +96,7 @@ namespace UnityEngine
         public static Touch[] touches { get { return _touches.ToArray(); } }
 
         /// <summary>Stand-in only: the player presses a key during the next frame.</summary>
+        public static void pressKey(KeyCode key) { _down.Add(key); _held.Add(key); _up.Add(key); }
         /// <summary>Stand-in only: the player's mouse button goes down (down=true) or up at a screen position, for the next frame.</summary>
         public static void mouse(int button, bool down, Vector3 position)
         {

@@ -73,7 +73,8 @@ public class DebugMenuTests : GameTest
     public void theMapButtonsOpenTheMapsOfTheNPCTableAndTestTheOneEdited()
     {
         bootWithTheMenu();
-        menu("MENU");
+        Input.pressKey(KeyCode.Escape);
+        frames(2);
         menu("New map");
         Assert.True(serverSent(NPCModel.getEmptyBase().Name));
         Assert.True(frames(() => Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID() == "empty", 300));
