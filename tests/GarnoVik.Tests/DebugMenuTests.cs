@@ -115,6 +115,8 @@ public class DebugMenuTests : GameTest
         const string mapName = "debug_test_map";
         int nodeModel = BigMapNodeModel.getAllExcelRows().FindIndex(m => m.TID == TID.TID_BIG_MAP_NODE_PVE_GOLDFOOD_A);
         _savedMaps.Add(mapName);
+        Func<int> xp = () => Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.EXPERIENCE);
+        int xpBefore = xp();
         menu("MENU");
         menu("Save Map As..");
         GUIDebugSaveMapWin saveMapWin = GameObject.Find("GUIDebugMenu").GetComponentInChildren<GUIDebugSaveMapWin>(true);
@@ -129,6 +131,7 @@ public class DebugMenuTests : GameTest
         Assert.True(loaded(mapName, true));
         Assert.True(serverSent(mapName));
         Assert.Equal(villageBuildings, buildings);
+        Assert.Equal(xpBefore, xp());
 
         menu("MENU");
         menu("Go To Big map");

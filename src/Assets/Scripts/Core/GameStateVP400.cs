@@ -987,7 +987,7 @@ public class GameStateVP400 {
         playerInfoN["ge"] = resourceM.getCurrentValue(EResource.GEMS).ToString();
         playerInfoN["b"] = resourceM.getMaxValue(EResource.BUILDER).ToString();
         playerInfoN["ma"] = resourceM.getCurrentValue(EResource.MANA).ToString();
-        playerInfoN["xp"] = resourceM.getCurrentValue(EResource.EXPERIENCE).ToString();
+        playerInfoN["xp"] = (resourceM.getCurrentValue(EResource.EXPERIENCE) - PowerLevelExperienceModel.getAcumXP(playerInfo.getPlayerLevel() - 1)).ToString();
         JSONNode attackUnitsArray = new JSONArray();
         JSONNode questState = new JSONClass();
             attackUnitsArray = getAttackUnitsData();
