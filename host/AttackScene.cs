@@ -64,7 +64,7 @@ public static partial class GameHost
         }
         battleCounters(hud, true);
         starsCounter(hud, "StarCounter");
-        attackText(hud, "Buttons/SpeedButton/Text");
+        attackText(hud, "Buttons/SpeedButton/Text").text = "X1";
         attackObject(root.transform, "PreBattle");
 
         unitsButtonsManager(root.transform);

@@ -89,6 +89,7 @@ public class ReplayTests : GameTest
         tap(dialog.transform.Find("Dialog/Content/Common/RightContaint/Data/ReplayButton").gameObject);
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isReplay() && !Singleton<SceneManager>.Instance.isLoadingScene() && Singleton<ReplayGUIManager>.Instance != null, 600));
         Assert.True(serverGot("{\"cmd\":{\"c\":\"" + (int)GarnoVik.Game.CMD.GetReplay + "\",\"a\":\"" + recorded.getReplayID() + "\"}} -> 200"));
+        Assert.Equal("X1", text(hud.transform, "HUD/Buttons/SpeedButton/Text"));
         for (int i = 0; i < speedTaps; i++)
             tap(hud.transform.Find("HUD/Buttons/SpeedButton").gameObject);
         List<double> times = new List<double>();
@@ -131,6 +132,7 @@ public class ReplayTests : GameTest
 
         List<double> times = viewReplay(recorded, 0);
         assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 1);
+        Assert.Equal((int)Math.Ceiling(recorded.getBattleCMDSeq().Last().timeStamp - recorded.getBattleCMDSeq()[0].timeStamp), battle.getBattleInfo().getTotalSec());
         List<Point> replayed = deployedCells();
         Assert.Equal(cells.Count, replayed.Count);
         for (int i = 0; i < cells.Count; i++)

@@ -101,8 +101,8 @@ namespace GarnoVik.Replay
             replayLog.saveReward(gold, food);
             replayLog.savePercentageDestroyed(battleInfo.getCurPercentageDestroyed());
 
-            replayLog.getReplayData()["bi"]["ts"]["st"] = ((int)startTS).ToString();
-            replayLog.getReplayData()["bi"]["ts"]["ct"] = ((int)endTS).ToString();
+            replayLog.getReplayData()["bi"]["ts"]["st"].AsDouble = startTS;
+            replayLog.getReplayData()["bi"]["ts"]["ct"].AsDouble = endTS;
         }
 
         private IList<BattleItem> atkItems2BattleItems()

@@ -394,7 +394,7 @@ public class BattleController
 		Singleton<BattleMap>.Instance.addEffectAndPlay("Battle", 0.0f, 0.0f, 0.0f, 0.0f, 0.0f);
 		
 		battleInfo.setCurSec(battleInfo.getTotalSec());
-		timer = 0;
+		timer = 1.0f;
 		
 		if (OnStartBattle != null)
 				OnStartBattle();// scout not uses this event

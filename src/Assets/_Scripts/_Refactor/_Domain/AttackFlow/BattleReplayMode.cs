@@ -20,7 +20,7 @@ public class BattleReplayMode : BattleMode
 		
 		double before = log.getBattleStartTime();
 		double startBattleTime = log.getBattleCompleteTime();
-		int battleSec = Mathf.CeilToInt((float)(startBattleTime - before)) + 2;
+		int battleSec = Mathf.CeilToInt((float)(startBattleTime - before));
 
 		battleCtrl.getBattleInfo().setTotalSec(battleSec);
 		loadUnitInBattleCount ();
