@@ -433,5 +433,6 @@ public class BuildingManager : Singleton<BuildingManager>
 
     public void onGameClose()
     {
+        deleteBuildingIfCreating();
     }
 }
