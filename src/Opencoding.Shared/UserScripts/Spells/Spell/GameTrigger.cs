@@ -112,14 +112,14 @@ public class GameTrigger
 
 		bool units = _profile.affectEntities != AffectToEntities.Buildings;
 		bool buildings = _profile.affectEntities != AffectToEntities.Units;
-		List<BattleMapGameEntity> inReach = new List<BattleMapGameEntity>();
+		List<BattleMapGameEntity> candidates = new List<BattleMapGameEntity>();
 		if (units && _affectsAttackers)
 		{
-			addUnits(atkUnits, inReach);
+			addUnits(atkUnits, candidates);
 		}
 		if (units && _affectsDefenders)
 		{
-			addUnits(defUnits, inReach);
+			addUnits(defUnits, candidates);
 		}
 		if (buildings && _affectsDefenders)
 		{
@@ -127,24 +127,24 @@ public class GameTrigger
 			{
 				if (building.isAlive())
 				{
-					inReach.Add(building);
+					candidates.Add(building);
 				}
 			}
 		}
-		inReach.Sort((a, b) => distanceSqr(a).CompareTo(distanceSqr(b)));
-		for (int i = 0; i < inReach.Count && !_removed; i++)
+		candidates.Sort((a, b) => distanceSqr(a).CompareTo(distanceSqr(b)));
+		for (int i = 0; i < candidates.Count && !_removed; i++)
 		{
-			tryToCatch(inReach[i], pivot(inReach[i]));
+			tryToCatch(candidates[i], pivot(candidates[i]));
 		}
 	}
 
-	private static void addUnits(IList<Unit> units, List<BattleMapGameEntity> inReach)
+	private static void addUnits(IList<Unit> units, List<BattleMapGameEntity> candidates)
 	{
 		foreach (Unit unit in units)
 		{
 			if (!unit.isSpawning() && unit.isAlive())
 			{
-				inReach.Add(unit);
+				candidates.Add(unit);
 			}
 		}
 	}
