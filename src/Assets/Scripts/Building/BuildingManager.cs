@@ -583,5 +583,6 @@ public class BuildingManager : Singleton<BuildingManager>
 
     public void onGameClose()
     {
+        deleteBuildingIfCreating();
     }
 }
