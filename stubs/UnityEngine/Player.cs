@@ -79,9 +79,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
         static readonly List<Touch> _touches = new List<Touch>();
         static readonly bool[] _mouseHeld = new bool[3], _mouseDown = new bool[3], _mouseUp = new bool[3];
 
@@ -96,7 +94,7 @@ namespace UnityEngine
         public static Touch[] touches { get { return _touches.ToArray(); } }
 
         /// <summary>Stand-in only: the player presses a key during the next frame.</summary>
-        public static void pressKey(KeyCode key) { _down.Add(key); _held.Add(key); _up.Add(key); }
+        public static void pressKey(KeyCode key) { _down.Add(key); }
         /// <summary>Stand-in only: the player's mouse button goes down (down=true) or up at a screen position, for the next frame.</summary>
         public static void mouse(int button, bool down, Vector3 position)
         {
@@ -113,8 +111,7 @@ namespace UnityEngine
 
         internal static void endFrame()
         {
-            foreach (KeyCode k in _up) _held.Remove(k);
-            _down.Clear(); _up.Clear();
+            _down.Clear();
             for (int i = 0; i < 3; i++) { _mouseDown[i] = false; _mouseUp[i] = false; }
             _touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
             for (int i = 0; i < _touches.Count; i++) { Touch t = _touches[i]; if (t.phase == TouchPhase.Began) { t.phase = TouchPhase.Stationary; _touches[i] = t; } }
