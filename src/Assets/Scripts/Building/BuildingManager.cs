@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GarnoVik.Game;
 
-/// <summary>
-/// The buildings of the village on the battle map: town hall level, how many of a kind are built,
-/// the builders, and the resources kept in the storages.
-/// </summary>
 public class BuildingManager : Singleton<BuildingManager>
 {
     public delegate void TownLevelChange(int level);
@@ -34,9 +30,6 @@ public class BuildingManager : Singleton<BuildingManager>
         }
     }
 
-    /// <summary>
-    /// The village's buildings and traps are loaded: each one being built or upgraded keeps a builder busy.
-    /// </summary>
     private void onBuildingsWereLoaded()
     {
         if (Singleton<SceneManager>.Instance.isVillage())
@@ -64,9 +57,6 @@ public class BuildingManager : Singleton<BuildingManager>
         return _workersManager;
     }
 
-    /// <summary>
-    /// The level of the town hall, 0 while there is none.
-    /// </summary>
     public int getMainBaseLevel()
     {
         BattleMap battleMap = Singleton<BattleMap>.Instance;
@@ -97,9 +87,6 @@ public class BuildingManager : Singleton<BuildingManager>
         return battleMap.getAllBuidingsByType(tid).Count;
     }
 
-    /// <summary>
-    /// Spreads amount over the storages of the resource, each one in proportion to its capacity.
-    /// </summary>
     public void distributeResourcesAmoungStorages(EResource resource, int amount)
     {
         IList<Building> buildings = Singleton<BattleMap>.Instance.getAllBuidings();
@@ -131,10 +118,6 @@ public class BuildingManager : Singleton<BuildingManager>
     }
 
     #region create and upgrade
-    /// <summary>
-    /// Puts a new building or trap of the model (from the shop) on the first free place of the village for the
-    /// player to build it there (accept) or not (cancel); the one being placed before goes away.
-    /// </summary>
     public void createNewEntity(ICommonModel commonModel)
     {
         deleteBuildingIfCreating();
@@ -164,10 +147,6 @@ public class BuildingManager : Singleton<BuildingManager>
         Singleton<GUIManager>.Instance.showSharedConfirmationButtons(entity, true);
     }
 
-    /// <summary>
-    /// Builds the entity being placed where it stands: pays its cost (with gems for the resources missing when
-    /// buyMissingResource, after the player says so), takes a builder while it is built and tells the server.
-    /// </summary>
     public bool buildCreatingEntity(bool buyMissingResource = false)
     {
         if (_creatingEntity == null)
@@ -213,9 +192,6 @@ public class BuildingManager : Singleton<BuildingManager>
         return true;
     }
 
-    /// <summary>
-    /// The entity being placed goes away without being built.
-    /// </summary>
     public void deleteBuildingIfCreating()
     {
         if (_creatingEntity == null)
@@ -232,10 +208,6 @@ public class BuildingManager : Singleton<BuildingManager>
         Destroy(entity.gameObject);
     }
 
-    /// <summary>
-    /// The entity a finger down on the cell of the village takes to move it: the new one being placed, else the
-    /// selected building standing there; null if none.
-    /// </summary>
     public BattleMapGameEntity grabEntityToMove(Point cell)
     {
         SceneManager sceneManager = Singleton<SceneManager>.Instance;
@@ -261,11 +233,6 @@ public class BuildingManager : Singleton<BuildingManager>
         return entity;
     }
 
-    /// <summary>
-    /// Moves the entity the player holds to the big tile of the cell inside the building limits. A building of the
-    /// village frees the cells it leaves and takes the new ones if they are free; the listeners hear whether it can be
-    /// built there.
-    /// </summary>
     public void moveEntity(BattleMapGameEntity entity, Point cell)
     {
         LimitSpace limit = Constants.BUILDING_LIMIT_SPACE;
@@ -297,11 +264,6 @@ public class BuildingManager : Singleton<BuildingManager>
         entity.getListenersInterface().notifyCanBuild(_movingCanBuild);
     }
 
-    /// <summary>
-    /// The finger leaves the entity it moved. A building of the village on free cells stays there, and the server is
-    /// told; on cells taken it goes back where it was. The new one being placed stays: its accept button is off while
-    /// it can't be built there.
-    /// </summary>
     public void dropEntity(BattleMapGameEntity entity)
     {
         bool placed = entity != _creatingEntity;
@@ -324,11 +286,6 @@ public class BuildingManager : Singleton<BuildingManager>
         }
     }
 
-    /// <summary>
-    /// Starts the upgrade of the entity to its next level if it can: not busy nor at its last level, town hall level
-    /// enough, a free builder and the cost paid (with gems for the resources missing when buyMissingResource, after
-    /// the player says so). It tells the player what is missing otherwise.
-    /// </summary>
     public bool checkUpgradeEntity(BattleMapGameEntity entity, bool buyMissingResource)
     {
         BattleMapEntityController controller = entity.getController();
@@ -369,11 +326,6 @@ public class BuildingManager : Singleton<BuildingManager>
         return true;
     }
 
-    /// <summary>
-    /// Starts the removal of the obstacle if it is not being removed: a forest not closed in by others, the town hall
-    /// level it needs and its clear cost paid (with gems for the resources missing when buyMissingResource, after the
-    /// player says so), it tells the server.
-    /// </summary>
     public bool checkRemoveEntity(BattleMapGameEntity entity, bool buyMissingResource)
     {
         if (entity.getController().isRemoving())
@@ -403,9 +355,6 @@ public class BuildingManager : Singleton<BuildingManager>
         return true;
     }
 
-    /// <summary>
-    /// Ends now the creation, upgrade or removal of the entity (its gems are paid) and tells the server.
-    /// </summary>
     public void finishNowEntity(BattleMapGameEntity entity)
     {
         BattleMapEntityController controller = entity.getController();
@@ -421,10 +370,6 @@ public class BuildingManager : Singleton<BuildingManager>
         }
     }
 
-    /// <summary>
-    /// Stops the creation, upgrade or removal of the entity and gives its cost back; a new building or trap leaves the
-    /// map. It tells the server.
-    /// </summary>
     public void cancelEntity(BattleMapGameEntity entity)
     {
         BattleMapEntityController controller = entity.getController();
@@ -455,10 +400,6 @@ public class BuildingManager : Singleton<BuildingManager>
         Client.sendCmd(CMD.CancelConstruction, entity, entity.getID().ToString());
     }
 
-    /// <summary>
-    /// Pays cost of the resource. When some is missing, the player is first asked to buy it with gems (buyAndRetry
-    /// does it); with buyMissingResource the gems are spent and the missing resource added.
-    /// </summary>
     private bool pay(EResource resource, int cost, bool buyMissingResource, GUIConfirmationDialogInfo.ButtonMethod buyAndRetry)
     {
         ResourceManager resM = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
@@ -496,10 +437,6 @@ public class BuildingManager : Singleton<BuildingManager>
         return true;
     }
 
-    /// <summary>
-    /// A builder works on the entity until its creation or upgrade ends; when it ends well the player gets the
-    /// construction XP.
-    /// </summary>
     private void takeBuilder(BattleMapGameEntity entity)
     {
         Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(EResource.BUILDER, -1);
@@ -520,9 +457,6 @@ public class BuildingManager : Singleton<BuildingManager>
         entity.getListenersInterface().addFinishUpgradeListener(freeBuilder);
     }
 
-    /// <summary>
-    /// The first place inside the building limits, on the big tiles, with nothing on it.
-    /// </summary>
     private bool findFreeCell(BattleMap battleMap, Point size, out Point cell)
     {
         LimitSpace limit = Constants.BUILDING_LIMIT_SPACE;
@@ -542,9 +476,6 @@ public class BuildingManager : Singleton<BuildingManager>
         return false;
     }
 
-    /// <summary>
-    /// No building, obstacle or trap but the entity itself (if given) on the cells of the given size from cell.
-    /// </summary>
     private bool isFreePlace(BattleMap battleMap, Point cell, Point size, BattleMapGameEntity entity = null)
     {
         if (battleMap.isEnvEntityAtCell(cell, size.x, size.y))

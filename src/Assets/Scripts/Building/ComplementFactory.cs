@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Makes the complements of the battle map entities: HP bars, construction posts and the entity GUI.
-/// </summary>
 public class ComplementFactory
 {
     private GameObject _hpBarRef;
@@ -23,9 +20,6 @@ public class ComplementFactory
         return hpBar;
     }
 
-    /// <summary>
-    /// Puts the HP bar over the top of the building and hands it to the building.
-    /// </summary>
     public void setHPBarPosition(Transform buildingStructure, Building building, GameObject hpbar)
     {
         hpbar.transform.SetParent(buildingStructure);
@@ -35,9 +29,6 @@ public class ComplementFactory
         building.setHPBar();
     }
 
-    /// <summary>
-    /// Adds the (hidden) construction posts that show while the building is upgraded or removed.
-    /// </summary>
     public void initConstructionPost(BattleMapGameEntity building)
     {
         if (_constructingPostsRef == null)
@@ -58,9 +49,6 @@ public class ComplementFactory
         posts.transform.setVisibleRecursive(false);
     }
 
-    /// <summary>
-    /// Puts a pole on each corner of the area the entity blocks.
-    /// </summary>
     public void setupConstructionPosts(BattleMapGameEntity entity, ConstructionPoleController poleController)
     {
         Point pivot = entity.calculateAndGetCollisionPivot();
@@ -86,9 +74,6 @@ public class ComplementFactory
         poleController.transform.setVisibleRecursive(true);
     }
 
-    /// <summary>
-    /// Adds the village GUI of the entity ("GUI": its signals) and binds its HUD elements to it.
-    /// </summary>
     public static void attachVillageEntityGUI(GameObject entityGO, BattleMapGameEntity building)
     {
         GameObject gui = attachGUI(entityGO, building, ResourcePaths.villageEntityGUIRefPath);

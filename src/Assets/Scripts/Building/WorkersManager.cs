@@ -1,6 +1,3 @@
-/// <summary>
-/// The village's builders: the BUILDER resource counts the free ones.
-/// </summary>
 public class WorkersManager
 {
     public bool hasFreeBuilder()

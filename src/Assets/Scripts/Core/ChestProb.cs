@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Chooses what a chest gives: a quality by the chest's "Choosen" probabilities, then one of the valid items
-/// of the chest's category and levels with that quality (or, if there is none, of the next lower quality).
-/// </summary>
 public class ChestProb
 {
     private static readonly string[] QUALITIES = { ItemModel.NORMAL, ItemModel.RARE, ItemModel.EPIC, ItemModel.LEGENDARY };

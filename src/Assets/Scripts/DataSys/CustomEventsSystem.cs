@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Analytics events of the game: each one is logged
-/// </summary>
 public static class CustomEventsSystem
 {
 	public static void sendEvent_end_battle(int percentDestroyed, string nodeType, int nodeLevel, int unitCount, int manaSpent, int goldReward, int foodReward)

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// An item of the inventory (or an empty or locked slot of it): its model, what a chest holds, and what it does when used.
-/// </summary>
 public class Item {
 	public ItemModel _model;
 
@@ -62,16 +59,11 @@ public class Item {
 		return _model.TID == TID.TID_ITEM_LOCK;
 	}
 
-	/// <summary>
-	/// A real item, not an empty or locked slot.
-	/// </summary>
+	// not an empty or locked slot
 	public bool isItem() {
 		return !isEmpty() && !isLock();
 	}
 
-	/// <summary>
-	/// The chest (ChestModel) this chest item comes from.
-	/// </summary>
 	public TID getChestTID() {
 		return BaseModel<ChestModel>.findByProperty("ItemAssociated", _model.TID.ToString()).TID;
 	}

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using GarnoVik.Game;
 
-/// <summary>
-/// Common part of the item behaviours: the item, the entities its use affects and the time its use lasts.
-/// When the time ends the effect stops and the item leaves the active items.
-/// </summary>
 public abstract class ItemBehavior : IItemBehavior {
 	protected const int SEC_PER_HOUR = 3600;
 
@@ -42,9 +38,6 @@ public abstract class ItemBehavior : IItemBehavior {
 		finishEffect();
 	}
 
-	/// <summary>
-	/// Ends what the use of the item did.
-	/// </summary>
 	protected virtual void finishEffect() {
 	}
 

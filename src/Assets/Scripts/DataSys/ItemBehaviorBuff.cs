@@ -1,10 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// A buff item (ActivateBuff, BuffValuePercentage): active for BuffDurationH hours. A collector boost
-/// (BoostCollector and the resources it boosts) makes the collectors of those resources produce BuffValuePercentage
-/// more while it lasts; the boosted collectors are the entities it affects.
-/// </summary>
 public class ItemBehaviorBuff : ItemBehavior {
 	private const string BOOST_COLLECTOR = "BoostCollector";
 

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// An item that puts a building (SummonTower, TowerLevel) on a free place of the village for TowerDurationH hours.
-/// The time planner has the id of the building.
-/// </summary>
 public class ItemBehaviorCreateBuilding : ItemBehavior {
 	private Building _building;
 
@@ -40,9 +36,6 @@ public class ItemBehaviorCreateBuilding : ItemBehavior {
 		return _affectedEntitiesID;
 	}
 
-	/// <summary>
-	/// The building leaves the village (if it is still on the battle map).
-	/// </summary>
 	protected override void finishEffect() {
 		if (_building != null && Singleton<EntityManager>.Instance.getEntityFromID(_building.getID()) == _building) {
 			_building.battleMap.removeEntity(_building);
@@ -54,9 +47,6 @@ public class ItemBehaviorCreateBuilding : ItemBehavior {
 		return _item._model.TowerDurationH * SEC_PER_HOUR;
 	}
 
-	/// <summary>
-	/// The first place inside the building limits, on the big tiles, with no building, obstacle or trap.
-	/// </summary>
 	private static bool findFreeCell(BattleMap battleMap, BuildingModel model, out Point cell) {
 		LimitSpace limit = Constants.BUILDING_LIMIT_SPACE;
 		int step = Constants.SMALL_TILE_PER_BIG_TILE;

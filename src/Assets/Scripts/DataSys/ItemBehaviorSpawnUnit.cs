@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// An item that adds UnitCount units (SummonUnit, UnitLevel) to the army for attacking, if the army camps have room.
-/// It stays in use with no end time (-1): the units stay in the army.
-/// </summary>
 public class ItemBehaviorSpawnUnit : ItemBehavior {
 	private const double NO_END_TIME = -1;
 

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// The items of one category in use: each one takes its category cost from the capacity of the category.
-/// </summary>
 public class ItemCategory {
 	private EItemCategory _category;
 	private List<Item> _activeItems;

@@ -2,17 +2,10 @@ using System;
 using System.Collections.Generic;
 using GarnoVik.Game;
 
-/// <summary>
-/// The player's items. The inventory has ITEM_MAX_STORAGE slots: the ones before the index where the locked
-/// slots start hold items or are empty, the others are locked. The items in use leave their slot and go to
-/// the active items of their category, each category with a capacity given by the player level.
-/// </summary>
 public class ItemInventory {
 	public delegate void ItemChange(int index, Item item);
 
-	/// <summary>
-	/// A slot changed (index of the slot) or an item started or stopped being in use (index -1).
-	/// </summary>
+	// index -1: an item started or stopped being in use
 	public event ItemChange OnItemChange;
 
 	private List<Item> _items;
@@ -55,9 +48,6 @@ public class ItemInventory {
 		return _indexStartLocked;
 	}
 
-	/// <summary>
-	/// The slots of the inventory (a copy of the list): items, empty and locked slots.
-	/// </summary>
 	public List<Item> getAllItems() {
 		return new List<Item>(_items);
 	}
@@ -66,9 +56,6 @@ public class ItemInventory {
 		return getFirstEmptyIndex() == -1;
 	}
 
-	/// <summary>
-	/// Puts the item in the first empty slot; with makeSort the items go before the empty slots.
-	/// </summary>
 	public void addNewItemToList(Item item, bool makeSort) {
 		setSlot(getFirstEmptyIndex(), item);
 		if (makeSort) {
@@ -119,10 +106,6 @@ public class ItemInventory {
 	#endregion
 
 	#region use
-	/// <summary>
-	/// Uses the item if its category has room for it and its behaviour can be used now: it leaves its slot and
-	/// goes to the active items.
-	/// </summary>
 	public bool useItem(Item item) {
 		EItemCategory eItemCategory = EItemCategoryFromString(item.getCategory());
 		updateActiveValues();
@@ -138,10 +121,6 @@ public class ItemInventory {
 		return true;
 	}
 
-	/// <summary>
-	/// Opens a chest: the item it holds takes its slot and its ID. One chosen now by the chest probabilities (the chest
-	/// did not hold one yet) is told to the server with the chest's ID.
-	/// </summary>
 	public Item openChest(Item chest) {
 		ItemModel containsModel = chest.getContainsItemModel();
 		string[] args = { chest.getID().ToString() };
@@ -155,9 +134,6 @@ public class ItemInventory {
 		return item;
 	}
 
-	/// <summary>
-	/// Throws the item away: an item in use stops its effect and leaves the active items; another one leaves its slot.
-	/// </summary>
 	public void destroyItem(Item item) {
 		if (item.isInUse()) {
 			item.getBehavior().stop();
@@ -187,9 +163,6 @@ public class ItemInventory {
 		return _activeItems;
 	}
 
-	/// <summary>
-	/// The capacity of each category from the player level (PowerLevelExperienceModel) and what the active items take of it.
-	/// </summary>
 	public void updateActiveValues() {
 		int playerLevel = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerLevel();
 		PowerLevelExperienceModel levelModel = BaseModel<PowerLevelExperienceModel>.findByProperty("Name", playerLevel.ToString());
@@ -213,9 +186,6 @@ public class ItemInventory {
 		}
 	}
 
-	/// <summary>
-	/// The timers of the items in use stop and the active items are cleared.
-	/// </summary>
 	public void onGameClose() {
 		foreach (KeyValuePair<EItemCategory, ItemCategory> kv in _activeItems) {
 			List<Item> items = kv.Value.getActiveItems();

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// What the game keeps on the device between sessions (tutorial step, player level, debug flags)
-/// </summary>
 public static class SaveSys
 {
 	public const string GAME_STATE_SAVED			= "GAME_STATE_SAVED";

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A popup of the HUD. It is hidden once its scene has started and is shown and hidden on demand; the GUIManager
-/// keeps the "some popup open" flag up to date with it.
-/// </summary>
 public class GUIElement : MonoBehaviour
 {
     protected GUIManager _GUIManager;

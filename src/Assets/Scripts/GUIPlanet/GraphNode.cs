@@ -1,6 +1,3 @@
-/// <summary>
-/// A node of a graph, known by its index in the graph.
-/// </summary>
 public class GraphNode
 {
 	private int index;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-/// Loads each sprite once: GUI sprites, frames of the atlases under Resources/FullAtlas and their SpriteInfo
-/// </summary>
 public class SpriteCache
 {
 	private static SpriteCache					_instance;
@@ -28,17 +25,11 @@ public class SpriteCache
 		return spriteFrameByName(name, ResourcePaths.FullAtlasPath + ResourcePaths.FullAtlasGui);
 	}
 
-	/// <summary>
-	/// A frame of an atlas: fileName is the atlas path in Resources ("FullAtlas/buildings_and_misc")
-	/// </summary>
 	public Sprite spriteFrameByName(string frameName, string fileName)
 	{
 		return spriteByName(fileName + ResourcePaths.pathSeparator + frameName);
 	}
 
-	/// <summary>
-	/// A sprite by its path in Resources
-	/// </summary>
 	public Sprite spriteByName(string path)
 	{
 		Sprite sprite;
@@ -50,9 +41,6 @@ public class SpriteCache
 		return sprite;
 	}
 
-	/// <summary>
-	/// The atlas named name ("units_projectiles_carts"), with the animations its frames make
-	/// </summary>
 	public SpriteInfo spriteInfo(string name)
 	{
 		SpriteInfo info;

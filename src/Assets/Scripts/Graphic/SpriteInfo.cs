@@ -2,10 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// A sprite atlas: the Resources folder of its frames and the animations among them
-/// (an animation is the frames named NAME_0000, NAME_0001...)
-/// </summary>
 public class SpriteInfo
 {
 	public class AnimationInfo

@@ -3,9 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using TMPro;
 
-/// <summary>
-/// A dialog over everything else: a title, a body and one button that closes it and runs the given action.
-/// </summary>
 public class ModalPanel : Singleton<ModalPanel>
 {
 	public GameObject modalPanelObject;

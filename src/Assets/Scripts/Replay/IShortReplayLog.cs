@@ -2,9 +2,6 @@ using System.Collections.Generic;
 
 namespace GarnoVik.Replay
 {
-    /// <summary>
-    /// What the battle log shows of a replay: the short replay kept in the game state (no command sequence).
-    /// </summary>
     public interface IShortReplayLog
     {
         ReplayLog.State getState();

@@ -5,11 +5,8 @@ using GarnoVik.Game;
 
 namespace GarnoVik.Replay
 {
-    /// <summary>
-    /// A replay as the server keeps it: "i" id, "ex" expiry, "s" state, "ai.pi" the attacker, "dgs" the defender's
-    /// game state, "bi" the battle (ts.st/ts.ct times, r.g/r.f reward, d destroyed, ai items, sq commands).
-    /// The short replay has no "sq".
-    /// </summary>
+    // "i" id, "ex" expiry, "s" state, "ai.pi" attacker, "dgs" defender's game state, "bi" battle (ts.st/ts.ct times,
+    // r.g/r.f reward, d destroyed, ai items, sq commands); a short replay has no "sq"
     public class ReplayLog : IShortReplayLog
     {
         public enum State
@@ -176,9 +173,6 @@ namespace GarnoVik.Replay
             battleItems = new List<BattleItem>(items);
         }
 
-        /// <summary>
-        /// The attacker's army at the start of the battle: one unit info per unit it took.
-        /// </summary>
         public UnitInfoController getUnitInfoController()
         {
             UnitInfoController unitInfoController = new UnitInfoController();

@@ -3,10 +3,6 @@ using GarnoVik.Game;
 
 namespace GarnoVik.Replay
 {
-    /// <summary>
-    /// The player's replays: the short replays of the game state ("ry"), the recorder of the attack being
-    /// played and the player of the replay being watched.
-    /// </summary>
     public class ReplaySys
     {
         private IList<ReplayLog> replayLogs;
@@ -113,9 +109,6 @@ namespace GarnoVik.Replay
             mediaReplay = new MediaReplay(replayLog);
         }
 
-        /// <summary>
-        /// Opens the battle map in replay mode: its loader asks the server for the replay (CMD.GetReplay) and plays it.
-        /// </summary>
         public void downloadAndPlayReplay(string replayID)
         {
             Singleton<SceneManager>.Instance.loadScene(new BattleMapScene(replayID, EScene.Replay));

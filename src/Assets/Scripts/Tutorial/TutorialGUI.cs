@@ -3,9 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// A piece of the tutorial GUI (old guy, text box, text, hand, background...): it fades in and out, after a delay.
-/// </summary>
 public class TutorialGUI : MonoBehaviour
 {
 	public float _animationTime = 0.3f;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The tutorial arrow: it bounces by its movement around its position, or around an object it follows by name.
-/// </summary>
 public class TutorialGUIArrow : TutorialGUI
 {
 	public Vector2 _movement = Vector2.zero;

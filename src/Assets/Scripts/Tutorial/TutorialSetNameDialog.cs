@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The dialog of the tutorial where the player writes his name; the accept button checks it and ends the set name step.
-/// </summary>
 public class TutorialSetNameDialog : MonoBehaviour
 {
 	public void show(bool show)

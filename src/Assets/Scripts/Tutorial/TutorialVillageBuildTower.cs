@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Village tutorial, build tower: the shop only sells the tower, and an arrow leads from the shop button to the defense
-/// category, to the tower and to the button that builds it where it is placed, until it is built.
-/// </summary>
 public class TutorialVillageBuildTower : TutorialVillageStep
 {
 	private const string SHOP_BUTTON = "ShopButton";

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Village tutorial, ending: the old guy says goodbye, then the director ends the tutorial.
-/// </summary>
 public class TutorialVillageEndingTutorial : TutorialVillageStep
 {
 	public void startEndTutorial()

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Village tutorial, recharge mana: the old guy asks to recharge the mana spent in the battle; an arrow shows the spell
-/// house, then its button that brews mana, until the player brews some.
-/// </summary>
 public class TutorialVillageRechargeMana : TutorialVillageStep
 {
 	private const string TRAIN_MANA_BUTTON = "TrainManaButton";

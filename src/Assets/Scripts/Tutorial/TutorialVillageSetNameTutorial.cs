@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Village tutorial, set name: the old guy asks for the name of the player, then the set name dialog asks it.
-/// </summary>
 public class TutorialVillageSetNameTutorial : TutorialVillageStep
 {
 	public void startSetName()

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A step of the tutorial played in the village: the old guy talks (a tap shows his next text), the step shows again
-/// the HUD objects it needs among the ones the director hid, and it starts once the village is loaded.
-/// </summary>
 public class TutorialVillageStep : MonoBehaviour
 {
 	protected TutorialDirector _tutDir;
@@ -45,9 +41,7 @@ public class TutorialVillageStep : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// True while the village is not loaded yet: start is called again the frame after it is.
-	/// </summary>
+	// true while the village loads: start runs again once it is loaded
 	protected bool waitForVillage(Battle start)
 	{
 		SceneManager sceneManager = Singleton<SceneManager>.Instance;

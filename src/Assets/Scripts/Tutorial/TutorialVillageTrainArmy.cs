@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Village tutorial, train army: the old guy asks to collect the caravan of the battle loot, then to select the barrack
-/// and to train a unit with its button.
-/// </summary>
 public class TutorialVillageTrainArmy : TutorialVillageStep
 {
 	private const string TRAIN_BUTTON = "TrainUnitButton";

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The sensor memory of a defense: the attacker units on the map inside its range, counted from the area it blocks.
-/// </summary>
 public class BuildingSensorMemory : SensorMemory
 {
 	private DefenseBuilding _defense;

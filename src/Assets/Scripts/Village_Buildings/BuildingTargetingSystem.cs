@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The targeting of a defense: it keeps its target while it can attack it, else it takes the closest attacker it can attack.
-/// </summary>
 public class BuildingTargetingSystem : TargetingSystem
 {
 	public BuildingTargetingSystem(DefenseBuilding owner) : base(owner)

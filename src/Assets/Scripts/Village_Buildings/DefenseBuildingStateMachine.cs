@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The state machine of a defense: its current state runs on every update of the defense.
-/// </summary>
 public class DefenseBuildingStateMachine
 {
 	private DefenseBuilding _owner;
@@ -41,9 +38,6 @@ public class DefenseBuildingStateMachine
 		return _currentState;
 	}
 
-	/// <summary>
-	/// Is the current state of the same kind as state.
-	/// </summary>
 	public bool isInState(State state)
 	{
 		return _currentState != null && _currentState.GetType() == state.GetType();

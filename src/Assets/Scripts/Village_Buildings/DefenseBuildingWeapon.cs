@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The weapon of a defense: it shoots its projectile (BuildingModel.Projectile) at where the target will be when the
-/// projectile arrives; the projectile deals the damage where it lands.
-/// </summary>
 public class DefenseBuildingWeapon : Weapon
 {
 	private DefenseBuilding _defense;

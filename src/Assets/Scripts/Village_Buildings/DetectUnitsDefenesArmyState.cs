@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The defense army looks for attackers in its range; when it finds one it sends its squad against it.
-/// </summary>
 public class DetectUnitsDefenesArmyState : State
 {
 	private static DetectUnitsDefenesArmyState instance = new DetectUnitsDefenesArmyState();

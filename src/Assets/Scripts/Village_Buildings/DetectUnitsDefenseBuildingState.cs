@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The defense looks for attackers in its range, picks one and shoots at it.
-/// </summary>
 public class DetectUnitsDefenseBuildingState : State
 {
 	private static DetectUnitsDefenseBuildingState instance = new DetectUnitsDefenseBuildingState();

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The defense sleeps (Msg_Sleep) for some seconds: it keeps seeing the attackers but does not shoot;
-/// then it detects again.
-/// </summary>
 public class FreezeDefenseBuildingState : State
 {
 	private float _remainingTime;

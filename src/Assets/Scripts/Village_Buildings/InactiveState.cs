@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The defense does nothing: in the village, during an upgrade, after the battle, or while its squad is out.
-/// </summary>
 public class InactiveState : State
 {
 	private static InactiveState instance = new InactiveState();

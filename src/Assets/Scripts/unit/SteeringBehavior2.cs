@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The steering of a unit: the velocity that takes it to its target position (seek), at the unit's max speed.
-/// </summary>
 public class SteeringBehavior2
 {
 	private Unit _owner;
@@ -40,9 +37,6 @@ public class SteeringBehavior2
 		return _seekOn;
 	}
 
-	/// <summary>
-	/// The velocity the unit should have now.
-	/// </summary>
 	public Vector2 calculate()
 	{
 		if (!_seekOn)

@@ -1,13 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A unit of the battle map: a trooper of the attacker's army, a defender of a DefenseArmy,
-/// or a unit of the village army standing at its army camp.
-/// In an attack or a replay it fights: an attacker searches the closest building its termination polices accept
-/// (PathPlanner), walks there, attacks it until it is destroyed and searches the next one; the opponent units it
-/// detects come first. A defender goes against the attacker its DefenseArmy gives it, fights the attackers it
-/// detects and then goes back to its building.
-/// </summary>
 public class Unit : BattleMapGameEntity
 {
     private static readonly string[] ANIMATIONS = { "idle", "walk", "attack" };
@@ -195,9 +187,6 @@ public class Unit : BattleMapGameEntity
     }
 
     #region map
-    /// <summary>
-    /// Puts the unit on the map at cell.
-    /// </summary>
     public void spawn(Point spawnCell)
     {
         setCell(spawnCell);
@@ -235,9 +224,6 @@ public class Unit : BattleMapGameEntity
         }
     }
 
-    /// <summary>
-    /// Takes the unit off its cell of the map until it is spawned again.
-    /// </summary>
     public void clearCell()
     {
         if (_spawned)
@@ -264,17 +250,11 @@ public class Unit : BattleMapGameEntity
         return unitModel.Speed;
     }
 
-    /// <summary>
-    /// Starts walking towards the position: walk animation looking at it.
-    /// </summary>
     public void walkTowards(Vector2 destination)
     {
         setAnimAndOr("walk", getOrientation(getPos(), destination));
     }
 
-    /// <summary>
-    /// Moves the unit a step of dt seconds towards the destination, steered at its max speed; true when it is there.
-    /// </summary>
     public bool moveTowards(Vector2 destination, float dt)
     {
         Vector2 pos = getPos();
@@ -293,9 +273,6 @@ public class Unit : BattleMapGameEntity
         return false;
     }
 
-    /// <summary>
-    /// The unit stops moving and stands idle.
-    /// </summary>
     public void stop()
     {
         _velocity = Vector2.zero;
@@ -427,26 +404,16 @@ public class Unit : BattleMapGameEntity
     #endregion
 
     #region combat
-    /// <summary>
-    /// Can the unit attack the target from where it stands.
-    /// </summary>
     public bool canAttack(BattleMapGameEntity target)
     {
         return convatRangeBehavior.isTargetAttackable(this, target);
     }
 
-    /// <summary>
-    /// Faces the position with the attack animation.
-    /// </summary>
     public void playAttack(Vector2 targetPos)
     {
         setAnimAndOr("attack", getOrientation(getPos(), targetPos));
     }
 
-    /// <summary>
-    /// Claims the best free tactical position around the target (TacticalPositionSystem) and gives its cell;
-    /// false if there is none. The unit keeps it until it releases it or claims another one.
-    /// </summary>
     public bool claimTacticalPosition(BattleMapGameEntity target, out Point position)
     {
         releaseTacticalPosition();
@@ -476,9 +443,6 @@ public class Unit : BattleMapGameEntity
         _tacticalTargetID = -1;
     }
 
-    /// <summary>
-    /// In an attack or a replay: the unit looks at its opponents, chooses what to do and does it.
-    /// </summary>
     public override void update(float dt)
     {
         if (!_spawned || !isAlive())
@@ -514,10 +478,6 @@ public class Unit : BattleMapGameEntity
         }
     }
 
-    /// <summary>
-    /// The opponent unit the targeting system chooses comes first; else an attacker searches a building and a
-    /// defender goes back to its building.
-    /// </summary>
     private void think()
     {
         if (unitModel.Damage <= 0 || _goal is GoalWait)
@@ -598,9 +558,6 @@ public class Unit : BattleMapGameEntity
         }
     }
 
-    /// <summary>
-    /// Back at its DefenseArmy: the unit stands there until the building sends it against another attacker.
-    /// </summary>
     private void arriveAtBuilding()
     {
         _returningToBuilding = false;
@@ -734,11 +691,7 @@ public class Unit : BattleMapGameEntity
     #endregion
 
     #region transformation
-    /// <summary>
-    /// The unit turns, for the model's time, into the unit the model names: that one takes its place on the map and
-    /// the opponents aiming at it aim at the new one (Msg_IveBeenTransformed). When the time is over
-    /// (Msg_ReverseTransform) the unit is back where the other one stands; if the other one dies, the unit dies.
-    /// </summary>
+    // the new unit stands in for this one until Msg_ReverseTransform; if it dies, this one dies
     private void transformTo(IUnitTransform transform)
     {
         if (!_spawned || !isAlive() || _transformedFrom != null)

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The sensor memory of a unit: the opponent units on the map inside its aggro range, and the opponent buildings it can
-/// attack from where it stands (those a camouflage spell hides are not seen).
-/// </summary>
 public class UnitSensorMemory : SensorMemory
 {
 	private Unit _unit;

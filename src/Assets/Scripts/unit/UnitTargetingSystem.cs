@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The targeting of a unit, for the opponent units: it keeps the unit it goes against while that one lives, else it
-/// takes the closest one it detects. The buildings it attacks come from its goals.
-/// </summary>
 public class UnitTargetingSystem : TargetingSystem
 {
 	public UnitTargetingSystem(Unit owner) : base(owner)

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The weapon of a unit (UnitModel: Damage, AttackSpeed attacks a second): a unit without projectile hits its target
-/// at once, the others shoot their projectile (UnitModel.Projectile) at it. Against a building of the class its type
-/// prefers (UnitModel.isPreferedTarget) the damage is multiplied by PreferedTargetDamageMod.
-/// </summary>
 public class UnitWeapon : Weapon
 {
 	private Unit _unit;

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A popup that fills itself with fresh data every time it is shown. It registers itself with the GUIManager
-/// (the battle log as the attack history, the others as plain popups).
-/// </summary>
 public class GUIDialog : GUIElement
 {
     protected override void Awake()
@@ -27,9 +23,6 @@ public class GUIDialog : GUIElement
         updateData();
     }
 
-    /// <summary>
-    /// Hides the dialog after delaySec seconds, at once when it is 0.
-    /// </summary>
     public void hide(float delaySec)
     {
         if (delaySec > 0f)

@@ -1,8 +1,5 @@
 using TMPro;
 
-/// <summary>
-/// A gems pack row of the app store: name and the gems it adds.
-/// </summary>
 public class GUIShopBillingElement : GUIShopElement
 {
     private TextMeshProUGUI _name;

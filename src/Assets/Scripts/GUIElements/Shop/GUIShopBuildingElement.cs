@@ -3,10 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-/// <summary>
-/// A building or trap row: name, picture, build cost and time, amount built of the maximum. It is blocked while the
-/// town hall level is too low or the maximum is built, and then a click only tells why.
-/// </summary>
 public class GUIShopBuildingElement : GUIShopElement
 {
     private TextMeshProUGUI _name;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// The shop button of the HUD, with a badge counting the buildings that can still be built.
-/// </summary>
 public class GUIShopButton : MonoBehaviour
 {
     private GameObject _notificationBadge;

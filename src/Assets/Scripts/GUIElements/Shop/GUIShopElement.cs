@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A row of the shop dialog. Its button calls clickInElement, which hands the row's data to the shop.
-/// </summary>
 public class GUIShopElement : MonoBehaviour
 {
     protected IShopElementData _data;

@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-/// <summary>
-/// A resource pack row: name, picture, the amount of the resource it adds and its price in gems.
-/// </summary>
 public class GUIShopResourceElement : GUIShopElement
 {
     private TextMeshProUGUI _name;

@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-/// <summary>
-/// A shield row: name, picture, how long the shield lasts and its price in gems.
-/// </summary>
 public class GUIShopShieldElement : GUIShopElement
 {
     private TextMeshProUGUI _name;

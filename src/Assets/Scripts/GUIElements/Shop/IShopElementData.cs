@@ -1,7 +1,3 @@
-/// <summary>
-/// The data behind a row of the shop: a building or trap to place, a resource pack or a shield bought with gems,
-/// or a gems pack of the store.
-/// </summary>
 public interface IShopElementData
 {
     TID getTID();

@@ -1,9 +1,5 @@
 using PelriTor.IAP;
 
-/// <summary>
-/// A gems pack sold by the app store: the BillingShopModel row and the store's product of the same name
-/// (null when the store does not offer it).
-/// </summary>
 public class ShopBillingProductData : IShopElementData
 {
     private BillingShopModel _model;

@@ -1,6 +1,3 @@
-/// <summary>
-/// A building or a trap of the shop, placed in the village when bought.
-/// </summary>
 public class ShopBuildingData : ShopModelData
 {
     public ShopBuildingData(ICommonModel model) : base(model)

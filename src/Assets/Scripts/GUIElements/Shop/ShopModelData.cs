@@ -1,6 +1,3 @@
-/// <summary>
-/// The data of a shop row read from a CSV model: its TID, name and model; by default it is shown and rewards nothing.
-/// </summary>
 public abstract class ShopModelData : IShopElementData
 {
     private ICommonModel _model;

@@ -1,7 +1,3 @@
-/// <summary>
-/// A resource pack of the shop: CapacityPercentage of the player's storage capacity of its resource, no more than
-/// the storages still hold.
-/// </summary>
 public class ShopResourceData : ShopModelData
 {
     private ResourceShopModel _model;

@@ -1,6 +1,3 @@
-/// <summary>
-/// A shield of the shop, bought with gems; it lasts getTimeBuilt() seconds.
-/// </summary>
 public class ShopShieldData : ShopModelData
 {
     private ShieldModel _model;

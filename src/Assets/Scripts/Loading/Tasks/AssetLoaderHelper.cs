@@ -6,9 +6,6 @@ using UnityEngine;
 
 namespace GarnoVik.Loading
 {
-    /// <summary>
-    /// Loads the game data at start: the CSV tables of the models, the atlases and the sounds
-    /// </summary>
     public class AssetLoaderHelper
     {
         private static readonly string[] ATLASES = {
@@ -24,9 +21,6 @@ namespace GarnoVik.Loading
             BaseModel<TextModel>.load();
         }
 
-        /// <summary>
-        /// Loads every model table that has a CSV file, one per frame, reporting progress from 0 to 1
-        /// </summary>
         public IEnumerator loadCSV(Action<float> progress)
         {
             IList<Type> models = getModelsWithCSV();

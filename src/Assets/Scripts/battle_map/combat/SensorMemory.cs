@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// What an entity knows of its opponents: the ones it detects (inside its aggro range), since when, and which of them
-/// it can attack from where it stands. updateVision refreshes it.
-/// </summary>
 public abstract class SensorMemory
 {
 	public class MemoryRecord
@@ -31,9 +27,6 @@ public abstract class SensorMemory
 		_forgotten = new List<BattleMapGameEntity>();
 	}
 
-	/// <summary>
-	/// Looks again at the opponents: keeps the ones detected now and forgets the others.
-	/// </summary>
 	public void updateVision()
 	{
 		_visionUpdate++;
@@ -53,14 +46,8 @@ public abstract class SensorMemory
 		}
 	}
 
-	/// <summary>
-	/// Calls sense for every opponent detected now.
-	/// </summary>
 	protected abstract void senseOpponents();
 
-	/// <summary>
-	/// The opponent is detected now; attackable tells if it can be attacked from here.
-	/// </summary>
 	protected void sense(BattleMapGameEntity entity, bool attackable)
 	{
 		MemoryRecord record;
@@ -96,9 +83,6 @@ public abstract class SensorMemory
 		return 0;
 	}
 
-	/// <summary>
-	/// The opponents detected, in the order they were first detected.
-	/// </summary>
 	public IList<BattleMapGameEntity> getListOfRecentlySensedOpponents()
 	{
 		return _sensed;

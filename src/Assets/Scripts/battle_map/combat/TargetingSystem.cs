@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Chooses, among the opponents its owner's sensor memory holds, the one to attack.
-/// </summary>
 public abstract class TargetingSystem
 {
 	protected BattleMapGameEntity owner;
@@ -36,9 +33,6 @@ public abstract class TargetingSystem
 		return owner.getSensorMem().getTimeEntityHasBeenVisible(currentTarget);
 	}
 
-	/// <summary>
-	/// Takes target as the current target; with notifyTarget the target is told it is attacked (Msg_IAttackYou).
-	/// </summary>
 	public void setTarget(BattleMapGameEntity target, bool notifyTarget)
 	{
 		currentTarget = target;
@@ -53,9 +47,6 @@ public abstract class TargetingSystem
 		currentTarget = null;
 	}
 
-	/// <summary>
-	/// The closest opponent of the memory that can be attacked, null if none.
-	/// </summary>
 	protected BattleMapGameEntity closestAttackableOpponent()
 	{
 		SensorMemory memory = owner.getSensorMem();

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A weapon: its damage and the seconds between two shots, counted on the battle clock.
-/// </summary>
 public abstract class Weapon
 {
 	protected BattleMapGameEntity owner;
@@ -33,8 +30,5 @@ public abstract class Weapon
 		return damage;
 	}
 
-	/// <summary>
-	/// Shoots at target if the weapon is ready.
-	/// </summary>
 	public abstract void shootAt(BattleMapGameEntity target);
 }

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Aims its owner's weapon at the target of its targeting system and shoots when the target can be attacked
-/// and has been seen for the reaction time.
-/// </summary>
 public class WeaponSystem
 {
 	protected BattleMapGameEntity owner;

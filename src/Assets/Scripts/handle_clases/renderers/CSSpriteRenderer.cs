@@ -12,9 +12,6 @@ public static class CSSpriteRenderer
 		sr.color = new Color(r, g, b, a);
 	}
 
-	/// <summary>
-	/// Keeps the colour, changes the alpha.
-	/// </summary>
 	public static void setAlpha(SpriteRenderer sr, float alpha)
 	{
 		Color c = sr.color;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Sets the 2D part of a transform; z stays as it is.
-/// </summary>
 public static class CSTransform
 {
 	public static void setPosition(Transform t, Vector2 position)
@@ -31,18 +28,12 @@ public static class CSTransform
 		t.localScale = new Vector3(x, scale.y, scale.z);
 	}
 
-	/// <summary>
-	/// Rotates t around z by angleD degrees.
-	/// </summary>
 	public static void setRotationZ(Transform t, float angleD)
 	{
 		Vector3 euler = t.localEulerAngles;
 		t.localEulerAngles = new Vector3(euler.x, euler.y, angleD);
 	}
 
-	/// <summary>
-	/// Rotates t around z so that its x axis points along dir.
-	/// </summary>
 	public static void setRotationZ(Transform t, Vector2 dir)
 	{
 		setRotationZ(t, Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);

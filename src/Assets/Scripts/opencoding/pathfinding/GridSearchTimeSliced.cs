@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// A search over the cells of a grid, a cell per cycle so that it can be spread over several updates.
-/// Each cycle takes the open cell of lowest cost (plus the distance to the goal, when there is one: A*),
-/// asks the owner of the search whether it is the end, and opens its 8 neighbours the owner lets it enter.
-/// Moving to a side neighbour costs 10 and to a corner one 14, times what the owner says the cell costs.
-/// </summary>
+// a cell per cycle, so that a search can spread over several updates
 public class GridSearchTimeSliced
 {
 	public enum State
@@ -15,21 +10,11 @@ public class GridSearchTimeSliced
 		notFound
 	}
 
-	/// <summary>
-	/// At a cell taken from the open ones: tid_found ends the search there, tid_continue opens its neighbours,
-	/// tid_do_nothing does not.
-	/// </summary>
 	public delegate SearchTerminationResults CellCheck(Point cell);
 
-	/// <summary>
-	/// At a neighbour of the current cell: tid_continue opens it, tid_do_nothing leaves it closed and
-	/// tid_found ends the search at the current cell.
-	/// </summary>
+	// tid_found at a neighbour ends the search at the current cell
 	public delegate SearchTerminationResults NeighbourCheck(Point from, Point to, bool corner);
 
-	/// <summary>
-	/// How many times the normal cost entering the cell costs (without it, once).
-	/// </summary>
 	public delegate int CellCostMultiplier(Point cell);
 
 	private const int SIDE_COST = 10;
@@ -62,7 +47,6 @@ public class GridSearchTimeSliced
 	private State _state;
 	private Point _end;
 
-	/// <param name="hasGoal">with a goal the search is an A* towards it, else it spreads evenly from start</param>
 	public GridSearchTimeSliced(Grid grid, Point start, bool hasGoal, Point goal, CellCheck cellCheck, NeighbourCheck neighbourCheck, CellCostMultiplier costMultiplier)
 	{
 		_nCols = grid.nCols;
@@ -158,9 +142,6 @@ public class GridSearchTimeSliced
 		return _state;
 	}
 
-	/// <summary>
-	/// The cells from the start to the end of the search, both included; empty if nothing was found.
-	/// </summary>
 	public List<Point> getCells()
 	{
 		List<Point> cells = new List<Point>();

@@ -1,16 +1,9 @@
-/// <summary>
-/// The grid of the battle map that units move on: each cell holds the TID of what takes it (TID_NONE when free).
-/// Traps take their cells but units walk over them.
-/// </summary>
 public class NavGrid : Grid
 {
 	public NavGrid(int nCols, int nRows) : base(nCols, nRows)
 	{
 	}
 
-	/// <summary>
-	/// Puts value in the width x height cells from (x, y).
-	/// </summary>
 	public void setArea(int x, int y, int width, int height, int value)
 	{
 		for (int j = y; j < y + height; j++)
@@ -25,9 +18,6 @@ public class NavGrid : Grid
 		}
 	}
 
-	/// <summary>
-	/// Frees the cells of the width x height area from (x, y) that still hold value.
-	/// </summary>
 	public void clearArea(int x, int y, int width, int height, int value)
 	{
 		for (int j = y; j < y + height; j++)
@@ -42,10 +32,6 @@ public class NavGrid : Grid
 		}
 	}
 
-	/// <summary>
-	/// Whether the cell holds something in the way of who avoids tidAvoiding: a TID, or a kind (ANY, ANY_BUT_WALL,
-	/// ANY_BUILDING, ANY_BUILDING_BUT_WALL); TID_NONE avoids anything.
-	/// </summary>
 	public bool isCellObstructed(int x, int y, int tidAvoiding)
 	{
 		TID value = (TID)getValue(x, y);
@@ -69,10 +55,6 @@ public class NavGrid : Grid
 		return (int)value == tidAvoiding;
 	}
 
-	/// <summary>
-	/// Whether an entity of width x height cells at (cx, cy) can move to (tx, ty): the cells it would take
-	/// that it does not take already are inside the grid and not obstructed.
-	/// </summary>
 	public bool canMoveToTargetCell(int cy, int cx, int ty, int tx, int height, int width, int tidImAvoiding)
 	{
 		for (int y = ty; y < ty + height; y++)

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A step of a path: from a cell to the next one, with the world positions of their centres.
-/// </summary>
 public class PathEdge
 {
 	public Point sourceCell;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Runs the path searches the units request (PathPlanner), a number of search cycles per update shared in turns
-/// by all of them, so that many units can search at once without stopping the game.
-/// </summary>
+// the searches share a number of cycles per update in turns, so that many units can search at once without stopping the game
 public class PathManager
 {
 	private List<PathPlanner> _searchRequests;
@@ -11,7 +8,6 @@ public class PathManager
 	private bool _attackOrReplayMode;
 	private bool _useBattleMapLimits;
 
-	/// <param name="maxSearchRequests">the searches it expects at once</param>
 	public PathManager(int maxSearchRequests, Map map, SpatialHashGrid spatialGrid)
 	{
 		_searchRequests = new List<PathPlanner>(maxSearchRequests);
@@ -36,10 +32,6 @@ public class PathManager
 		_searchRequests.Remove(pathPlanner);
 	}
 
-	/// <summary>
-	/// Runs up to numCyclesToRun search cycles, one for each search in turn; the searches that end leave the list
-	/// and their units are told.
-	/// </summary>
 	public void updateSearches(int numCyclesToRun)
 	{
 		int i = 0;
@@ -63,9 +55,6 @@ public class PathManager
 		}
 	}
 
-	/// <summary>
-	/// In an attack or a replay the searches of targets take account of the attack ranges around the buildings.
-	/// </summary>
 	public void setAttackOrReplayMode(bool attackOrReplayMode)
 	{
 		_attackOrReplayMode = attackOrReplayMode;
@@ -76,25 +65,17 @@ public class PathManager
 		return _attackOrReplayMode;
 	}
 
-	/// <summary>
-	/// With the battle map limits, the searches only go over the cells of Constants.TREE_LIMIT_SPACE.
-	/// </summary>
 	public void setUseBattleMapLimits(bool useBattleMapLimits)
 	{
 		_useBattleMapLimits = useBattleMapLimits;
 	}
 
-	/// <summary>
-	/// The cells of the nav grid the searches can go over, or null for all of them.
-	/// </summary>
 	public LimitSpace getLimits()
 	{
 		return _useBattleMapLimits ? Constants.TREE_LIMIT_SPACE : null;
 	}
 
-	/// <summary>
-	/// Stops every search, telling their units (Msg_PathHasBeenCancelled) so that they search again.
-	/// </summary>
+	// the units are told, so that they search again
 	public void reset()
 	{
 		List<PathPlanner> cancelled = new List<PathPlanner>(_searchRequests);
@@ -106,9 +87,6 @@ public class PathManager
 		}
 	}
 
-	/// <summary>
-	/// Forgets every search.
-	/// </summary>
 	public void clear()
 	{
 		_searchRequests.Clear();

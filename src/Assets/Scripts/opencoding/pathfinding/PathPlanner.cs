@@ -1,23 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The path searches of a unit. The PathManager runs them a few cycles each update; when one ends the unit gets
-/// Msg_PathReady (with the building found, for a search of a target) or Msg_NoPathAvailable, and getPath()
-/// gives the way.
-/// A search of a target spreads over the hierarchical grid from the unit until its termination polices accept a
-/// building next to the cell (or, taking account of ranges, a cell inside the range of a building); while a building
-/// of the class the unit's type prefers stands, only those are accepted. Walls are no target: the search goes through
-/// them at a high cost, and when the way it finds crosses one, that wall is the target and the way ends before it.
-/// A search of a position is an A* over the nav grid.
-/// </summary>
+// walls are no target: the search crosses them at a high cost, and the first wall on the way found becomes the target
 public class PathPlanner
 {
 	private const int HIGH_COST_MULTIPLIER = 10;
 
-	/// <summary>
-	/// The hierarchical cell where the last search of a target found a building in range ((-1,-1) if none).
-	/// </summary>
 	public Point rangeTIDFound = new Point(-1, -1);
 
 	private Unit _owner;
@@ -49,9 +37,6 @@ public class PathPlanner
 		return _owner;
 	}
 
-	/// <summary>
-	/// Searches the nearest building the termination polices accept. Returns false if the unit is not on the map.
-	/// </summary>
 	public bool requestPathToTarget()
 	{
 		startRequest();
@@ -74,9 +59,6 @@ public class PathPlanner
 		return true;
 	}
 
-	/// <summary>
-	/// Searches the way to the cell of the nav grid. Returns false if the unit or the cell is not on the map.
-	/// </summary>
 	public bool requestPathToPosition(Point cell)
 	{
 		startRequest();
@@ -92,9 +74,6 @@ public class PathPlanner
 		return true;
 	}
 
-	/// <summary>
-	/// Stops the current search, if any.
-	/// </summary>
 	public void cancelSearch()
 	{
 		if (_search != null && _pathManager != null)
@@ -104,17 +83,11 @@ public class PathPlanner
 		_search = null;
 	}
 
-	/// <summary>
-	/// Called by the PathManager: runs a cycle of the search.
-	/// </summary>
 	public GridSearchTimeSliced.State cycleOnce()
 	{
 		return _search.cycleOnce();
 	}
 
-	/// <summary>
-	/// Called by the PathManager when the search has ended: tells the owner.
-	/// </summary>
 	public void informOwner()
 	{
 		_pathCells = _search.getCells();
@@ -132,10 +105,7 @@ public class PathPlanner
 		}
 	}
 
-	/// <summary>
-	/// The way the last search found, as a stack of edges whose top is the first step; empty if it found none.
-	/// The stack comes from PoolSystem.stacksPool: free it there when it is walked.
-	/// </summary>
+	// the stack comes from PoolSystem.stacksPool: free it there once walked
 	public Stack<PathEdge> getPath()
 	{
 		Stack<PathEdge> path = PoolSystem.stacksPool.newObject();
@@ -229,9 +199,6 @@ public class PathPlanner
 		return SearchTerminationResults.tid_do_nothing;
 	}
 
-	/// <summary>
-	/// Whether the polices accept the building seen from the hierarchical cell (each side of a building is asked once a search).
-	/// </summary>
 	private bool satisfiesBuilding(Point hrchyCell, Building building, bool includeCorners)
 	{
 		if (!building.isAlive() || building.isWall || (_preferredClass != null && building.buildingModel.BuildingClass != _preferredClass))
@@ -274,9 +241,6 @@ public class PathPlanner
 		return value == (int)TID.TID_HIGHT_COST || value == (int)TID.TID_BUILDING_WALL;
 	}
 
-	/// <summary>
-	/// The class of building the unit's type prefers, while one of them stands; else null.
-	/// </summary>
 	private string preferredClassStanding()
 	{
 		string preferred = _owner.unitModel.PreferedTargetBuildingClass;
@@ -295,9 +259,6 @@ public class PathPlanner
 		return null;
 	}
 
-	/// <summary>
-	/// The first wall the way crosses becomes the target, and the way ends before it.
-	/// </summary>
 	private void stopAtFirstWall()
 	{
 		for (int i = 0; i < _pathCells.Count; i++)

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A state of a unit's state machine: entered once, executed each update, exited once,
-/// and asked first for the messages the unit receives.
-/// </summary>
 public abstract class UnitState{
 	public abstract void enter(Unit entity);
 

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Something a unit wants to do. It is activated the first time it is processed, processed every update of the unit
-/// until it is completed or fails, then terminated and given back to its pool (PoolSystem).
-/// </summary>
 public abstract class Goal
 {
 	public enum Status
@@ -29,9 +25,7 @@ public abstract class Goal
 
 	public abstract void terminate();
 
-	/// <summary>
-	/// Gives the goal back to its pool; it must not be used after.
-	/// </summary>
+	// back to its pool: not to be used after
 	public abstract void free();
 
 	public virtual bool handleMessage(Telegram msg)
@@ -39,9 +33,6 @@ public abstract class Goal
 		return false;
 	}
 
-	/// <summary>
-	/// The entity the goal is about, if any.
-	/// </summary>
 	public virtual BattleMapGameEntity getTarget()
 	{
 		return null;

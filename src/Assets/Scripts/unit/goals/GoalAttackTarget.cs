@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The unit attacks its target until it is destroyed: when it can't attack it from where it is, it first walks the way
-/// its search found (if any) and then moves close to the target.
-/// </summary>
 public class GoalAttackTarget : GoalComposite
 {
 	private BattleMapGameEntity _target;
 	private Stack<PathEdge> _pathToTarget;
 
-	/// <param name="pathToTarget">the way found by the search of the target, or null</param>
 	public GoalAttackTarget init(Unit owner, BattleMapGameEntity target, Stack<PathEdge> pathToTarget)
 	{
 		setOwner(owner);

@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A goal made of subgoals: the front one is processed until it ends, then the next one.
-/// </summary>
 public abstract class GoalComposite : Goal
 {
 	protected List<Goal> subgoals = new List<Goal>();
 
-	/// <summary>
-	/// Puts the subgoal in front: it runs before the others.
-	/// </summary>
+	// in front: it runs before the others
 	public void addSubgoal(Goal goal)
 	{
 		subgoals.Insert(0, goal);

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The unit walks a path, edge by edge, and stops as soon as it can attack its target from where it is
-/// (or when the target is gone). Without target it walks the whole path.
-/// </summary>
 public class GoalFollowPathCheckingToAttack : Goal
 {
 	private Stack<PathEdge> _path;

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The unit goes to a point around its target from where it can attack it: it claims the best free tactical
-/// position (TacticalPositionSystem), asks its path planner for the way there and walks it.
-/// </summary>
 public class GoalMoveCloseToTarget : GoalComposite
 {
 	private BattleMapGameEntity _target;

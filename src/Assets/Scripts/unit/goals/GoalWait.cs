@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The unit stands still for some seconds.
-/// </summary>
 public class GoalWait : Goal
 {
 	private float _waitTime;

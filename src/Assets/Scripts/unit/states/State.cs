@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A state of a state machine that drives any game entity: entered once, executed each update, exited once,
-/// and asked first for the messages its entity receives.
-/// </summary>
 public abstract class State{
 	public abstract void enter(BaseGameEntity entity);
 

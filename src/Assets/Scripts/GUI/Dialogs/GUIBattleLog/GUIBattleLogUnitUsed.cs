@@ -2,10 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-/// <summary>
-/// A unit or spell used in a battle of the battle log: its icon, its level and how many were spawned (none written
-/// for a spell).
-/// </summary>
 public class GUIBattleLogUnitUsed : MonoBehaviour
 {
     public void init(ICommonModel model, int count)

@@ -1,9 +1,6 @@
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// The dialog of the selected army camp: its name and how many troops it houses.
-/// </summary>
 public class GUIArmyCampDataDialog : GUIBuildingDialog
 {
     private TextMeshProUGUI _capacityText;

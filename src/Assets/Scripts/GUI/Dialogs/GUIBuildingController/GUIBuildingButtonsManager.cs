@@ -2,14 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-/// <summary>
-/// The button bar of the selected building (its children, GUIBuildingButtons named by the dialog they open): info
-/// (the army camp's own info for an army camp) and upgrade while the building or trap can be upgraded; remove for an
-/// obstacle; train of each unit the barrack's level unlocks, cancel of a unit and finish now while it trains; research
-/// of what the research lab can research next and finish now while it researches; finish now and cancel while an entity
-/// is built, upgraded or cleared. While the tutorial is played the bar shows only when a step forces it, and its buttons
-/// do nothing, until the tutorial gives them back.
-/// </summary>
+// while the tutorial is played the bar shows only when a step forces it, and its buttons do nothing until the tutorial gives them back
 public class GUIBuildingButtonsManager : MonoBehaviour
 {
     private List<GUIBuildingButton> _buttons;
@@ -28,17 +21,11 @@ public class GUIBuildingButtonsManager : MonoBehaviour
         Singleton<GUIManager>.Instance.setGUIBuildingButtons(this);
     }
 
-    /// <summary>
-    /// The bar is on for a selected building (even while a dialog hides its buttons for a while).
-    /// </summary>
     public bool isShowingButtons()
     {
         return _showingButtons;
     }
 
-    /// <summary>
-    /// Shows the buttons that fit the entity; force shows them also while the tutorial keeps the bar off.
-    /// </summary>
     public void showButtons(BattleMapGameEntity entity, bool force)
     {
         bool playingTutorial = Singleton<GameInfo>.Instance.playingTutorial;
@@ -61,9 +48,7 @@ public class GUIBuildingButtonsManager : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Hides the buttons; with unselect the bar is off, else it comes back when the dialog that hid it closes.
-    /// </summary>
+    // without unselect the bar comes back when the dialog that hid it closes
     public void hideButtons(bool unselect)
     {
         hideAllButtons();
@@ -117,9 +102,6 @@ public class GUIBuildingButtonsManager : MonoBehaviour
         return false;
     }
 
-    /// <summary>
-    /// A building or trap that is not at its last level and is not being built, upgraded or removed.
-    /// </summary>
     private bool canBeUpgraded(BattleMapGameEntity entity)
     {
         if (!(entity is Building) && !(entity is Trap))

@@ -1,7 +1,3 @@
-/// <summary>
-/// A button of the selected entity while it is built, upgraded or cleared: once the player says so, the work stops
-/// and its cost is given back; a building still being built leaves the map.
-/// </summary>
 public class GUIBuildingCancelButton : GUIBuildingButton
 {
     public const string CANCEL = "Cancel";

@@ -1,7 +1,3 @@
-/// <summary>
-/// A button of the selected barrack while its queue holds a unit of its kind (at the level the player researched):
-/// it takes one such unit out of the queue and gives its training cost back.
-/// </summary>
 public class GUIBuildingCancelUnitButton : GUIBuildingButton
 {
     public const string CANCEL_UNIT = "CancelUnit";

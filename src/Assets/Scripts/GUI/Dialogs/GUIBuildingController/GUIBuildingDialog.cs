@@ -1,10 +1,6 @@
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// A dialog about a building (its info, its upgrade...) or about the battle that ended. When it goes away, the
-/// buttons of the selected building come back.
-/// </summary>
 public class GUIBuildingDialog : GUIElement
 {
     protected TextMeshProUGUI _headerText;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-/// Holds the building dialogs (its children) and opens the one a building button asks for.
-/// </summary>
 public class GUIBuildingDialogManager : MonoBehaviour
 {
     private List<GUIElement> _dialogs;
@@ -19,9 +16,6 @@ public class GUIBuildingDialogManager : MonoBehaviour
         return _dialogs;
     }
 
-    /// <summary>
-    /// Shows the dialog named by the button for the selected entity; false when there is none to show.
-    /// </summary>
     public bool showDialog(GUIBuildingButton button, BattleMapGameEntity entity)
     {
         if (entity == null)

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A button of the selected entity while it is built, upgraded or cleared, of the research lab while it researches
-/// and of the barrack while it trains: for the gems the remaining time costs (once the player says so for the work
-/// and the research) it ends at once; the barrack's units are trained as many as the army camps have room for.
-/// </summary>
 public class GUIBuildingFinishNowButton : GUIBuildingButton
 {
     public const string FINISH_NOW = "FinishNow";
@@ -44,9 +39,6 @@ public class GUIBuildingFinishNowButton : GUIBuildingButton
         }
     }
 
-    /// <summary>
-    /// Asks the player to pay the gems of the remaining time; when they are paid while time remains, finish runs.
-    /// </summary>
     private void askToFinish(TID header, TID text, System.Func<double> remainingSec, GUIConfirmationDialogInfo.ButtonMethod finish)
     {
         GUIConfirmationDialogInfo info = new GUIConfirmationDialogInfo();

@@ -1,6 +1,3 @@
-/// <summary>
-/// A button of the selected obstacle: it pays the clear cost and starts its removal.
-/// </summary>
 public class GUIBuildingRemoveButton : GUIBuildingButton
 {
     public const string REMOVE = "Remove";

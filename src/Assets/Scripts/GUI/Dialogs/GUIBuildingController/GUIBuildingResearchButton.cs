@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A button of the selected research lab while it can research the next level of its unit or spell: when the player
-/// can pay the research, the lab starts it.
-/// </summary>
 public class GUIBuildingResearchButton : GUIBuildingButton
 {
     public const string RESEARCH = "Research";

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A button of the selected spell house: it brews, one unit after another, the mana missing to fill the storages
-/// (besides the mana already brewing), paying the training cost of each unit.
-/// </summary>
 public class GUIBuildingTrainManaButton : GUIBuildingButton
 {
     public const string TRAIN_MANA = "TrainMana";

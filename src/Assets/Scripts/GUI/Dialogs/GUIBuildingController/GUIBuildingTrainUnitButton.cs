@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A button of the selected barrack whose level unlocks its unit: it puts one unit of its kind, at the level the player
-/// researched, in the barrack's queue, when the queue has room and the player can pay the training.
-/// </summary>
 public class GUIBuildingTrainUnitButton : GUIBuildingButton
 {
     public const string TRAIN_UNIT = "TrainUnit";

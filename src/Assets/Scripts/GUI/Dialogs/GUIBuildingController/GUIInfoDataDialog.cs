@@ -1,10 +1,6 @@
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// The info dialog: name and description of a model, the one given (an item's unit...) or else the selected
-/// building's.
-/// </summary>
 public class GUIInfoDataDialog : GUIBuildingDialog
 {
     private TextMeshProUGUI _descriptionText;

@@ -2,10 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-/// <summary>
-/// An item shown as its card: the card of its kind, its picture, and its name in the colour of its quality. In the
-/// inventory dialog a tap on it selects the item of its slot; an empty or locked slot has no name.
-/// </summary>
 public class GUIItemItemNormal : MonoBehaviour
 {
     private GUIItemDialog _dialog;

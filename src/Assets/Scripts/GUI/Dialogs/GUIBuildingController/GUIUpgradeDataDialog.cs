@@ -2,10 +2,6 @@ using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
 
-/// <summary>
-/// The upgrade dialog of the selected building: the level it goes to, how long it takes and what it costs; its
-/// button starts the upgrade.
-/// </summary>
 public class GUIUpgradeDataDialog : GUIBuildingDialog
 {
     private TextMeshProUGUI _timeText;

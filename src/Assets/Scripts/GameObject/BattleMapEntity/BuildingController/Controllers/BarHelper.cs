@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The time of what a map entity is doing (creating, upgrading, removing): when it completes and what remains
-/// </summary>
 public class BarHelper
 {
 	private double _totalTimeSec;

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-/// <summary>
-/// The controller of a map entity (building, trap, obstacle): whether it is being placed, created, upgraded
-/// or removed, the timer of what it is doing and whether it is selected. Its listeners hear of every change.
-/// </summary>
 public class BattleMapEntityController : MonoBehaviour
 {
 	private BuildingControllerListeners _listeners = new BuildingControllerListeners();
@@ -19,9 +15,7 @@ public class BattleMapEntityController : MonoBehaviour
 	private bool _removing;
 	private bool _selected;
 
-	/// <summary>
-	/// Binds the controller to its entity, doing nothing and unselected (a pooled entity comes back clean).
-	/// </summary>
+	// a pooled entity comes back clean
 	public void init()
 	{
 		_battleMapEntity = GetComponent<BattleMapGameEntity>();
@@ -104,9 +98,7 @@ public class BattleMapEntityController : MonoBehaviour
 		_preCreating = preCreating;
 	}
 
-	/// <summary>
-	/// Being built for the first time; a building being created is upgrading too.
-	/// </summary>
+	// a building being created is upgrading too
 	public bool isCreating()
 	{
 		return _creating;
@@ -122,9 +114,6 @@ public class BattleMapEntityController : MonoBehaviour
 		return _removing;
 	}
 
-	/// <summary>
-	/// The time of the creation, upgrade or removal in progress; null when the entity does nothing.
-	/// </summary>
 	public BarHelper getBarHelper()
 	{
 		return _barHelper;
@@ -132,9 +121,6 @@ public class BattleMapEntityController : MonoBehaviour
 	#endregion
 
 	#region upgrade
-	/// <summary>
-	/// Starts now the upgrade to the next level.
-	/// </summary>
 	public void startUpgrade()
 	{
 		ICommonModel model = getBattleMapGameEntity().getCommonModel();
@@ -142,9 +128,6 @@ public class BattleMapEntityController : MonoBehaviour
 		continueToUpgrade(now + model.getTotalUpgradeInSec(model.getLevel() + 1), false);
 	}
 
-	/// <summary>
-	/// The entity upgrades (or, new, is created) until completeTimeSec: from the server's game state or just started.
-	/// </summary>
 	public void continueToUpgrade(double completeTimeSec, bool isNew)
 	{
 		ICommonModel model = getBattleMapGameEntity().getCommonModel();
@@ -169,10 +152,7 @@ public class BattleMapEntityController : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Ends the upgrade or the creation: ok when its time is over, not ok when it is cancelled
-	/// (a cancelled creation stays creating, its entity goes away).
-	/// </summary>
+	// a cancelled creation stays creating: its entity goes away
 	public void finishUpgrade(bool ok)
 	{
 		if (!_upgrading)
@@ -197,9 +177,6 @@ public class BattleMapEntityController : MonoBehaviour
 	#endregion
 
 	#region remove
-	/// <summary>
-	/// Starts now the removal of the entity (an obstacle being cleared).
-	/// </summary>
 	public void startRemove()
 	{
 		ICommonModel model = getBattleMapGameEntity().getCommonModel();
@@ -207,9 +184,6 @@ public class BattleMapEntityController : MonoBehaviour
 		continueToRemove(now + model.getTotalRemoveInSec());
 	}
 
-	/// <summary>
-	/// The entity is being removed until completeTimeSec: from the server's game state or just started.
-	/// </summary>
 	public void continueToRemove(double completeTimeSec)
 	{
 		ICommonModel model = getBattleMapGameEntity().getCommonModel();
@@ -220,10 +194,6 @@ public class BattleMapEntityController : MonoBehaviour
 		_listeners.notifyStartRemove();
 	}
 
-	/// <summary>
-	/// Ends the removal: ok when it is over, the entity leaves the battle map and frees its cells; not ok when it
-	/// is cancelled, the entity stays.
-	/// </summary>
 	public void finishRemove(bool ok = true)
 	{
 		if (!_removing)
@@ -253,9 +223,6 @@ public class BattleMapEntityController : MonoBehaviour
 	}
 	#endregion
 
-	/// <summary>
-	/// The entity was loaded from the server's game state with its upgrade or removal, if any.
-	/// </summary>
 	public void finishLoadFromServer()
 	{
 		_listeners.notifyFinishLoad(true);

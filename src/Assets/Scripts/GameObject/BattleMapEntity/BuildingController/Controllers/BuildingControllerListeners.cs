@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// Who listens to a map entity's controller: selection, placement, upgrade, removal and the end of the load.
-/// The listeners with a priority are called from the lowest priority up.
-/// </summary>
 public class BuildingControllerListeners
 {
 	public delegate bool SelectedListener(bool selected);
@@ -110,10 +106,7 @@ public class BuildingControllerListeners
 	#endregion
 
 	#region notify
-	/// <summary>
-	/// Calls the selected listeners in order; a listener that answers false (it took the tap for itself,
-	/// as a collector that gives its resources) stops the selection. Unselecting reaches every listener.
-	/// </summary>
+	// a listener answering false took the tap for itself (a collector giving its resources): the selection stops
 	public bool notifySelected(bool selected)
 	{
 		KeyValuePair<int, Delegate>[] listeners = _selectedListeners.ToArray();

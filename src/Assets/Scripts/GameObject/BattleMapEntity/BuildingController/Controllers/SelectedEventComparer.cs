@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// Orders the listeners of a controller by their priority; the priorities some listeners ask for
-/// </summary>
 public class SelectedEventComparer : IComparer<KeyValuePair<int, Delegate>>
 {
 	public const int CAN_BUILD = 2;

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A piece of the HUD of a battle map entity (signal, bar, text...): bound to its entity, it listens to it and shows
-/// or hides itself over the entity.
-/// </summary>
 public class BHUD : MonoBehaviour
 {
 	protected BattleMapGameEntity _bmEntity;
@@ -14,9 +10,6 @@ public class BHUD : MonoBehaviour
 	{
 	}
 
-	/// <summary>
-	/// Binds the HUD to the entity, sets it up and starts listening to it.
-	/// </summary>
 	public void setBuildingAndRegisterListeners(BattleMapGameEntity entity)
 	{
 		_bmEntity = entity;
@@ -37,17 +30,11 @@ public class BHUD : MonoBehaviour
 		_offsetYPosition = offsetYPosition;
 	}
 
-	/// <summary>
-	/// Seconds the HUD takes to show or to hide.
-	/// </summary>
 	public float getTimeShowAndHide()
 	{
 		return _timeShowAndHide;
 	}
 
-	/// <summary>
-	/// Over the middle of the top of the entity, raised by the offset.
-	/// </summary>
 	public virtual void setPositionInMiddleTop()
 	{
 		Point totalSize = _bmEntity.getCommonModel().getTotalSize();

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The "full" signal over a barrack whose training stopped because the army camps are full.
-/// </summary>
 public class BHUDBarrackProductionFull : BHUD
 {
 	public Color _defaultColor = Color.white;
@@ -79,9 +76,6 @@ public class BHUDBarrackProductionFull : BHUD
 		setSelected(_bmEntity.getController().isSelected());
 	}
 
-	/// <summary>
-	/// Hidden while selected or upgrading; else shown when the training is paused and the army camps are full.
-	/// </summary>
 	public bool setSelected(bool selected)
 	{
 		if (selected || _bmEntity.getController().isUpgrading())

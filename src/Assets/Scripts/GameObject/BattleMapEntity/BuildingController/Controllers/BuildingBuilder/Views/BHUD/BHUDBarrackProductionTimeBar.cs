@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The time bar over a barrack while it trains: how much of the unit in training is done and the time it still needs.
-/// </summary>
 public class BHUDBarrackProductionTimeBar : BHUD
 {
 	private TMPro.TextMeshProUGUI _text;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The "train" signal over an idle barrack: nothing in training while the army camps have room.
-/// </summary>
 public class BHUDBarrackProductionTrain : BHUDProductionTrain
 {
 	protected override EResource getProducedResource()

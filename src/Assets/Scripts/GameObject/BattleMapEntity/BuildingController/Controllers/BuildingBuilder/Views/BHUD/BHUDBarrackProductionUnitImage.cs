@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The icon of the unit a barrack is training, beside its time bar.
-/// </summary>
 public class BHUDBarrackProductionUnitImage : BHUDProductionImage
 {
 	private string _currentIcon;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The "boosted" effect over a collector while a boost makes it produce faster.
-/// </summary>
 public class BHUDBoostCollector : BHUD
 {
 	public override void init()

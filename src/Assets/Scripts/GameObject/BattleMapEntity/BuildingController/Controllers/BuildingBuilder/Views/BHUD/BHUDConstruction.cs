@@ -1,10 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The shared accept and cancel buttons over a new building the player is placing: accept builds it there, cancel
-/// takes it away. Accept can be pressed only while the building stands on a place where it can be built.
-/// </summary>
 public class BHUDConstruction : BHUD
 {
 	public Button _acceptButton;

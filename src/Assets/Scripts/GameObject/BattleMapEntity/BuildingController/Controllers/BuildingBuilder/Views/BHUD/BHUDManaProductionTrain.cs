@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The "fill mana" signal over an idle spell house: no mana in production while the mana is not full.
-/// </summary>
 public class BHUDManaProductionTrain : BHUDProductionTrain
 {
 	protected override EResource getProducedResource()

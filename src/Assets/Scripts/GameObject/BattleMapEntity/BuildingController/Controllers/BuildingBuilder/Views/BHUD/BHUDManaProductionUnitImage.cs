@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The icon of the resource (mana) a spell house is producing, beside its time bar.
-/// </summary>
 public class BHUDManaProductionUnitImage : BHUDProductionImage
 {
 	protected override void listenToBuilding(bool listen)

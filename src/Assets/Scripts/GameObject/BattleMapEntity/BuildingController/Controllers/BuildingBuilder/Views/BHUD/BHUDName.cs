@@ -1,9 +1,6 @@
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// The name of the selected entity, over it; it follows the entity while it is moved.
-/// </summary>
 public class BHUDName : BHUD
 {
 	public Color _defaultColor = Color.white;

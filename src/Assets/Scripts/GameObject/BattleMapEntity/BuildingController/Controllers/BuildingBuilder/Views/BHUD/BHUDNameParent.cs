@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A shared name text that GUIManager binds to the selected entity.
-/// </summary>
 public class BHUDNameParent : MonoBehaviour
 {
 	public BHUDName _bHUDName;

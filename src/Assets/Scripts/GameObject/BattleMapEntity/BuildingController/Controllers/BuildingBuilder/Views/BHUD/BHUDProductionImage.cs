@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The icon of what a producing building is producing, beside its time bar, while the production goes on.
-/// </summary>
 public abstract class BHUDProductionImage : BHUD
 {
 	private bool _initialized;
@@ -30,10 +27,8 @@ public abstract class BHUDProductionImage : BHUD
 		transform.position += Vector3.right * -1;
 	}
 
-	/// <summary>Follows (or stops following) the building's register and unregister events.</summary>
 	protected abstract void listenToBuilding(bool listen);
 
-	/// <summary>Puts the icon of the production in progress; false when the production is not of this building's kind.</summary>
 	protected abstract bool setIcon(Productions.Production production);
 
 	protected override void registerAllListeners()

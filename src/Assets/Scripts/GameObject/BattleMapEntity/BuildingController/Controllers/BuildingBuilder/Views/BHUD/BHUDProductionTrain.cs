@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The signal over an idle producing building: nothing in production while its resource has room.
-/// </summary>
 public abstract class BHUDProductionTrain : BHUD
 {
 	public override void init()
@@ -12,10 +9,8 @@ public abstract class BHUDProductionTrain : BHUD
 		setPositionInMiddleTop();
 	}
 
-	/// <summary>The resource whose room the production fills: the army camps' population or the mana.</summary>
 	protected abstract EResource getProducedResource();
 
-	/// <summary>Follows (or stops following) the building's register and unregister events.</summary>
 	protected abstract void listenToBuilding(bool listen);
 
 	protected override void registerAllListeners()
@@ -77,9 +72,6 @@ public abstract class BHUDProductionTrain : BHUD
 		setSelected(_bmEntity.getController().isSelected());
 	}
 
-	/// <summary>
-	/// Hidden while selected, placed, built or upgraded; else shown when nothing is produced and its resource has room.
-	/// </summary>
 	public bool setSelected(bool selected)
 	{
 		BattleMapEntityController controller = _bmEntity.getController();

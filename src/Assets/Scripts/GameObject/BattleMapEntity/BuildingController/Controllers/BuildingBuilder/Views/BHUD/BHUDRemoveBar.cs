@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The filling bar of the time bar over an entity: how much of its removal (or upgrade) is done.
-/// </summary>
 public class BHUDRemoveBar : BHUD
 {
 	private Image _bar;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The background of the time bar over an entity.
-/// </summary>
 public class BHUDRemoveBarBG : BHUD
 {
 	public override void init()

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Ties a village building (or obstacle) to the GUI that GUIManager shares among the buildings: its buttons, name, level and move
-/// arrows while it is selected, a time bar while it is built, upgraded or removed.
-/// </summary>
 public class BHUDSharedBuildingGUI : BHUD
 {
 	protected override void registerAllListeners()
@@ -32,9 +28,6 @@ public class BHUDSharedBuildingGUI : BHUD
 		}
 	}
 
-	/// <summary>
-	/// The buildings loaded with the village that are being built, upgraded or removed get their time bar.
-	/// </summary>
 	private void onBattleMapLoaded()
 	{
 		if (!Singleton<SceneManager>.Instance.isVillage()) return;

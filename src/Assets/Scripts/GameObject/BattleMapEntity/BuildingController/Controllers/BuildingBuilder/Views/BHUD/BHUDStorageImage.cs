@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The resources seen inside a collector or storage, over its sprite: none while it is nearly empty, more as it fills,
-/// the full image when it is full ("gold_storage_half", "food_collector_full"...).
-/// </summary>
 public class BHUDStorageImage : BHUD
 {
 	public enum TCapacity

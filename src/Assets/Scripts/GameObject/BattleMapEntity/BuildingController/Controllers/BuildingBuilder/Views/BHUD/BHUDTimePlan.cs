@@ -1,10 +1,6 @@
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// The time a building put by an item still stays in the village, over it: the time planner of the item has the id of
-/// the building.
-/// </summary>
 public class BHUDTimePlan : BHUD
 {
 	private TextMeshProUGUI _timeText;
@@ -31,9 +27,6 @@ public class BHUDTimePlan : BHUD
 		}
 	}
 
-	/// <summary>
-	/// Shows the remaining time while the item's planner runs.
-	/// </summary>
 	private void checkTime()
 	{
 		TimePlanner planner = SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(_bmEntity.getID());

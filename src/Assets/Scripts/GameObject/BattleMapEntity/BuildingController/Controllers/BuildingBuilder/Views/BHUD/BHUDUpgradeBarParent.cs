@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A shared time bar (bar, background and time left) that GUIManager binds to an entity while it is created or
-/// upgraded; it lets the entity go when the upgrade ends.
-/// </summary>
 public class BHUDUpgradeBarParent : BHUD
 {
 	public BHUDRemoveBar _upgradeBar;

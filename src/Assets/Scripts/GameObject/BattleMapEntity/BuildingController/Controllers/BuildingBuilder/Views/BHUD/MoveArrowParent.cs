@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The shared arrows around the selected building that tell it can be moved; GUIManager binds them to the
-/// building, and they follow it while it is moved.
-/// </summary>
 public class MoveArrowParent : MonoBehaviour
 {
 	private BattleMapGameEntity _battleMapEntity;
