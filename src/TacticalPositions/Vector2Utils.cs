@@ -7,9 +7,6 @@ public static class Vector2Utils
         return (b - a).sqrMagnitude;
     }
 
-    /// <summary>
-    /// Length of the vector from (x1, y1) to (x2, y2).
-    /// </summary>
     public static float fastMagnitude(float x1, float y1, float x2, float y2)
     {
         float dx = x2 - x1;

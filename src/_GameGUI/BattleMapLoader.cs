@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Opens a battle map: loads the game state of the scene's player into the battle map, then the GUI of its open mode.
-/// </summary>
 public class BattleMapLoader : SceneLoader
 {
 	public BattleMapLoader(SceneManager sceneManager, IScene scene)

@@ -1,6 +1,3 @@
-/// <summary>
-/// The battle map opened with a player's game state: his village, or an enemy base to attack, scout or replay.
-/// </summary>
 public class BattleMapScene : IScene
 {
 	string				playerID;

@@ -1,6 +1,3 @@
-/// <summary>
-/// Opens a battle map (the main player's village) and, once it is loaded, the big map.
-/// </summary>
 public class BattleMapThenBigMapLoader : SceneLoader
 {
 	IScene				bigMapScene;

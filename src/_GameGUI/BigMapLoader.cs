@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Opens the big map over the battle map, which stays loaded behind it.
-/// </summary>
 public class BigMapLoader : SceneLoader
 {
 	public BigMapLoader(SceneManager sceneManager, IScene scene)

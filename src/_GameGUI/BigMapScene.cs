@@ -1,6 +1,3 @@
-/// <summary>
-/// The big world map, opened from another scene; the player ID is the one of the map it comes from.
-/// </summary>
 public class BigMapScene : IScene
 {
 	IScene				prevScene;

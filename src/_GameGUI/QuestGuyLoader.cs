@@ -1,6 +1,3 @@
-/// <summary>
-/// Loads the quest guy scene.
-/// </summary>
 public class QuestGuyLoader : SceneLoader
 {
 	public QuestGuyLoader(SceneManager sceneManager, IScene scene)

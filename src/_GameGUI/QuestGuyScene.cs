@@ -1,6 +1,3 @@
-/// <summary>
-/// The quest guy, met by a scout of his big-map node: he offers the quests of the player's round.
-/// </summary>
 public class QuestGuyScene : IScene
 {
 	string				questGuyNodeID;

@@ -1,6 +1,3 @@
-/// <summary>
-/// Changes the current scene of the SceneManager to the given one; ScenesTransition calls load() once the screen is covered.
-/// </summary>
 public abstract class SceneLoader
 {
 	protected SceneManager		sceneManager;

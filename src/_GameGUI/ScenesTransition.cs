@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-/// <summary>
-/// Covers the screen with the clouds while a loader changes the scene, and uncovers it once the new scene is loaded.
-/// </summary>
 public class ScenesTransition : MonoBehaviour
 {
 	public CloudsController		_clouds;

@@ -1,6 +1,3 @@
-/// <summary>
-/// The start scene, and the scene to open once it is loaded.
-/// </summary>
 public class StartScene : IScene
 {
 	IScene				sceneToLoadAfter;

@@ -1,6 +1,3 @@
-/// <summary>
-/// Loads the start scene; the SceneManager then opens the scene to load after it.
-/// </summary>
 public class StartSceneLoader : SceneLoader
 {
 	public StartSceneLoader(SceneManager sceneManager, IScene scene)

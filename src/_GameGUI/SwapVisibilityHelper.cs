@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Shows or hides what a hierarchy draws (sprites, meshes, UI graphics and texts) without deactivating its objects,
-/// so their scripts keep running. An instance remembers whether its hierarchy is shown and walks it only on a change.
-/// </summary>
+// hides what the hierarchy draws without deactivating its objects, so their scripts keep running
 public class SwapVisibilityHelper
 {
 	private bool _visible;

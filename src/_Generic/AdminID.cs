@@ -13,9 +13,6 @@ public static class AdminID
 		return _nextValidID++;
 	}
 
-	/// <summary>
-	/// Keeps the next ids above an id already in use (loaded from the server or given before)
-	/// </summary>
 	public static void lastUsedID(int id)
 	{
 		if (id >= _nextValidID)
@@ -39,9 +36,7 @@ public static class AdminID
 		_nextValidUnitBattleID			= FIRST_VALID_UNIT_BATTLE_ID;
 	}
 
-	/// <summary>
-	/// The battle map closes: its unit battle ids are free again. The other ids live on (moves, caravans, planners)
-	/// </summary>
+	// only the unit battle ids are free again; the others (moves, caravans, planners) live on
 	public static void clear()
 	{
 		resetNextUnitValidID();

@@ -14,9 +14,6 @@ public static class ComparationUtils
 		return false;
 	}
 
-	/// <summary>
-	/// Compares and logs an error when the comparation fails
-	/// </summary>
 	public static bool compareAndLog<T>(string name, T a, T b, Comparation comparation) where T : IComparable<T>
 	{
 		bool ok								= compare(a, b, comparation);

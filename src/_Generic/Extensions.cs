@@ -2,9 +2,6 @@ using UnityEngine;
 
 public static class Extensions
 {
-	/// <summary>
-	/// The first transform named name in the hierarchy of target (target itself included), depth first; null if none.
-	/// </summary>
 	public static Transform Search(this Transform target, string name)
 	{
 		if (target.name == name)
@@ -22,9 +19,6 @@ public static class Extensions
 		return null;
 	}
 
-	/// <summary>
-	/// The component T of the transform named name in the hierarchy of target; null if there is none.
-	/// </summary>
 	public static T Search<T>(this Transform target, string name) where T : Component
 	{
 		Transform found = Search(target, name);
@@ -36,9 +30,6 @@ public static class Extensions
 		SwapVisibilityHelper.setVisibleRecursive(target, visible);
 	}
 
-	/// <summary>
-	/// Puts every renderer of the hierarchy in the sorting layer; their orders stay.
-	/// </summary>
 	public static void setLayerAndOrderRecursive(this Transform target, string layerName)
 	{
 		foreach (Renderer renderer in target.GetComponentsInChildren<Renderer>(true))

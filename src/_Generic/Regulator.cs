@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Lets something run only a number of times per second of battle time: isReady() says when it is its turn.
-/// With 0 updates per second it is always ready; with less than 0, never.
-/// </summary>
 public class Regulator
 {
 	private double _updatePeriod;
@@ -48,9 +44,6 @@ public class Regulator
 		return false;
 	}
 
-	/// <summary>
-	/// Starts counting again from now, as when it was created.
-	/// </summary>
 	public void reset()
 	{
 		if (_updatePeriod > 0)
@@ -59,9 +52,6 @@ public class Regulator
 		}
 	}
 
-	/// <summary>
-	/// The next isReady() says yes.
-	/// </summary>
 	public void setReady()
 	{
 		if (_updatePeriod > 0)

@@ -26,10 +26,7 @@ public static class TimeUtils
 		return mins * MIN_SEC;
 	}
 
-	/// <summary>
-	/// "1d 2h", "5m 30s"... from the biggest unit not zero, at most numParts units.
-	/// showZeroParts keeps the units that are zero after the first one ("1h 0m"); without it "1h".
-	/// </summary>
+	// "1d 2h", "5m 30s"...; showZeroParts keeps "1h 0m", without it "1h"
 	public static string getTimeString(double sec, bool showZeroParts = true, int numParts = 2)
 	{
 		long remaining						= (long)Math.Floor(sec);

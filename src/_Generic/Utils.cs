@@ -2,9 +2,6 @@ using UnityEngine;
 
 public static class Utils
 {
-	/// <summary>
-	/// The eight directions a unit can look at, clockwise from north; the value is the index of the direction.
-	/// </summary>
 	public enum Orientation
 	{
 		Or_N,
@@ -17,9 +14,6 @@ public static class Utils
 		Or_NW
 	}
 
-	/// <summary>
-	/// Seeds the random numbers, so that the same seed gives the same sequence again (battles and replays).
-	/// </summary>
 	public static void initDeterministicRandom(int seed)
 	{
 		Random.InitState(seed);

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
-/// <summary>
-/// Hides the bad words of the chat messages: each letter of a word of the bad words list becomes a '*'.
-/// </summary>
 public class TextFilter
 {
     private const string BAD_WORDS_PATH = "text_filter/bad_words";

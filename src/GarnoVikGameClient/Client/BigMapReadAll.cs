@@ -4,9 +4,6 @@ using System.IO;
 
 namespace GarnoVik.Game
 {
-    /// <summary>
-    /// The local big map: every sector cell saved under level/bigmap, keyed by its file name (bm_cell_id00000)
-    /// </summary>
     public class BigMapReadAll
     {
         const string BIG_MAP_DIR = "level/bigmap";

@@ -1,8 +1,6 @@
 namespace GarnoVik.Game
 {
-    /// <summary>
-    /// The commands the client sends to the server (by number over HTTP, by name over the socket)
-    /// </summary>
+    // sent by number over HTTP, by name over the socket
     public enum CMD
     {
         BuyBuilding,

@@ -6,9 +6,6 @@ using System.Text;
 
 namespace GarnoVik.Game
 {
-    /// <summary>
-    /// The HTTP side of the game client: credentials, session, commands and the requests behind every ClientAction
-    /// </summary>
     public class GameClient : MonoBehaviour
     {
         const string FIXED_SERVER_ADDRESS = "203.0.113.10:18001";
@@ -18,9 +15,9 @@ namespace GarnoVik.Game
         const string LOCAL_UID = "local_player";
         const int LATENCY_SAMPLES = 10;
 
-        /// <summary>host:port of the game server, put in place of the fixed address the actions name</summary>
+        // put in place of the fixed address the actions name
         public string serverAddress = "127.0.0.1:18001";
-        /// <summary>true: the Local* actions answer from the device instead of the server</summary>
+        // the Local* actions answer from the device instead of the server
         public bool localMode;
         public Dictionary<string, string> headers;
 

@@ -5,9 +5,6 @@ using SocketIO;
 
 namespace GarnoVik.Game
 {
-    /// <summary>
-    /// The real-time link to the game server: commands emitted by name, and the updates it pushes
-    /// </summary>
     public class GameClientSocket : SocketIOComponent
     {
         public delegate void SocketConnectStateChanged(bool connected);

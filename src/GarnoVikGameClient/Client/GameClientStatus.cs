@@ -3,9 +3,6 @@ using GarnoVik.Loading;
 
 namespace GarnoVik.Game
 {
-    /// <summary>
-    /// Whether the game is still bound to the server; a lost link or a long pause reloads the game
-    /// </summary>
     public class GameClientStatus : MonoBehaviour
     {
         //a node stays online 120 sec past its last NodeUpdate

@@ -3,9 +3,6 @@ using SocketIO;
 
 namespace GarnoVik.Game
 {
-    /// <summary>
-    /// Applies the big map updates the server pushes through the socket: the moves and the sector cells
-    /// </summary>
     public class GameUpdate
     {
         public delegate void MovesLoading();

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The animator systems the battle updates together (BattleBatchUpdate).
-/// </summary>
 public class AnimationBBU
 {
     private List<AnimatorSystem> _animators = new List<AnimatorSystem>();
@@ -33,9 +30,6 @@ public class AnimationBBU
         }
     }
 
-    /// <summary>
-    /// Every animation starts again from its first frame.
-    /// </summary>
     public void resetAnimatorsTime()
     {
         for (int i = 0; i < _animators.Count; i++)

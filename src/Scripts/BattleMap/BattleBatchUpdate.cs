@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// What the battle map updates in batches each of its updates: the animations scheduled to it.
-/// </summary>
 public class BattleBatchUpdate : Singleton<BattleBatchUpdate>
 {
     private AnimationBBU _animationBBU = new AnimationBBU();

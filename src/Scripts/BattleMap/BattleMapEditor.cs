@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The debug editor of battle maps: it shows an example of the entity to place where the player points.
-/// </summary>
 public class BattleMapEditor : MonoBehaviour
 {
     public bool active;
@@ -10,9 +7,6 @@ public class BattleMapEditor : MonoBehaviour
     private GameObject _examplePrefab;
     private bool _inputEnabled = true;
 
-    /// <summary>
-    /// Takes the example off the map, when the map closes.
-    /// </summary>
     public void clear()
     {
         if (_examplePrefab != null)
@@ -32,9 +26,6 @@ public class BattleMapEditor : MonoBehaviour
         _inputEnabled = inputEnabled;
     }
 
-    /// <summary>
-    /// Turns the editor on, with its input, for the map the debug menu has just loaded.
-    /// </summary>
     public void activateAllStaff()
     {
         gameObject.SetActive(true);

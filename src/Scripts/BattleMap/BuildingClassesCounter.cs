@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// How many buildings of each building class (BuildingModel.BuildingClass) stand on the battle map.
-/// </summary>
 public class BuildingClassesCounter
 {
     private Dictionary<string, int> _counts = new Dictionary<string, int>();

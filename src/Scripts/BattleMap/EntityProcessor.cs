@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Works out, for the environment entities of one kind laid side by side (water, forest),
-/// which ones stand at the border of their group and which ones are inside it.
-/// </summary>
 public static class EntityProcessor
 {
     public enum EntityState

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Makes the environment entities of the battle map (stones, trees, forests, water) from pooled prefabs; in the village
-/// an obstacle gets the GUI the buildings share (its buttons, name and remove bar).
-/// </summary>
 public class EnvironmentFactory
 {
     private const int MAX_POOLED_ENV = 200;

@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Puts environment entities on the battle map: num obstacles (the environment models with a RespawnWeight:
-/// trees, stones, bushes...), each of a kind chosen at random by its weight, on a random free place of the area where
-/// buildings go, on the corners of the hierarchical cells as the placed entities are.
-/// </summary>
 public class EnvironmentSpawner
 {
     private BattleMap _battleMap;
@@ -80,9 +75,6 @@ public class EnvironmentSpawner
         return freeCells;
     }
 
-    /// <summary>
-    /// Nothing takes the cells of the area in the nav grid nor its hierarchical cells.
-    /// </summary>
     private bool isAreaFree(Point cell, int width, int height)
     {
         Map map = _battleMap.map;

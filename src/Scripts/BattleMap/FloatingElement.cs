@@ -1,10 +1,6 @@
 using TMPro;
 using UnityEngine;
 
-/// <summary>
-/// A number, a text or an icon that rises from a point of the battle map and fades out; once done the
-/// battle map gives it back to its pool.
-/// </summary>
 public class FloatingElement : MonoBehaviour
 {
     public float _riseSpeed = 0.3f;

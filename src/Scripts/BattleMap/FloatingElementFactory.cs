@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Takes the floating elements of the battle map (damage numbers, collected amounts, icons) from their pools.
-/// </summary>
 public class FloatingElementFactory
 {
     public FloatingElementFactory(Transform container)

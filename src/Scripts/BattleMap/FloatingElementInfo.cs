@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// What a floating element shows, where it starts and how long it lives.
-/// </summary>
 public class FloatingElementInfo
 {
     public FloatingElementType type = FloatingElementType.TEXT;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A value per cell of a grid of nCols x nRows cells; x is the column and y the row.
-/// </summary>
 public class Grid
 {
     public int nCols;

@@ -1,6 +1,3 @@
-/// <summary>
-/// Creates the items: the model of the TID and level, and the behaviour its Behavior column names.
-/// </summary>
 public class ItemFactory
 {
     public const string BEHAVIOR_SPAWN_UNIT = "SpawnUnit";

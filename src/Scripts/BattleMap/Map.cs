@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The cells of the battle map: the nav grid (small cells, the TID of what takes each one), the hierarchical nav grid
-/// (cells of 4x4 small cells), the building on each hierarchical cell and the area around the buildings
-/// where attackers can't spawn.
-/// </summary>
 public class Map
 {
     public NavGrid navGrid;
@@ -41,11 +36,8 @@ public class Map
     }
 
     #region block / unblock
-    /// <summary>
-    /// The entity takes its cells: in the nav grid the area it blocks (its collision area, centred in the area
-    /// of its model); with hrchy also the hierarchical cells of its whole area, and a building protects them
-    /// and their neighbours from spawns. Traps only take nav cells.
-    /// </summary>
+    // the nav cells of the collision area, centred in the model's area; with hrchy (not for traps) also the
+    // hierarchical cells, which a building protects from spawns with their neighbours
     public void blockFromCenter(BattleMapGameEntity entity, bool hrchy)
     {
         TID tid = entity.getCommonModel().getTID();
@@ -82,9 +74,6 @@ public class Map
         }
     }
 
-    /// <summary>
-    /// The entity frees the cells blockFromCenter took.
-    /// </summary>
     public void unblockFromCenter(BattleMapGameEntity entity, bool hrchy)
     {
         TID tid = entity.getCommonModel().getTID();
@@ -126,10 +115,6 @@ public class Map
         }
     }
 
-    /// <summary>
-    /// Puts navTID in the width x height nav cells from cell (TID_NONE frees them) and, with hrchy, hrchyTID
-    /// in the hierarchical cells of that area.
-    /// </summary>
     public void blockOrUnblockEnvEntity(Point cell, int width, int height, TID navTID, TID hrchyTID, bool hrchy)
     {
         navGrid.setArea(cell.x, cell.y, width, height, (int)navTID);
@@ -168,9 +153,6 @@ public class Map
         }
     }
 
-    /// <summary>
-    /// A hierarchical cell where attackers can't spawn for the rest of the game (TID_ENV_EXTRA_PROTECTION_SPAWN_AREA).
-    /// </summary>
     public void addExtraProtectionSpawnArea(Point hrchCell)
     {
         if (_spawnProtection.isInside(hrchCell.x, hrchCell.y))

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Makes the projectiles shot on the battle map, from the pooled projectile prefab.
-/// </summary>
 public class ProjectileFactory
 {
     private BattleMap _world;

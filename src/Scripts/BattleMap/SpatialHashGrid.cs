@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The units of the battle map by squares of the world, to find quickly the ones near a position.
-/// The origin is the left point of the map, at the middle of its height.
-/// </summary>
+// the origin is the map's left point, at the middle of its height
 public class SpatialHashGrid
 {
     private float _cellSize;
@@ -60,9 +57,6 @@ public class SpatialHashGrid
         }
     }
 
-    /// <summary>
-    /// Moves the unit to the square of its current centre.
-    /// </summary>
     public void updateUnit(Unit unit)
     {
         int indx;
@@ -79,10 +73,7 @@ public class SpatialHashGrid
         _unitCell[unit] = newIndx;
     }
 
-    /// <summary>
-    /// The units in the square of worldPos and in the squares around it, but owner.
-    /// The list is reused by the next call.
-    /// </summary>
+    // the list is reused by the next call
     public IList<Unit> getUnitColliders(Vector2 worldPos, Unit owner)
     {
         _colliders.Clear();

@@ -2,10 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Shows the hierarchical cells where attackers can't spawn (around the buildings and the extra protection areas):
-/// visible before the first spawn, hidden after it, red for a moment when the player tries to spawn in them.
-/// </summary>
 public class SpawnProtectionArea : MonoBehaviour
 {
     public Color _normalColor = new Color(1f, 1f, 1f, 0.3f);
@@ -22,17 +18,11 @@ public class SpawnProtectionArea : MonoBehaviour
         enabled = false;
     }
 
-    /// <summary>
-    /// A cell protected for the rest of the game (an extra protection area of the map).
-    /// </summary>
     public void addPermanentProtection(Point hrchCell)
     {
         _permanentCells.Add(hrchCell);
     }
 
-    /// <summary>
-    /// Takes again the protected cells from the map of the battle map.
-    /// </summary>
     public void recreateGrid(BattleMap battleMap)
     {
         _protectedCells.Clear();
@@ -51,9 +41,6 @@ public class SpawnProtectionArea : MonoBehaviour
         _transparent = false;
     }
 
-    /// <summary>
-    /// A sprite over each protected cell.
-    /// </summary>
     public void recreateSpriteRenderers()
     {
         destroyRenderers();
@@ -88,9 +75,6 @@ public class SpawnProtectionArea : MonoBehaviour
         setColor(Color.clear);
     }
 
-    /// <summary>
-    /// The player tried to spawn in the protected area: it turns red for a moment.
-    /// </summary>
     public void paintRedIfSpawnInProcArea()
     {
         StopAllCoroutines();

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Makes the spells cast on the battle map from the spell prefab.
-/// </summary>
 public class SpellFactory
 {
     private BattleMap _world;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// One side of the battle map: its units and buildings, updated every frame.
-/// </summary>
 public class Team
 {
     private BattleMap _world;
@@ -85,9 +82,7 @@ public class Team
         return _buildings;
     }
 
-    /// <summary>
-    /// The defenses of the team that are active (not upgrading).
-    /// </summary>
+    // only the active ones (not upgrading)
     public IList<DefenseBuilding> getDefBuildings()
     {
         return _defBuildings;
@@ -120,9 +115,6 @@ public class Team
         _defBuildings.Remove(defense);
     }
 
-    /// <summary>
-    /// Takes the building out of the team; with destroy it is also taken off the game.
-    /// </summary>
     public bool removeBuilding(Building building, bool destroy)
     {
         bool removed = _buildings.Remove(building);
@@ -140,9 +132,6 @@ public class Team
         return removed;
     }
 
-    /// <summary>
-    /// Takes the unit out of the team while playing; with destroy its object goes back to the pool.
-    /// </summary>
     public void removeUnitAtGamePlay(Unit unit, bool destroy = false, int index = -1)
     {
         if (index >= 0 && index < _units.Count && _units[index] == unit)
@@ -162,9 +151,6 @@ public class Team
         }
     }
 
-    /// <summary>
-    /// Tells the units and the defenses of the team that unitRemoved has left the game (Msg_UnitRemoved).
-    /// </summary>
     public void notifyTeamOfUnitRemoval(Unit unitRemoved)
     {
         MessageDispatcher dispatcher = Singleton<MessageDispatcher>.Instance;
@@ -181,9 +167,6 @@ public class Team
         }
     }
 
-    /// <summary>
-    /// Puts on the map, at cell, the unit of this team with that id (created before the battle).
-    /// </summary>
     public Unit spawnUnitInBattle(int id, Point cell)
     {
         for (int i = 0; i < _units.Count; i++)

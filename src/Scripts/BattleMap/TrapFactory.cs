@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Makes the traps of the battle map from the trap prefab: sprite, graphic listeners, render order and construction
-/// posts; in the village a trap gets the village GUI of the buildings.
-/// </summary>
 public class TrapFactory
 {
     private BattleMap _world;

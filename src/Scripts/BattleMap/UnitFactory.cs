@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Makes the units of the battle map from the pooled unit prefab, each with its HP bar.
-/// </summary>
 public class UnitFactory
 {
     private const int MAX_POOLED_UNITS = 300;

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Opens the way through the walls destroyed in a battle: each update it frees, in the nav grids, the cells of the
-/// walls destroyed since the last one and tells the attacking units on the map (Msg_WallDestroyed, with the wall),
-/// so that they can search their way again.
-/// </summary>
+// Frees the cells of the walls destroyed since the last update and tells the attackers, so they search their way again.
 public class WallDestroyedSystem
 {
     private BattleMap _battleMap;

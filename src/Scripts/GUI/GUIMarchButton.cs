@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// A HUD button of one of the main player's marches: it shows the time left to the march and, clicked, shows the
-/// march on the big map. It goes away when the march is back home.
-/// </summary>
 public class GUIMarchButton : MonoBehaviour
 {
     private MovableItem _move;
@@ -61,9 +57,6 @@ public class GUIMarchButton : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Orders the buttons by the time left to their marches, the soonest first.
-    /// </summary>
     public class CompareGUIMarchButton : IComparer<GUIMarchButton>
     {
         public int Compare(GUIMarchButton x, GUIMarchButton y)

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Spreads a number of elements evenly over the space between two corners: element indx of count sits at the centre
-/// of its equal slot. The slots follow each other along x where alongX is 1 and along y where alongY is 1; on an
-/// axis with 0 every element keeps the middle of the space.
-/// </summary>
 public class SpaceDistribution
 {
     private Vector2 _bottomLeft;

@@ -5,11 +5,7 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 
-/// <summary>
-/// A table read from Resources/cvs1/[model class name].csv: one object per row, its public fields filled
-/// from the columns of the same name. Consecutive rows with the same Name (or an empty Name) are the
-/// levels 1..n of that Name.
-/// </summary>
+// One object per row of Resources/cvs1/<class>.csv; consecutive rows with the same Name (or an empty one) are its levels 1..n.
 public class BaseModel<T> where T : BaseModel<T>
 {
 	private const string NAME_COLUMN = "Name";
@@ -23,9 +19,6 @@ public class BaseModel<T> where T : BaseModel<T>
 	private static IDictionary<TID, List<T>> _levelsByTID;
 	private static int _levelsByTIDNames;
 
-	/// <summary>
-	/// column name -> value of the column -> rows with that value, in order (for "Name": the levels)
-	/// </summary>
 	protected static IDictionary<string, IDictionary<string, List<T>>> cacheSeqLevels {
 		get {
 			load();
@@ -111,16 +104,10 @@ public class BaseModel<T> where T : BaseModel<T>
 		return getByTID(tid, getLevelCount(tid));
 	}
 
-	/// <summary>
-	/// the level after this one
-	/// </summary>
 	public T getBMNextLevel(TID tid) {
 		return getByTID(tid, Level + 1);
 	}
 
-	/// <summary>
-	/// the values of a column, one per row, typed as the field (boxed)
-	/// </summary>
 	public static IList<object> getPropertyColumn(string column) {
 		FieldInfo field = typeof(T).GetField(column, BindingFlags.Public | BindingFlags.Instance);
 		if (field == null)
@@ -246,9 +233,7 @@ public class BaseModel<T> where T : BaseModel<T>
 		}
 	}
 
-	/// <summary>
-	/// the value of a cell for a field of the given type; null for an empty cell of a non-string field (keeps the default)
-	/// </summary>
+	// null for an empty cell of a non-string field (keeps the default)
 	private static object parseCell(Type type, string cell) {
 		if (type == typeof(string))
 			return cell;
@@ -275,9 +260,7 @@ public class BaseModel<T> where T : BaseModel<T>
 		return Convert.ChangeType(cell, type, CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>
-	/// rows of cells; a cell may be quoted with "..." (commas, line breaks and doubled "" inside are literal)
-	/// </summary>
+	// a cell may be quoted: commas, line breaks and doubled "" inside are literal
 	private static List<List<string>> splitCSV(string text) {
 		List<List<string>> rows = new List<List<string>>();
 		List<string> row = new List<string>();

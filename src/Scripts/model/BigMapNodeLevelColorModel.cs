@@ -26,9 +26,6 @@ public class BigMapNodeLevelColorModel : BaseModel<BigMapNodeLevelColorModel> {
 		return new Color(Red, Green, Blue, Alpha);
 	}
 
-	/// <summary>
-	/// colour of a node's level badge for the level of the node minus the level of the player
-	/// </summary>
 	public static Color getLevelBadgeColor(int levelDiff) {
 		for (int i = 0; i < LEVEL_BADGE_COLORS.Length; i++) {
 			BigMapNodeLevelColorModel model = getByTID(LEVEL_BADGE_COLORS[i], 1);

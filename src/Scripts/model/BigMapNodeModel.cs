@@ -33,9 +33,7 @@ public class BigMapNodeModel : BaseModel<BigMapNodeModel> {
 		return isQuestGuy(TID);
 	}
 
-	/// <summary>
-	/// a camp or mine that can be attacked (not destroyed nor respawning)
-	/// </summary>
+	// not destroyed nor respawning
 	public static bool isPVE(TID tid) {
 		int value = (int)tid;
 		return (value >= (int)TID.TID_BIG_MAP_NODE_PVE_GOLD_A && value <= (int)TID.TID_BIG_MAP_NODE_PVE_BOSS_A)

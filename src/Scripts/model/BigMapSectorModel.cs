@@ -13,9 +13,7 @@ public class BigMapSectorModel : BaseModel<BigMapSectorModel> {
 
 	}
 
-	/// <summary>
-	/// a closed sector is all rocks: locked or already completed
-	/// </summary>
+	// all rocks: locked or already completed
 	public bool isClosed() {
 		int value = (int)TID;
 		return value >= (int)TID.TID_CLOSED_SECTOR_01 && value <= (int)TID.TID_CLOSED_SECTOR_10;

@@ -1,6 +1,3 @@
-/// <summary>
-/// A model with effects, by effect name (EffectModel).
-/// </summary>
 public interface ICommonEffectModel
 {
 	string getAttackEffect();

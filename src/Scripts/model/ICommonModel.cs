@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// What the game asks of any model placed, trained, cast or bought: buildings, traps, units, spells, shop items.
-/// </summary>
 public interface ICommonModel
 {
 	string getName();

@@ -3,9 +3,6 @@ using System;
 
 public static class ParseUtils
 {
-	/// <summary>
-	/// The enum value named by value; if it names none, the one named by defaultValue; if that is empty, default(T)
-	/// </summary>
 	public static T parseEnum<T>(string value, string defaultValue = "") where T : struct
 	{
 		T result;

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Debug window that saves a big map node created with the BigMapNodeCreator: player name and area of the node, then
-/// the big map cell file of the node. The windows of each kind of node derive from it.
-/// </summary>
 public class BMNodeSaveWinDebug : MonoBehaviour
 {
 	protected const string EXAMPLE = "example";

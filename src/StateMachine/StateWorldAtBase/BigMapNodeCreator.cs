@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Debug tool of the big map: while debugOn, a tap on an empty cell creates a node there and opens the window that
-/// saves it.
-/// </summary>
 public class BigMapNodeCreator : MonoBehaviour
 {
 	public static bool debugOn = false;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The cells a map entity takes on the battle map, from its lower left cell to its top right one.
-/// </summary>
 public class EntityLocalArea
 {
 	public Point lowerLeft;
@@ -17,9 +14,6 @@ public class EntityLocalArea
 		return area;
 	}
 
-	/// <summary>
-	/// A cell out of the village: in the first columns of the map, before the area where buildings go.
-	/// </summary>
 	public static Point getOutsideCell()
 	{
 		LimitSpace limit = Constants.BUILDING_LIMIT_SPACE;

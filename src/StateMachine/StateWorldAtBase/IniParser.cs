@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-/// <summary>
-/// A small reader and writer of the "key=value" settings files of the streaming assets (config.txt); a comment line
-/// ("# ...") goes before the key it explains.
-/// </summary>
 public class IniParser
 {
 	private const string COMMENT = "#";

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Any object of the game that has an id and a position: what the EntityManager registers.
-/// </summary>
 public class BaseGameEntity : MonoBehaviour
 {
     private int _id = -1;
@@ -54,9 +51,6 @@ public class BaseGameEntity : MonoBehaviour
         return position;
     }
 
-    /// <summary>
-    /// A message of the MessageDispatcher for this entity; true if handled.
-    /// </summary>
     public virtual bool handleMessage(Telegram msg)
     {
         return false;

@@ -2,25 +2,16 @@ using System.Text;
 using UnityEngine;
 using C5;
 
-/// <summary>
-/// Delivers telegrams to the entities registered in the EntityManager: right away when there is no delay,
-/// else when the delay is over. The delay counts in battle time (deterministic for battles and replays)
-/// or, with battleTime false, in server time.
-/// </summary>
+// the delay counts in battle time (deterministic for replays), or in server time when battleTime is false
 public class MessageDispatcher : Singleton<MessageDispatcher>
 {
-    /// <summary>
-    /// The battle telegrams delivered in an attack or a replay, one a line (reset when the battle starts).
-    /// </summary>
+    // the battle telegrams delivered in an attack or a replay, one a line
     public StringBuilder sb = new StringBuilder();
 
     private IntervalHeap<Telegram> _battleQueue = new IntervalHeap<Telegram>();
     private IntervalHeap<Telegram> _serverQueue = new IntervalHeap<Telegram>();
 
-    /// <summary>
-    /// Sends msg from sender to receiver. Returns the handle of the queued telegram (to delete it), or null when
-    /// it was delivered right away or there is no such receiver.
-    /// </summary>
+    // null when delivered right away or there is no such receiver
     public IPriorityQueueHandle<Telegram> DispatchMsg(double delay, int sender, int receiver, MessageType msg, object extraInfo = null, bool battleTime = true)
     {
         BaseGameEntity receiverEntity = Singleton<EntityManager>.Instance.getEntityFromID(receiver);
@@ -42,9 +33,6 @@ public class MessageDispatcher : Singleton<MessageDispatcher>
         return handle;
     }
 
-    /// <summary>
-    /// Takes a queued telegram out before it is delivered.
-    /// </summary>
     public void DeleteMsg(IPriorityQueueHandle<Telegram> handle)
     {
         Telegram telegram;

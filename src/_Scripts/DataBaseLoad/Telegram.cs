@@ -1,9 +1,5 @@
 using System;
 
-/// <summary>
-/// A message from an entity to another one: what MessageDispatcher delivers to BaseGameEntity.handleMessage,
-/// right away or at dispatchTime.
-/// </summary>
 public class Telegram : IComparable<Telegram>
 {
     public int sender;

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Runs the production queues of the village, one per building: units trained in barracks and resource units
-/// (mana) produced in the spell house. Ticks them once they are started and hands out every unit produced.
-/// </summary>
 public class UnitProductionManager : Singleton<UnitProductionManager>
 {
     public delegate void ProductionUpdated(int buildingID, Productions.Production production);
@@ -56,9 +52,6 @@ public class UnitProductionManager : Singleton<UnitProductionManager>
 
     #region Queues
 
-    /// <summary>
-    /// Adds one unit to the queue of the building; the first unit opens the queue.
-    /// </summary>
     public void addProduction(int buildingID, int buildingLvl, int unitID, TID tid, int unitLevel, float remainingSecFirstUnit, double completeTimeFirstUnit, bool paused = false)
     {
         Productions.UnitProduction production = (Productions.UnitProduction)getProduction(buildingID);
@@ -75,9 +68,6 @@ public class UnitProductionManager : Singleton<UnitProductionManager>
         }
     }
 
-    /// <summary>
-    /// Adds resource units to the queue of the building; the first ones open the queue.
-    /// </summary>
     public void addResourceProduction(int buildingID, int buildingLvl, TID buildingTID, TID resourceTID, int nResourceUnits, double completeTimeFirstUnit, float remainingSecFirstUnit)
     {
         Productions.ResourceProduction production = (Productions.ResourceProduction)getProduction(buildingID);
@@ -93,9 +83,6 @@ public class UnitProductionManager : Singleton<UnitProductionManager>
         }
     }
 
-    /// <summary>
-    /// Takes one unit of the kind out of the queue of the building.
-    /// </summary>
     public void removePartOfTheProduction(int buildingID, int buildingLvl, TID tid, int unitLevel)
     {
         Productions.UnitProduction production = (Productions.UnitProduction)getProduction(buildingID);
@@ -111,9 +98,6 @@ public class UnitProductionManager : Singleton<UnitProductionManager>
         }
     }
 
-    /// <summary>
-    /// The unit in progress is produced now, whatever time it still needed.
-    /// </summary>
     public void finishOneUnitOfTheProductionInProgress(int buildingID)
     {
         produceUnit((Productions.UnitProduction)getProduction(buildingID));
@@ -137,9 +121,6 @@ public class UnitProductionManager : Singleton<UnitProductionManager>
         }
     }
 
-    /// <summary>
-    /// The village is loaded: the queues start to run and are announced to the HUD.
-    /// </summary>
     public void startAllProductions()
     {
         _started = true;
@@ -214,9 +195,6 @@ public class UnitProductionManager : Singleton<UnitProductionManager>
         }
     }
 
-    /// <summary>
-    /// A resource is produced only while its storage is not full.
-    /// </summary>
     private void updateResourceProduction(Productions.ResourceProduction production, float dt)
     {
         EResource resource = tidToEResource(production.resourceTID);
@@ -309,9 +287,6 @@ public class UnitProductionManager : Singleton<UnitProductionManager>
         }
     }
 
-    /// <summary>
-    /// The unit in progress completes that much later (the time the queue was paused).
-    /// </summary>
     private void delayCompleteTime(Productions.Production production, double delaySec)
     {
         if (production.isUnitProdution())

@@ -1,6 +1,3 @@
-/// <summary>
-/// A sound to play: its clip name (under Resources/Audio), volume, pitch and whether it loops.
-/// </summary>
 public class Audio
 {
 	public string sound;

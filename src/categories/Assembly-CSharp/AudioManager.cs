@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Plays the sounds of the effects on pooled audio players: music and sound effects each at their volume, no more
-/// copies of a sound at once than its model allows, and the quieter low-end volume when many sounds play together.
-/// Frees each sound's players when it ends.
-/// </summary>
 public class AudioManager : Singleton<AudioManager>
 {
 	public const string MUSIC_CATEGORY = "Music";
@@ -33,9 +28,6 @@ public class AudioManager : Singleton<AudioManager>
 		}
 	}
 
-	/// <summary>
-	/// The effect has a sound, its category is not muted and it does not already play as many times as it may.
-	/// </summary>
 	public bool canPlaySound(EffectModel model)
 	{
 		if (model == null || string.IsNullOrEmpty(model.Sound))
@@ -54,10 +46,6 @@ public class AudioManager : Singleton<AudioManager>
 		return PoolSystem.audioSourcePrefabPool.newObject().GetComponent<AudioPlayer>();
 	}
 
-	/// <summary>
-	/// Plays the main (and low-end) sound of the effect and watches it until it ends (its time, if over 0, is kept
-	/// by the effect audio itself).
-	/// </summary>
 	public void playSound(EffectAudio effectAudio, float time)
 	{
 		EffectAudioData data = effectAudio.getData();
@@ -71,9 +59,6 @@ public class AudioManager : Singleton<AudioManager>
 		_playingAudios.Add(effectAudio);
 	}
 
-	/// <summary>
-	/// The volume of all the sounds playing now.
-	/// </summary>
 	public float getSumVolume()
 	{
 		float sum = 0f;
@@ -89,9 +74,7 @@ public class AudioManager : Singleton<AudioManager>
 		return sum;
 	}
 
-	/// <summary>
-	/// Over this sum of volumes, new sounds play at their low-end volume.
-	/// </summary>
+	// over this sum of volumes new sounds play at their low-end volume
 	public float getMaxVolume()
 	{
 		return _maxVolume;

@@ -12,9 +12,6 @@ public class AudioPlayer : MonoBehaviour
 		return _audioSource;
 	}
 
-	/// <summary>
-	/// Plays the sound at its volume scaled by volumeScale (the volume of its category).
-	/// </summary>
 	public void play(Audio audio, float volumeScale)
 	{
 		AudioSource source = getAudioSource();
@@ -31,9 +28,6 @@ public class AudioPlayer : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// The sound is not playing any more: stopped, or a sound that does not loop came to its end.
-	/// </summary>
 	public bool isFinish()
 	{
 		AudioSource source = getAudioSource();

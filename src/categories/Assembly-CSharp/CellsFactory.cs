@@ -1,14 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Makes the ground under a building and the placement cells shown while it is moved.
-/// </summary>
 public static class CellsFactory
 {
-    /// <summary>
-    /// The ground sprite under the building, on the "BuildingGround" layer.
-    /// </summary>
     public static void createGround(Building building, bool visible)
     {
         BuildingModel model = building.buildingModel;
@@ -24,9 +18,6 @@ public static class CellsFactory
         CSTransform.setPosition(ground.transform, building.getCenter());
     }
 
-    /// <summary>
-    /// Adds the CellsController that paints the placement cells green or red while the building is moved.
-    /// </summary>
     public static void createCellController(Building building)
     {
         GameObject cells = new GameObject("Cells");

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Makes an Effect from its EffectModel: its sound, its particles and its image on the battle map.
-/// </summary>
 public class EffectFactory
 {
     private BattleMap _world;

@@ -3,9 +3,6 @@ using UnityEngine;
 
 public static class GridExtensions
 {
-    /// <summary>
-    /// The world position of the centre of the cell.
-    /// </summary>
     public static Vector2 gridSpaceToWorldSpace(this Point cell, GridSpace gridSpace)
     {
         return gridSpaceToWorldSpace(cell.x, cell.y, gridSpace);
@@ -17,9 +14,6 @@ public static class GridExtensions
             gridSpace.leftY + (y - x) * gridSpace.tileSizeY / 2);
     }
 
-    /// <summary>
-    /// The cell that holds the world position.
-    /// </summary>
     public static Point worldSpaceToGridSpace(this Vector2 pos, GridSpace gridSpace)
     {
         float u = (pos.x - gridSpace.leftX) / (gridSpace.tileSizeX / 2);
@@ -27,9 +21,6 @@ public static class GridExtensions
         return new Point(Mathf.FloorToInt((u - v) / 2 + 0.5f), Mathf.FloorToInt((u + v) / 2 + 0.5f));
     }
 
-    /// <summary>
-    /// The cell of the grid space "to" that holds the centre of the cell of the grid space "from".
-    /// </summary>
     public static Point gridSpaceToGridSpace(this Point cell, GridSpace from, GridSpace to)
     {
         return gridSpaceToWorldSpace(cell, from).worldSpaceToGridSpace(to);
@@ -75,13 +66,8 @@ public static class GridExtensions
         return validCell(x, y, numCols, numRows) && y >= Constants.LIMIT_LEFT_SPAWN_UNIT_PER_ROW;
     }
 
-    /// <summary>
-    /// The cells where an owner (its lower left cell, ownerWidth x ownerHeight cells) touches the target (lower left cell
-    /// lowerLeftCell, targetWidth x targetHeight cells), counter clockwise from the lower left corner: the corner, the
-    /// bottom side (left to right), the lower right corner, the right side (upwards), the upper right corner, the top side
-    /// (right to left), the upper left corner and the left side (downwards). includeCorners keeps the diagonal cells;
-    /// sides (the Side bits of left, right, top and bottom) keeps the cells of those sides.
-    /// </summary>
+    // the cells where the owner touches the target, counter clockwise from the lower left corner, the left side last;
+    // includeCorners keeps the diagonal cells, sides (Side bits) the sides to keep
     public static List<PointMetadata> getNeighboursOf(Grid grid, Point lowerLeftCell, int targetWidth, int targetHeight,
         int ownerWidth, int ownerHeight, bool includeCorners, byte sides)
     {
@@ -116,11 +102,7 @@ public static class GridExtensions
         return pMTDs;
     }
 
-    /// <summary>
-    /// The outer cells where an owner (its lower left cell, ownerWidth x ownerHeight cells) still has the target (lower
-    /// left cell lowerLeftCell, targetWidth x targetHeight cells) inside its range ellipse, ordered as getNeighboursOf:
-    /// counter clockwise from the lower left corner, the left side last.
-    /// </summary>
+    // ordered as getNeighboursOf
     public static List<PointMetadata> getEllipseOf(Grid grid, Point lowerLeftCell, int targetWidth, int targetHeight,
         int ownerWidth, int ownerHeight, int range)
     {
@@ -167,10 +149,6 @@ public static class GridExtensions
         return pMTDs;
     }
 
-    /// <summary>
-    /// Whether any of the width x height cells from (x, y) is outside the grid or obstructed for who avoids tidAvoiding
-    /// (see NavGrid.isCellObstructed).
-    /// </summary>
     public static bool areCellsObstructed(Grid grid, int x, int y, int width, int height, TID tidAvoiding)
     {
         NavGrid navGrid = (NavGrid)grid;
@@ -195,9 +173,6 @@ public static class GridExtensions
         return side == Side.left_side || side == Side.right_side || side == Side.top_side || side == Side.bottom_side;
     }
 
-    /// <summary>
-    /// The sides of the rectangle a point belongs to, as Side bits of left, right, top and bottom: a corner belongs to two.
-    /// </summary>
     private static byte sideToPointID(Side side)
     {
         switch (side)

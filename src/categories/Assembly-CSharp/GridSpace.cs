@@ -1,10 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// An isometric grid laid on the world. The cell (0,0) is the leftmost one and its centre is the left point;
-/// the columns (x) go down-right and the rows (y) go up-right, half a tile each way per cell.
-/// The lower left point is the lower left corner of the box that holds the whole grid.
-/// </summary>
+// Isometric: cell (0,0) is the leftmost, its centre the left point; columns (x) go down-right, rows (y) up-right.
 public class GridSpace
 {
     public TID tid;

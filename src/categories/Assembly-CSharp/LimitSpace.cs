@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A rectangle of cells of a grid: from (minX, minY) to (maxX, maxY).
-/// </summary>
 public class LimitSpace
 {
     public int minX;

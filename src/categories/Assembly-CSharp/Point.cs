@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A cell of a grid: x is the column, y the row (0,0 is the lower left cell).
-/// </summary>
 public struct Point
 {
     public int x;
@@ -27,18 +24,11 @@ public struct Point
         return dx * dx + dy * dy;
     }
 
-    /// <summary>
-    /// Distance in whole tiles.
-    /// </summary>
     public int dist(Point other)
     {
         return (int)Mathf.Sqrt(distSq(other));
     }
 
-    /// <summary>
-    /// The side of the other rectangle (lower left cell other, otherWidth x otherHeight cells) where this rectangle
-    /// (lower left cell this, width x height cells) is.
-    /// </summary>
     public Side isAtSideOfOther(int width, int height, Point other, int otherWidth, int otherHeight)
     {
         bool left = x + width <= other.x;

@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using TMPro;
 
-/// <summary>
-/// The GUI shared by the village and the big map: short messages shown over the screen for a while, and the
-/// confirmation dialog.
-/// </summary>
 public class BothGUIManager : Singleton<BothGUIManager>
 {
     private const float MESSAGE_TIME_SEC = 2f;

@@ -3,10 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-/// <summary>
-/// The confirmation popup shared by the village and the big map (BothGUIManager): a header, a text, and an accept
-/// button, with a cancel button beside it unless one button is asked for. The accept button may show an amount.
-/// </summary>
 public class GUIConfirmationDialog : GUIElement
 {
     private const float UPDATE_TEXT_SEC = 1f;

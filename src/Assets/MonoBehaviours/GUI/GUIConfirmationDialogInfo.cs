@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// What the confirmation dialog asks: its texts (text names with their tag values), one button or accept and cancel,
-/// what each button does, and the amount shown on the accept button.
-/// </summary>
 public class GUIConfirmationDialogInfo
 {
     public delegate void ButtonMethod();
@@ -18,14 +14,9 @@ public class GUIConfirmationDialogInfo
     public ButtonMethod acceptMethod;
     public ButtonMethod cancelMethod;
 
-    /// <summary>
-    /// The amount written on the accept button (gems to pay); none when null.
-    /// </summary>
     public AmountMethod buttonAmountMethod;
 
-    /// <summary>
-    /// While the dialog is open, the main text's &lt;count&gt; is read again from methodUpdateText every second.
-    /// </summary>
+    // the main text's <count> is read again from methodUpdateText every second while the dialog is open
     public bool updateText;
     public AmountMethod methodUpdateText;
 }

@@ -1,9 +1,6 @@
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// Tells the player that there are not gems enough, and takes him to the gems of the shop.
-/// </summary>
 public class GUIGemsDialog : GUIElement
 {
     private const string SHOP_GEMS_CATEGORY = "Treasure";

@@ -2,11 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 
-/// <summary>
-/// The inventory dialog ("ItemsDialog"), opened from the inventory button of the HUD: a card for each slot of the
-/// inventory (items, chests, empty and locked slots). A tap on the card of an item selects it: its name and description,
-/// the button that uses it (or opens it, when it is a chest) and the one that throws it away once the player confirms.
-/// </summary>
 public class GUIItemDialog : GUIElement
 {
     private UIList _list;

@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using TMPro;
 
-/// <summary>
-/// The dialog of the quest the player is doing: its task, its progress and its reward; the quest can be cancelled
-/// from here, or its reward claimed once it is complete.
-/// </summary>
 public class GUIQuestInfoVillageScene : GUIElement
 {
     private TextMeshProUGUI _headerText;

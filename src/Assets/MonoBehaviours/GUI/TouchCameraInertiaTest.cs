@@ -1,10 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// The main camera under the player's finger: dragging one finger (or the mouse) moves it, unless the finger moves a
-/// building, and it keeps sliding a little when the finger leaves; two fingers zoom when zoom is enabled. The game also
-/// moves it to a position, at once or in a transition.
-/// </summary>
+// The main camera: one finger (or the mouse) drags it, unless it moves a building; two fingers zoom.
 public class TouchCameraInertiaTest : MonoBehaviour
 {
     // how fast the slide after a drag stops
@@ -125,9 +121,6 @@ public class TouchCameraInertiaTest : MonoBehaviour
         transform.position = new Vector3(pos.x, pos.y, transform.position.z);
     }
 
-    /// <summary>
-    /// Puts the camera on pos; stopMoving also ends its slide and transition.
-    /// </summary>
     public void moveCameraToPosition(Vector2 pos, bool stopMoving = false)
     {
         if (stopMoving)
@@ -139,9 +132,6 @@ public class TouchCameraInertiaTest : MonoBehaviour
         setPosition(pos);
     }
 
-    /// <summary>
-    /// Moves the camera to pos in sec seconds, after delay seconds.
-    /// </summary>
     public void transitionMoveToPosIn(Vector2 pos, float sec, float delay = 0f)
     {
         _transitionFrom = transform.position;

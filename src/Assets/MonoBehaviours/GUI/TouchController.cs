@@ -1,11 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// The player's finger (or mouse) on the screen: a touch that ends near where it began is a tap, told with its
-/// world position to who listens (TouchOnBattleMapEntity...); one that moves away or a second finger is not.
-/// In the village a finger that goes down on the selected building (or on the new one being placed) and moves away
-/// moves that building cell by cell, and leaves it where the finger goes up.
-/// </summary>
+// A touch that ends near where it began is a tap; in the village one that starts on the selected building moves it.
 public class TouchController : Singleton<TouchController>
 {
     public enum TouchState

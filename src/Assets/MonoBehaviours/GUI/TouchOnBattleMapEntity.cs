@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A tap on the battle map, in the village or while scouting, selects the building, trap or obstacle on the tapped
-/// cell (its controller tells the graphics and the HUD) and unselects the one selected before; a tap on a free cell
-/// unselects it.
-/// </summary>
 public class TouchOnBattleMapEntity : MonoBehaviour
 {
     private BattleMapGameEntity _selectedEntity;
@@ -91,9 +86,6 @@ public class TouchOnBattleMapEntity : MonoBehaviour
             && cell.y >= entity.cell.y && cell.y < entity.cell.y + size.y;
     }
 
-    /// <summary>
-    /// Selects again (or unselects, and forgets) the entity the player selected.
-    /// </summary>
     public void setBattleMapEntitySelection(bool selected)
     {
         if (_selectedEntity == null)
@@ -108,9 +100,6 @@ public class TouchOnBattleMapEntity : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// No entity of the battle map stays selected.
-    /// </summary>
     public void unselectAll()
     {
         setBattleMapEntitySelection(false);

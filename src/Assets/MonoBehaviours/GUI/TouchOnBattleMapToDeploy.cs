@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A tap on the battle map during an attack deploys there the unit or casts there the spell selected in the deploy bar,
-/// where the rules allow; BattleMap tells the player why when they don't.
-/// </summary>
 public class TouchOnBattleMapToDeploy : MonoBehaviour
 {
     void Start()

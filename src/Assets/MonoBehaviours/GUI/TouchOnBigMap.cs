@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A tap on the open big map selects the march under the finger (the main player's first) or else the node on the
-/// tapped cell, and unselects the one selected before; a tap where there is neither selects the cell as the place to
-/// move the main player's base to.
-/// </summary>
 public class TouchOnBigMap : MonoBehaviour
 {
     private BigMapGraphNode _selectedNode;
@@ -63,9 +58,6 @@ public class TouchOnBigMap : MonoBehaviour
         node.setSelected(true);
     }
 
-    /// <summary>
-    /// Selects (or unselects) the march: its menu opens over it and the camera follows it.
-    /// </summary>
     public void setMovementSelected(MovableItem item, bool selected = true)
     {
         if (selected)
@@ -79,9 +71,6 @@ public class TouchOnBigMap : MonoBehaviour
         item.setSelected(selected);
     }
 
-    /// <summary>
-    /// No node and no march of the big map stays selected.
-    /// </summary>
     public void unselectAll()
     {
         if (_selectedNode != null)

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Kinds of map entities by their TID ranges (TID.cs): buildings 10000, obstacles and environment 20000, traps 210000
-/// </summary>
 public static class PathFinderExtensions
 {
 	public const int BUILDING_FIRST			= 10000;
@@ -27,9 +24,7 @@ public static class PathFinderExtensions
 		return inRange(tid, TRAP_FIRST, TRAP_LAST);
 	}
 
-	/// <summary>
-	/// The buildings that produce or store a resource (the ones BuildingFactory makes BuildingResource)
-	/// </summary>
+	// the ones BuildingFactory makes a BuildingResource
 	public static bool isAnyResource(this TID tid)
 	{
 		switch (tid)

@@ -5,9 +5,6 @@ public static class TIDExtensions
 	public const int UNIT_FIRST				= 90000;
 	public const int UNIT_LAST				= 99999;
 
-	/// <summary>
-	/// The TID as its number, as the server and the game state write it
-	/// </summary>
 	public static string ToStringAsInt(this TID tid)
 	{
 		return ((int)tid).ToString();

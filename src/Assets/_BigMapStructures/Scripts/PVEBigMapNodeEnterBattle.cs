@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The "Enter battle" popup over a node of the big map: its button opens the attack on the node.
-/// </summary>
 public class PVEBigMapNodeEnterBattle
 {
     private BigMapGraphNode node;

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A node of the big map was selected or unselected: its action menu opens over it or closes. The menu's actions
-/// send a scout or the army to the node, or move the main player's base to it.
-/// </summary>
 public class PVEBigMapNodeSelected
 {
     private BigMapGraphNode node;

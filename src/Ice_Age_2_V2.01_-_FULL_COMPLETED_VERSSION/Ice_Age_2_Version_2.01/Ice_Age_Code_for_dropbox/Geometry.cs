@@ -7,10 +7,7 @@ public static class Geometry
 		return (point - center).sqrMagnitude <= radius * radius;
 	}
 
-	/// <summary>
-	/// Intersection of the line through a1 and a2 with the line through b1 and b2: point = a1 + (a2 - a1) * t.
-	/// Returns false, leaving t and point as they were, when the lines are parallel.
-	/// </summary>
+	// point = a1 + (a2 - a1) * t; false, leaving t and point as they were, when the lines are parallel
 	public static bool lineIntersection2D(Vector2 a1, Vector2 a2, Vector2 b1, Vector2 b2, ref float t, ref Vector2 point)
 	{
 		Vector2 da = a2 - a1;

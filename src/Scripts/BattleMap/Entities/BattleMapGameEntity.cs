@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// An entity placed on the battle map (building, trap, unit, environment, spell, effect image...).
-/// Its static events tell the battle code when buildings, units and spells appear, are hit or are destroyed.
-/// </summary>
 public class BattleMapGameEntity : BaseGameEntity
 {
     public enum Status
@@ -161,9 +157,6 @@ public class BattleMapGameEntity : BaseGameEntity
         cell = newCell;
     }
 
-    /// <summary>
-    /// First cell of the area the entity blocks, inside the area its model takes.
-    /// </summary>
     public Point calculateAndGetCollisionPivot()
     {
         ICommonModel model = getCommonModel();
@@ -260,10 +253,6 @@ public class BattleMapGameEntity : BaseGameEntity
         return null;
     }
 
-    /// <summary>
-    /// Msg_TakeHitPoints (extra info: the damage): the entity loses that HP; the sender, if it killed it,
-    /// gets Msg_YouKillMe.
-    /// </summary>
     public override bool handleMessage(Telegram msg)
     {
         switch (msg.msg)

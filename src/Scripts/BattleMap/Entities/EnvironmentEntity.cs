@@ -1,13 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// An environment element of the battle map (stone, tree, forest, water...): an obstacle the player can remove.
-/// </summary>
 public class EnvironmentEntity : BattleMapGameEntity
 {
-    /// <summary>
-    /// The four sides of the entity, between its blocked area and its cells' border.
-    /// </summary>
     public enum EnvEntityArea
     {
         Top,
@@ -58,17 +52,12 @@ public class EnvironmentEntity : BattleMapGameEntity
         _neighbours[(int)area] = hasNeighbour;
     }
 
-    /// <summary>
-    /// An entity of the same kind stands next to this side: the gap between both must be blocked too.
-    /// </summary>
+    // a neighbour of the same kind on that side: the gap between both is blocked too
     public bool needToBlockArea(EnvEntityArea area)
     {
         return _neighbours[(int)area];
     }
 
-    /// <summary>
-    /// The cells between the blocked area and the border on that side: first cell and size.
-    /// </summary>
     public void getBlockArea(EnvEntityArea area, ref Point areaCell, ref Point collArea)
     {
         Point pivot = calculateAndGetCollisionPivot();

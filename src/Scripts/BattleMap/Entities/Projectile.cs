@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A projectile shot by a unit or a defense: it flies from its shooter to a target point of the battle map.
-/// Where it lands it hurts the shooter's opponents: with a damage radius (in tiles) all of them inside it,
-/// else the one closest to the point it lands on, if it is there.
-/// </summary>
 public class Projectile : MonoBehaviour
 {
     public bool bImpacted;

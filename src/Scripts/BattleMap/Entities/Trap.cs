@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A trap hidden on the battle map by the defender; once triggered it is no longer alive.
-/// In an attack or a replay its GameTrigger waits for an attacker unit inside its TriggerRadius: then the trap goes off,
-/// and after HitDelay seconds its Damage falls on the attacker units inside its DamageRadius; a trap that names a Unit
-/// turns up to HitCnt of them into that unit for its Duration (Msg_TransformTo).
-/// </summary>
 public class Trap : BattleMapGameEntity
 {
     public TrapModel trapModel;
@@ -103,9 +97,6 @@ public class Trap : BattleMapGameEntity
         _upgradingToNextLevel = !getController().isCreating();
     }
 
-    /// <summary>
-    /// An upgrade is over: the trap takes the model of its next level.
-    /// </summary>
     private void onFinishUpgrade(bool ok)
     {
         if (ok && _upgradingToNextLevel)

@@ -4,10 +4,7 @@ using System.Text;
 
 namespace GarnoVik.Replay {
 
-    /// <summary>
-    /// A stream of battle state values: written one after another, kept as a base64 string, and read back in the
-    /// same order to check a replayed battle against the recorded one.
-    /// </summary>
+    // read back in the same order to check a replayed battle against the recorded one
     public class TMemoryStream {
 
         private MemoryStream _stream;

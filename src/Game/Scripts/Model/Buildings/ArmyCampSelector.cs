@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// The army camps of the village, and which of them still has room for a unit.
-/// </summary>
 public class ArmyCampSelector
 {
     private List<BuildingResource> _armyCamps = new List<BuildingResource>();

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A building of the battle map: its model, its cells and its HP. BuildingFactory adds the component
-/// that fits the building's kind (DefenseBuilding, BuildingResource, Barrack, Wall...).
-/// </summary>
 public class Building : BattleMapGameEntity
 {
     public BuildingModel buildingModel;
@@ -42,9 +38,6 @@ public class Building : BattleMapGameEntity
         _upgradingToNextLevel = !getController().isCreating();
     }
 
-    /// <summary>
-    /// An upgrade is over: the building takes the model of its next level (a new building keeps its first level).
-    /// </summary>
     private void onFinishUpgrade(bool ok)
     {
         if (ok && _upgradingToNextLevel)
@@ -85,9 +78,7 @@ public class Building : BattleMapGameEntity
         return !isAlive();
     }
 
-    /// <summary>
-    /// Can the attackers see the building (a camouflage spell hides it for a while).
-    /// </summary>
+    // a camouflage spell hides it for a while
     public bool isDetectable()
     {
         return _detectable;

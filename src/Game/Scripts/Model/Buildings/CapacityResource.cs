@@ -1,7 +1,3 @@
-/// <summary>
-/// A Storage that is filled and emptied: how much of its maximum capacity is taken (a barrack's training queue,
-/// a defense army's housing).
-/// </summary>
 public class CapacityResource : Storage
 {
     public CapacityResource(int maxCapacity)

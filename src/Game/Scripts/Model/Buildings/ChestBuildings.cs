@@ -1,6 +1,4 @@
-/// <summary>
-/// A treasure chest building of a PVE node; BuildingFactory finds it by its model's name ("Chest Buildings").
-/// </summary>
+// BuildingFactory finds it by its model's name
 public class ChestBuildings : Building
 {
 }

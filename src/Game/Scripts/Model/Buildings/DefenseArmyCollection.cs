@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// The buildings of the village that hold a defense squad.
-/// </summary>
 public class DefenseArmyCollection
 {
     private List<IUnitHolder> _defenseArmies = new List<IUnitHolder>();

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using GarnoVik.Game;
 
-/// <summary>
-/// The building where units and spells are researched to their next level, one at a time.
-/// </summary>
 public class ResearchLab : Building
 {
     public delegate void ListenersDependencies();
@@ -139,9 +136,6 @@ public class ResearchLab : Building
         return SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(getTimePlanningID());
     }
 
-    /// <summary>
-    /// The research time is over: the unit or spell goes up one level.
-    /// </summary>
     public void finishResearch()
     {
         ResearchInfo researchInfo = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo();
@@ -184,10 +178,6 @@ public class ResearchLab : Building
         return false;
     }
 
-    /// <summary>
-    /// The unit or spell at the player's level, when the lab, free and not upgrading, can research its next level:
-    /// the lab shows it and has the level the next one asks for. Null otherwise.
-    /// </summary>
     public ICommonModel getResearchable(TID tid)
     {
         if (_researching || getController().isUpgrading())
@@ -203,9 +193,6 @@ public class ResearchLab : Building
         return next != null && next.getTHLevel() > 0 && next.getTHLevel() <= buildingModel.Level ? current : null;
     }
 
-    /// <summary>
-    /// Pays the research of the unit or spell from its level and starts it now; the lab's time planner finishes it.
-    /// </summary>
     public void startResearch(ICommonModel current)
     {
         if (current is UnitModel)
@@ -222,9 +209,6 @@ public class ResearchLab : Building
         Client.sendCmd(current is UnitModel ? CMD.UpgradeUnit : CMD.UpgradeSpell, this, getID().ToString(), current.getTID().ToStringAsInt());
     }
 
-    /// <summary>
-    /// The research ends now (its gems are paid).
-    /// </summary>
     public void finishResearchNow()
     {
         CMD cmd = _unitResearching != null ? CMD.FinishNowUpgradeUnit : CMD.FinishNowUpgradeSpell;

@@ -1,6 +1,3 @@
-/// <summary>
-/// Ends the research of a ResearchLab when its time planner completes.
-/// </summary>
 public class ResearchLabTimeFinish : TimePlanner.ITimePlannerComplete
 {
     private ResearchLab _researchLab;

@@ -1,6 +1,4 @@
-/// <summary>
-/// The main building of a village; BuildingFactory finds it by its model's name.
-/// </summary>
+// BuildingFactory finds it by its model's name
 public class TownHall : Building
 {
 }

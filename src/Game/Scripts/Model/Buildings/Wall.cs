@@ -1,6 +1,3 @@
-/// <summary>
-/// A wall piece: a building drawn with a BuildingWallGraphic (its connectors to the next pieces).
-/// </summary>
 public class Wall : Building
 {
     private BuildingWallGraphic _graphics;

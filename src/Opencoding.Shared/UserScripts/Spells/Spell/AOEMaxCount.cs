@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// An area effect of a spell: its trigger sends the message (with the spell model) to each entity it catches,
-/// up to maxCount entities; then the trigger is removed.
-/// </summary>
 public class AOEMaxCount
 {
 	public GameTrigger gameTrigger;

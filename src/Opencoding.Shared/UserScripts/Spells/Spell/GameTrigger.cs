@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A trigger laid on a cell of the battle map by a spell or a trap. Once its start delay is over, and while it lasts,
-/// it catches the entities of the teams and kinds it affects that are inside its radius (in tiles), nearest first, at most
-/// targetsPerSec of them a second (any number with 0), each once, and tells its owner (OnTrigger). When its time is
-/// over, or its owner removes it, it leaves (OnRemoveTrigger). A shared trigger does not catch the entities another
-/// trigger of the same TID caught. Map.updateGameTriggerSystem runs them all.
-/// </summary>
+// Once its start delay is over and while it lasts, catches the entities inside its radius (tiles), nearest first,
+// at most targetsPerSec a second (0: any), each once. A shared trigger skips what another of its TID caught.
 public class GameTrigger
 {
 	public class TriggerProfile
@@ -53,7 +48,6 @@ public class GameTrigger
 	private HashSet<BattleMapGameEntity> _caught;
 	private bool _removed;
 
-	/// <param name="ownerTeamAction">the side of the spell or trap that lays it</param>
 	public GameTrigger(TeamAction ownerTeamAction, TriggerProfile profile)
 	{
 		_profile = profile;
@@ -72,9 +66,6 @@ public class GameTrigger
 		return _profile;
 	}
 
-	/// <summary>
-	/// Runs every trigger laid on the map.
-	/// </summary>
 	public static void updateTriggers(IList<Unit> defUnits, IList<Building> defBuildings, IList<Unit> atkUnits, float dt)
 	{
 		for (int i = _triggers.Count - 1; i >= 0; i--)
@@ -86,9 +77,7 @@ public class GameTrigger
 		}
 	}
 
-	/// <summary>
-	/// Takes every trigger off the map, without telling their owners.
-	/// </summary>
+	// without telling their owners
 	public static void clear()
 	{
 		_triggers.Clear();
@@ -204,9 +193,6 @@ public class GameTrigger
 		return caught.Contains(entity);
 	}
 
-	/// <summary>
-	/// Takes the trigger off the map and tells its owner (OnRemoveTrigger).
-	/// </summary>
 	public void remove()
 	{
 		if (_removed)

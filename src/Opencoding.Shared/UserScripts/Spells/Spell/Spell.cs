@@ -1,12 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A spell cast on a cell of the battle map during an attack. It lays a trigger as its model says (teams, entities,
-/// radius, delay, duration, targets a second); each entity the trigger catches takes the model's damage for its kind,
-/// and the spell ends with its trigger. A spell cast on a building sends the units it catches against it
-/// (Msg_AffectedByABTrigger); the move to area spell sends them to its cell (Msg_AffectedByMoveToAreaTrigger).
-/// Its kinds react to the trigger in their own way.
-/// </summary>
 public class Spell : BattleMapGameEntity
 {
     public SpellModel spellModel;
@@ -70,17 +63,11 @@ public class Spell : BattleMapGameEntity
         clear();
     }
 
-    /// <summary>
-    /// The spell ends.
-    /// </summary>
     public virtual void clear()
     {
         state = Status.dead;
     }
 
-    /// <summary>
-    /// The battle is over: the triggers laid on the map and what the shared ones caught are forgotten.
-    /// </summary>
     public static void clearShared()
     {
         GameTrigger.clear();

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 
-/// <summary>
-/// The battle maps saved from the editor in the recently saved folder, one NPCModel per level file
-/// </summary>
 public static class SaveLoadBattleMapsHelper
 {
     private const string LEVEL_FILES = "*.json";

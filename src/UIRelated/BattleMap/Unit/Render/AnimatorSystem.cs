@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Plays the sprite animations of an entity on the SpriteRenderer of its sprite transform: the animations by name
-/// (one per orientation), the current one, its time and speed. A key frame's events run when the frame shows.
-/// </summary>
 public class AnimatorSystem
 {
     public const int ANIMATION_MODE_LOOP = 0;
@@ -34,10 +30,7 @@ public class AnimatorSystem
         return true;
     }
 
-    /// <summary>
-    /// The animation name of the atlas: its frames NAME_0000, NAME_0001... or, when the atlas has no such
-    /// animation, the single frame NAME.
-    /// </summary>
+    // frames NAME_0000, NAME_0001...; or the single frame NAME when the atlas has no such animation
     public static SpriteAnimation createSpriteAnimation(string name, SpriteInfo spriteInfo, float frameDuration, int defaultFrameRate)
     {
         List<string> frameNames;
@@ -66,9 +59,6 @@ public class AnimatorSystem
         spriteRenderer = spriteTransform != null ? spriteTransform.GetComponent<SpriteRenderer>() : null;
     }
 
-    /// <summary>
-    /// Plays the animation animName (its first orientation) from the start.
-    /// </summary>
     public void setAnim(string animName, int animationMode = 0)
     {
         this.animName = animName;
@@ -95,9 +85,7 @@ public class AnimatorSystem
         this.allowUpdate = allowUpdate;
     }
 
-    /// <summary>
-    /// Starts the current animation at a random time of the first maxSec seconds, so equal entities don't move together.
-    /// </summary>
+    // so equal entities don't move together
     public void rndStartStateTime(float maxSec)
     {
         setStateTime(UnityEngine.Random.Range(0f, maxSec));
@@ -113,9 +101,6 @@ public class AnimatorSystem
         updateNow();
     }
 
-    /// <summary>
-    /// Shows now the frame of the current time.
-    /// </summary>
     public void updateNow()
     {
         if (curAnim == null)
@@ -144,9 +129,6 @@ public class AnimatorSystem
         }
     }
 
-    /// <summary>
-    /// Updates the animations with the others of the battle (BattleBatchUpdate) instead of by its owner.
-    /// </summary>
     public void scheduleUpdate()
     {
         BattleBatchUpdate batchUpdate = Singleton<BattleBatchUpdate>.Instance;

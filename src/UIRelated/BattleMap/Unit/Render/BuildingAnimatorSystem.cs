@@ -1,16 +1,9 @@
 using UnityEngine;
 
-/// <summary>
-/// The animations of a building-like sprite (a big map node, a building): one orientation each.
-/// </summary>
 public class BuildingAnimatorSystem : AnimatorSystem
 {
     public BuildingAnimatorSystem(Transform spriteTransform) : base(spriteTransform) { }
 
-    /// <summary>
-    /// Loads the animation buildingName_anim of the atlas as buildingAnim: at most frameCount frames of delay seconds,
-    /// the time set at startFrame when it is not negative.
-    /// </summary>
     public bool loadAnimation(string buildingName_anim, string buildingAnim, SpriteInfo spInfo, float delay, short frameCount, short startFrame)
     {
         SpriteAnimation anim = AnimatorSystem.createSpriteAnimation(buildingName_anim, spInfo, frameDuration: delay, defaultFrameRate: Constants.FRAME_RATE);

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The key frames of a sprite animation, each one shown frameDuration seconds (divided by its speed).
-/// </summary>
 public class SpriteAnimation
 {
     public KeyFrame[] keyFrames;
@@ -15,9 +12,6 @@ public class SpriteAnimation
         this.keyFrames = keyFrames;
     }
 
-    /// <summary>
-    /// A copy with its own key frames (and so its own frame events) and speed.
-    /// </summary>
     public SpriteAnimation clone()
     {
         SpriteAnimation copy = new SpriteAnimation(_frameDuration, (KeyFrame[])keyFrames.Clone());
@@ -25,17 +19,11 @@ public class SpriteAnimation
         return copy;
     }
 
-    /// <summary>
-    /// Seconds to play all the frames.
-    /// </summary>
     public float getDuration()
     {
         return keyFrames.Length * _frameDuration / _speed;
     }
 
-    /// <summary>
-    /// Seconds from the start until the frame starts.
-    /// </summary>
     public float getDurationUntil(short frame)
     {
         return frame * _frameDuration / _speed;
@@ -51,9 +39,6 @@ public class SpriteAnimation
         _speed = speed;
     }
 
-    /// <summary>
-    /// The frame shown stateTime seconds after the start; the last one stays when it does not loop.
-    /// </summary>
     public int getKeyFrameIndex(float stateTime, bool looping)
     {
         int frame = (int)(stateTime * _speed / _frameDuration);

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The flow of the debug test of a battle map: it goes to attack the map with the given units and mana, and comes back
-/// to the map it came from, to edit it again.
-/// </summary>
 public class BattleMapScenesFlow
 {
     private string _comeFromBattleMapID;

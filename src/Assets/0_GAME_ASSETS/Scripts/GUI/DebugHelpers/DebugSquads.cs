@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The army the debug menu attacks a battle map with when it tests it: squads of units, or a fixed number of units per
-/// squad when useFoodSquad is set.
-/// </summary>
 public class DebugSquads : MonoBehaviour
 {
     [Serializable]

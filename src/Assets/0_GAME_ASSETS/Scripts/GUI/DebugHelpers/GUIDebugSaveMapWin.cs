@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
-/// <summary>
-/// Debug window that saves the battle map being edited as a level file of the recently saved maps: with its name, or
-/// with a new one (Save As), and the kind of big map node (TID and level) the map is for.
-/// </summary>
 public class GUIDebugSaveMapWin : MonoBehaviour
 {
     private const int WINDOW_ID = 132516;
@@ -27,9 +23,6 @@ public class GUIDebugSaveMapWin : MonoBehaviour
         get { return gameObject.activeSelf; }
     }
 
-    /// <summary>
-    /// Opens the window; with nameLocked the map keeps its name, otherwise the window asks for a new one.
-    /// </summary>
     public void open(bool nameLocked)
     {
         _nameLocked = nameLocked;

@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
 
-/// <summary>
-/// Writes the nodes of a generated big map as the big map cell files of the game ("bm_cell_idNNNNN.json"), one per
-/// sector cell, or as one JSON text.
-/// </summary>
 public static class SaveLoadBigMapGraphNodeHelper
 {
     private const string BIG_MAP_CELL_FILE = "bm_cell_id";

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A march of the big map was selected or unselected: its action menu opens over it or closes. The menu's actions
-/// enter the battle or the scout waiting at its destination, call it back, cancel a base move or boost it.
-/// </summary>
 public class PVEMovableItemSelected
 {
     private MovableItem item;
@@ -68,9 +64,6 @@ public class PVEMovableItemSelected
         }
     }
 
-    /// <summary>
-    /// The main player's shield ends now.
-    /// </summary>
     public void removeShield()
     {
         Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().setShieldCT(0d);

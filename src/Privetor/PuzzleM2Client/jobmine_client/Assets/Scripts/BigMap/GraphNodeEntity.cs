@@ -1,6 +1,3 @@
-/// <summary>
-/// A node of the big map's graph in the scene: an entity standing on a cell of the map, touched within its radius.
-/// </summary>
 public abstract class GraphNodeEntity : BaseGameEntity
 {
 	public Point cell;
