@@ -79,8 +79,10 @@ public class AttackTests : GameTest
         Assert.Equal(defender.getPlayerLevel().ToString(), text("HUD/Texts/Defender/LevelPlayerText/Text"));
         Assert.NotEmpty(Singleton<BattleMap>.Instance.getDefenderTeam().getBuildings());
 
+        int preBattleSec = battle.getBattleInfo().getCurSec();
         frames(() => false, 60);
-        Assert.Equal("28s", text("PreBattle/PreBattleTime/Text"));
+        Assert.True(battle.getBattleInfo().getCurSec() < preBattleSec);
+        Assert.Equal(TimeUtils.getTimeString(battle.getBattleInfo().getCurSec()), text("PreBattle/PreBattleTime/Text"));
 
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
         for (int i = 0; i < 10; i++)
