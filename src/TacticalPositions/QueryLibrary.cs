@@ -45,9 +45,4 @@ public class QueryLibrary
     {
         return queries[id];
     }
-
-    public Query getQuery(string name)
-    {
-        return queries[getQueryID(name)];
-    }
 }

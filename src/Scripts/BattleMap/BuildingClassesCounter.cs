@@ -29,13 +29,6 @@ public class BuildingClassesCounter
         }
     }
 
-    public int getCount(string buildingClass)
-    {
-        int count;
-        _counts.TryGetValue(buildingClass, out count);
-        return count;
-    }
-
     public void clear()
     {
         _counts.Clear();

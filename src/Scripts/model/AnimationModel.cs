@@ -2,8 +2,4 @@ public class AnimationModel : BaseModel<AnimationModel> {
 
 	public string Name;
 	public string ExportName;
-
-	public AnimationModel() {
-
-	}
 }

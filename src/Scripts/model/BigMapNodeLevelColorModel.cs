@@ -18,10 +18,6 @@ public class BigMapNodeLevelColorModel : BaseModel<BigMapNodeLevelColorModel> {
 	public float Blue;
 	public float Alpha;
 
-	public BigMapNodeLevelColorModel() {
-
-	}
-
 	public Color getColor() {
 		return new Color(Red, Green, Blue, Alpha);
 	}

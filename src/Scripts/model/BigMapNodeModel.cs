@@ -13,10 +13,6 @@ public class BigMapNodeModel : BaseModel<BigMapNodeModel> {
 	public int GoldCaptureH;
 	public int FoodCaptureH;
 
-	public BigMapNodeModel() {
-
-	}
-
 	public bool isPVE() {
 		return isPVE(TID);
 	}

@@ -9,10 +9,6 @@ public class BigMapSectorModel : BaseModel<BigMapSectorModel> {
 	public float PerlingNoiseFreq;
 	public float EdgePerlingNoiseFreq;
 
-	public BigMapSectorModel() {
-
-	}
-
 	/// <summary>
 	/// a closed sector is all rocks: locked or already completed
 	/// </summary>

@@ -3,8 +3,4 @@ public class BillingShopModel : BaseModel<BillingShopModel> {
 	public string Name;		// product id in the app store
 	public TID TID;
 	public int Diamonds;
-
-	public BillingShopModel() {
-
-	}
 }

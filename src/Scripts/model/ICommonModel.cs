@@ -13,11 +13,7 @@ public interface ICommonModel
 	int getTHLevel();
 
 	EResource getResourceCost();
-	string getResourceCostStr();
 	EResource getResourceProduced();
-	EResource getManaResource();
-	string getBuildResource();
-	int getResourcePerHour();
 	int getCost();
 	int getUpgradeCost();
 
@@ -26,7 +22,6 @@ public interface ICommonModel
 	string getExportNameBase();
 	string getExportName();
 	string getExportNameDestroyed();
-	Point getBlockSize();
 	Point getTotalSize();
 
 	int getTotalUpgradeInSec();
@@ -36,12 +31,7 @@ public interface ICommonModel
 	ICommonModel getNextLevel();
 	ICommonModel getLastLevel();
 
-	int getMinRange();
-	int getMaxRange();
-	bool isPassable();
-	float getAttackSpeed();
 	float getDamage();
 	float getDuration();
-	Sprite getUIBigSprite();
 	Sprite getUISprite();
 }

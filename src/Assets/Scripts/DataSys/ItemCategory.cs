@@ -4,18 +4,12 @@ using System.Collections.Generic;
 /// The items of one category in use: each one takes its category cost from the capacity of the category.
 /// </summary>
 public class ItemCategory {
-	private EItemCategory _category;
 	private List<Item> _activeItems;
 	private int _curValue;
 	private int _maxValue;
 
-	public ItemCategory(EItemCategory category) {
-		_category = category;
+	public ItemCategory() {
 		_activeItems = new List<Item>();
-	}
-
-	public EItemCategory getCategory() {
-		return _category;
 	}
 
 	public List<Item> getActiveItems() {

@@ -24,7 +24,7 @@ public class ItemInventory {
 		_items = new List<Item>();
 		_activeItems = new Dictionary<EItemCategory, ItemCategory>();
 		for (EItemCategory eItemCategory = EItemCategory.UNITS; eItemCategory != EItemCategory.SIZE; eItemCategory++) {
-			_activeItems[eItemCategory] = new ItemCategory(eItemCategory);
+			_activeItems[eItemCategory] = new ItemCategory();
 		}
 		_itemFactory = new ItemFactory();
 		setIndexStartLocked(BaseModel<GlobalsModel>.FindByName(GlobalsModel.ITEM_INITIAL_STORAGE).NumberValue);

@@ -35,11 +35,6 @@ public class SteeringBehavior2
 		_seekOn = false;
 	}
 
-	public bool isSeekOn()
-	{
-		return _seekOn;
-	}
-
 	/// <summary>
 	/// The velocity the unit should have now.
 	/// </summary>

@@ -3,11 +3,8 @@ using UnityEngine.UI;
 
 public class PVEBigMapNodeAttackGUI : MonoBehaviour
 {
-    private PVEBigMapNodeAttack _nodeAttack;
-
     public void showInfo(PVEBigMapNodeAttack nodeAttack)
     {
-        _nodeAttack = nodeAttack;
         setVisible(true);
         CSTransform.setPosition(transform, nodeAttack.getNnode().getPos());
     }
@@ -28,10 +25,5 @@ public class PVEBigMapNodeAttackGUI : MonoBehaviour
                 ImagesUI[i].enabled = visible;
             }
         }
-    }
-
-    public void sendUnitsHandler()
-    {
-        _nodeAttack.sendUnitsHandler();
     }
 }

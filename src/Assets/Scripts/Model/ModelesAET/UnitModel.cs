@@ -228,40 +228,8 @@ public class UnitModel : BaseModel<UnitModel>, ICommonEffectModel, ICommonModel,
         return UnitModel.getByTID(this.TID, 1).DieEffect;
     }
 
-    public string getPickUpEffect () {
-        return null;
-    }
-
-    public string getPlacingEffect () {
-        return null;
-    }
-
-    public string getAppearEffect () {
-        return null;
-    }
-
-    public string getDestroyEffect () {
-        return null;
-    }
-
-    public string getTravelingEffect () {
-        return null;
-    }
-
     public EResource getResourceProduced () {
         throw new System.NotImplementedException();
-    }
-
-    public EResource getManaResource () {
-        throw new System.NotImplementedException();
-    }
-
-    public string getBuildResource () {
-        return this.TrainingResource;
-    }
-
-    public int getResourcePerHour () {
-        return 0;
     }
 
     public int getCost () {
@@ -276,24 +244,12 @@ public class UnitModel : BaseModel<UnitModel>, ICommonEffectModel, ICommonModel,
         return null;
     }
 
-    public Point getBlockSize () {
-        return new Point(this.Width, this.Height);
-    }
-
     public Point getTotalSize () {
         return new Point(this.Width, this.Height);
     }
 
     public int getTotalRemoveInSec () {
         return 0;
-    }
-
-    public int getMinRange () {
-        return 0;
-    }
-
-    public bool isPassable () {
-        return true;
     }
 
     public float getDuration () {

@@ -75,11 +75,6 @@ public abstract class SensorMemory
 		record.attackable = attackable;
 	}
 
-	public bool isEntityDetected(BattleMapGameEntity entity)
-	{
-		return entity != null && memoryMap.ContainsKey(entity);
-	}
-
 	public bool isEntityAttacable(BattleMapGameEntity entity)
 	{
 		MemoryRecord record;

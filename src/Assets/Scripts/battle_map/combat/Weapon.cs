@@ -28,11 +28,6 @@ public abstract class Weapon
 		timeNextAvailable = SingletonEntity<GlobalTimePlanner>.Instance.battleNowSec() + timeBetweenShots;
 	}
 
-	public int getDamage()
-	{
-		return damage;
-	}
-
 	/// <summary>
 	/// Shoots at target if the weapon is ready.
 	/// </summary>

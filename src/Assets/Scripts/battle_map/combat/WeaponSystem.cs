@@ -22,11 +22,6 @@ public class WeaponSystem
 		currentWeapon = weapon;
 	}
 
-	public Weapon getCurrentWeapon()
-	{
-		return currentWeapon;
-	}
-
 	public virtual void takeAimAndShoot()
 	{
 		TargetingSystem targSys = owner.getTargetSys();

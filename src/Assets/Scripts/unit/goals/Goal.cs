@@ -52,16 +52,6 @@ public abstract class Goal
 		return status == Status.completed;
 	}
 
-	public bool isActive()
-	{
-		return status == Status.active;
-	}
-
-	public bool isInactive()
-	{
-		return status == Status.inactive;
-	}
-
 	public bool hasFailed()
 	{
 		return status == Status.failed;

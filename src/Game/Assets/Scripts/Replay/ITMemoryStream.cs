@@ -4,11 +4,5 @@ namespace GarnoVik.Replay {
     /// A part of the battle that writes its state to a stream and checks it against a recorded one.
     /// </summary>
     public interface ITMemoryStream {
-
-        void SaveState(GarnovikTMemoryStream memStream);
-
-        void RestoreState(GarnovikTMemoryStream memStream);
-
-        void AssertState(GarnovikTMemoryStream memStream);
     }
 }

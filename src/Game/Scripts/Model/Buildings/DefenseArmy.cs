@@ -11,8 +11,6 @@ public class DefenseArmy : DefenseBuilding, IUnitHolder
     //------------------------------------------------------
     //   CONSTANTES
     //------------------------------------------------------
-    private const TID DEFAULT_TID_DEF_ARMY = TID.TID_BUILDING_DEFENSE_ARMY;
-    private const TID DEFAULT_TID_PVE_DEF_ARMY = TID.TID_BUILDING_PVE_DEFENSE_ARMY;
 
     //------------------------------------------------------
     //   ATTRIBUT).

@@ -1,10 +1,6 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// A building that holds units of its own on the battle map (the DefenseArmy squad).
 /// </summary>
 public interface IUnitHolder
 {
-    IList<Unit> getHoldedUnits();
-    void removeUnit(Unit u);
 }

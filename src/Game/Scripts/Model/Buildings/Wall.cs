@@ -9,9 +9,4 @@ public class Wall : Building
     {
         _graphics = graphics;
     }
-
-    public BuildingWallGraphic getGraphics()
-    {
-        return _graphics;
-    }
 }

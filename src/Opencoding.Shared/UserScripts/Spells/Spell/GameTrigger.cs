@@ -67,11 +67,6 @@ public class GameTrigger
 		_triggers.Add(this);
 	}
 
-	public TriggerProfile getProfile()
-	{
-		return _profile;
-	}
-
 	/// <summary>
 	/// Runs every trigger laid on the map.
 	/// </summary>

@@ -102,11 +102,6 @@ public class BuildingControllerListeners
 	{
 		_finishLoadListeners.Add(listener);
 	}
-
-	public void removeFinishLoadListener(FinishLoadListener listener)
-	{
-		_finishLoadListeners.Remove(listener);
-	}
 	#endregion
 
 	#region notify
