@@ -34,7 +34,7 @@ public static partial class GameHost
         guiManager._sharedBuildingArrow = sharedBuildingGUI.GetComponentInChildren<MoveArrowParent>(true);
         guiManager._sharedConstructionButtons = sharedBuildingGUI.GetComponentInChildren<BHUDConstruction>(true);
         guiManager._sharedUpgradeBar = sharedBuildingGUI.GetComponentsInChildren<BHUDUpgradeBarParent>(true);
-        guiManager._sharedRemoveBar = sharedBuildingGUI.GetComponentsInChildren<BHUDRemoveBarParent>(true);
+        guiManager._sharedRemoveBar = System.Array.FindAll(sharedBuildingGUI.GetComponentsInChildren<BHUDRemoveBarParent>(true), bar => !(bar is BHUDUpgradeBarParent));
         guiManager._sharedBHUDNameText = sharedBuildingGUI.GetComponentsInChildren<BHUDNameParent>(true);
         guiManager._sharedBHUDLevelText = sharedBuildingGUI.GetComponentsInChildren<BHUDLevelParent>(true);
 

@@ -48,38 +48,7 @@ public class Map
     /// </summary>
     public void blockFromCenter(BattleMapGameEntity entity, bool hrchy)
     {
-        TID tid = entity.getCommonModel().getTID();
-        Point pivot = entity.calculateAndGetCollisionPivot();
-        navGrid.setArea(pivot.x, pivot.y, entity.cellsCollW, entity.cellsCollH, (int)tid);
-
-        if (hrchy && !tid.isAnyTrap())
-        {
-            Point lower = new Point();
-            Point upper = new Point();
-            getHrchyArea(entity, ref lower, ref upper);
-            Building building = entity as Building;
-
-            for (int y = lower.y; y <= upper.y; y++)
-            {
-                for (int x = lower.x; x <= upper.x; x++)
-                {
-                    if (!hrchyNavGrid.isInside(x, y))
-                    {
-                        continue;
-                    }
-                    hrchyNavGrid.setValue(x, y, (int)tid);
-                    if (building != null)
-                    {
-                        hrchCellToBuilding[new Point(x, y)] = building;
-                    }
-                }
-            }
-
-            if (building != null)
-            {
-                changeSpawnProtection(lower, upper, 1);
-            }
-        }
+        blockOrUnblockFromCenter(entity, hrchy, true);
     }
 
     /// <summary>
@@ -87,9 +56,21 @@ public class Map
     /// </summary>
     public void unblockFromCenter(BattleMapGameEntity entity, bool hrchy)
     {
+        blockOrUnblockFromCenter(entity, hrchy, false);
+    }
+
+    private void blockOrUnblockFromCenter(BattleMapGameEntity entity, bool hrchy, bool block)
+    {
         TID tid = entity.getCommonModel().getTID();
         Point pivot = entity.calculateAndGetCollisionPivot();
-        navGrid.clearArea(pivot.x, pivot.y, entity.cellsCollW, entity.cellsCollH, (int)tid);
+        if (block)
+        {
+            navGrid.setArea(pivot.x, pivot.y, entity.cellsCollW, entity.cellsCollH, (int)tid);
+        }
+        else
+        {
+            navGrid.clearArea(pivot.x, pivot.y, entity.cellsCollW, entity.cellsCollH, (int)tid);
+        }
 
         if (hrchy && !tid.isAnyTrap())
         {
@@ -106,22 +87,33 @@ public class Map
                     {
                         continue;
                     }
-                    if (hrchyNavGrid.getValue(x, y) == (int)tid)
-                    {
-                        hrchyNavGrid.setValue(x, y, (int)TID.TID_NONE);
-                    }
-                    Building buildingAtCell;
                     Point hrchCell = new Point(x, y);
-                    if (building != null && hrchCellToBuilding.TryGetValue(hrchCell, out buildingAtCell) && buildingAtCell == building)
+                    Building buildingAtCell;
+                    if (block)
                     {
-                        hrchCellToBuilding.Remove(hrchCell);
+                        hrchyNavGrid.setValue(x, y, (int)tid);
+                        if (building != null)
+                        {
+                            hrchCellToBuilding[hrchCell] = building;
+                        }
+                    }
+                    else
+                    {
+                        if (hrchyNavGrid.getValue(x, y) == (int)tid)
+                        {
+                            hrchyNavGrid.setValue(x, y, (int)TID.TID_NONE);
+                        }
+                        if (building != null && hrchCellToBuilding.TryGetValue(hrchCell, out buildingAtCell) && buildingAtCell == building)
+                        {
+                            hrchCellToBuilding.Remove(hrchCell);
+                        }
                     }
                 }
             }
 
             if (building != null)
             {
-                changeSpawnProtection(lower, upper, -1);
+                changeSpawnProtection(lower, upper, block ? 1 : -1);
             }
         }
     }

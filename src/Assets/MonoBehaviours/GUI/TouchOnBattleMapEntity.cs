@@ -6,24 +6,11 @@ using UnityEngine;
 /// cell (its controller tells the graphics and the HUD) and unselects the one selected before; a tap on a free cell
 /// unselects it.
 /// </summary>
-public class TouchOnBattleMapEntity : MonoBehaviour
+public class TouchOnBattleMapEntity : TouchOnTapListener
 {
     private BattleMapGameEntity _selectedEntity;
 
-    void Start()
-    {
-        Singleton<TouchController>.Instance.OnTap += onTap;
-    }
-
-    void OnDestroy()
-    {
-        if (Singleton<TouchController>.Instance != null)
-        {
-            Singleton<TouchController>.Instance.OnTap -= onTap;
-        }
-    }
-
-    private void onTap(Vector2 worldPos)
+    protected override void onTap(Vector2 worldPos)
     {
         SceneManager sceneManager = Singleton<SceneManager>.Instance;
         if (sceneManager.isLoadingScene() || !(sceneManager.isVillage() || sceneManager.isScout()))

@@ -4,22 +4,9 @@ using UnityEngine;
 /// A tap on the battle map during an attack deploys there the unit or casts there the spell selected in the deploy bar,
 /// where the rules allow; BattleMap tells the player why when they don't.
 /// </summary>
-public class TouchOnBattleMapToDeploy : MonoBehaviour
+public class TouchOnBattleMapToDeploy : TouchOnTapListener
 {
-    void Start()
-    {
-        Singleton<TouchController>.Instance.OnTap += onTap;
-    }
-
-    void OnDestroy()
-    {
-        if (Singleton<TouchController>.Instance != null)
-        {
-            Singleton<TouchController>.Instance.OnTap -= onTap;
-        }
-    }
-
-    private void onTap(Vector2 worldPos)
+    protected override void onTap(Vector2 worldPos)
     {
         SceneManager sceneManager = Singleton<SceneManager>.Instance;
         BattleMap battleMap = Singleton<BattleMap>.Instance;

@@ -6,25 +6,12 @@ using UnityEngine;
 /// tapped cell, and unselects the one selected before; a tap where there is neither selects the cell as the place to
 /// move the main player's base to.
 /// </summary>
-public class TouchOnBigMap : MonoBehaviour
+public class TouchOnBigMap : TouchOnTapListener
 {
     private BigMapGraphNode _selectedNode;
     private MovableItem _selectedMovement;
 
-    void Start()
-    {
-        Singleton<TouchController>.Instance.OnTap += onTap;
-    }
-
-    void OnDestroy()
-    {
-        if (Singleton<TouchController>.Instance != null)
-        {
-            Singleton<TouchController>.Instance.OnTap -= onTap;
-        }
-    }
-
-    private void onTap(Vector2 worldPos)
+    protected override void onTap(Vector2 worldPos)
     {
         SceneManager sceneManager = Singleton<SceneManager>.Instance;
         BigMap bigMap = Singleton<BigMap>.Instance;

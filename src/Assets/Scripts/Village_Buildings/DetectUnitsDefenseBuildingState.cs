@@ -7,7 +7,7 @@ public class DetectUnitsDefenseBuildingState : State
 {
 	private static DetectUnitsDefenseBuildingState instance = new DetectUnitsDefenseBuildingState();
 
-	private DetectUnitsDefenseBuildingState()
+	protected DetectUnitsDefenseBuildingState()
 	{
 	}
 
@@ -33,10 +33,16 @@ public class DetectUnitsDefenseBuildingState : State
 		}
 		defense.detectUnits();
 		defense.targetUnits();
-		if (defense.getTargetSys().isTargetPresent())
+		BattleMapGameEntity target = defense.getTargetSys().getTarget();
+		if (target != null)
 		{
-			defense.attackUnit();
+			attack(defense, target);
 		}
+	}
+
+	protected virtual void attack(DefenseBuilding defense, BattleMapGameEntity target)
+	{
+		defense.attackUnit();
 	}
 
 	public override void exit(BaseGameEntity entity)

@@ -4,15 +4,12 @@ using GarnoVik.Game;
 /// <summary>
 /// The building where units and spells are researched to their next level, one at a time.
 /// </summary>
-public class ResearchLab : Building
+public class ResearchLab : ListenedBuilding
 {
-    public delegate void ListenersDependencies();
     public delegate void TimePlannerDelegate(TID tid, TimePlanner timePlanner);
     public delegate void BoolDelegate(bool value);
     public delegate void EmptyDelegate();
 
-    public event ListenersDependencies OnRegisterListenersHandler;
-    public event ListenersDependencies OnUnRegisterListenersHandler;
     public event TimePlannerDelegate OnResearchStart;
     public event BoolDelegate OnResearchPause;
     public event EmptyDelegate OnResearchFinish;
@@ -28,29 +25,11 @@ public class ResearchLab : Building
 
         if (Singleton<SceneManager>.Instance.isVillage())
         {
-            Singleton<SceneManager>.Instance.OnMapSceneStartLoading += onMapSceneStartLoading;
-            Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded += onBattleMapSceneWasLoaded;
             getListenersInterface().addStartUpgradeListener(startUpgrade);
             getListenersInterface().addFinishUpgradeListener(finishUpgrade);
         }
 
         return result;
-    }
-
-    private void onBattleMapSceneWasLoaded()
-    {
-        if (Singleton<SceneManager>.Instance.isVillage() && OnRegisterListenersHandler != null)
-        {
-            OnRegisterListenersHandler();
-        }
-    }
-
-    private void onMapSceneStartLoading(IScene oldScene, IScene curScene)
-    {
-        if (OnUnRegisterListenersHandler != null)
-        {
-            OnUnRegisterListenersHandler();
-        }
     }
 
     private void startUpgrade()
@@ -233,13 +212,9 @@ public class ResearchLab : Building
         Client.sendCmd(cmd, this, getID().ToString());
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
-        if (Singleton<SceneManager>.Instance != null)
-        {
-            Singleton<SceneManager>.Instance.OnMapSceneStartLoading -= onMapSceneStartLoading;
-            Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
-        }
+        base.OnDestroy();
         if (getController() != null)
         {
             getListenersInterface().removeStartUpgradeListener(startUpgrade);

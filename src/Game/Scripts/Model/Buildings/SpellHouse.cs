@@ -1,48 +1,6 @@
 /// <summary>
 /// The building that produces mana for spells; its HUD registers on it once the village is loaded.
 /// </summary>
-public class SpellHouse : Building
+public class SpellHouse : ListenedBuilding
 {
-    public delegate void ListenersDependencies();
-
-    public event ListenersDependencies OnRegisterListenersHandler;
-    public event ListenersDependencies OnUnRegisterListenersHandler;
-
-    public override bool init(BattleMap world, BuildingModel buildingModel, Team team, Point cell, int level, int id)
-    {
-        bool result = base.init(world, buildingModel, team, cell, level, id);
-
-        if (Singleton<SceneManager>.Instance.isVillage())
-        {
-            Singleton<SceneManager>.Instance.OnMapSceneStartLoading += onMapSceneStartLoading;
-            Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded += onBattleMapSceneWasLoaded;
-        }
-
-        return result;
-    }
-
-    private void onBattleMapSceneWasLoaded()
-    {
-        if (Singleton<SceneManager>.Instance.isVillage() && OnRegisterListenersHandler != null)
-        {
-            OnRegisterListenersHandler();
-        }
-    }
-
-    private void onMapSceneStartLoading(IScene oldScene, IScene curScene)
-    {
-        if (OnUnRegisterListenersHandler != null)
-        {
-            OnUnRegisterListenersHandler();
-        }
-    }
-
-    private void OnDestroy()
-    {
-        if (Singleton<SceneManager>.Instance != null)
-        {
-            Singleton<SceneManager>.Instance.OnMapSceneStartLoading -= onMapSceneStartLoading;
-            Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
-        }
-    }
 }

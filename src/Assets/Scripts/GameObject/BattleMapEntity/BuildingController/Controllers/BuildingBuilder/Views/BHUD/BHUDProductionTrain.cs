@@ -32,6 +32,7 @@ public abstract class BHUDProductionTrain : BHUD
 		_bmEntity.getListenersInterface().addStartUpgradeListener(startUpgrade);
 		_bmEntity.getListenersInterface().addFinishUpgradeListener(finishUpgrade);
 		Singleton<UnitProductionManager>.Instance.OnProductionStart += onProductionUpdated;
+		Singleton<UnitProductionManager>.Instance.OnProductionPaused += onProductionUpdated;
 		Singleton<UnitProductionManager>.Instance.OnProductionFinish += onProductionUpdated;
 		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().addListener(getProducedResource(), changeInResource);
 
@@ -46,6 +47,7 @@ public abstract class BHUDProductionTrain : BHUD
 		if (Singleton<UnitProductionManager>.Instance != null)
 		{
 			Singleton<UnitProductionManager>.Instance.OnProductionStart -= onProductionUpdated;
+			Singleton<UnitProductionManager>.Instance.OnProductionPaused -= onProductionUpdated;
 			Singleton<UnitProductionManager>.Instance.OnProductionFinish -= onProductionUpdated;
 		}
 		if (Singleton<DataPersistent>.Instance != null && Singleton<DataPersistent>.Instance.getMainPlayer() != null)
@@ -78,20 +80,20 @@ public abstract class BHUDProductionTrain : BHUD
 	}
 
 	/// <summary>
-	/// Hidden while selected, placed, built or upgraded; else shown when nothing is produced and its resource has room.
+	/// Hidden while selected, placed, built or upgraded; else shown when needShow says so.
 	/// </summary>
 	public bool setSelected(bool selected)
 	{
 		BattleMapEntityController controller = _bmEntity.getController();
-		if (selected || controller.isPreCreating() || controller.isUpgrading())
-		{
-			setShow(false);
-			return true;
-		}
-
-		bool producing = Singleton<UnitProductionManager>.Instance.isProductionOn(_bmEntity.getID());
-		setShow(!producing && !Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().isFull(getProducedResource()));
+		setShow(!selected && !controller.isPreCreating() && !controller.isUpgrading() && needShow());
 		return true;
+	}
+
+	/// <summary>Nothing is produced and its resource has room.</summary>
+	protected virtual bool needShow()
+	{
+		bool producing = Singleton<UnitProductionManager>.Instance.isProductionOn(_bmEntity.getID());
+		return !producing && !Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().isFull(getProducedResource());
 	}
 
 	public void setShow(bool showGraphic)

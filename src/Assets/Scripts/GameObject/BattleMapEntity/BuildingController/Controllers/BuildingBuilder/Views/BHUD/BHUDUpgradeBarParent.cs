@@ -1,57 +1,25 @@
-using UnityEngine;
-
 /// <summary>
 /// A shared time bar (bar, background and time left) that GUIManager binds to an entity while it is created or
 /// upgraded; it lets the entity go when the upgrade ends.
 /// </summary>
-public class BHUDUpgradeBarParent : BHUD
+public class BHUDUpgradeBarParent : BHUDRemoveBarParent
 {
-	public BHUDRemoveBar _upgradeBar;
-	public BHUDRemoveBarBG _upgradeBarBG;
-	public BHUDRemoveBarTimeText _upgradeBarTimeText;
-
-	private BattleMapGameEntity _battleMapEntity;
-
-	public override void init()
+	public new void setupWith(BattleMapGameEntity battleMapEntity, bool selected)
 	{
-		base.init();
-	}
-
-	public void setupWith(BattleMapGameEntity battleMapEntity, bool selected)
-	{
+		BattleMapGameEntity previous = getBattleMapEntity();
+		base.setupWith(battleMapEntity, selected);
 		if (selected)
 		{
-			_battleMapEntity = battleMapEntity;
-			_upgradeBar.setBuildingAndRegisterListeners(battleMapEntity);
-			_upgradeBarBG.setBuildingAndRegisterListeners(battleMapEntity);
-			_upgradeBarTimeText.setBuildingAndRegisterListeners(battleMapEntity);
-
-			_battleMapEntity.getListenersInterface().addFinishUpgradeListener(finishUpgrade);
+			battleMapEntity.getListenersInterface().addFinishUpgradeListener(finishUpgrade);
 		}
-		else
+		else if (previous != null)
 		{
-			_upgradeBar.hide();
-			_upgradeBar.unRegisterAllListeners();
-			_upgradeBarBG.hide();
-			_upgradeBarBG.unRegisterAllListeners();
-			_upgradeBarTimeText.hide();
-			_upgradeBarTimeText.unRegisterAllListeners();
-
-			if (_battleMapEntity != null)
-			{
-				_battleMapEntity.getListenersInterface().removeFinishUpgradeListener(finishUpgrade);
-			}
-			_battleMapEntity = null;
+			previous.getListenersInterface().removeFinishUpgradeListener(finishUpgrade);
 		}
 	}
 
 	private void finishUpgrade(bool ok)
 	{
 		setupWith(null, false);
-	}
-
-	public BattleMapGameEntity getBattleMapEntity()
-	{
-		return _battleMapEntity;
 	}
 }
