@@ -9,7 +9,6 @@ using TMPro;
 /// </summary>
 public class GUIShopBuildingElement : GUIShopElement
 {
-    private TextMeshProUGUI _name;
     private Image _image;
     private GUIShopStorageImage _storageImage;
     private TextMeshProUGUI _cost;
@@ -20,11 +19,10 @@ public class GUIShopBuildingElement : GUIShopElement
     private TextMeshProUGUI _lockedText;
 
     private bool _block;
-    private bool _initialized = false;
 
-    private void init()
+    protected override void init()
     {
-        _name = transform.Find("Name").GetComponent<TextMeshProUGUI>();
+        base.init();
         _image = transform.Find("Image").GetComponent<Image>();
         _storageImage = transform.Find("Image/StorageImage").GetComponent<GUIShopStorageImage>();
         _cost = transform.Find("Cost/Text").GetComponent<TextMeshProUGUI>();
@@ -33,16 +31,10 @@ public class GUIShopBuildingElement : GUIShopElement
         _amount = transform.Find("Amount/Text").GetComponent<TextMeshProUGUI>();
         _locked = transform.Find("Locked").gameObject;
         _lockedText = transform.Find("Locked/Text").GetComponent<TextMeshProUGUI>();
-
-        _initialized = true;
     }
 
     public override void updateData(IShopElementData data)
     {
-        if (!_initialized)
-        {
-            init();
-        }
         base.updateData(data);
 
         ICommonModel model = data.getCommonModel();

@@ -1,4 +1,5 @@
 using UnityEngine;
+using TMPro;
 
 /// <summary>
 /// A row of the shop dialog. Its button calls clickInElement, which hands the row's data to the shop.
@@ -7,9 +8,22 @@ public class GUIShopElement : MonoBehaviour
 {
     protected IShopElementData _data;
     protected GUIShop _shop;
+    protected TextMeshProUGUI _name;
+
+    private bool _initialized = false;
+
+    protected virtual void init()
+    {
+        _name = transform.Find("Name").GetComponent<TextMeshProUGUI>();
+    }
 
     public virtual void updateData(IShopElementData data)
     {
+        if (!_initialized)
+        {
+            init();
+            _initialized = true;
+        }
         _data = data;
         _shop = Singleton<GUIManager>.Instance.getGUIShop();
     }

@@ -7,31 +7,22 @@ using TMPro;
 /// </summary>
 public class GUIShopResourceElement : GUIShopElement
 {
-    private TextMeshProUGUI _name;
     private Image _image;
     private TextMeshProUGUI _amount;
     private Image _amountIcon;
     private TextMeshProUGUI _cost;
 
-    private bool _initialized = false;
-
-    private void init()
+    protected override void init()
     {
-        _name = transform.Find("Name").GetComponent<TextMeshProUGUI>();
+        base.init();
         _image = transform.Find("Image").GetComponent<Image>();
         _amount = transform.Find("Amount/Text").GetComponent<TextMeshProUGUI>();
         _amountIcon = transform.Find("Amount/Icon").GetComponent<Image>();
         _cost = transform.Find("Cost/Text").GetComponent<TextMeshProUGUI>();
-
-        _initialized = true;
     }
 
     public override void updateData(IShopElementData data)
     {
-        if (!_initialized)
-        {
-            init();
-        }
         base.updateData(data);
 
         ResourceShopModel model = (ResourceShopModel)data.getCommonModel();

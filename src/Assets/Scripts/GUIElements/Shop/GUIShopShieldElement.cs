@@ -7,29 +7,20 @@ using TMPro;
 /// </summary>
 public class GUIShopShieldElement : GUIShopElement
 {
-    private TextMeshProUGUI _name;
     private Image _image;
     private TextMeshProUGUI _time;
     private TextMeshProUGUI _cost;
 
-    private bool _initialized = false;
-
-    private void init()
+    protected override void init()
     {
-        _name = transform.Find("Name").GetComponent<TextMeshProUGUI>();
+        base.init();
         _image = transform.Find("Image").GetComponent<Image>();
         _time = transform.Find("Time/Text").GetComponent<TextMeshProUGUI>();
         _cost = transform.Find("Cost/Text").GetComponent<TextMeshProUGUI>();
-
-        _initialized = true;
     }
 
     public override void updateData(IShopElementData data)
     {
-        if (!_initialized)
-        {
-            init();
-        }
         base.updateData(data);
 
         ICommonModel model = data.getCommonModel();

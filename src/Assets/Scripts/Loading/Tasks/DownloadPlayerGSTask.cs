@@ -29,14 +29,11 @@ namespace GarnoVik.Loading
         {
             if (!clientAction.success())
             {
-                string errorTitle = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_TITLE_TEXT);
-                string errorMessage = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_BODY_TEXT);
-                string errorBtnText = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_BTN_TEXT);
-                ModalPanel.Instance.Choice(errorTitle, errorMessage, errorBtnText, delegate
-                {
-                    StartGameFlow.Instance.reload();
-                });
-                state = State.Fail;
+                fail(TID.TID_NOTIFICATION_CONNECTION_ERROR_TITLE_TEXT, TID.TID_NOTIFICATION_CONNECTION_ERROR_BODY_TEXT,
+                    TID.TID_NOTIFICATION_CONNECTION_ERROR_BTN_TEXT, delegate
+                    {
+                        StartGameFlow.Instance.reload();
+                    });
             }
             else
             {

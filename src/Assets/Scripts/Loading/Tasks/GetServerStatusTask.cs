@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using GarnoVik.Game;
 
 namespace GarnoVik.Loading
@@ -58,15 +57,6 @@ namespace GarnoVik.Loading
             {
                 state = State.Completed;
             }
-        }
-
-        private void fail(TID title, TID body, TID btn, UnityAction action)
-        {
-            string errorTitle = TextModel.findByNameAndReplaceLbs(title);
-            string errorMessage = TextModel.findByNameAndReplaceLbs(body);
-            string errorBtnText = TextModel.findByNameAndReplaceLbs(btn);
-            ModalPanel.Instance.Choice(errorTitle, errorMessage, errorBtnText, action);
-            state = State.Fail;
         }
     }
 }

@@ -32,26 +32,20 @@ namespace GarnoVik.Loading
             }
             else if (clientAction.notFound())
             {
-                string errorTitle = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_USER_NOT_FOUND_TITLE_TEXT);
-                string errorMessage = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_USER_NOT_FOUND_BODY_TEXT);
-                string errorBtnText = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_USER_NOT_FOUND_BTN_TEXT);
-                ModalPanel.Instance.Choice(errorTitle, errorMessage, errorBtnText, delegate
-                {
-                    SaveSys.deleteAll();
-                    StartGameFlow.Instance.reload();
-                });
-                state = State.Fail;
+                fail(TID.TID_NOTIFICATION_USER_NOT_FOUND_TITLE_TEXT, TID.TID_NOTIFICATION_USER_NOT_FOUND_BODY_TEXT,
+                    TID.TID_NOTIFICATION_USER_NOT_FOUND_BTN_TEXT, delegate
+                    {
+                        SaveSys.deleteAll();
+                        StartGameFlow.Instance.reload();
+                    });
             }
             else
             {
-                string errorTitle = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_TITLE_TEXT);
-                string errorMessage = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_BODY_TEXT);
-                string errorBtnText = TextModel.findByNameAndReplaceLbs(TID.TID_NOTIFICATION_CONNECTION_ERROR_BTN_TEXT);
-                ModalPanel.Instance.Choice(errorTitle, errorMessage, errorBtnText, delegate
-                {
-                    StartGameFlow.Instance.reload();
-                });
-                state = State.Fail;
+                fail(TID.TID_NOTIFICATION_CONNECTION_ERROR_TITLE_TEXT, TID.TID_NOTIFICATION_CONNECTION_ERROR_BODY_TEXT,
+                    TID.TID_NOTIFICATION_CONNECTION_ERROR_BTN_TEXT, delegate
+                    {
+                        StartGameFlow.Instance.reload();
+                    });
             }
         }
     }

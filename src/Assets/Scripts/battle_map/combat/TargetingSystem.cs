@@ -21,11 +21,6 @@ public abstract class TargetingSystem
 		return currentTarget;
 	}
 
-	public bool isTargetPresent()
-	{
-		return currentTarget != null;
-	}
-
 	public bool isTargetAttackable()
 	{
 		return currentTarget != null && owner.getSensorMem().isEntityAttacable(currentTarget);

@@ -81,6 +81,15 @@ namespace GarnoVik.Loading
                 OnTaskProgressChanged(this.progress);
             }
         }
+
+        protected void fail(TID title, TID body, TID btn, UnityEngine.Events.UnityAction action)
+        {
+            string errorTitle = TextModel.findByNameAndReplaceLbs(title);
+            string errorMessage = TextModel.findByNameAndReplaceLbs(body);
+            string errorBtnText = TextModel.findByNameAndReplaceLbs(btn);
+            ModalPanel.Instance.Choice(errorTitle, errorMessage, errorBtnText, action);
+            state = State.Fail;
+        }
     }
 
     public abstract class DownloadTask : Task
