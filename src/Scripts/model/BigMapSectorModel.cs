@@ -9,10 +9,6 @@ public class BigMapSectorModel : BaseModel<BigMapSectorModel> {
 	public float PerlingNoiseFreq;
 	public float EdgePerlingNoiseFreq;
 
-	public BigMapSectorModel() {
-
-	}
-
 	// all rocks: locked or already completed
 	public bool isClosed() {
 		int value = (int)TID;

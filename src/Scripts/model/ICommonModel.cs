@@ -10,11 +10,7 @@ public interface ICommonModel
 	int getTHLevel();
 
 	EResource getResourceCost();
-	string getResourceCostStr();
 	EResource getResourceProduced();
-	EResource getManaResource();
-	string getBuildResource();
-	int getResourcePerHour();
 	int getCost();
 	int getUpgradeCost();
 
@@ -23,7 +19,6 @@ public interface ICommonModel
 	string getExportNameBase();
 	string getExportName();
 	string getExportNameDestroyed();
-	Point getBlockSize();
 	Point getTotalSize();
 
 	int getTotalUpgradeInSec();
@@ -33,12 +28,7 @@ public interface ICommonModel
 	ICommonModel getNextLevel();
 	ICommonModel getLastLevel();
 
-	int getMinRange();
-	int getMaxRange();
-	bool isPassable();
-	float getAttackSpeed();
 	float getDamage();
 	float getDuration();
-	Sprite getUIBigSprite();
 	Sprite getUISprite();
 }

@@ -1,24 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class TouchOnBattleMapEntity : MonoBehaviour
+public class TouchOnBattleMapEntity : TouchOnTapListener
 {
     private BattleMapGameEntity _selectedEntity;
 
-    void Start()
-    {
-        Singleton<TouchController>.Instance.OnTap += onTap;
-    }
-
-    void OnDestroy()
-    {
-        if (Singleton<TouchController>.Instance != null)
-        {
-            Singleton<TouchController>.Instance.OnTap -= onTap;
-        }
-    }
-
-    private void onTap(Vector2 worldPos)
+    protected override void onTap(Vector2 worldPos)
     {
         SceneManager sceneManager = Singleton<SceneManager>.Instance;
         if (sceneManager.isLoadingScene() || !(sceneManager.isVillage() || sceneManager.isScout()))

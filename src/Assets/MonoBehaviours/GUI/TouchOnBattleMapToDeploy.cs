@@ -1,21 +1,8 @@
 using UnityEngine;
 
-public class TouchOnBattleMapToDeploy : MonoBehaviour
+public class TouchOnBattleMapToDeploy : TouchOnTapListener
 {
-    void Start()
-    {
-        Singleton<TouchController>.Instance.OnTap += onTap;
-    }
-
-    void OnDestroy()
-    {
-        if (Singleton<TouchController>.Instance != null)
-        {
-            Singleton<TouchController>.Instance.OnTap -= onTap;
-        }
-    }
-
-    private void onTap(Vector2 worldPos)
+    protected override void onTap(Vector2 worldPos)
     {
         SceneManager sceneManager = Singleton<SceneManager>.Instance;
         BattleMap battleMap = Singleton<BattleMap>.Instance;

@@ -1,25 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class TouchOnBigMap : MonoBehaviour
+public class TouchOnBigMap : TouchOnTapListener
 {
     private BigMapGraphNode _selectedNode;
     private MovableItem _selectedMovement;
 
-    void Start()
-    {
-        Singleton<TouchController>.Instance.OnTap += onTap;
-    }
-
-    void OnDestroy()
-    {
-        if (Singleton<TouchController>.Instance != null)
-        {
-            Singleton<TouchController>.Instance.OnTap -= onTap;
-        }
-    }
-
-    private void onTap(Vector2 worldPos)
+    protected override void onTap(Vector2 worldPos)
     {
         SceneManager sceneManager = Singleton<SceneManager>.Instance;
         BigMap bigMap = Singleton<BigMap>.Instance;

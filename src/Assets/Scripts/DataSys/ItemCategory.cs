@@ -1,18 +1,12 @@
 using System.Collections.Generic;
 
 public class ItemCategory {
-	private EItemCategory _category;
 	private List<Item> _activeItems;
 	private int _curValue;
 	private int _maxValue;
 
-	public ItemCategory(EItemCategory category) {
-		_category = category;
+	public ItemCategory() {
 		_activeItems = new List<Item>();
-	}
-
-	public EItemCategory getCategory() {
-		return _category;
 	}
 
 	public List<Item> getActiveItems() {

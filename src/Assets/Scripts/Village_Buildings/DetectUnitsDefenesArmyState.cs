@@ -1,6 +1,4 @@
-using UnityEngine;
-
-public class DetectUnitsDefenesArmyState : State
+public class DetectUnitsDefenesArmyState : DetectUnitsDefenseBuildingState
 {
 	private static DetectUnitsDefenesArmyState instance = new DetectUnitsDefenesArmyState();
 
@@ -8,7 +6,7 @@ public class DetectUnitsDefenesArmyState : State
 	{
 	}
 
-	public static State Instance
+	public static new State Instance
 	{
 		get
 		{
@@ -16,33 +14,8 @@ public class DetectUnitsDefenesArmyState : State
 		}
 	}
 
-	public override void enter(BaseGameEntity entity)
+	protected override void attack(DefenseBuilding defense, BattleMapGameEntity target)
 	{
-	}
-
-	public override void execute(BaseGameEntity entity, float dt)
-	{
-		DefenseArmy defenseArmy = (DefenseArmy)entity;
-		if (defenseArmy.isDisabled())
-		{
-			defenseArmy.FSM.changeState(InactiveState.Instance);
-			return;
-		}
-		defenseArmy.detectUnits();
-		defenseArmy.targetUnits();
-		BattleMapGameEntity target = defenseArmy.getTargetSys().getTarget();
-		if (target != null)
-		{
-			defenseArmy.notifyUnitsToAttackTarget(target);
-		}
-	}
-
-	public override void exit(BaseGameEntity entity)
-	{
-	}
-
-	public override bool onMessage(BaseGameEntity agent, Telegram msg)
-	{
-		return false;
+		((DefenseArmy)defense).notifyUnitsToAttackTarget(target);
 	}
 }

@@ -32,11 +32,6 @@ public class SteeringBehavior2
 		_seekOn = false;
 	}
 
-	public bool isSeekOn()
-	{
-		return _seekOn;
-	}
-
 	public Vector2 calculate()
 	{
 		if (!_seekOn)

@@ -25,10 +25,5 @@ public abstract class Weapon
 		timeNextAvailable = SingletonEntity<GlobalTimePlanner>.Instance.battleNowSec() + timeBetweenShots;
 	}
 
-	public int getDamage()
-	{
-		return damage;
-	}
-
 	public abstract void shootAt(BattleMapGameEntity target);
 }

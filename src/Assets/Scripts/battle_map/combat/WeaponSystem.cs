@@ -18,11 +18,6 @@ public class WeaponSystem
 		currentWeapon = weapon;
 	}
 
-	public Weapon getCurrentWeapon()
-	{
-		return currentWeapon;
-	}
-
 	public virtual void takeAimAndShoot()
 	{
 		TargetingSystem targSys = owner.getTargetSys();

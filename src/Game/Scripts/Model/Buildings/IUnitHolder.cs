@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-
 public interface IUnitHolder
 {
-    IList<Unit> getHoldedUnits();
-    void removeUnit(Unit u);
 }

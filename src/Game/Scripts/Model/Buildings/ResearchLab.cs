@@ -1,15 +1,12 @@
 using System.Collections.Generic;
 using GarnoVik.Game;
 
-public class ResearchLab : Building
+public class ResearchLab : ListenedBuilding
 {
-    public delegate void ListenersDependencies();
     public delegate void TimePlannerDelegate(TID tid, TimePlanner timePlanner);
     public delegate void BoolDelegate(bool value);
     public delegate void EmptyDelegate();
 
-    public event ListenersDependencies OnRegisterListenersHandler;
-    public event ListenersDependencies OnUnRegisterListenersHandler;
     public event TimePlannerDelegate OnResearchStart;
     public event BoolDelegate OnResearchPause;
     public event EmptyDelegate OnResearchFinish;
@@ -25,29 +22,11 @@ public class ResearchLab : Building
 
         if (Singleton<SceneManager>.Instance.isVillage())
         {
-            Singleton<SceneManager>.Instance.OnMapSceneStartLoading += onMapSceneStartLoading;
-            Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded += onBattleMapSceneWasLoaded;
             getListenersInterface().addStartUpgradeListener(startUpgrade);
             getListenersInterface().addFinishUpgradeListener(finishUpgrade);
         }
 
         return result;
-    }
-
-    private void onBattleMapSceneWasLoaded()
-    {
-        if (Singleton<SceneManager>.Instance.isVillage() && OnRegisterListenersHandler != null)
-        {
-            OnRegisterListenersHandler();
-        }
-    }
-
-    private void onMapSceneStartLoading(IScene oldScene, IScene curScene)
-    {
-        if (OnUnRegisterListenersHandler != null)
-        {
-            OnUnRegisterListenersHandler();
-        }
     }
 
     private void startUpgrade()
@@ -217,13 +196,9 @@ public class ResearchLab : Building
         Client.sendCmd(cmd, this, getID().ToString());
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
-        if (Singleton<SceneManager>.Instance != null)
-        {
-            Singleton<SceneManager>.Instance.OnMapSceneStartLoading -= onMapSceneStartLoading;
-            Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
-        }
+        base.OnDestroy();
         if (getController() != null)
         {
             getListenersInterface().removeStartUpgradeListener(startUpgrade);

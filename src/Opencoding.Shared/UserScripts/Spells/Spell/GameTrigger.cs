@@ -61,11 +61,6 @@ public class GameTrigger
 		_triggers.Add(this);
 	}
 
-	public TriggerProfile getProfile()
-	{
-		return _profile;
-	}
-
 	public static void updateTriggers(IList<Unit> defUnits, IList<Building> defBuildings, IList<Unit> atkUnits, float dt)
 	{
 		for (int i = _triggers.Count - 1; i >= 0; i--)

@@ -27,6 +27,7 @@ public abstract class BHUDProductionTrain : BHUD
 		_bmEntity.getListenersInterface().addStartUpgradeListener(startUpgrade);
 		_bmEntity.getListenersInterface().addFinishUpgradeListener(finishUpgrade);
 		Singleton<UnitProductionManager>.Instance.OnProductionStart += onProductionUpdated;
+		Singleton<UnitProductionManager>.Instance.OnProductionPaused += onProductionUpdated;
 		Singleton<UnitProductionManager>.Instance.OnProductionFinish += onProductionUpdated;
 		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().addListener(getProducedResource(), changeInResource);
 
@@ -41,6 +42,7 @@ public abstract class BHUDProductionTrain : BHUD
 		if (Singleton<UnitProductionManager>.Instance != null)
 		{
 			Singleton<UnitProductionManager>.Instance.OnProductionStart -= onProductionUpdated;
+			Singleton<UnitProductionManager>.Instance.OnProductionPaused -= onProductionUpdated;
 			Singleton<UnitProductionManager>.Instance.OnProductionFinish -= onProductionUpdated;
 		}
 		if (Singleton<DataPersistent>.Instance != null && Singleton<DataPersistent>.Instance.getMainPlayer() != null)
@@ -75,15 +77,14 @@ public abstract class BHUDProductionTrain : BHUD
 	public bool setSelected(bool selected)
 	{
 		BattleMapEntityController controller = _bmEntity.getController();
-		if (selected || controller.isPreCreating() || controller.isUpgrading())
-		{
-			setShow(false);
-			return true;
-		}
-
-		bool producing = Singleton<UnitProductionManager>.Instance.isProductionOn(_bmEntity.getID());
-		setShow(!producing && !Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().isFull(getProducedResource()));
+		setShow(!selected && !controller.isPreCreating() && !controller.isUpgrading() && needShow());
 		return true;
+	}
+
+	protected virtual bool needShow()
+	{
+		bool producing = Singleton<UnitProductionManager>.Instance.isProductionOn(_bmEntity.getID());
+		return !producing && !Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().isFull(getProducedResource());
 	}
 
 	public void setShow(bool showGraphic)
