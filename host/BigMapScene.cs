@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 public static partial class GameHost
 {
@@ -25,7 +24,7 @@ public static partial class GameHost
         buildMovableItemSelectedGUI(worldGUI);
         buildMyVillageNodeSelectedGUI(worldGUI);
         buildNodeEnterBattleGUI(worldGUI);
-        bigMapUIObject(worldGUI, "PVEBigMapNodeAttackGUI").AddComponent<PVEBigMapNodeAttackGUI>();
+        child(worldGUI, "PVEBigMapNodeAttackGUI").AddComponent<PVEBigMapNodeAttackGUI>();
 
         child(swapActive, "TouchOnBigMap").AddComponent<TouchOnBigMap>();
         bigMapScene.AddComponent<BigMap>();
@@ -33,7 +32,7 @@ public static partial class GameHost
 
     static void buildNodeSelectedGUI(Transform parent)
     {
-        GameObject guiObject = bigMapUIObject(parent, "PVEBigMapNodeSelectedGUI");
+        GameObject guiObject = child(parent, "PVEBigMapNodeSelectedGUI");
         guiObject.transform.localScale = Vector3.one * BigMapGUIScale;
         PVEBigMapNodeSelectedGUI gui = guiObject.AddComponent<PVEBigMapNodeSelectedGUI>();
         gui._currentButtons = new List<PVEBigMapNodeSelectedGUI.TypeButton>();
@@ -42,7 +41,7 @@ public static partial class GameHost
         gui._offsetYButton = 0.6f;
         gui._offsetYButtonCurve = 0.3f;
 
-        Transform buttons = bigMapUIObject(guiObject.transform, "Buttons").transform;
+        Transform buttons = child(guiObject.transform, "Buttons").transform;
         nodeButton(buttons, "AttackButton", PVEBigMapNodeSelectedGUI.TypeButton.ATTACK).onClick.AddListener(gui.attackHandler);
         nodeButton(buttons, "ScoutButton", PVEBigMapNodeSelectedGUI.TypeButton.SCOUT).onClick.AddListener(gui.scoutHandler);
         nodeButton(buttons, "QuestInfoButton", PVEBigMapNodeSelectedGUI.TypeButton.QUEST_INFO).onClick.AddListener(gui.questInfoHandler);
@@ -51,7 +50,7 @@ public static partial class GameHost
         GUIBigMapNodeButton homeButton = home.GetComponent<GUIBigMapNodeButton>();
         home.onClick.AddListener(() => gui.goHomeHandler(homeButton));
 
-        bigMapUIObject(guiObject.transform, "BackGroundButton").AddComponent<Image>();
+        childImage(guiObject.transform, "BackGroundButton");
     }
 
     static Button nodeButton(Transform buttons, string name, PVEBigMapNodeSelectedGUI.TypeButton type)
@@ -63,7 +62,7 @@ public static partial class GameHost
 
     static void buildMovableItemSelectedGUI(Transform parent)
     {
-        GameObject guiObject = bigMapUIObject(parent, "PVEMovableItemSelectedGUI");
+        GameObject guiObject = child(parent, "PVEMovableItemSelectedGUI");
         guiObject.transform.localScale = Vector3.one * BigMapGUIScale;
         PVEMovableItemSelectedGUI gui = guiObject.AddComponent<PVEMovableItemSelectedGUI>();
         gui._currentButtons = new List<PVEMovableItemSelectedGUI.TypeButton>();
@@ -72,7 +71,7 @@ public static partial class GameHost
         gui._offsetYButton = 0.6f;
         gui._offsetYButtonCurve = 0.3f;
 
-        Transform buttons = bigMapUIObject(guiObject.transform, "Buttons").transform;
+        Transform buttons = child(guiObject.transform, "Buttons").transform;
         movableItemButton(buttons, "InfoButton", PVEMovableItemSelectedGUI.TypeButton.INFO, gui.onInfoHandler);
         movableItemButton(buttons, "RecallButton", PVEMovableItemSelectedGUI.TypeButton.RECALL, gui.onCallBackHandler);
         movableItemButton(buttons, "BoostButton", PVEMovableItemSelectedGUI.TypeButton.BOOST, gui.onBoostHandler);
@@ -80,7 +79,7 @@ public static partial class GameHost
         movableItemButton(buttons, "ScoutButton", PVEMovableItemSelectedGUI.TypeButton.SCOUT, gui.onScoutHandler);
         movableItemButton(buttons, "CancelButton", PVEMovableItemSelectedGUI.TypeButton.CANCEL, gui.onCancelHandler);
 
-        bigMapUIObject(guiObject.transform, "BackGroundButton").AddComponent<Image>();
+        childImage(guiObject.transform, "BackGroundButton");
     }
 
     static void movableItemButton(Transform buttons, string name, PVEMovableItemSelectedGUI.TypeButton type, System.Action<GUIMovableItemButton> handler)
@@ -91,41 +90,26 @@ public static partial class GameHost
         buttonObject.GetComponent<Button>().onClick.AddListener(() => handler(button));
     }
 
-    /// <summary>A button of a big-map action menu: its art, the cost box and the canvas group it fades in with.</summary>
     static GameObject bigMapButton(Transform parent, string name)
     {
-        GameObject buttonObject = bigMapUIObject(parent, name);
+        GameObject buttonObject = childButton<Button>(parent, name, null).gameObject;
         ((RectTransform)buttonObject.transform).sizeDelta = BigMapButtonSize;
-        buttonObject.AddComponent<Image>();
-        buttonObject.AddComponent<Button>();
         buttonObject.AddComponent<CanvasGroup>();
-        GameObject box = bigMapUIObject(buttonObject.transform, "Box");
-        bigMapUIObject(box.transform, "Cost").AddComponent<TextMeshProUGUI>();
+        childText(buttonObject.transform, "Box/Cost");
         return buttonObject;
     }
 
     static void buildMyVillageNodeSelectedGUI(Transform parent)
     {
-        GameObject guiObject = bigMapUIObject(parent, "PVEBigMapMyVillageNodeSelectedGUI");
+        GameObject guiObject = child(parent, "PVEBigMapMyVillageNodeSelectedGUI");
         PVEBigMapMyVillageNodeSelectedGUI gui = guiObject.AddComponent<PVEBigMapMyVillageNodeSelectedGUI>();
-        GameObject home = bigMapUIObject(guiObject.transform, "HomeButton");
-        home.AddComponent<Image>();
-        home.AddComponent<Button>().onClick.AddListener(gui.goHomeHandler);
+        childButton<Button>(guiObject.transform, "HomeButton", gui.goHomeHandler);
     }
 
     static void buildNodeEnterBattleGUI(Transform parent)
     {
-        GameObject guiObject = bigMapUIObject(parent, "PVEBigMapNodeEnterBattleGUI");
+        GameObject guiObject = child(parent, "PVEBigMapNodeEnterBattleGUI");
         guiObject.AddComponent<PVEBigMapNodeEnterBattleGUI>();
-        GameObject enterBattle = bigMapUIObject(guiObject.transform, "EnterBattleBtn");
-        enterBattle.AddComponent<Image>();
-        enterBattle.AddComponent<Button>();
-    }
-
-    static GameObject bigMapUIObject(Transform parent, string name)
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        return go;
+        childButton<Button>(guiObject.transform, "EnterBattleBtn", null);
     }
 }

@@ -6,7 +6,6 @@ using UnityEngine;
 
 public static partial class GameHost
 {
-    /// <summary>Loads the debug menu beside the game's scenes (the host's --debug, once the boot has finished).</summary>
     public static void loadDebugScene()
     {
         UnityHost.registerScene("DebugScene", buildDebugScene);

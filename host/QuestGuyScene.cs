@@ -10,23 +10,23 @@ public static partial class GameHost
         GameObject questGuyScene = new GameObject("QuestGuyScene");
         questGuyScene.AddComponent<QuestGuy>();
 
-        Transform window = hudObject(questGuyScene.transform, "ChapterInfo").transform;
-        hudText(window, "TitleText");
-        hudButton(window, "NextChapterButton", null);
-        hudObject(window, "BottomLeft").transform.localPosition = new Vector3(-450f, -250f, 0f);
-        hudObject(window, "TopRight").transform.localPosition = new Vector3(450f, 250f, 0f);
+        Transform window = child(questGuyScene.transform, "ChapterInfo").transform;
+        childText(window, "TitleText");
+        childButton(window, "NextChapterButton", null);
+        child(window, "BottomLeft").transform.localPosition = new Vector3(-450f, -250f, 0f);
+        child(window, "TopRight").transform.localPosition = new Vector3(450f, 250f, 0f);
 
-        GameObject scroll = hudObject(window, "BackgroundWin/Scroll");
+        GameObject scroll = child(window, "BackgroundWin/Scroll");
         scroll.AddComponent<CanvasGroup>();
         for (int i = 0; i < 3; i++)
-            hudObject(scroll.transform, "Positions/Pos0" + (i + 1)).transform.localPosition = new Vector3((i - 1) * 320f, 0f, 0f);
-        hudObject(scroll.transform, "Buttons");
-        UIButton accept = hudButton(scroll.transform, "AcceptButton", null);
-        hudText(scroll.transform, "AlreadySelectedText");
+            child(scroll.transform, "Positions/Pos0" + (i + 1)).transform.localPosition = new Vector3((i - 1) * 320f, 0f, 0f);
+        child(scroll.transform, "Buttons");
+        UIButton accept = childButton(scroll.transform, "AcceptButton", null);
+        childText(scroll.transform, "AlreadySelectedText");
 
         GUIChapterInfo chapterInfo = window.gameObject.AddComponent<GUIChapterInfo>();
         chapterInfo.btnRef = Resources.Load<GameObject>("gui/quest/QuestButton");
         accept.onClick.AddListener(chapterInfo.acceptQuest);
-        hudButton(window, "BackgroundWin/CloseButton", () => Singleton<SceneManager>.Instance.loadBigMapScene());
+        childButton(window, "BackgroundWin/CloseButton", () => Singleton<SceneManager>.Instance.loadBigMapScene());
     }
 }

@@ -4,7 +4,6 @@
 // building. GUIManager is added before the popups, whose Awake registers them with it.
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
 using PelriTor.IAP;
@@ -56,16 +55,16 @@ public static partial class GameHost
     static void buildBothGUIManager()
     {
         GameObject both = new GameObject("BothGUIManager", typeof(RectTransform));
-        hudObject(both.transform, "PoolsContainer");
-        GameObject messages = hudObject(both.transform, "Messages");
+        child(both.transform, "PoolsContainer");
+        GameObject messages = child(both.transform, "Messages");
 
-        GUIConfirmationDialog confirmation = hudObject(both.transform, "ConfirmationDialog").AddComponent<GUIConfirmationDialog>();
+        GUIConfirmationDialog confirmation = child(both.transform, "ConfirmationDialog").AddComponent<GUIConfirmationDialog>();
         Transform dialog = confirmation.transform;
-        hudText(dialog, "Dialog/Header/Text");
-        hudText(dialog, "Dialog/Content/Text");
-        UIButton accept = hudButton(dialog, "Dialog/Footer/AcceptButton", null);
-        hudText(accept.transform, "Amount/Text");
-        hudButton(dialog, "Dialog/Footer/CancelButton", null);
+        childText(dialog, "Dialog/Header/Text");
+        childText(dialog, "Dialog/Content/Text");
+        UIButton accept = childButton(dialog, "Dialog/Footer/AcceptButton", null);
+        childText(accept.transform, "Amount/Text");
+        childButton(dialog, "Dialog/Footer/CancelButton", null);
 
         BothGUIManager bothGUIManager = both.AddComponent<BothGUIManager>();
         bothGUIManager._prefabMessage = Resources.Load<GameObject>("gui/messages/Message");
@@ -73,82 +72,82 @@ public static partial class GameHost
         bothGUIManager._confirmationDialog = confirmation;
     }
 
-    /// <summary>The counters, texts, buttons and chat of the HUD, at the paths the tutorial and the popups look for.</summary>
+    // at the paths the tutorial and the popups look for
     static void buildHUD(GUIManager guiManager, TMP_FontAsset chatFont)
     {
-        Transform hud = hudObject(guiManager.transform, "HUD").transform;
+        Transform hud = child(guiManager.transform, "HUD").transform;
 
         foreach (KeyValuePair<string, EResource> counter in new Dictionary<string, EResource> {
             { "GoldCounter", EResource.GOLD }, { "GemsCounter", EResource.GEMS }, { "FoodCounter", EResource.FOOD },
             { "PoblationCounter", EResource.POBLATION }, { "ManaCounter", EResource.MANA },
             { "BuilderCounter", EResource.BUILDER }, { "ExpCounter", EResource.EXPERIENCE } })
         {
-            GameObject counterObject = hudObject(hud, "Counters/" + counter.Key);
-            hudText(counterObject.transform, "Text/Text");
+            GameObject counterObject = child(hud, "Counters/" + counter.Key);
+            childText(counterObject.transform, "Text/Text");
             counterObject.AddComponent<GUIShopResourceCounter>()._resource = counter.Value;
         }
-        hudObject(hud, "Counters/ShieldCounter");
-        hudText(hud, "Texts/PlayerName");
+        child(hud, "Counters/ShieldCounter");
+        childText(hud, "Texts/PlayerName");
 
-        GUICaptureCounter captureCounter = hudObject(hud, "CaptureCounter").AddComponent<GUICaptureCounter>();
+        GUICaptureCounter captureCounter = child(hud, "CaptureCounter").AddComponent<GUICaptureCounter>();
         foreach (string text in new[] { "CaptureText", "Text", "GoldText", "FoodText" })
-            hudText(captureCounter.transform, text);
+            childText(captureCounter.transform, text);
 
-        Transform buttons = hudObject(hud, "Buttons").transform;
+        Transform buttons = child(hud, "Buttons").transform;
 
-        UIButton shopButton = hudButton(buttons, "ShopButton", () => guiManager.showShop(string.Empty));
-        hudImage(shopButton.transform, "NotificationBadge");
-        hudText(shopButton.transform, "NotificationText");
+        UIButton shopButton = childButton(buttons, "ShopButton", () => guiManager.showShop(string.Empty));
+        childImage(shopButton.transform, "NotificationBadge");
+        childText(shopButton.transform, "NotificationText");
         shopButton.gameObject.AddComponent<GUIShopButton>();
         showIn(shopButton.gameObject, EScene.Village);
 
-        showIn(hudButton(buttons, "MapButton", guiManager.clickInMapButton).gameObject, EScene.Village);
-        showIn(hudButton(buttons, "GoToVillage", guiManager.clickInGoToVillage).gameObject, EScene.None);
+        showIn(childButton(buttons, "MapButton", guiManager.clickInMapButton).gameObject, EScene.Village);
+        showIn(childButton(buttons, "GoToVillage", guiManager.clickInGoToVillage).gameObject, EScene.None);
 
-        UIButton battleLogButton = hudButton(buttons, "BattleLogButton", guiManager.showAttackHistory);
-        hudImage(battleLogButton.transform, "NotificationBadge");
-        hudText(battleLogButton.transform, "NotificationText");
+        UIButton battleLogButton = childButton(buttons, "BattleLogButton", guiManager.showAttackHistory);
+        childImage(battleLogButton.transform, "NotificationBadge");
+        childText(battleLogButton.transform, "NotificationText");
         showIn(battleLogButton.gameObject, EScene.Village);
 
-        hudButton(buttons, "SettingButton", null);
-        hudButton(buttons, "GoToSectorButton", null);
+        childButton(buttons, "SettingButton", null);
+        childButton(buttons, "GoToSectorButton", null);
 
-        GameObject questGuyButton = hudButton(buttons, "QuestGuyButton", null).gameObject;
-        hudImage(questGuyButton.transform, "gems");
-        hudText(questGuyButton.transform, "Text");
-        hudText(questGuyButton.transform, "TextTaken");
+        GameObject questGuyButton = childButton(buttons, "QuestGuyButton", null).gameObject;
+        childImage(questGuyButton.transform, "gems");
+        childText(questGuyButton.transform, "Text");
+        childText(questGuyButton.transform, "TextTaken");
         GUIQuestButton questButton = questGuyButton.AddComponent<GUIQuestButton>();
         questButton._whereActive = new List<EScene> { EScene.None };
         questGuyButton.GetComponent<UIButton>().onClick.AddListener(questButton.clickInButton);
 
-        GameObject marchButtons = hudObject(buttons, "MarchButtons");
-        hudObject(marchButtons.transform, "BtnsContainer");
-        hudObject(marchButtons.transform, "BottomLeft").transform.localPosition = new Vector3(-150f, -50f, 0f);
-        hudObject(marchButtons.transform, "TopRight").transform.localPosition = new Vector3(150f, 50f, 0f);
+        GameObject marchButtons = child(buttons, "MarchButtons");
+        child(marchButtons.transform, "BtnsContainer");
+        child(marchButtons.transform, "BottomLeft").transform.localPosition = new Vector3(-150f, -50f, 0f);
+        child(marchButtons.transform, "TopRight").transform.localPosition = new Vector3(150f, 50f, 0f);
         marchButtons.AddComponent<GUIMarchButtonsDispatcher>();
 
         foreach (string name in new[] { "QuestLogButton", "QuestCompletedLogButton" })
         {
-            UIButton questLogButton = hudButton(buttons, name, guiManager.showQuestDialog);
+            UIButton questLogButton = childButton(buttons, name, guiManager.showQuestDialog);
             questLogButton.gameObject.AddComponent<CanvasGroup>();
-            hudText(questLogButton.transform, "TaskInfoText");
-            hudText(questLogButton.transform, "TaskInfoCounterText");
+            childText(questLogButton.transform, "TaskInfoText");
+            childText(questLogButton.transform, "TaskInfoCounterText");
             questLogButton.gameObject.AddComponent<GUIQuestLogButton>();
         }
 
-        UIButton inventoryButton = hudButton(buttons, "InventoryButton", guiManager.showItemDialog);
-        hudImage(inventoryButton.transform, "NotificationBadge");
-        hudText(inventoryButton.transform, "NotificationText");
+        UIButton inventoryButton = childButton(buttons, "InventoryButton", guiManager.showItemDialog);
+        childImage(inventoryButton.transform, "NotificationBadge");
+        childText(inventoryButton.transform, "NotificationText");
         inventoryButton.gameObject.AddComponent<GUIItemInventoryButton>()._whereActive = new List<EScene> { EScene.Village };
 
-        showIn(hudButton(buttons, "HomeButton", guiManager.clickInHomekbutton).gameObject, EScene.None);
+        showIn(childButton(buttons, "HomeButton", guiManager.clickInHomekbutton).gameObject, EScene.None);
 
         buildChat(hud, chatFont);
     }
 
     static void buildChat(Transform hud, TMP_FontAsset font)
     {
-        GameObject chatObject = hudObject(hud, "Chat");
+        GameObject chatObject = child(hud, "Chat");
         GUIChat chat = chatObject.AddComponent<GUIChat>();
         chat._font = font;
         chat._fullSize = 600;
@@ -157,91 +156,91 @@ public static partial class GameHost
         chat._maxChat = 50;
         chat._playerNameColor = new Color(1f, 0.8f, 0.2f);
 
-        hudButton(chatObject.transform, "BG", chat.clickInHide);
-        Transform full = hudObject(chatObject.transform, "FullChat").transform;
+        childButton(chatObject.transform, "BG", chat.clickInHide);
+        Transform full = child(chatObject.transform, "FullChat").transform;
 
-        GameObject content = hudObject(full, "ChatContent");
+        GameObject content = child(full, "ChatContent");
         content.AddComponent<ScrollRect>();
         ((RectTransform)content.transform).sizeDelta = new Vector2(500f, 300f);
-        ((RectTransform)hudObject(content.transform, "List").transform).sizeDelta = new Vector2(500f, 300f);
-        hudObject(content.transform, "Scrollbar");
+        ((RectTransform)child(content.transform, "List").transform).sizeDelta = new Vector2(500f, 300f);
+        child(content.transform, "Scrollbar");
 
-        GameObject input = hudObject(full, "InputField");
+        GameObject input = child(full, "InputField");
         input.AddComponent<Image>();
         input.AddComponent<InputField>();
         input.AddComponent<CanvasGroup>();
-        hudButton(full, "SendButton", chat.clickInSend).gameObject.AddComponent<CanvasGroup>();
+        childButton(full, "SendButton", chat.clickInSend).gameObject.AddComponent<CanvasGroup>();
 
-        GameObject chatBg = hudObject(full, "ChatBg");
+        GameObject chatBg = child(full, "ChatBg");
         ((RectTransform)chatBg.transform).sizeDelta = new Vector2(520f, 300f);
-        UIButton reduce = hudButton(chatBg.transform, "ReduceChat", chat.clickInButton);
-        hudImage(reduce.transform, "ReduceChatGraphic/Arrow");
-        hudButton(full, "EnableArea", chat.showFull);
+        UIButton reduce = childButton(chatBg.transform, "ReduceChat", chat.clickInButton);
+        childImage(reduce.transform, "ReduceChatGraphic/Arrow");
+        childButton(full, "EnableArea", chat.showFull);
     }
 
     static void buildShop(GUIManager guiManager, IAPHandler iapHandler)
     {
-        GameObject shopObject = hudObject(guiManager.transform, "GUIShop");
+        GameObject shopObject = child(guiManager.transform, "GUIShop");
         GUIShop shop = shopObject.AddComponent<GUIShop>();
         shop._iapHandler = iapHandler;
         iapHandler.onPurchaseFinish.AddListener(shop.purchaseFinish);
         foreach (string category in ShopBuildingCategories)
         {
-            GameObject button = hudButton(shopObject.transform, "Dialog/Categories/" + category + "Category", null).gameObject;
+            GameObject button = childButton(shopObject.transform, "Dialog/Categories/" + category + "Category", null).gameObject;
             button.GetComponent<UIButton>().onClick.AddListener(() => shop.clickInShopButton(button));
-            hudImage(button.transform, "NotificationBadge");
-            hudText(button.transform, "NotificationNumber");
+            childImage(button.transform, "NotificationBadge");
+            childText(button.transform, "NotificationNumber");
         }
         foreach (string category in ShopOtherCategories)
         {
-            GameObject button = hudButton(shopObject.transform, "Dialog/Categories/" + category + "Category", null).gameObject;
+            GameObject button = childButton(shopObject.transform, "Dialog/Categories/" + category + "Category", null).gameObject;
             button.GetComponent<UIButton>().onClick.AddListener(() => shop.clickInShopButton(button));
         }
-        hudButton(shopObject.transform, "Dialog/Header/CloseButton", shop.hide);
+        childButton(shopObject.transform, "Dialog/Header/CloseButton", shop.hide);
 
-        GameObject shopDialogObject = hudObject(guiManager.transform, "GUIShopDialog");
-        hudText(shopDialogObject.transform, "Dialog/Header/Text/Text");
-        GameObject categories = hudObject(shopDialogObject.transform, "Dialog/Categories");
+        GameObject shopDialogObject = child(guiManager.transform, "GUIShopDialog");
+        childText(shopDialogObject.transform, "Dialog/Header/Text/Text");
+        GameObject categories = child(shopDialogObject.transform, "Dialog/Categories");
         ((RectTransform)categories.transform).sizeDelta = new Vector2(1000f, 300f);
         categories.AddComponent<ScrollRect>();
-        UIList list = hudObject(categories.transform, "List").AddComponent<UIList>();
+        UIList list = child(categories.transform, "List").AddComponent<UIList>();
         list._orientation = UIList.ElementsOrientation.Horizontal;
         list._spaceBetween = 10f;
         GUIShopDialog shopDialog = shopDialogObject.AddComponent<GUIShopDialog>();
-        hudButton(shopDialogObject.transform, "Dialog/Header/BackButton", shopDialog.hideAndOpenShop);
-        hudButton(shopDialogObject.transform, "Dialog/Header/CloseButton", shopDialog.hide);
+        childButton(shopDialogObject.transform, "Dialog/Header/BackButton", shopDialog.hideAndOpenShop);
+        childButton(shopDialogObject.transform, "Dialog/Header/CloseButton", shopDialog.hide);
     }
 
-    /// <summary>The dialogs that the buttons of the selected building open, named as the buttons name them.</summary>
+    // named as the buttons of the selected building name them
     static void buildBuildingDialogs(Transform parent)
     {
-        GameObject manager = hudObject(parent, "BuildingDialogs");
+        GameObject manager = child(parent, "BuildingDialogs");
 
         GameObject info = buildingDialog(manager.transform, GUIManager.Dialogs.InfoDialog);
-        hudText(info.transform, "Dialog/Content/DescriptionText");
+        childText(info.transform, "Dialog/Content/DescriptionText");
         GUIInfoDataDialog infoDialog = info.AddComponent<GUIInfoDataDialog>();
-        hudButton(info.transform, "Dialog/Header/CloseButton", infoDialog.hide);
+        childButton(info.transform, "Dialog/Header/CloseButton", infoDialog.hide);
 
         GameObject upgrade = buildingDialog(manager.transform, GUIManager.Dialogs.UpgradeDialog);
-        hudText(upgrade.transform, "Dialog/Content/TimeText");
-        UIButton upgradeButton = hudButton(upgrade.transform, "Dialog/Footer/UpgradeButton", null);
-        hudText(upgradeButton.transform, "Text");
+        childText(upgrade.transform, "Dialog/Content/TimeText");
+        UIButton upgradeButton = childButton(upgrade.transform, "Dialog/Footer/UpgradeButton", null);
+        childText(upgradeButton.transform, "Text");
         GUIUpgradeDataDialog upgradeDialog = upgrade.AddComponent<GUIUpgradeDataDialog>();
         upgradeButton.onClick.AddListener(upgradeDialog.clickInUpgrade);
-        hudButton(upgrade.transform, "Dialog/Header/CloseButton", upgradeDialog.hide);
+        childButton(upgrade.transform, "Dialog/Header/CloseButton", upgradeDialog.hide);
 
         GameObject armyCamp = buildingDialog(manager.transform, GUIManager.Dialogs.ArmyCampInfoDialog);
-        hudText(armyCamp.transform, "Dialog/Content/CapacityText");
+        childText(armyCamp.transform, "Dialog/Content/CapacityText");
         GUIArmyCampDataDialog armyCampDialog = armyCamp.AddComponent<GUIArmyCampDataDialog>();
-        hudButton(armyCamp.transform, "Dialog/Header/CloseButton", armyCampDialog.hide);
+        childButton(armyCamp.transform, "Dialog/Header/CloseButton", armyCampDialog.hide);
 
         manager.AddComponent<GUIBuildingDialogManager>();
     }
 
     static GameObject buildingDialog(Transform parent, string name)
     {
-        GameObject dialog = hudObject(parent, name);
-        hudText(dialog.transform, "Dialog/Header/Text");
+        GameObject dialog = child(parent, name);
+        childText(dialog.transform, "Dialog/Header/Text");
         return dialog;
     }
 
@@ -249,139 +248,107 @@ public static partial class GameHost
     {
         GUIBattleLogElement elementPrefab = Resources.Load<GUIBattleLogElement>("gui/battle_log/BattleLogElement");
 
-        GameObject battleLog = hudObject(parent, "GUIBattleLogDialog");
-        Transform common = hudObject(battleLog.transform, "Dialog/Content/Common").transform;
-        hudObject(common, "RightContaint/NoData");
-        Transform data = hudObject(common, "RightContaint/Data").transform;
-        hudText(data, "PlayerName");
-        hudText(data, "ExpCounter/Text");
-        hudText(data, "DamageBg/DamagePercentage");
+        GameObject battleLog = child(parent, "GUIBattleLogDialog");
+        Transform common = child(battleLog.transform, "Dialog/Content/Common").transform;
+        child(common, "RightContaint/NoData");
+        Transform data = child(common, "RightContaint/Data").transform;
+        childText(data, "PlayerName");
+        childText(data, "ExpCounter/Text");
+        childText(data, "DamageBg/DamagePercentage");
         foreach (string star in new[] { "star01", "star02", "star03" })
-            hudImage(data, "DamageBg/DamageStars/" + star);
-        hudText(data, "Resources/GoldAmount");
-        hudText(data, "Resources/FoodAmount");
+            childImage(data, "DamageBg/DamageStars/" + star);
+        childText(data, "Resources/GoldAmount");
+        childText(data, "Resources/FoodAmount");
         verticalList(data, "SpellList")._orientation = UIList.ElementsOrientation.Horizontal;
         verticalList(data, "UnitList")._orientation = UIList.ElementsOrientation.Horizontal;
-        hudObject(common, "LeftContaint/NoData");
+        child(common, "LeftContaint/NoData");
         foreach (string scroll in new[] { "ScrollAttack", "ScrollDefense" })
         {
-            hudObject(common, "LeftContaint/" + scroll).AddComponent<ScrollRect>();
+            child(common, "LeftContaint/" + scroll).AddComponent<ScrollRect>();
             verticalList(common, "LeftContaint/" + scroll + "/List");
         }
-        hudImage(battleLog.transform, "Dialog/Content/Tabs/AttackTab/Image");
-        hudImage(battleLog.transform, "Dialog/Content/Tabs/DefenseTab/Image");
+        childImage(battleLog.transform, "Dialog/Content/Tabs/AttackTab/Image");
+        childImage(battleLog.transform, "Dialog/Content/Tabs/DefenseTab/Image");
 
         GUIBattleLogDialog battleLogDialog = battleLog.AddComponent<GUIBattleLogDialog>();
         battleLogDialog._battleLogElemntPrefab = elementPrefab;
         battleLogDialog._battleLogUnitPrefab = Resources.Load<GUIBattleLogUnitUsed>("gui/battle_log/BattleLogUnitUsed");
-        hudButton(battleLog.transform, "Dialog/Content/Tabs/AttackTab", battleLogDialog.clickInAttackTab);
-        hudButton(battleLog.transform, "Dialog/Content/Tabs/DefenseTab", battleLogDialog.clickInDefenseTab);
-        hudButton(data, "ReplayButton", battleLogDialog.clickViewReplay);
-        hudButton(data, "ShareButton", battleLogDialog.clickShare);
-        hudButton(battleLog.transform, "Dialog/Header/CloseButton", battleLogDialog.hide);
+        childButton(battleLog.transform, "Dialog/Content/Tabs/AttackTab", battleLogDialog.clickInAttackTab);
+        childButton(battleLog.transform, "Dialog/Content/Tabs/DefenseTab", battleLogDialog.clickInDefenseTab);
+        childButton(data, "ReplayButton", battleLogDialog.clickViewReplay);
+        childButton(data, "ShareButton", battleLogDialog.clickShare);
+        childButton(battleLog.transform, "Dialog/Header/CloseButton", battleLogDialog.hide);
 
-        GameObject alert = hudObject(parent, "GUIAlertBattleLog");
-        hudImage(alert.transform, "Dialog/Content/MainImage");
-        hudObject(alert.transform, "Dialog/Content/ListContainer/Scroll").AddComponent<ScrollRect>();
+        GameObject alert = child(parent, "GUIAlertBattleLog");
+        childImage(alert.transform, "Dialog/Content/MainImage");
+        child(alert.transform, "Dialog/Content/ListContainer/Scroll").AddComponent<ScrollRect>();
         verticalList(alert.transform, "Dialog/Content/ListContainer/Scroll/List");
         GUIAlertBattleLog alertBattleLog = alert.AddComponent<GUIAlertBattleLog>();
         alertBattleLog._battleLogElemntPrefab = elementPrefab;
-        hudButton(alert.transform, "Dialog/Footer/OkButton", alertBattleLog.clickInOk);
+        childButton(alert.transform, "Dialog/Footer/OkButton", alertBattleLog.clickInOk);
     }
 
     static UIList verticalList(Transform parent, string path)
     {
-        UIList list = hudObject(parent, path).AddComponent<UIList>();
+        UIList list = child(parent, path).AddComponent<UIList>();
         list._orientation = UIList.ElementsOrientation.Vertical;
         list._spaceBetween = 10f;
         return list;
     }
 
-    /// <summary>The inventory ("ItemsDialog") and the active items with a counter and a list per item category.</summary>
     static void buildItemDialogs(Transform parent)
     {
-        GameObject itemsObject = hudObject(parent, "ItemsDialog");
-        hudObject(itemsObject.transform, "Dialog/Content/Scroll").AddComponent<ScrollRect>();
-        hudObject(itemsObject.transform, "Dialog/Content/Scroll/List").AddComponent<UIList>()._spaceBetween = 10f;
-        hudText(itemsObject.transform, "Dialog/Content/Selected/Name");
-        hudText(itemsObject.transform, "Dialog/Content/Selected/Description");
-        UIButton use = hudButton(itemsObject.transform, "Dialog/Content/Selected/UseButton", null);
-        UIButton open = hudButton(itemsObject.transform, "Dialog/Content/Selected/OpenButton", null);
-        UIButton destroy = hudButton(itemsObject.transform, "Dialog/Content/Selected/DestroyButton", null);
+        GameObject itemsObject = child(parent, "ItemsDialog");
+        child(itemsObject.transform, "Dialog/Content/Scroll").AddComponent<ScrollRect>();
+        child(itemsObject.transform, "Dialog/Content/Scroll/List").AddComponent<UIList>()._spaceBetween = 10f;
+        childText(itemsObject.transform, "Dialog/Content/Selected/Name");
+        childText(itemsObject.transform, "Dialog/Content/Selected/Description");
+        UIButton use = childButton(itemsObject.transform, "Dialog/Content/Selected/UseButton", null);
+        UIButton open = childButton(itemsObject.transform, "Dialog/Content/Selected/OpenButton", null);
+        UIButton destroy = childButton(itemsObject.transform, "Dialog/Content/Selected/DestroyButton", null);
         GUIItemDialog items = itemsObject.AddComponent<GUIItemDialog>();
         use.onClick.AddListener(items.clickInUse);
         open.onClick.AddListener(items.clickInOpen);
         destroy.onClick.AddListener(items.clickInDestroy);
-        hudButton(items.transform, "Dialog/Footer/ActiveItemsButton", items.clickInActiveItems);
-        hudButton(items.transform, "Dialog/Header/CloseButton", items.hide);
+        childButton(items.transform, "Dialog/Footer/ActiveItemsButton", items.clickInActiveItems);
+        childButton(items.transform, "Dialog/Header/CloseButton", items.hide);
 
-        GameObject active = hudObject(parent, "ActiveItemDialog");
+        GameObject active = child(parent, "ActiveItemDialog");
         for (EItemCategory category = EItemCategory.UNITS; category != EItemCategory.SIZE; category++)
         {
             string name = category.ToString().ToLower();
-            hudText(active.transform, "Dialog/Content/TopPanel/" + name + "/amount");
-            hudObject(active.transform, "Dialog/Content/BotPanel/" + name + "/Category/Scroll").AddComponent<ScrollRect>();
-            hudObject(active.transform, "Dialog/Content/BotPanel/" + name + "/Category/Scroll/List").AddComponent<UIList>()._spaceBetween = 10f;
+            childText(active.transform, "Dialog/Content/TopPanel/" + name + "/amount");
+            child(active.transform, "Dialog/Content/BotPanel/" + name + "/Category/Scroll").AddComponent<ScrollRect>();
+            child(active.transform, "Dialog/Content/BotPanel/" + name + "/Category/Scroll/List").AddComponent<UIList>()._spaceBetween = 10f;
         }
         GUIActiveItemDialog activeItemDialog = active.AddComponent<GUIActiveItemDialog>();
-        hudButton(active.transform, "Dialog/Header/BackButton", activeItemDialog.clickInBack);
+        childButton(active.transform, "Dialog/Header/BackButton", activeItemDialog.clickInBack);
     }
 
     static void buildGemsDialog(GUIManager guiManager)
     {
-        GameObject gems = hudObject(guiManager.transform, "GemsDialog");
-        hudText(gems.transform, "Dialog/Header/Text");
-        hudText(gems.transform, "Dialog/Content/Text");
+        GameObject gems = child(guiManager.transform, "GemsDialog");
+        childText(gems.transform, "Dialog/Header/Text");
+        childText(gems.transform, "Dialog/Content/Text");
         GUIGemsDialog gemsDialog = gems.AddComponent<GUIGemsDialog>();
-        hudButton(gems.transform, "Dialog/Footer/GoToShopButton", gemsDialog.clickInGoToShop);
-        hudButton(gems.transform, "Dialog/Header/CloseButton", gemsDialog.hide);
+        childButton(gems.transform, "Dialog/Footer/GoToShopButton", gemsDialog.clickInGoToShop);
+        childButton(gems.transform, "Dialog/Header/CloseButton", gemsDialog.hide);
     }
 
     static void buildQuestInfoDialog(Transform parent)
     {
-        GameObject quest = hudObject(parent, "QuestInfoDialog");
-        hudText(quest.transform, "Dialog/Header/Text");
-        hudText(quest.transform, "Dialog/Content/TaskText");
-        hudText(quest.transform, "Dialog/Content/CounterText");
-        hudText(quest.transform, "Dialog/Content/RewardText");
+        GameObject quest = child(parent, "QuestInfoDialog");
+        childText(quest.transform, "Dialog/Header/Text");
+        childText(quest.transform, "Dialog/Content/TaskText");
+        childText(quest.transform, "Dialog/Content/CounterText");
+        childText(quest.transform, "Dialog/Content/RewardText");
         GUIQuestInfoVillageScene questDialog = quest.AddComponent<GUIQuestInfoVillageScene>();
-        hudButton(quest.transform, "Dialog/Footer/CancelQuestButton", questDialog.clickInCancelQuest);
-        hudButton(quest.transform, "Dialog/Footer/ClaimQuestButton", questDialog.clickInClaimQuest);
-        hudButton(quest.transform, "Dialog/Header/CloseButton", questDialog.hide);
+        childButton(quest.transform, "Dialog/Footer/CancelQuestButton", questDialog.clickInCancelQuest);
+        childButton(quest.transform, "Dialog/Footer/ClaimQuestButton", questDialog.clickInClaimQuest);
+        childButton(quest.transform, "Dialog/Header/CloseButton", questDialog.hide);
     }
 
-    // ---- HUD building blocks ----
-    /// <summary>The UI object at a path under parent, made on the way where missing.</summary>
-    static GameObject hudObject(Transform parent, string path)
-    {
-        Transform t = parent;
-        foreach (string name in path.Split('/'))
-        {
-            Transform next = t.Find(name);
-            if (next == null)
-            {
-                next = new GameObject(name, typeof(RectTransform)).transform;
-                next.SetParent(t, false);
-            }
-            t = next;
-        }
-        return t.gameObject;
-    }
-
-    static TextMeshProUGUI hudText(Transform parent, string path) { return hudObject(parent, path).AddComponent<TextMeshProUGUI>(); }
-    static Image hudImage(Transform parent, string path) { return hudObject(parent, path).AddComponent<Image>(); }
-
-    /// <summary>A button of the game (UIButton) with its image; a click calls onClick, when given.</summary>
-    static UIButton hudButton(Transform parent, string path, UnityAction onClick)
-    {
-        GameObject go = hudObject(parent, path);
-        go.AddComponent<Image>();
-        UIButton button = go.AddComponent<UIButton>();
-        if (onClick != null) button.onClick.AddListener(onClick);
-        return button;
-    }
-
-    /// <summary>The HUD object shows only in the scenes of these open modes (EScene.None is the big map).</summary>
+    // EScene.None is the big map
     static void showIn(GameObject go, params EScene[] scenes)
     {
         go.AddComponent<GUISceneActivation>()._whereActive = new List<EScene>(scenes);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -19,13 +18,6 @@ public class AttackTests : GameTest
         tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BIG_MAP_GRID_SPACE));
     }
 
-    static void tapBattleMapCell(Point cell)
-    {
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
-    }
-
-    /// <summary>From the open big map: the node is tapped, then its attack (or scout) button; the march goes, and once it
-    /// waits at the node, it is tapped and its battle (or scout) button opens the node's battle map.</summary>
     void sendAndEnter(string nodeID, bool scout)
     {
         BigMap bigMap = Singleton<BigMap>.Instance;
@@ -65,7 +57,7 @@ public class AttackTests : GameTest
         return Singleton<BattleMap>.Instance.getAttackerTeam().getUnits().Count(u => u.cell.x >= 0);
     }
 
-    /// <summary>A cell on the edge of the battle map, far from the defender's buildings.</summary>
+    // on the edge of the battle map, far from the defender's buildings
     static readonly Point DeployCell = new Point(20, 25);
 
     [Fact]
@@ -84,7 +76,7 @@ public class AttackTests : GameTest
 
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
         for (int i = 0; i < 10; i++)
-            tapBattleMapCell(DeployCell);
+            tapCell(DeployCell);
         Assert.Equal(10, deployed());
         Assert.Equal("0", text("UnitsButtonsManager/List/SpawnTID_FOOTMAN/Text"));
         Assert.True(battle.isBattleStarted());
@@ -156,7 +148,7 @@ public class AttackTests : GameTest
         Assert.Equal(0, hud.transform.Find("UnitsButtonsManager/List").childCount);
         Assert.False(hud.transform.Find("HUD/EndBattleButton").GetComponent<UnityEngine.UI.Image>().enabled);
 
-        tapBattleMapCell(DeployCell);
+        tapCell(DeployCell);
         frames(() => false, 60);
         Assert.Equal(0, deployed());
         Assert.False(battle.isBattleStarted());
@@ -164,11 +156,6 @@ public class AttackTests : GameTest
         tapHUD("HUD/MapButton");
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
         Assert.Equal(BigMapMoveInfo.MoveState.GoToOrigin, Singleton<DataPersistent>.Instance.getMainPlayer().getScoutAvaliableUnitsSys().getMoveInfo().moveState);
-    }
-
-    static List<string> messages()
-    {
-        return GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToList();
     }
 
     [Fact]
@@ -180,20 +167,20 @@ public class AttackTests : GameTest
         Building townHall = battleMap.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
 
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
-        tapBattleMapCell(townHall.cell);
+        tapCell(townHall.cell);
         Assert.Equal(0, deployed());
         Assert.False(battle.isBattleStarted());
         Assert.Contains("You cannot deploy here.", messages());
 
         for (int i = 0; i < 11; i++)
-            tapBattleMapCell(DeployCell);
+            tapCell(DeployCell);
         Assert.Equal(10, deployed());
         Assert.Contains("No troops of this kind left. Choose another troop.", messages());
         tapHUD("UnitsButtonsManager/List/SpawnTID_ARCHER");
         for (int i = 0; i < 5; i++)
-            tapBattleMapCell(DeployCell);
+            tapCell(DeployCell);
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
-        tapBattleMapCell(DeployCell);
+        tapCell(DeployCell);
         Assert.Equal(15, deployed());
         Assert.Contains("All your troops are deployed.", messages());
 
@@ -202,14 +189,14 @@ public class AttackTests : GameTest
         int hitPoints = townHall.hitPoints;
         tapHUD("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE");
         SpellModel earthquake = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_EARTH_QUAKE, items.getItemSelected().getLevel());
-        tapBattleMapCell(townHall.cell);
+        tapCell(townHall.cell);
         Assert.Equal(mana - earthquake.ManaCost, items.getCurrentMana());
         Assert.Equal((mana - earthquake.ManaCost) + "/" + items.getTotalMana(), text("HUD/ManaCounter/Text"));
         Assert.Equal(Color.red, hud.transform.Find("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE/Text").GetComponent<TMPro.TextMeshProUGUI>().color);
         Assert.True(frames(() => townHall.hitPoints < hitPoints, 60));
         Assert.Equal(hitPoints - earthquake.BuildingDamage, townHall.hitPoints);
 
-        tapBattleMapCell(townHall.cell);
+        tapCell(townHall.cell);
         Assert.Equal(mana - earthquake.ManaCost, items.getCurrentMana());
         Assert.Contains("Not enough mana.", messages());
     }
@@ -221,8 +208,8 @@ public class AttackTests : GameTest
         sendAndEnter("pve_gold_1", false);
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
-        tapBattleMapCell(DeployCell);
-        tapBattleMapCell(DeployCell);
+        tapCell(DeployCell);
+        tapCell(DeployCell);
         Unit[] footmen = battleMap.getAttackerTeam().getUnits().Where(u => u.cell.x >= 0).ToArray();
         Building goldMine = battleMap.getAllBuidingsByType(TID.TID_BUILDING_GOLD_MINE)[0];
         Point pivot = goldMine.getBlockingPivotCell();

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
@@ -18,7 +17,6 @@ public class BigMapTests : GameTest
 
     static double now() { return SingletonEntity<GlobalTimePlanner>.Instance.nowSec(); }
 
-    /// <summary>Boots as the host does against a fresh server stand-in, then taps the village's map button.</summary>
     void bootToBigMap()
     {
         boot();
@@ -36,7 +34,6 @@ public class BigMapTests : GameTest
     static BigMapGraphNode node(string id) { return map.getGraph().getNode(id); }
     static Vector2 cellPos(Point cell) { return cell.gridSpaceToWorldSpace(Constants.BIG_MAP_GRID_SPACE); }
 
-    /// <summary>The player's finger drags the map, stroke by stroke across the screen, until the camera shows target in its middle.</summary>
     static void dragCameraTo(Vector2 target)
     {
         for (int stroke = 0; stroke < 20 && Vector2.Distance(Camera.main.transform.position, target) > 0.01f; stroke++)
@@ -59,7 +56,7 @@ public class BigMapTests : GameTest
 
     static GameObject menuButton(string menu, string button) { return GameObject.Find(menu).transform.Find("Buttons/" + button).gameObject; }
 
-    /// <summary>The player's tap on a button shown on the screen, a moment after the last one (UIButton ignores a double click).</summary>
+    // a moment after the last tap: UIButton ignores a double click
     static void tap(GameObject button)
     {
         framesFor(0.2);
@@ -212,7 +209,6 @@ public class BigMapTests : GameTest
         Assert.True(now() < arrival - BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC").FloatValue - 1);
     }
 
-    /// <summary>Taps a cell, its menu's move-base button and the dialogs' accept buttons as they come.</summary>
     static void askToMoveBaseTo(Point cell)
     {
         tapWorld(cellPos(cell));
@@ -304,13 +300,6 @@ public class BigMapTests : GameTest
         return army;
     }
 
-    static void loadTables()
-    {
-        System.Collections.IEnumerator loading = new GarnoVik.Loading.AssetLoaderHelper().loadCSV(p => { });
-        while (loading.MoveNext()) { }
-    }
-
-    /// <summary>The scenery a sector's helper generates: each node's model by its cell from the sector's lower-left corner.</summary>
     static Dictionary<Point, TID> scenery(int sectorID, TID sectorTID)
     {
         BigMapNodeInfo[] infos = new BigMapNodeInfo[225];

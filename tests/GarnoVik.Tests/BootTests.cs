@@ -1,5 +1,6 @@
-using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GarnoVik.Game;
 using SimpleJSON;
 using UnityEngine;
@@ -9,7 +10,7 @@ using Xunit;
 public class BootTests : GameTest
 {
     [Fact]
-    public void bootsToTheVillageTheServerServes()
+    public void bootsToTheVillageTheServerServesOnItsCellsWithTheArmyInItsCamp()
     {
         startServer();
         GameHost.start();
@@ -18,7 +19,29 @@ public class BootTests : GameTest
         Assert.True(frames(() => GameHost.bootFinished() || GameHost.bootFailed(), 6000));
         Assert.True(GameHost.bootFinished());
         Assert.True(Client.getSocketClientSingleton().IsConnected);
-        assertVillageOf(Path.Combine(ServerDirectory, "data", "gamestate.json"));
+        JSONNode served = assertVillageOf(ServedGameState);
+        BattleMap battleMap = Singleton<BattleMap>.Instance;
+        foreach (BattleMapGameEntity blocker in battleMap.getAllBuidings().Concat<BattleMapGameEntity>(battleMap.getEnvEntities()))
+        {
+            Point pivot = blocker.calculateAndGetCollisionPivot();
+            for (int x = pivot.x; x < pivot.x + blocker.cellsCollW; x++)
+                for (int y = pivot.y; y < pivot.y + blocker.cellsCollH; y++)
+                    Assert.Equal((int)blocker.getCommonModel().getTID(), battleMap.map.navGrid.getValue(x, y));
+        }
+        IList<Unit> army = battleMap.getAttackerTeam().getUnits();
+        Assert.Equal(served["au"].Count, army.Count);
+        foreach (Unit unit in army)
+        {
+            Assert.Same(unit, Singleton<EntityManager>.Instance.getEntityFromID(unit.getID()));
+            Assert.Equal(TID.TID_BUILDING_ARMY_CAMP, unit.getBuildingAssociated().getCommonModel().getTID());
+            EntityLocalArea camp = EntityLocalArea.create(unit.getBuildingAssociated());
+            Assert.InRange(unit.cell.x, camp.lowerLeft.x, camp.topRight.x);
+            Assert.InRange(unit.cell.y, camp.lowerLeft.y, camp.topRight.y);
+        }
+        JSONNode defense = served["bm"]["du"][0];
+        List<Unit> defenders = battleMap.getDefenderTeam().getUnits().Where(u => u.getBuildingAssociated() == Singleton<EntityManager>.Instance.getEntityFromID(defense["i"].AsInt)).ToList();
+        Assert.Equal(defense["is"].Count, defenders.Count);
+        Assert.All(defenders, unit => Assert.Same(unit, Singleton<EntityManager>.Instance.getEntityFromID(unit.getID())));
     }
 
     [Fact]
@@ -34,24 +57,18 @@ public class BootTests : GameTest
         assertVillageOf(Path.Combine(Application.streamingAssetsPath, "level", "gamestates", "local_player.json"));
     }
 
-    static void assertVillageOf(string gameStateFile)
+    static JSONNode assertVillageOf(string gameStateFile)
     {
         JSONNode served = JSONNode.Parse(File.ReadAllText(gameStateFile));
-        JSONArray buildings = served["bm"]["b"].AsArray;
-        Assert.Equal(buildings.Count, Singleton<BattleMap>.Instance.getAllBuidings().Count);
-        for (int i = 0; i < buildings.Count; i++)
-        {
-            Building building = (Building)Singleton<EntityManager>.Instance.getEntityFromID(buildings[i]["i"].AsInt);
-            Assert.Equal((TID)buildings[i]["t"].AsInt, building.buildingModel.TID);
-            Assert.Equal(buildings[i]["l"].AsInt, building.buildingModel.Level);
-            Assert.Equal(new Point(buildings[i]["x"].AsInt, buildings[i]["y"].AsInt), building.cell);
-        }
-        foreach (string kind in new[] { "t", "e" })
-        {
-            JSONArray entities = served["bm"][kind].AsArray;
-            for (int i = 0; i < entities.Count; i++)
-                Assert.NotNull(Singleton<EntityManager>.Instance.getEntityFromID(entities[i]["i"].AsInt));
-        }
+        Assert.Equal(served["bm"]["b"].Count, Singleton<BattleMap>.Instance.getAllBuidings().Count);
+        foreach (string kind in new[] { "b", "t", "e" })
+            foreach (JSONNode entity in served["bm"][kind].AsArray)
+            {
+                BattleMapGameEntity placed = (BattleMapGameEntity)Singleton<EntityManager>.Instance.getEntityFromID(entity["i"].AsInt);
+                Assert.Equal(new Point(entity["x"].AsInt, entity["y"].AsInt), placed.cell);
+                if (kind == "b") Assert.Equal(((TID)entity["t"].AsInt, entity["l"].AsInt), (placed.getCommonModel().getTID(), placed.getCommonModel().getLevel()));
+            }
+        return served;
     }
 
     [Fact]

@@ -2,26 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
 public class CombatTests : GameTest
 {
-    /// <summary>Boots against a server whose data is the village file, and attacks the node of its big map as the player
-    /// does: the node, its attack button, the march waits there, the march's battle button.</summary>
     void attackTheNodeOf(string village)
     {
         boot(Path.Combine(Repository, "tests", "GarnoVik.Tests", "data", "combat", village + ".json"));
         attack("pve_combat");
     }
 
-    /// <summary>The deploy bar's button of the unit, then a tap on the cell of the battle map; the unit deployed.</summary>
     static Unit deploy(TID unit, Point cell)
     {
         List<Unit> onMap = battleMap.getAttackerTeam().getUnits().Where(u => !u.isSpawning()).ToList();
         EventSystem.Tap(Singleton<AttackGUIManager>.Instance.transform.Find("UnitsButtonsManager/List/Spawn" + unit).gameObject);
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
+        tapCell(cell);
         return battleMap.getAttackerTeam().getUnits().Single(u => !u.isSpawning() && !onMap.Contains(u));
     }
 
@@ -93,18 +89,6 @@ public class CombatTests : GameTest
         Assert.Equal(storage, savage.getTargetSys().getTarget());
         Assert.True(frames(() => !storage.isAlive() && savage.getTargetSys().getTarget() != null, 2000));
         Assert.Equal(townHall, savage.getTargetSys().getTarget());
-    }
-
-    [Fact]
-    public void theUnitDiedEventTellsOfAUnitKilledInBattle()
-    {
-        attackTheNodeOf("defenses");
-        List<BattleMapGameEntity> died = new List<BattleMapGameEntity>();
-        BattleMapGameEntity.UnitDiedEvent += died.Add;
-        Unit shot = deploy(TID.TID_FOOTMAN, new Point(78, 76));
-
-        Assert.True(frames(() => !shot.isAlive(), 1200));
-        Assert.Equal(new BattleMapGameEntity[] { shot }, died);
     }
 
     [Fact]

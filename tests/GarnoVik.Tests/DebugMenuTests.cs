@@ -8,13 +8,12 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>The debug menu's buttons, clicked by the developer once the game has started; the files they write go to a
-/// copy of the streaming assets.</summary>
 public class DebugMenuTests : GameTest
 {
     readonly string _data = Path.Combine(Path.GetTempPath(), "GarnoVik-debug-" + Guid.NewGuid().ToString("N"));
     readonly List<string> _savedMaps = new List<string>();
 
+    // the files the menu writes go to a copy of the streaming assets
     public DebugMenuTests()
     {
         string assets = Application.dataPath;
@@ -51,7 +50,6 @@ public class DebugMenuTests : GameTest
         frames(() => false, 2);
     }
 
-    /// <summary>The server answered the game state of this player or map.</summary>
     bool serverSent(string gameStateID)
     {
         string line = "{\"cmd\":{\"c\":\"" + (int)CMD.GetPlayerGameState + "\",\"a\":\"" + gameStateID + "\"}} -> 200";

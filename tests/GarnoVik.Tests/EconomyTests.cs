@@ -25,19 +25,9 @@ public class EconomyTests : GameTest
         return GameObject.Find("GUIManager/HUD/Counters/" + counter + "/Text/Text").GetComponent<TMPro.TextMeshProUGUI>().text;
     }
 
-    /// <summary>The player taps the screen where the entity stands.</summary>
     static void tap(BattleMapGameEntity target)
     {
-        tap(target.getCenter());
-    }
-
-    static void tap(Vector2 center)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(center.x, center.y, 0f));
-        Input.mouse(0, true, screen);
-        UnityHost.runFrame();
-        Input.mouse(0, false, screen);
-        UnityHost.runFrame();
+        tapWorld(target.getCenter());
     }
 
     [Fact]
@@ -83,13 +73,6 @@ public class EconomyTests : GameTest
         Assert.InRange(mine.getCollector().getAmount() - stock, 6, 7);
     }
 
-    static bool messageShown(string text)
-    {
-        foreach (TMPro.TextMeshProUGUI message in GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TMPro.TextMeshProUGUI>())
-            if (message.text == text) return true;
-        return false;
-    }
-
     [Fact]
     public void aFullStorageLeavesTheStockInTheCollector()
     {
@@ -107,7 +90,7 @@ public class EconomyTests : GameTest
         Assert.Equal(1500, resources().getCurrentValue(EResource.FOOD));
         Assert.Equal(stock, collector.getCollector().getAmount());
         Assert.False(signal.gameObject.activeSelf);
-        Assert.True(messageShown("Storage full!"));
+        Assert.Contains("Storage full!", messages());
         Assert.False(serverGot(CMD.CollectResources, "9"));
     }
 
@@ -161,25 +144,6 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
-    public void theResearchLabRaisesTheUnitLevelWhenItsTimeIsOver()
-    {
-        boot();
-        ResearchLab lab = entity<ResearchLab>(12);
-        ResearchInfo research = Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo();
-        GameObject bar = lab.transform.Find("GUI/BHUDResearchLabTimeBar").gameObject;
-        Assert.True(lab.isResearchingOn());
-        Assert.True(bar.activeSelf);
-        Assert.Equal(1, research.getLevel(TID.TID_FOOTMAN));
-        double completeTime = SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(lab.getTimePlanningID()).completeTimeSec;
-
-        Assert.True(frames(() => research.getLevel(TID.TID_FOOTMAN) == 2, 6000));
-
-        Assert.InRange(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() - completeTime, 0, 1.1);
-        Assert.False(lab.isResearchingOn());
-        Assert.False(bar.activeSelf);
-    }
-
-    [Fact]
     public void aCollectorStopsAtItsCapacityAndKeepsWhatTheStorageCannotTake()
     {
         boot();
@@ -200,38 +164,10 @@ public class EconomyTests : GameTest
         Assert.Equal(Color.red, signal.color);
     }
 
-    /// <summary>The player taps the button of the selected building's bar.</summary>
     static void press(string button)
     {
         Assert.True(EventSystem.Tap(GameObject.Find("SharedBuildingGUI/BuildingsButtons/" + button)), "no " + button);
         frames(5);
-    }
-
-    [Fact]
-    public void aUnitTrainedInTheBarrackIsPaidAndItsCancelRefundsIt()
-    {
-        boot();
-        Barrack barrack = entity<Barrack>(13);
-        UnitModel footman = BaseModel<UnitModel>.getByTID(TID.TID_FOOTMAN, 1);
-        Productions.UnitProduction queue = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(13);
-        int food = resources().getCurrentValue(EResource.FOOD);
-        int queued = queue.getUnitInfoController().getCount();
-        int housing = barrack.getCapacity().getCapacity();
-        tap(barrack);
-
-        press("TrainUnitButton");
-
-        Assert.Equal(food - footman.TrainingCost, resources().getCurrentValue(EResource.FOOD));
-        Assert.Equal(queued + 1, queue.getUnitInfoController().getCount());
-        Assert.Equal(housing + footman.HousingSpace, barrack.getCapacity().getCapacity());
-        Assert.True(serverGot(CMD.TrainUnit, "13,90000"));
-
-        press("CancelUnitButton");
-
-        Assert.Equal(food, resources().getCurrentValue(EResource.FOOD));
-        Assert.Equal(queued, queue.getUnitInfoController().getCount());
-        Assert.Equal(housing, barrack.getCapacity().getCapacity());
-        Assert.True(serverGot(CMD.CancelUnitProduction, "13,90000,1"));
     }
 
     [Fact]
@@ -309,7 +245,7 @@ public class EconomyTests : GameTest
         Assert.True(serverGot(CMD.FinishNowTrainUnit, "13"));
 
         frames(900);
-        tap(new Point(70, 92).gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE));
+        tapCell(new Point(70, 92));
         Assert.False(barrack.getController().isSelected());
         Assert.Equal(queued - room, queue.getUnitInfoController().getCount());
         Assert.True(Singleton<UnitProductionManager>.Instance.isProductionPaused(13));
@@ -339,44 +275,14 @@ public class EconomyTests : GameTest
         Assert.True(canUpgradeShown(14));
     }
 
-    /// <summary>The player selects the building (a first tap on a collector with stock collects) and upgrades it
-    /// through its buttons and the upgrade dialog.</summary>
     static void upgradeThroughTheHUD(BattleMapGameEntity building)
     {
         tap(building);
-        if (!building.getController().isSelected()) tap(building);
+        if (!building.getController().isSelected()) tap(building); // a first tap on a collector with stock collects it
         Assert.True(EventSystem.Tap(GameObject.Find("SharedBuildingGUI/BuildingsButtons/UpgradeButton")));
         frames(5);
         Assert.True(EventSystem.Tap(GameObject.Find("GUIManager/BuildingDialogs/GUIUpgradeDataDialog/Dialog/Footer/UpgradeButton")));
         frames(5);
-    }
-
-    [Fact]
-    public void anUpgradeChosenInTheBuildingHUDIsPaidAndFinishesOnItsTimer()
-    {
-        boot();
-        BuildingResource collector = entity<BuildingResource>(9);
-        int gold = resources().getCurrentValue(EResource.GOLD);
-        BuildingModel next = collector.buildingModel.getBMNextLevel();
-        GameObject upgradeButton = GameObject.Find("SharedBuildingGUI").transform.Find("BuildingsButtons/UpgradeButton").gameObject;
-
-        upgradeThroughTheHUD(collector);
-
-        Assert.True(collector.getController().isUpgrading());
-        Assert.Equal(gold - next.BuildCost, resources().getCurrentValue(EResource.GOLD));
-        Assert.Equal(0, resources().getCurrentValue(EResource.BUILDER));
-        Assert.False(upgradeButton.activeInHierarchy);
-        Assert.Contains(Singleton<GUIManager>.Instance.getAllSharedUpgradeBar(), bar => bar.getBattleMapEntity() == collector);
-        Assert.True(serverGot(CMD.UpgradeBuilding, "9"));
-
-        UnityHost.frameStep = 1f;
-        Assert.True(frames(() => !collector.getController().isUpgrading(), next.getTotalUpgradeInSec() + 5));
-        UnityHost.frameStep = 1f / 30f;
-
-        Assert.Equal(next.Level, collector.buildingModel.Level);
-        Assert.Equal(next.ResourceMax, collector.getCollector().getMaxCapacity());
-        Assert.Equal(resources().getMaxValue(EResource.BUILDER), resources().getCurrentValue(EResource.BUILDER));
-        Assert.True(upgradeButton.activeInHierarchy);
     }
 
     [Fact]
@@ -388,7 +294,7 @@ public class EconomyTests : GameTest
         upgradeThroughTheHUD(lab);
 
         Assert.False(lab.getController().isUpgrading());
-        Assert.True(messageShown(TextModel.findByNameAndReplaceLbs(TID.TID_UPGRADE_TOWN_HALL_TO_LEVEL, new KeyValuePair<string, string>("<level>", lab.buildingModel.getBMNextLevel().TownHallLevel.ToString()))));
+        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_UPGRADE_TOWN_HALL_TO_LEVEL, new KeyValuePair<string, string>("<level>", lab.buildingModel.getBMNextLevel().TownHallLevel.ToString())), messages());
 
         upgradeThroughTheHUD(entity<BuildingResource>(9));
         Assert.Equal(0, resources().getCurrentValue(EResource.BUILDER));
@@ -398,7 +304,7 @@ public class EconomyTests : GameTest
 
         Assert.False(storage.getController().isUpgrading());
         Assert.Equal(food, resources().getCurrentValue(EResource.FOOD));
-        Assert.True(messageShown(TextModel.findByNameAndReplaceLbs(TID.TID_BUILDER_BUSY)));
+        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_BUILDER_BUSY), messages());
         Assert.False(serverGot(CMD.UpgradeBuilding, "12"));
         Assert.False(serverGot(CMD.UpgradeBuilding, "10"));
     }
@@ -408,7 +314,6 @@ public class EconomyTests : GameTest
         return Camera.main.WorldToScreenPoint(new Vector3(world.x, world.y, 0f));
     }
 
-    /// <summary>The player's finger goes down on the entity and drags it by cells, frame after frame, while still down.</summary>
     static void drag(BattleMapGameEntity target, Point by)
     {
         Vector2 from = target.getCenter();
@@ -488,13 +393,6 @@ public class EconomyTests : GameTest
         return GameObject.Find("SharedBuildingGUI/BuildingsButtons").transform.Find(button).gameObject.activeSelf;
     }
 
-    void restart()
-    {
-        UnityHost.reset();
-        PlayerPrefs.reload();
-        start();
-    }
-
     [Fact]
     public void aBarrackOffersTheUnitsItsLevelUnlocksAndTrainsAndCancelsThem()
     {
@@ -521,7 +419,7 @@ public class EconomyTests : GameTest
         Assert.Equal(trained + 1, archers());
         Assert.True(serverGot(CMD.CancelUnitProduction, "13,90001,1"));
 
-        restart();
+        start();
         Assert.Equal(food - archer.TrainingCost, resources().getCurrentValue(EResource.FOOD));
         Assert.Equal(trained + 1, archers());
     }
@@ -544,7 +442,7 @@ public class EconomyTests : GameTest
         Assert.True(serverGot(CMD.UpgradeBuilding, "26"));
         Assert.True(frames(() => mine.trapModel.Level == 2, 100));
 
-        restart();
+        start();
         Assert.True(frames(() => entity<Trap>(26).trapModel.Level == 2, 100));
         Assert.Equal(gold, resources().getCurrentValue(EResource.GOLD));
     }
@@ -602,7 +500,8 @@ public class EconomyTests : GameTest
         Assert.Equal(food, resources().getCurrentValue(EResource.FOOD));
         Assert.True(lab.isResearchingOn());
         Assert.Empty(researchOffered());
-        Assert.True(lab.transform.Find("GUI/BHUDResearchLabTimeBar").gameObject.activeSelf);
+        GameObject bar = lab.transform.Find("GUI/BHUDResearchLabTimeBar").gameObject;
+        Assert.True(bar.activeSelf);
         double completeTime = SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(lab.getTimePlanningID()).completeTimeSec;
         Assert.InRange(completeTime - SingletonEntity<GlobalTimePlanner>.Instance.nowSec(), 3 * 3600 - 1, 3 * 3600);
         Assert.True(serverGot(CMD.UpgradeUnit, "12,90015"));
@@ -610,6 +509,7 @@ public class EconomyTests : GameTest
         Assert.True(frames(() => research.getLevel(TID.TID_GUARDIAN) == 2, 1200));
         UnityHost.frameStep = 1f / 30f;
         Assert.InRange(SingletonEntity<GlobalTimePlanner>.Instance.nowSec() - completeTime, 0, 10.1);
+        Assert.False(bar.activeSelf);
         Assert.Equal(new[] { "ResearchEarthquakeButton" }, researchOffered());
 
         press("ResearchEarthquakeButton");

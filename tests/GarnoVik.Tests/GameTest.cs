@@ -12,19 +12,20 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>
-/// The base of the tests that start the game as the host does: each test has its own saves and, once it boots, its own
-/// server stand-in on a free port, whose printed lines it keeps.
-/// </summary>
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The base of the tests that start the game as the host does: each test has its own saves and, once it boots, its own
+// server stand-in on a free port, whose printed lines it keeps.
 public abstract class GameTest : IDisposable
 {
     protected static readonly string Repository = repository();
     protected static readonly string ServerDirectory = serverDirectory();
+    protected static readonly string ServedGameState = Path.Combine(ServerDirectory, "data", "gamestate.json");
     protected Process _server;
     protected readonly List<string> _serverLines = new List<string>();
     protected readonly GameLog _gameLog = new GameLog();
 
-    /// <summary>The game's log (Debug.Log writes a line to standard output), kept as it goes on to the console.</summary>
+    // Debug.Log writes to standard output: the game's log, kept as it goes on to the console
     protected class GameLog : StringWriter
     {
         public readonly TextWriter console = Console.Out;
@@ -71,7 +72,6 @@ public abstract class GameTest : IDisposable
         return port;
     }
 
-    /// <summary>The server stand-in on a free port, seeded from dataFile when given; the host is pointed at it.</summary>
     protected void startServer(string dataFile = null)
     {
         int port = freePort();
@@ -83,27 +83,29 @@ public abstract class GameTest : IDisposable
         GameHost.serverAddress = "127.0.0.1:" + port;
     }
 
-    /// <summary>The server stand-in, then the game started as the host does, without the tutorial unless asked; atStart
-    /// runs once the game is started; it runs until the boot has finished.</summary>
-    protected void boot(string dataFile = null, bool tutorial = false, Action atStart = null)
+    protected void boot(string dataFile = null, bool tutorial = false)
     {
         startServer(dataFile);
-        start(tutorial, atStart);
+        start(tutorial);
     }
 
-    /// <summary>The game started again as the host does, against the server already up.</summary>
-    protected void start(bool tutorial = false, Action atStart = null)
+    protected void start(bool tutorial = false)
     {
         GameHost.start();
         Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = tutorial;
-        if (atStart != null) atStart();
         Assert.True(frames(GameHost.bootFinished, 6000));
     }
 
-    /// <summary>A data file for the server: the served game state after change.</summary>
+    // the CSV tables, loaded as the boot's loading task does, for tests that need only the game's data
+    protected static void loadTables()
+    {
+        System.Collections.IEnumerator loading = new GarnoVik.Loading.AssetLoaderHelper().loadCSV(p => { });
+        while (loading.MoveNext()) { }
+    }
+
     protected static string servedWith(Action<JsonNode> change)
     {
-        JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")));
+        JsonNode state = JsonNode.Parse(File.ReadAllText(ServedGameState));
         change(state);
         string directory = Path.Combine(Application.persistentDataPath, "served");
         Directory.CreateDirectory(directory);
@@ -112,7 +114,6 @@ public abstract class GameTest : IDisposable
         return Path.Combine(directory, "gamestate.json");
     }
 
-    /// <summary>From the village: the big map, the node's attack button, the march waits at the node, its battle button.</summary>
     protected static void attack(string nodeID)
     {
         EventSystem.Tap(GameObject.Find("MapButton"));
@@ -129,7 +130,6 @@ public abstract class GameTest : IDisposable
         Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
     }
 
-    /// <summary>Frames until the condition holds, at most maxFrames; whether it holds.</summary>
     protected static bool frames(Func<bool> until, int maxFrames = 300)
     {
         for (int i = 0; i < maxFrames && !until(); i++)
@@ -145,7 +145,6 @@ public abstract class GameTest : IDisposable
         for (int i = 0; i < count; i++) UnityHost.runFrame();
     }
 
-    /// <summary>The mismatches the game's reply checks (CMDCheck) logged.</summary>
     protected string[] mismatches()
     {
         return _gameLog.ToString().Split('\n').Where(l => l.StartsWith("Error: ") && (l.Contains(" failed: ") || l.Contains("::"))).ToArray();
@@ -156,14 +155,12 @@ public abstract class GameTest : IDisposable
         lock (_serverLines) return _serverLines.Any(l => l.Contains(text));
     }
 
-    /// <summary>The server received the command with these arguments, waiting a while for it.</summary>
     protected bool serverGot(GarnoVik.Game.CMD cmd, string args)
     {
         string line = "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args + "\"}}";
         return frames(() => serverGot(line), 300);
     }
 
-    /// <summary>The player's tap at a world position: the finger goes down and up on the screen point under it.</summary>
     protected static void tapWorld(Vector2 worldPos)
     {
         Vector3 screen = Camera.main.WorldToScreenPoint(worldPos);
@@ -171,5 +168,16 @@ public abstract class GameTest : IDisposable
         UnityHost.runFrame();
         Input.mouse(0, false, screen);
         UnityHost.runFrame();
+    }
+
+    protected static void tapCell(Point cell)
+    {
+        tapWorld(cell.gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE));
+    }
+
+    // the texts of the game's messages (BothGUIManager), of the color when given
+    protected static string[] messages(Color? color = null)
+    {
+        return GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Where(t => color == null || t.color == color).Select(t => t.text).ToArray();
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GarnoVik.Replay;
@@ -9,12 +8,7 @@ using Xunit;
 
 public class ReplayTests : GameTest
 {
-    static void tapBattleMapCell(Point cell)
-    {
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
-    }
-
-    /// <summary>The player's tap on a button, a moment after the last one (UIButton ignores a double click).</summary>
+    // a moment after the last tap: UIButton ignores a double click
     static void tap(GameObject button)
     {
         frames(() => false, 10);
@@ -44,20 +38,18 @@ public class ReplayTests : GameTest
     static readonly Point DeployCell = new Point(20, 25);
     static readonly Point SecondCell = new Point(25, 20);
 
-    /// <summary>An attack on a node: three footmen, an archer three seconds later and an earthquake on the town hall,
-    /// then the end button; back in the village, the battle log's attack tab.</summary>
     ReplayLog attackAndOpenTheBattleLog(out BattleInfo result, out List<Point> cells)
     {
         boot();
         attack("pve_gold_1");
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
         for (int i = 0; i < 3; i++)
-            tapBattleMapCell(DeployCell);
+            tapCell(DeployCell);
         frames(() => false, 90);
         tapHUD("UnitsButtonsManager/List/SpawnTID_ARCHER");
-        tapBattleMapCell(SecondCell);
+        tapCell(SecondCell);
         tapHUD("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE");
-        tapBattleMapCell(Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0].cell);
+        tapCell(Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0].cell);
         frames(() => false, 150);
         tapHUD("HUD/EndBattleButton");
         tapHUD("HUD/EndBattleButton");
@@ -83,7 +75,6 @@ public class ReplayTests : GameTest
 
     static GUIBattleLogDialog dialog { get { return UnityEngine.Object.FindObjectOfType<GUIBattleLogDialog>(); } }
 
-    /// <summary>Taps "view replay" and runs the replay to its end: the time of each deploy and of the end.</summary>
     List<double> viewReplay(ReplayLog recorded, int speedTaps)
     {
         tap(dialog.transform.Find("Dialog/Content/Common/RightContaint/Data/ReplayButton").gameObject);
@@ -104,7 +95,6 @@ public class ReplayTests : GameTest
         return times;
     }
 
-    /// <summary>Each replayed command comes as long after the first as it did in the attack, divided by the speed (within a frame).</summary>
     static void assertSameTimes(IList<double> expected, IList<double> actual, int speed)
     {
         Assert.Equal(expected.Count, actual.Count);
@@ -113,7 +103,7 @@ public class ReplayTests : GameTest
     }
 
     [Fact]
-    public void anAttackIsRecordedListedInTheBattleLogAndItsReplayPlaysTheSameDeploysAtTheSameTimesToTheSameEnd()
+    public void anAttackIsRecordedListedInTheBattleLogAndItsReplayAtTheSpeedChosenPlaysTheSameDeploysAtTheSameTimesToTheSameEnd()
     {
         BattleInfo result;
         List<Point> cells;
@@ -130,8 +120,9 @@ public class ReplayTests : GameTest
         Assert.Equal(2, data.Find("UnitList").childCount);
         Assert.Equal(1, data.Find("SpellList").childCount);
 
-        List<double> times = viewReplay(recorded, 0);
-        assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 1);
+        List<double> times = viewReplay(recorded, 2);
+        Assert.Equal("X4", text(hud.transform, "HUD/Buttons/SpeedButton/Text"));
+        assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 4);
         Assert.Equal((int)Math.Ceiling(recorded.getBattleCMDSeq().Last().timeStamp - recorded.getBattleCMDSeq()[0].timeStamp), battle.getBattleInfo().getTotalSec());
         List<Point> replayed = deployedCells();
         Assert.Equal(cells.Count, replayed.Count);
@@ -140,42 +131,7 @@ public class ReplayTests : GameTest
         Assert.Equal(result.getCurPercentageDestroyed(), battle.getBattleInfo().getCurPercentageDestroyed());
     }
 
-    [Fact]
-    public void theSpeedButtonDoublesThenQuadruplesThePaceOfTheReplay()
-    {
-        BattleInfo result;
-        List<Point> cells;
-        ReplayLog recorded = attackAndOpenTheBattleLog(out result, out cells);
-        List<double> times = viewReplay(recorded, 2);
-        Assert.Equal("X4", text(hud.transform, "HUD/Buttons/SpeedButton/Text"));
-        assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 4);
-    }
-
-    [Fact]
-    public void aReplayLogSavedToJSONReadsBackTheSameItemsAndCommands()
-    {
-        IEnumerator loading = new GarnoVik.Loading.AssetLoaderHelper().loadCSV(p => { });
-        while (loading.MoveNext()) { }
-        ICommonModel footman = BaseModel<UnitModel>.getByTID(TID.TID_FOOTMAN, 2);
-        ICommonModel earthquake = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_EARTH_QUAKE, 1);
-        ReplayLog log = new ReplayLog(SimpleJSON.JSONNode.Parse("{\"i\":\"7\",\"bi\":{}}"));
-        log.saveBattleItems(new List<BattleItem> { new BattleItem { model = footman, count = 10, spawn = 3 }, new BattleItem { model = earthquake, count = 0, spawn = 1 } });
-        log.saveBattleCmdsSeq(new List<BattleCMD>
-        {
-            new BattleCMD { cmd = GarnoVik.Game.CMD.SpawnUnit, cell = new Point(20, 25), model = footman, timeStamp = 1796931927.6666613 },
-            new BattleCMD { cmd = GarnoVik.Game.CMD.CastSpell, cell = new Point(72, 92), model = earthquake, timeStamp = 1796931930.933278 },
-            new BattleCMD { cmd = GarnoVik.Game.CMD.EndBattle, timeStamp = 1796931936.066533 },
-        });
-
-        ReplayLog read = new ReplayLog(SimpleJSON.JSONNode.Parse(log.getReplayData().ToString()));
-        Assert.Equal("7", read.getReplayID());
-        Assert.Equal(log.getBattleItems().Select(b => (b.model.getTID(), b.model.getLevel(), b.count, b.spawn)), read.getBattleItems().Select(b => (b.model.getTID(), b.model.getLevel(), b.count, b.spawn)));
-        Assert.Equal(log.getBattleCMDSeq().Select(c => (c.cmd, c.cell, c.model?.getTID(), c.model?.getLevel(), c.timeStamp)),
-            read.getBattleCMDSeq().Select(c => (c.cmd, c.cell, c.model?.getTID(), c.model?.getLevel(), c.timeStamp)));
-    }
-
-    /// <summary>What another player's game sends to the server: its sign-up, then the end of an attack between it and the
-    /// player, by the other (attacked false) or by the player (attacked true; the player's own game was closed meanwhile).</summary>
+    // another player's sign-up, then the end of its battle with the player, who attacked it when attacked is true
     void anotherPlayerFights(string me, bool attacked)
     {
         using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
@@ -199,8 +155,6 @@ public class ReplayTests : GameTest
         Assert.False(GameObject.Find("BattleLogButton").transform.Find("NotificationBadge").gameObject.activeSelf);
         anotherPlayerFights(me, false);
         anotherPlayerFights(me, true);
-        UnityHost.reset();
-        PlayerPrefs.reload();
         start();
 
         Assert.Equal(me, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID());

@@ -16,7 +16,6 @@ public class ShopTests : GameTest
         lock (_serverLines) return new List<string>(_serverLines);
     }
 
-    /// <summary>The arguments of each command the server received, waiting a while for the first one.</summary>
     List<string> received(CMD cmd)
     {
         string prefix = "POST /api/v1/cmd {\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"";
@@ -47,12 +46,6 @@ public class ShopTests : GameTest
         return GameObject.Find(path) != null;
     }
 
-    static void loadTables()
-    {
-        System.Collections.IEnumerator loading = new GarnoVik.Loading.AssetLoaderHelper().loadCSV(p => { });
-        while (loading.MoveNext()) { }
-    }
-
     static List<string> rows(string list)
     {
         return GameObject.Find(list).transform.Cast<Transform>().Select(t => t.name).ToList();
@@ -61,11 +54,6 @@ public class ShopTests : GameTest
     static string text(string path)
     {
         return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text;
-    }
-
-    static List<TextMeshProUGUI> messages()
-    {
-        return GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TextMeshProUGUI>().ToList();
     }
 
     static Player player()
@@ -197,7 +185,7 @@ public class ShopTests : GameTest
         openShop("Treasure");
         tap(ShopRows + "/gems_pack_1");
         Assert.Equal(gems, resource(EResource.GEMS));
-        Assert.Contains(messages(), m => m.text == TextModel.findByNameAndReplaceLbs(TID.TID_PURCHASE_ERROR) && m.color == Color.red);
+        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_PURCHASE_ERROR), messages(Color.red));
         Assert.Empty(received(CMD.AddResource));
 
         IAPHandler store = GameObject.Find("IAPHandler").GetComponent<IAPHandler>();
@@ -229,12 +217,11 @@ public class ShopTests : GameTest
         openShop("Defense");
         Assert.Equal(built + "/" + built, text(ShopRows + "/Mortar/Amount/Text"));
         tap(ShopRows + "/Mortar");
-        Assert.Contains(messages(), m => m.color == Color.red && m.text == TextModel.findByNameAndReplaceLbs(TID.TID_YOU_HAVE_MAXIMUM_NUMBER_BUILDING));
+        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_YOU_HAVE_MAXIMUM_NUMBER_BUILDING), messages(Color.red));
         Assert.Equal(built, amountBuilt(TID.TID_BUILDING_MORTAR));
         Assert.Equal("1/1", text(ShopRows + "/Chicken Trap/Amount/Text"));
         tap(ShopRows + "/Chicken Trap");
-        Assert.Contains(messages(), m => m.color == Color.red
-            && m.text == TextModel.findByNameAndReplaceLbs(TID.TID_UPGRADE_TOWN_HALL_TO_LEVEL_TO_BUILD_MORE, new KeyValuePair<string, string>("<level>", "3")));
+        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_UPGRADE_TOWN_HALL_TO_LEVEL_TO_BUILD_MORE, new KeyValuePair<string, string>("<level>", "3")), messages(Color.red));
         Assert.False(visible("SharedBuildingGUI/ConstructionButtons"));
         Assert.Equal(gold, resource(EResource.GOLD));
         Assert.Empty(received(CMD.BuyShield).Concat(received(CMD.BuyBuilding)));
@@ -271,7 +258,7 @@ public class ShopTests : GameTest
         tap("InventoryButton");
         Assert.True(visible("ItemsDialog"));
 
-        SimpleJSON.JSONNode served = SimpleJSON.JSONNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")))["ii"];
+        SimpleJSON.JSONNode served = SimpleJSON.JSONNode.Parse(File.ReadAllText(ServedGameState))["ii"];
         List<string> expected = new List<string>();
         for (int i = 0; i < served["i"].Count; i++)
             if (served["i"][i]["ct"].AsInt == 0)
@@ -398,7 +385,7 @@ public class ShopTests : GameTest
 
         select("Ancient Dart Tower");
         tap("ItemsDialog/Dialog/Content/Selected/UseButton");
-        Assert.Contains(messages(), m => m.color == Color.red && m.text == TextModel.findByNameAndReplaceLbs(TID.TID_ITEM_CANNOT_ITEM));
+        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_ITEM_CANNOT_ITEM), messages(Color.red));
         Assert.Contains("Ancient Dart Tower", rows(ItemCards));
         Assert.Equal(towers, amountBuilt(TID.TID_BUILDING_ANCIENT_DART_TOWER));
         Assert.Single(received(CMD.UseItem));
@@ -416,12 +403,7 @@ public class ShopTests : GameTest
     [Fact]
     public void aNewPlayerWhoseFirstChestArrivesByCaravanIsGuidedToCollectItThenToTheInventory()
     {
-        string served = Path.Combine(Path.GetTempPath(), "GarnoVik-shop-data-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(served);
-        System.Text.Json.Nodes.JsonNode state = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(ServerDirectory, "data", "gamestate.json")));
-        state["ii"]["i"].AsArray().Remove(state["ii"]["i"].AsArray().First(i => i["c"] != null));
-        File.WriteAllText(Path.Combine(served, "gamestate.json"), state.ToJsonString());
-        boot(Path.Combine(served, "gamestate.json"));
+        boot(servedWith(state => state["ii"]["i"].AsArray().Remove(state["ii"]["i"].AsArray().First(i => i["c"] != null))));
         Assert.DoesNotContain(inventory().getAllItems(), i => i.getModel().ContainsItem);
 
         CaravanManager caravans = player().getCaravanM();

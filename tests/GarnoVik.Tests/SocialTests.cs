@@ -7,17 +7,15 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Quests, caravans and chat, played from the start against the server stand-in.</summary>
 public class SocialTests : GameTest
 {
     static long servedSec(JsonNode state, int plus) { return long.Parse((string)state["meta"]["s"]) + plus; }
 
-    /// <summary>The request line of a command as the server logs it: its CMD number, then the start of its arguments.</summary>
     static string command(GarnoVik.Game.CMD cmd, string args = "") { return "{\"cmd\":{\"c\":\"" + (int)cmd + "\",\"a\":\"" + args; }
 
     // ---- the player's hands ----
 
-    /// <summary>A player's tap on a button, with the frames a button needs between two taps.</summary>
+    // with the frames a button needs between two taps
     static void tap(GameObject go)
     {
         UnityHost.runFrames(5);
@@ -27,8 +25,8 @@ public class SocialTests : GameTest
 
     static void tap(Transform parent, string path) { tap(parent.Find(path).gameObject); }
 
-    /// <summary>Taps until what the tap does is done. A test's clock runs ahead of the server's, and a game state load
-    /// sets it back to the server's: the buttons then refuse taps until it passes their last click again.</summary>
+    // A test's clock runs ahead of the server's, and a game state load sets it back to the server's: the buttons then
+    // refuse taps until it passes their last click again.
     static bool tapUntil(GameObject go, Func<bool> done)
     {
         for (int i = 0; i < 600 && !done(); i++)
@@ -40,11 +38,6 @@ public class SocialTests : GameTest
     }
 
     static string text(Transform parent, string path) { return parent.Find(path).GetComponent<TextMeshProUGUI>().text; }
-
-    static string[] messages()
-    {
-        return GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
-    }
 
     // ---- places ----
 
@@ -58,7 +51,6 @@ public class SocialTests : GameTest
         Assert.True(frames(() => bigMap().bigMapOpen && !Singleton<SceneManager>.Instance.isLoadingScene(), 100));
     }
 
-    /// <summary>On the big map, the HUD's quest button brings the camera to the quest guy, whose node is then tapped.</summary>
     static BigMapNodeInfo selectTheQuestGuy()
     {
         Point cell = QuestGuy.getClossestCellTo(player().getPlayerInfo().getMapCell());
@@ -71,7 +63,6 @@ public class SocialTests : GameTest
         return questGuy;
     }
 
-    /// <summary>The march of the units sent goes; once it waits at its node it is tapped, then its button.</summary>
     static void enterWhenArrived(AvaliableUnitsSys units, string button)
     {
         Assert.NotNull(units.getMoveInfo());
@@ -82,7 +73,6 @@ public class SocialTests : GameTest
         tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/" + button));
     }
 
-    /// <summary>The quest guy's node is scouted; the scout meets him and his window opens.</summary>
     static Transform meetTheQuestGuy()
     {
         selectTheQuestGuy();
@@ -125,10 +115,10 @@ public class SocialTests : GameTest
         Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
         Transform attackGUI = Singleton<AttackGUIManager>.Instance.transform;
         tap(attackGUI, "UnitsButtonsManager/List/SpawnTID_FOOTMAN");
-        for (int i = 0; i < 3; i++) tapWorld(GridExtensions.gridSpaceToWorldSpace(new Point(20 + i, 25), Constants.BATTLE_MAP_GRID_SPACE));
+        for (int i = 0; i < 3; i++) tapCell(new Point(20 + i, 25));
         Assert.Equal(3, quests().getCurQuest().getConditions()[0].getValue());
         Assert.Equal("3/10", text(GameObject.Find("QuestLogButton").transform, "TaskInfoCounterText"));
-        for (int i = 3; i < 10; i++) tapWorld(GridExtensions.gridSpaceToWorldSpace(new Point(20 + i, 25), Constants.BATTLE_MAP_GRID_SPACE));
+        for (int i = 3; i < 10; i++) tapCell(new Point(20 + i, 25));
         Assert.True(quests().isThereAnyQuestToClaim());
 
         tap(attackGUI, "HUD/EndBattleButton");
@@ -298,9 +288,8 @@ public class SocialTests : GameTest
         Assert.Contains("[Aldric]:", chatLines()[0]);
         Assert.EndsWith("hello **** village", chatLines()[0]);
 
-        GameHost.start();
-        Singleton<GarnoVik.Loading.StartGameFlow>.Instance._playTutorialIfNecesary = false;
-        Assert.True(frames(() => GameHost.bootFinished() && chatLines().Length == 1, 6000));
+        start();
+        Assert.True(frames(() => chatLines().Length == 1, 600));
         Assert.EndsWith("hello **** village", chatLines()[0]);
     }
 }

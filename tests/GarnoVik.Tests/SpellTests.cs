@@ -6,16 +6,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>The spells of the deploy bar and the chicken trap, in an attack on the base of data/combat/spells.json.</summary>
 public class SpellTests : GameTest
 {
-    static void tapCell(Point cell)
-    {
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
-    }
-
-    /// <summary>Boots against the server seeded with the spells base and attacks its big-map node as the player does;
-    /// a spell given is equipped in the last of the four slots first.</summary>
     void attackTheNode(TID equip = TID.TID_NONE)
     {
         boot(Path.Combine(Repository, "tests", "GarnoVik.Tests", "data", "combat", "spells.json"));
@@ -25,7 +17,6 @@ public class SpellTests : GameTest
 
     static BattleMap battleMap { get { return Singleton<BattleMap>.Instance; } }
 
-    /// <summary>The deploy bar's button of the unit or spell, then a tap on the cell of the battle map.</summary>
     static void deploy(TID item, Point cell)
     {
         EventSystem.Tap(Singleton<AttackGUIManager>.Instance.transform.Find("UnitsButtonsManager/List/Spawn" + item).gameObject);
@@ -43,7 +34,6 @@ public class SpellTests : GameTest
 
     static List<Unit> onMap(TID unit) { return battleMap.getAttackerTeam().getUnits().Where(u => u.unitModel.TID == unit && !u.isSpawning()).ToList(); }
 
-    /// <summary>Runs the battle for the seconds, half a second a frame.</summary>
     static void seconds(float sec)
     {
         UnityHost.frameStep = 0.5f;

@@ -34,11 +34,10 @@ public class TutorialTests : GameTest
         return TextModel.findByNameAndReplaceLbs(line == 1 ? model.TutorialText1 : model.TutorialText2);
     }
 
-    /// <summary>Nothing the player does: the step stays as it is for two seconds.</summary>
     static void waits(Func<bool> advanced) { Assert.False(frames(advanced, 60)); }
 
-    /// <summary>The player taps the button, and again while nothing happens: a UIButton ignores taps for a moment
-    /// after the game clock is set back to the server's, as it is when the village loads.</summary>
+    // again while nothing happens: a UIButton ignores taps for a moment after the game clock is set back to the
+    // server's, as it is when the village loads
     static void press(GameObject button, Func<bool> done)
     {
         for (int i = 0; i < 10 && !done(); i++)
@@ -49,7 +48,6 @@ public class TutorialTests : GameTest
         Assert.True(done(), button.name + " did nothing");
     }
 
-    /// <summary>The player taps the dark background until the old guy stops talking.</summary>
     static void readTheOldGuy()
     {
         Assert.True(frames(() => shown("GUI/Background") && shown("GUI/Images/TextBox"), 300));
@@ -67,8 +65,6 @@ public class TutorialTests : GameTest
         Assert.Equal(0, savedStep());
     }
 
-    /// <summary>From the start of a new player: the caged old guy talks, the arrow and the hand lead to the spell and its
-    /// target, then to the footmen and where they go, until the tutorial base falls; the end dialog leads to the big map.</summary>
     void playTheBattle()
     {
         TutorialBattle battle = director.getTutorialBattle();
@@ -117,7 +113,6 @@ public class TutorialTests : GameTest
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
     }
 
-    /// <summary>On the big map the freed old guy thanks the player while the loot goes home, then shows the home button.</summary>
     void waitForTheLootOnTheBigMap()
     {
         Assert.Equal(TutorialDirector.TUTORIAL_STEP_VILLAGE, savedStep());
@@ -128,8 +123,6 @@ public class TutorialTests : GameTest
         Assert.True(Singleton<GUIManager>.Instance.transform.Find("HUD/Buttons/HomeButton").gameObject.activeInHierarchy);
     }
 
-    /// <summary>Home from the big map: the old guy asks to collect the caravan the world arrow shows, and the player
-    /// taps it. The loot it carried.</summary>
     Dictionary<EResource, int> goHomeAndCollectTheCaravan()
     {
         waits(() => Singleton<SceneManager>.Instance.isVillage());
@@ -219,7 +212,7 @@ public class TutorialTests : GameTest
         field.text = "Bo";
         EventSystem.Tap(accept);
         Assert.True(shown("GUI/TutorialSetNameDialog"));
-        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_SET_NAME_LESS_THAN_3_CHAR), GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text));
+        Assert.Contains(TextModel.findByNameAndReplaceLbs(TID.TID_SET_NAME_LESS_THAN_3_CHAR), messages());
         field.text = "Brightwater";
         EventSystem.Tap(accept);
         Assert.False(shown("GUI/TutorialSetNameDialog"));
