@@ -6,39 +6,6 @@ using Xunit;
 
 public class AttackTests : GameTest
 {
-    void bootToBigMap()
-    {
-        boot();
-        EventSystem.Tap(GameObject.Find("MapButton"));
-        Assert.True(frames(() => Singleton<BigMap>.Instance.bigMapOpen, 100));
-    }
-
-    static void tapBigMapCell(Point cell)
-    {
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BIG_MAP_GRID_SPACE));
-    }
-
-    void sendAndEnter(string nodeID, bool scout)
-    {
-        BigMap bigMap = Singleton<BigMap>.Instance;
-        Assert.True(frames(() => bigMap.getGraph().getNodeInfo(nodeID) != null, 600));
-        BigMapNodeInfo node = bigMap.getGraph().getNodeInfo(nodeID);
-        tapBigMapCell(node.cell);
-        EventSystem.Tap(GameObject.Find(scout ? "ScoutButton" : "AttackButton"));
-
-        AvaliableUnitsSys units = scout ? (AvaliableUnitsSys)Singleton<DataPersistent>.Instance.getMainPlayer().getScoutAvaliableUnitsSys()
-            : Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
-        Assert.NotNull(units.getMoveInfo());
-        UnityHost.frameStep = 0.5f;
-        Assert.True(frames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
-        UnityHost.frameStep = 1f / 30f;
-
-        MovableItem march = bigMap.getMovableItemOfMoveInfo(units.getMoveInfo());
-        tapWorld(march.transform.position);
-        EventSystem.Tap(GameObject.Find(scout ? "PVEMovableItemSelectedGUI/Buttons/ScoutButton" : "PVEMovableItemSelectedGUI/Buttons/BattleButton"));
-        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
-    }
-
     static AttackGUIManager hud { get { return Singleton<AttackGUIManager>.Instance; } }
     static BattleController battle { get { return Singleton<BattleMap>.Instance.getAttackManager().getBattleController(); } }
 
@@ -63,8 +30,8 @@ public class AttackTests : GameTest
     [Fact]
     public void attackingAPVENodeFromTheBigMapEndsWithTheReportAndBringsTheLootHome()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         Assert.True(Singleton<SceneManager>.Instance.isAttack());
         var defender = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo();
         Assert.Equal("pve_gold_1", defender.getPlayerID());
@@ -113,11 +80,7 @@ public class AttackTests : GameTest
         Assert.True(frames(() => serverGot("socket DebugCreateMove {\"i\":\"" + caravan.moveID + "\""), 300));
 
         Assert.Equal(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell(), caravan.dest);
-        Assert.True(frames(() => Singleton<BigMap>.Instance.getGraph().getNode(home) != null, 600));
-        tapWorld(Singleton<BigMap>.Instance.getGraph().getNode(home).getPos());
-        frames(() => false, 10);
-        EventSystem.Tap(GameObject.Find("PVEBigMapNodeSelectedGUI").transform.Find("Buttons/HomeButton").gameObject);
-        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        goHome();
         CaravanManager caravans = Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM();
         Assert.DoesNotContain(caravans.getCaravans(), c => c.getID() == caravan.moveID);
         UnityHost.frameStep = 0.5f;
@@ -139,8 +102,8 @@ public class AttackTests : GameTest
     [Fact]
     public void scoutingANodeShowsItsBaseWithoutDeploying()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", true);
+        boot();
+        attack("pve_gold_1", true);
         Assert.True(Singleton<SceneManager>.Instance.isScout());
         Assert.Equal("pve_gold_1", Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getPlayerID());
         Assert.NotEmpty(Singleton<BattleMap>.Instance.getDefenderTeam().getBuildings());
@@ -161,8 +124,8 @@ public class AttackTests : GameTest
     [Fact]
     public void unitsAndSpellsDeployWhereTheRulesAllowAndAreRefusedWithTheirMessage()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         Building townHall = battleMap.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
 
@@ -204,8 +167,8 @@ public class AttackTests : GameTest
     [Fact]
     public void aTacticalQueryAnswersAFreeCellFromWhereTheUnitReachesItsTarget()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
         tapCell(DeployCell);
@@ -228,8 +191,8 @@ public class AttackTests : GameTest
     [Fact]
     public void starsFollowThePartDestroyedAndEachStarAddsTheLootOfTheNodesLevelAndCapturesTheNode()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         BattleInfo info = battle.getBattleInfo();
         int perStar = PVEResourceLootPerStarModel.getResourceLootPerStar(Singleton<BigMap>.Instance.getLastVisitedNodeInfo().model.Level);
@@ -258,8 +221,8 @@ public class AttackTests : GameTest
     [Fact]
     public void withoutADeployTheCountdownStartsTheBattleAndTheTimerEndsIt()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         UnityHost.frameStep = 0.5f;
         Assert.True(frames(battle.isBattleStarted, 100));
         Assert.True(hud.transform.Find("AttackingHUD").gameObject.activeSelf);

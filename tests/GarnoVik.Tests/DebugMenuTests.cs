@@ -44,12 +44,6 @@ public class DebugMenuTests : GameTest
         frames(2);
     }
 
-    static void menu(string label)
-    {
-        GUI.click(label);
-        frames(() => false, 2);
-    }
-
     bool serverSent(string gameStateID)
     {
         string line = "{\"cmd\":{\"c\":\"" + (int)CMD.GetPlayerGameState + "\",\"a\":\"" + gameStateID + "\"}} -> 200";

@@ -114,20 +114,33 @@ public abstract class GameTest : IDisposable
         return Path.Combine(directory, "gamestate.json");
     }
 
-    protected static void attack(string nodeID)
+    // from the village: the big map, the node's attack (or scout) button, the march waits at the node, its battle (or scout) button
+    protected static void attack(string nodeID, bool scout = false)
     {
         EventSystem.Tap(GameObject.Find("MapButton"));
         BigMap bigMap = Singleton<BigMap>.Instance;
         Assert.True(frames(() => bigMap.bigMapOpen && bigMap.getGraph().getNodeInfo(nodeID) != null, 600));
         tapWorld(GridExtensions.gridSpaceToWorldSpace(bigMap.getGraph().getNodeInfo(nodeID).cell, Constants.BIG_MAP_GRID_SPACE));
-        EventSystem.Tap(GameObject.Find("AttackButton"));
-        AvaliableUnitsSys units = Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
+        EventSystem.Tap(GameObject.Find(scout ? "ScoutButton" : "AttackButton"));
+        Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
+        AvaliableUnitsSys units = scout ? (AvaliableUnitsSys)player.getScoutAvaliableUnitsSys() : player.getAttackAvaliableUnitsSys();
         UnityHost.frameStep = 0.5f;
         Assert.True(frames(() => units.getMoveInfo() != null && units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
         UnityHost.frameStep = 1f / 30f;
         tapWorld(bigMap.getMovableItemOfMoveInfo(units.getMoveInfo()).transform.position);
-        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/BattleButton"));
+        EventSystem.Tap(GameObject.Find("PVEMovableItemSelectedGUI/Buttons/" + (scout ? "ScoutButton" : "BattleButton")));
         Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+    }
+
+    // from the big map: the player's node, its home button
+    protected static void goHome()
+    {
+        string me = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
+        Assert.True(frames(() => Singleton<BigMap>.Instance.getGraph().getNode(me) != null, 600));
+        tapWorld(Singleton<BigMap>.Instance.getGraph().getNode(me).getPos());
+        frames(() => false, 10);
+        EventSystem.Tap(GameObject.Find("PVEBigMapNodeSelectedGUI").transform.Find("Buttons/HomeButton").gameObject);
+        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
     }
 
     protected static bool frames(Func<bool> until, int maxFrames = 300)
@@ -138,6 +151,13 @@ public abstract class GameTest : IDisposable
             Thread.Sleep(1);
         }
         return until();
+    }
+
+    // a click on a button of an IMGUI menu (the debug menu)
+    protected static void menu(string label)
+    {
+        GUI.click(label);
+        frames(() => false, 2);
     }
 
     protected static void frames(int count)

@@ -61,12 +61,7 @@ public class ReplayTests : GameTest
 
         tapHUD("EndDialog/Dialog/Footer/Exit");
         Assert.True(frames(() => Singleton<SceneManager>.Instance.isBigMapScene() && Singleton<BigMap>.Instance.bigMapOpen, 600));
-        string me = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
-        Assert.True(frames(() => Singleton<BigMap>.Instance.getGraph().getNode(me) != null, 600));
-        tapWorld(Singleton<BigMap>.Instance.getGraph().getNode(me).getPos());
-        frames(() => false, 10);
-        EventSystem.Tap(GameObject.Find("PVEBigMapNodeSelectedGUI").transform.Find("Buttons/HomeButton").gameObject);
-        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        goHome();
         // the village's clock restarts from the server's time, behind the battle's faster one: taps wait for the double-click guard
         Assert.True(frames(() => EventSystem.Tap(GameObject.Find("BattleLogButton")) && dialog != null, 900));
         tap(dialog.transform.Find("Dialog/Content/Tabs/AttackTab").gameObject);

@@ -279,11 +279,6 @@ public class TutorialTests : GameTest
         Assert.True(sprite.color.a < 1f);
         Assert.True(frames(() => GameObject.Find(EffectModel.EXPGain) == null, 120));
     }
-    static void menu(string label)
-    {
-        GUI.click(label);
-        frames(() => false, 2);
-    }
 
     [Fact]
     public void theDebugMenuButtonsDoWhatTheirCodeSays()
