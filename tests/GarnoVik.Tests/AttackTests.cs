@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,46 +6,6 @@ using Xunit;
 
 public class AttackTests : GameTest
 {
-    void bootToBigMap()
-    {
-        boot();
-        EventSystem.Tap(GameObject.Find("MapButton"));
-        Assert.True(frames(() => Singleton<BigMap>.Instance.bigMapOpen, 100));
-    }
-
-    static void tapBigMapCell(Point cell)
-    {
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BIG_MAP_GRID_SPACE));
-    }
-
-    static void tapBattleMapCell(Point cell)
-    {
-        tapWorld(GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE));
-    }
-
-    /// <summary>From the open big map: the node is tapped, then its attack (or scout) button; the march goes, and once it
-    /// waits at the node, it is tapped and its battle (or scout) button opens the node's battle map.</summary>
-    void sendAndEnter(string nodeID, bool scout)
-    {
-        BigMap bigMap = Singleton<BigMap>.Instance;
-        Assert.True(frames(() => bigMap.getGraph().getNodeInfo(nodeID) != null, 600));
-        BigMapNodeInfo node = bigMap.getGraph().getNodeInfo(nodeID);
-        tapBigMapCell(node.cell);
-        EventSystem.Tap(GameObject.Find(scout ? "ScoutButton" : "AttackButton"));
-
-        AvaliableUnitsSys units = scout ? (AvaliableUnitsSys)Singleton<DataPersistent>.Instance.getMainPlayer().getScoutAvaliableUnitsSys()
-            : Singleton<DataPersistent>.Instance.getMainPlayer().getAttackAvaliableUnitsSys();
-        Assert.NotNull(units.getMoveInfo());
-        UnityHost.frameStep = 0.5f;
-        Assert.True(frames(() => units.getMoveInfo().moveState == BigMapMoveInfo.MoveState.WaitAtDest, 2000));
-        UnityHost.frameStep = 1f / 30f;
-
-        MovableItem march = bigMap.getMovableItemOfMoveInfo(units.getMoveInfo());
-        tapWorld(march.transform.position);
-        EventSystem.Tap(GameObject.Find(scout ? "PVEMovableItemSelectedGUI/Buttons/ScoutButton" : "PVEMovableItemSelectedGUI/Buttons/BattleButton"));
-        Assert.True(frames(() => Singleton<AttackGUIManager>.Instance != null && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
-    }
-
     static AttackGUIManager hud { get { return Singleton<AttackGUIManager>.Instance; } }
     static BattleController battle { get { return Singleton<BattleMap>.Instance.getAttackManager().getBattleController(); } }
 
@@ -65,14 +24,14 @@ public class AttackTests : GameTest
         return Singleton<BattleMap>.Instance.getAttackerTeam().getUnits().Count(u => u.cell.x >= 0);
     }
 
-    /// <summary>A cell on the edge of the battle map, far from the defender's buildings.</summary>
+    // on the edge of the battle map, far from the defender's buildings
     static readonly Point DeployCell = new Point(20, 25);
 
     [Fact]
     public void attackingAPVENodeFromTheBigMapEndsWithTheReportAndBringsTheLootHome()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         Assert.True(Singleton<SceneManager>.Instance.isAttack());
         var defender = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo();
         Assert.Equal("pve_gold_1", defender.getPlayerID());
@@ -86,7 +45,7 @@ public class AttackTests : GameTest
 
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
         for (int i = 0; i < 10; i++)
-            tapBattleMapCell(DeployCell);
+            tapCell(DeployCell);
         Assert.Equal(10, deployed());
         Assert.Equal("0", text("UnitsButtonsManager/List/SpawnTID_FOOTMAN/Text"));
         Assert.True(battle.isBattleStarted());
@@ -123,11 +82,7 @@ public class AttackTests : GameTest
         Assert.True(frames(() => serverGot("socket DebugCreateMove {\"i\":\"" + caravan.moveID + "\""), 300));
 
         Assert.Equal(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell(), caravan.dest);
-        Assert.True(frames(() => Singleton<BigMap>.Instance.getGraph().getNode(home) != null, 600));
-        tapWorld(Singleton<BigMap>.Instance.getGraph().getNode(home).getPos());
-        frames(() => false, 10);
-        EventSystem.Tap(GameObject.Find("PVEBigMapNodeSelectedGUI").transform.Find("Buttons/HomeButton").gameObject);
-        Assert.True(frames(() => Singleton<SceneManager>.Instance.isVillage() && !Singleton<SceneManager>.Instance.isLoadingScene(), 600));
+        goHome();
         CaravanManager caravans = Singleton<DataPersistent>.Instance.getMainPlayer().getCaravanM();
         Assert.DoesNotContain(caravans.getCaravans(), c => c.getID() == caravan.moveID);
         UnityHost.frameStep = 0.5f;
@@ -149,8 +104,8 @@ public class AttackTests : GameTest
     [Fact]
     public void scoutingANodeShowsItsBaseWithoutDeploying()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", true);
+        boot();
+        attack("pve_gold_1", true);
         Assert.True(Singleton<SceneManager>.Instance.isScout());
         Assert.Equal("pve_gold_1", Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getPlayerID());
         Assert.NotEmpty(Singleton<BattleMap>.Instance.getDefenderTeam().getBuildings());
@@ -158,7 +113,7 @@ public class AttackTests : GameTest
         Assert.Equal(0, hud.transform.Find("UnitsButtonsManager/List").childCount);
         Assert.False(hud.transform.Find("HUD/EndBattleButton").GetComponent<UnityEngine.UI.Image>().enabled);
 
-        tapBattleMapCell(DeployCell);
+        tapCell(DeployCell);
         frames(() => false, 60);
         Assert.Equal(0, deployed());
         Assert.False(battle.isBattleStarted());
@@ -168,34 +123,29 @@ public class AttackTests : GameTest
         Assert.Equal(BigMapMoveInfo.MoveState.GoToOrigin, Singleton<DataPersistent>.Instance.getMainPlayer().getScoutAvaliableUnitsSys().getMoveInfo().moveState);
     }
 
-    static List<string> messages()
-    {
-        return GameObject.Find("BothGUIManager/Messages").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToList();
-    }
-
     [Fact]
     public void unitsAndSpellsDeployWhereTheRulesAllowAndAreRefusedWithTheirMessage()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         Building townHall = battleMap.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL)[0];
 
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
-        tapBattleMapCell(townHall.cell);
+        tapCell(townHall.cell);
         Assert.Equal(0, deployed());
         Assert.False(battle.isBattleStarted());
         Assert.Contains("You cannot deploy here.", messages());
 
         for (int i = 0; i < 11; i++)
-            tapBattleMapCell(DeployCell);
+            tapCell(DeployCell);
         Assert.Equal(10, deployed());
         Assert.Contains("No troops of this kind left. Choose another troop.", messages());
         tapHUD("UnitsButtonsManager/List/SpawnTID_ARCHER");
         for (int i = 0; i < 5; i++)
-            tapBattleMapCell(DeployCell);
+            tapCell(DeployCell);
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
-        tapBattleMapCell(DeployCell);
+        tapCell(DeployCell);
         Assert.Equal(15, deployed());
         Assert.Contains("All your troops are deployed.", messages());
 
@@ -204,14 +154,14 @@ public class AttackTests : GameTest
         int hitPoints = townHall.hitPoints;
         tapHUD("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE");
         SpellModel earthquake = BaseModel<SpellModel>.getByTID(TID.TID_SPELL_EARTH_QUAKE, items.getItemSelected().getLevel());
-        tapBattleMapCell(townHall.cell);
+        tapCell(townHall.cell);
         Assert.Equal(mana - earthquake.ManaCost, items.getCurrentMana());
         Assert.Equal((mana - earthquake.ManaCost) + "/" + items.getTotalMana(), text("HUD/ManaCounter/Text"));
         Assert.Equal(Color.red, hud.transform.Find("UnitsButtonsManager/List/SpawnTID_SPELL_EARTH_QUAKE/Text").GetComponent<TMPro.TextMeshProUGUI>().color);
         Assert.True(frames(() => townHall.hitPoints < hitPoints, 60));
         Assert.Equal(hitPoints - earthquake.BuildingDamage, townHall.hitPoints);
 
-        tapBattleMapCell(townHall.cell);
+        tapCell(townHall.cell);
         Assert.Equal(mana - earthquake.ManaCost, items.getCurrentMana());
         Assert.Contains("Not enough mana.", messages());
     }
@@ -219,12 +169,12 @@ public class AttackTests : GameTest
     [Fact]
     public void aTacticalQueryAnswersAFreeCellFromWhereTheUnitReachesItsTarget()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         tapHUD("UnitsButtonsManager/List/SpawnTID_FOOTMAN");
-        tapBattleMapCell(DeployCell);
-        tapBattleMapCell(DeployCell);
+        tapCell(DeployCell);
+        tapCell(DeployCell);
         Unit[] footmen = battleMap.getAttackerTeam().getUnits().Where(u => u.cell.x >= 0).ToArray();
         Building goldMine = battleMap.getAllBuidingsByType(TID.TID_BUILDING_GOLD_MINE)[0];
         Point pivot = goldMine.getBlockingPivotCell();
@@ -243,8 +193,8 @@ public class AttackTests : GameTest
     [Fact]
     public void starsFollowThePartDestroyedAndEachStarAddsTheLootOfTheNodesLevelAndCapturesTheNode()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         BattleMap battleMap = Singleton<BattleMap>.Instance;
         BattleInfo info = battle.getBattleInfo();
         int perStar = PVEResourceLootPerStarModel.getResourceLootPerStar(Singleton<BigMap>.Instance.getLastVisitedNodeInfo().model.Level);
@@ -273,8 +223,8 @@ public class AttackTests : GameTest
     [Fact]
     public void withoutADeployTheCountdownStartsTheBattleAndTheTimerEndsIt()
     {
-        bootToBigMap();
-        sendAndEnter("pve_gold_1", false);
+        boot();
+        attack("pve_gold_1");
         UnityHost.frameStep = 0.5f;
         Assert.True(frames(battle.isBattleStarted, 100));
         Assert.True(hud.transform.Find("AttackingHUD").gameObject.activeSelf);
