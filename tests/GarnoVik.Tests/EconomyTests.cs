@@ -557,11 +557,13 @@ public class EconomyTests : GameTest
         int gold = resources().getCurrentValue(EResource.GOLD);
         BuildingResource farm = entity<BuildingResource>(9);
         upgradeThroughTheHUD(farm);
+        Assert.True(serverGot(CMD.UpgradeBuilding, "9"));
         press("CancelButton");
         accept();
         EnvironmentEntity tree = entity<EnvironmentEntity>(29);
         tap(tree);
         press("RemoveButton");
+        Assert.True(serverGot(CMD.ClearObstacle, "29"));
         press("CancelButton");
         accept();
         foreach (string button in new[] { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower", "SharedBuildingGUI/ConstructionButtons/AcceptButton" })
