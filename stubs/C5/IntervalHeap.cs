@@ -5,37 +5,20 @@ using System.Collections.Generic;
 
 namespace C5
 {
-    public interface IPriorityQueueHandle<T>
-    {
-    }
+    public interface IPriorityQueueHandle<T> { }
 
     public interface IPriorityQueue<T> : IEnumerable<T>
     {
         int Count { get; }
-        bool IsEmpty { get; }
-        IComparer<T> Comparer { get; }
-        T this[IPriorityQueueHandle<T> handle] { get; set; }
 
         bool Add(T item);
-        bool Add(ref IPriorityQueueHandle<T> handle, T item);
-        T FindMin();
-        T FindMin(out IPriorityQueueHandle<T> handle);
         T FindMax();
-        T FindMax(out IPriorityQueueHandle<T> handle);
-        T DeleteMin();
-        T DeleteMin(out IPriorityQueueHandle<T> handle);
         T DeleteMax();
-        T DeleteMax(out IPriorityQueueHandle<T> handle);
-        bool Find(IPriorityQueueHandle<T> handle, out T item);
-        bool Contains(IPriorityQueueHandle<T> handle, out T item);
-        T Delete(IPriorityQueueHandle<T> handle);
-        T Replace(IPriorityQueueHandle<T> handle, T item);
     }
 
     public class NoSuchItemException : Exception
     {
         public NoSuchItemException() : base("The collection is empty") { }
-        public NoSuchItemException(string message) : base(message) { }
     }
 
     public class InvalidPriorityQueueHandleException : Exception
@@ -55,8 +38,6 @@ namespace C5
         private readonly IComparer<T> comparer;
 
         public IntervalHeap() : this(16, Comparer<T>.Default) { }
-        public IntervalHeap(int capacity) : this(capacity, Comparer<T>.Default) { }
-        public IntervalHeap(IComparer<T> comparer) : this(16, comparer) { }
         public IntervalHeap(int capacity, IComparer<T> comparer)
         {
             if (comparer == null) throw new ArgumentNullException("comparer");
@@ -66,13 +47,6 @@ namespace C5
 
         public int Count { get { return entries.Count; } }
         public bool IsEmpty { get { return entries.Count == 0; } }
-        public IComparer<T> Comparer { get { return comparer; } }
-
-        public T this[IPriorityQueueHandle<T> handle]
-        {
-            get { return Check(handle).item; }
-            set { Replace(handle, value); }
-        }
 
         public bool Add(T item)
         {
@@ -99,9 +73,7 @@ namespace C5
         }
 
         public T FindMin() { return First().item; }
-        public T FindMin(out IPriorityQueueHandle<T> handle) { Handle h = First(); handle = h; return h.item; }
         public T FindMax() { return Last().item; }
-        public T FindMax(out IPriorityQueueHandle<T> handle) { Handle h = Last(); handle = h; return h.item; }
 
         public T DeleteMin() { IPriorityQueueHandle<T> h; return DeleteMin(out h); }
         public T DeleteMin(out IPriorityQueueHandle<T> handle)
@@ -133,23 +105,11 @@ namespace C5
             return true;
         }
 
-        public bool Contains(IPriorityQueueHandle<T> handle, out T item) { return Find(handle, out item); }
-
         public T Delete(IPriorityQueueHandle<T> handle)
         {
             Handle h = Check(handle);
             RemoveAt(IndexOf(h));
             return h.item;
-        }
-
-        public T Replace(IPriorityQueueHandle<T> handle, T item)
-        {
-            Handle h = Check(handle);
-            entries.RemoveAt(IndexOf(h));
-            T old = h.item;
-            h.item = item;
-            Insert(h);
-            return old;
         }
 
         public IEnumerator<T> GetEnumerator()

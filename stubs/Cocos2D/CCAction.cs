@@ -21,17 +21,6 @@ namespace Cocos2D
             set { m_nTag = value; }
         }
 
-        public Component Target
-        {
-            get { return m_pTarget; }
-            set { m_pTarget = value; }
-        }
-
-        public Component OriginalTarget
-        {
-            get { return m_pOriginalTarget; }
-        }
-
         public virtual bool IsDone
         {
             get { return true; }
@@ -48,13 +37,9 @@ namespace Cocos2D
             m_pTarget = null;
         }
 
-        public virtual void Step(float dt)
-        {
-        }
+        public virtual void Step(float dt) { }
 
-        public virtual void Update(float time)
-        {
-        }
+        public virtual void Update(float time) { }
 
         internal CCAction Clone()
         {
@@ -82,9 +67,7 @@ namespace Cocos2D
     {
         protected float m_elapsed;
 
-        public CCActionInterval()
-        {
-        }
+        public CCActionInterval() { }
 
         public CCActionInterval(float duration)
         {

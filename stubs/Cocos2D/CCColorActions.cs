@@ -3,50 +3,49 @@ using UnityEngine;
 
 namespace Cocos2D
 {
-    public class CCFadeTo : CCActionInterval
+    // What the fade and tint actions share: the component whose colour they change, and its colour at the start.
+    public abstract class CCColorAction : CCActionInterval
     {
         protected Component m_holder;
-        protected float m_fromOpacity;
+        protected Color m_from;
+
+        protected CCColorAction(float duration) : base(duration) { }
+
+        protected internal override void StartWithTarget(Component target)
+        {
+            base.StartWithTarget(target);
+            m_holder = CCTargets.ColorHolderOf(target);
+            m_from = m_holder != null ? CCTargets.GetColor(m_holder) : Color.white;
+        }
+    }
+
+    public class CCFadeTo : CCColorAction
+    {
         protected float m_toOpacity;
+        // FadeIn and FadeOut start from their own opacity, not the target's.
+        private readonly float? m_startOpacity;
 
         public CCFadeTo(float duration, float opacity) : base(duration)
         {
             m_toOpacity = opacity;
         }
 
-        protected internal override void StartWithTarget(Component target)
+        protected CCFadeTo(float duration, float from, float to) : this(duration, to)
         {
-            base.StartWithTarget(target);
-            m_holder = CCTargets.ColorHolderOf(target);
-            m_fromOpacity = m_holder != null ? CCTargets.GetAlpha(m_holder) : 1f;
+            m_startOpacity = from;
         }
 
         public override void Update(float time)
         {
             if (m_holder == null) return;
-            CCTargets.SetAlpha(m_holder, m_fromOpacity + (m_toOpacity - m_fromOpacity) * time);
+            float from = m_startOpacity ?? m_from.a;
+            CCTargets.SetAlpha(m_holder, from + (m_toOpacity - from) * time);
         }
     }
 
-    public class CCFadeIn : CCActionInterval
+    public class CCFadeIn : CCFadeTo
     {
-        private Component m_holder;
-
-        public CCFadeIn(float duration) : base(duration)
-        {
-        }
-
-        protected internal override void StartWithTarget(Component target)
-        {
-            base.StartWithTarget(target);
-            m_holder = CCTargets.ColorHolderOf(target);
-        }
-
-        public override void Update(float time)
-        {
-            if (m_holder == null) return;
-            CCTargets.SetAlpha(m_holder, time);
-        }
+        public CCFadeIn(float duration) : base(duration, 0f, 1f) { }
 
         public override CCFiniteTimeAction Reverse()
         {
@@ -54,25 +53,9 @@ namespace Cocos2D
         }
     }
 
-    public class CCFadeOut : CCActionInterval
+    public class CCFadeOut : CCFadeTo
     {
-        private Component m_holder;
-
-        public CCFadeOut(float duration) : base(duration)
-        {
-        }
-
-        protected internal override void StartWithTarget(Component target)
-        {
-            base.StartWithTarget(target);
-            m_holder = CCTargets.ColorHolderOf(target);
-        }
-
-        public override void Update(float time)
-        {
-            if (m_holder == null) return;
-            CCTargets.SetAlpha(m_holder, 1f - time);
-        }
+        public CCFadeOut(float duration) : base(duration, 1f, 0f) { }
 
         public override CCFiniteTimeAction Reverse()
         {
@@ -80,22 +63,13 @@ namespace Cocos2D
         }
     }
 
-    public class CCTintTo : CCActionInterval
+    public class CCTintTo : CCColorAction
     {
-        private Component m_holder;
-        private Color m_from;
         private readonly Color m_to;
 
         public CCTintTo(float duration, float red, float green, float blue) : base(duration)
         {
             m_to = new Color(red, green, blue, 1f);
-        }
-
-        protected internal override void StartWithTarget(Component target)
-        {
-            base.StartWithTarget(target);
-            m_holder = CCTargets.ColorHolderOf(target);
-            m_from = m_holder != null ? CCTargets.GetColor(m_holder) : Color.white;
         }
 
         public override void Update(float time)
@@ -109,47 +83,24 @@ namespace Cocos2D
         }
     }
 
-    public class CCTintBy : CCActionInterval
+    public class CCTintBy : CCColorAction
     {
-        private Component m_holder;
-        private Color m_from;
-        private readonly float m_deltaR;
-        private readonly float m_deltaG;
-        private readonly float m_deltaB;
-        private readonly float m_deltaA;
-
-        public CCTintBy(float duration, float deltaRed, float deltaGreen, float deltaBlue) : this(duration, deltaRed, deltaGreen, deltaBlue, 0f)
-        {
-        }
+        private readonly Color m_delta;
 
         public CCTintBy(float duration, float deltaRed, float deltaGreen, float deltaBlue, float deltaAlpha) : base(duration)
         {
-            m_deltaR = deltaRed;
-            m_deltaG = deltaGreen;
-            m_deltaB = deltaBlue;
-            m_deltaA = deltaAlpha;
-        }
-
-        protected internal override void StartWithTarget(Component target)
-        {
-            base.StartWithTarget(target);
-            m_holder = CCTargets.ColorHolderOf(target);
-            m_from = m_holder != null ? CCTargets.GetColor(m_holder) : Color.white;
+            m_delta = new Color(deltaRed, deltaGreen, deltaBlue, deltaAlpha);
         }
 
         public override void Update(float time)
         {
             if (m_holder == null) return;
-            CCTargets.SetColor(m_holder, new Color(
-                m_from.r + m_deltaR * time,
-                m_from.g + m_deltaG * time,
-                m_from.b + m_deltaB * time,
-                m_from.a + m_deltaA * time));
+            CCTargets.SetColor(m_holder, new Color(m_from.r + m_delta.r * time, m_from.g + m_delta.g * time, m_from.b + m_delta.b * time, m_from.a + m_delta.a * time));
         }
 
         public override CCFiniteTimeAction Reverse()
         {
-            return new CCTintBy(m_fDuration, -m_deltaR, -m_deltaG, -m_deltaB, -m_deltaA);
+            return new CCTintBy(m_fDuration, -m_delta.r, -m_delta.g, -m_delta.b, -m_delta.a);
         }
     }
 }

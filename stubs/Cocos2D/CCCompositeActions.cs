@@ -6,9 +6,7 @@ namespace Cocos2D
 {
     public class CCDelayTime : CCActionInterval
     {
-        public CCDelayTime(float duration) : base(duration)
-        {
-        }
+        public CCDelayTime(float duration) : base(duration) { }
 
         public override CCFiniteTimeAction Reverse()
         {
@@ -102,11 +100,6 @@ namespace Cocos2D
         {
             if (action == null) throw new ArgumentNullException("action");
             m_inner = action;
-        }
-
-        public CCActionInterval InnerAction
-        {
-            get { return m_inner; }
         }
 
         public override bool IsDone

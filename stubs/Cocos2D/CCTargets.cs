@@ -1,4 +1,4 @@
-// Stand-in for the Cocos2D action library's access to its Unity targets: the transform, the colour or alpha, the sound volume.
+// Stand-in for the Cocos2D action library's access to its Unity targets: the transform and the colour or alpha.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -53,11 +53,6 @@ namespace Cocos2D
             if (group != null) group.alpha = color.a;
         }
 
-        public static float GetAlpha(Component holder)
-        {
-            return GetColor(holder).a;
-        }
-
         public static void SetAlpha(Component holder, float alpha)
         {
             CanvasGroup group = holder as CanvasGroup;
@@ -66,16 +61,6 @@ namespace Cocos2D
             Color color = GetColor(holder);
             color.a = alpha;
             SetColor(holder, color);
-        }
-
-        public static AudioSource AudioSourceOf(Component target)
-        {
-            if (target == null) return null;
-            AudioSource source = target as AudioSource;
-            if (source != null) return source;
-            source = target.GetComponent<AudioSource>();
-            if (source != null) return source;
-            return target.GetComponentInChildren<AudioSource>();
         }
     }
 }

@@ -24,6 +24,12 @@ namespace Cocos2D
             transform.position = position;
         }
 
+        // How far from the start the action has moved its target at the time.
+        protected virtual Vector3 Offset(float time)
+        {
+            return m_positionDelta * time;
+        }
+
         protected internal override void StartWithTarget(Component target)
         {
             base.StartWithTarget(target);
@@ -41,7 +47,7 @@ namespace Cocos2D
             if (transform == null) return;
             Vector3 current = GetPosition(transform);
             m_startPosition = m_startPosition + (current - m_previousPosition);
-            Vector3 next = m_startPosition + m_positionDelta * time;
+            Vector3 next = m_startPosition + Offset(time);
             SetPosition(transform, next);
             m_previousPosition = next;
         }
@@ -208,13 +214,11 @@ namespace Cocos2D
         public float startAngleD;
     }
 
-    public class CCBezierBy : CCActionInterval
+    public class CCBezierBy : CCMoveBy
     {
         protected CCBezierConfig m_sConfig;
-        protected Vector3 m_startPosition;
-        protected Vector3 m_previousPosition;
 
-        public CCBezierBy(float duration, CCBezierConfig config) : base(duration)
+        public CCBezierBy(float duration, CCBezierConfig config) : base(duration, Vector3.zero)
         {
             m_sConfig = config;
         }
@@ -225,28 +229,10 @@ namespace Cocos2D
             return u * u * u * a + 3f * t * u * u * b + 3f * t * t * u * c + t * t * t * d;
         }
 
-        protected internal override void StartWithTarget(Component target)
+        protected override Vector3 Offset(float time)
         {
-            base.StartWithTarget(target);
-            Transform transform = CCTargets.TransformOf(target);
-            if (transform != null)
-            {
-                m_startPosition = transform.position;
-                m_previousPosition = m_startPosition;
-            }
-        }
-
-        public override void Update(float time)
-        {
-            Transform transform = CCTargets.TransformOf(m_pTarget);
-            if (transform == null) return;
-            Vector3 current = transform.position;
-            m_startPosition = m_startPosition + (current - m_previousPosition);
-            float x = bezierat(0f, m_sConfig.ControlPoint1.x, m_sConfig.ControlPoint2.x, m_sConfig.EndPosition.x, time);
-            float y = bezierat(0f, m_sConfig.ControlPoint1.y, m_sConfig.ControlPoint2.y, m_sConfig.EndPosition.y, time);
-            Vector3 next = new Vector3(m_startPosition.x + x, m_startPosition.y + y, m_startPosition.z);
-            transform.position = next;
-            m_previousPosition = next;
+            return new Vector3(bezierat(0f, m_sConfig.ControlPoint1.x, m_sConfig.ControlPoint2.x, m_sConfig.EndPosition.x, time),
+                bezierat(0f, m_sConfig.ControlPoint1.y, m_sConfig.ControlPoint2.y, m_sConfig.EndPosition.y, time), 0f);
         }
 
         public override CCFiniteTimeAction Reverse()

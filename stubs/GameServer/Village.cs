@@ -151,7 +151,6 @@ partial class GameServer
         return model("UnitModel", num(unit["t"]), num(unit["l"]));
     }
 
-    /// <summary>The room the army camps leave for more units.</summary>
     static int campRoom(JsonObject gs)
     {
         int room = 0;

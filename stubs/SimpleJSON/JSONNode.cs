@@ -49,7 +49,7 @@ namespace SimpleJSON
 
         public virtual string Value
         {
-            get { return ""; }
+            get { return ToString(); }
             set { }
         }
 
@@ -110,17 +110,6 @@ namespace SimpleJSON
         {
             get { return (float)AsDouble; }
             set { AsDouble = value; }
-        }
-
-        public virtual bool AsBool
-        {
-            get
-            {
-                bool b;
-                if (bool.TryParse(Value, out b)) return b;
-                return AsDouble != 0;
-            }
-            set { SetBool(value); }
         }
 
         internal virtual bool IsNull
@@ -291,12 +280,6 @@ namespace SimpleJSON
             }
         }
 
-        public override string Value
-        {
-            get { return ToString(); }
-            set { }
-        }
-
         public override int Count
         {
             get { return items.Count; }
@@ -372,12 +355,6 @@ namespace SimpleJSON
                     items[aIndex] = Stored(value);
                 JoinTree();
             }
-        }
-
-        public override string Value
-        {
-            get { return ToString(); }
-            set { }
         }
 
         public override int Count
@@ -464,12 +441,6 @@ namespace SimpleJSON
                 kind = value == null ? Kind.Null : Kind.String;
                 text = value;
             }
-        }
-
-        public override bool AsBool
-        {
-            get { return kind == Kind.Bool ? text == "true" : base.AsBool; }
-            set { SetBool(value); }
         }
 
         internal override bool IsNull

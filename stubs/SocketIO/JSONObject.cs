@@ -51,30 +51,11 @@ public class JSONObject
             AddField(pair.Key, CreateStringObject(pair.Value));
     }
 
-    public JSONObject(bool value) { type = Type.BOOL; b = value; }
     public JSONObject(long value) { type = Type.NUMBER; useInt = true; i = value; n = value; }
-    public JSONObject(double value) { type = Type.NUMBER; n = value; i = (long)value; }
 
-    public static JSONObject Create() { return new JSONObject(); }
-    public static JSONObject Create(Type t) { return new JSONObject(t); }
-    public static JSONObject Create(string json) { return new JSONObject(json); }
     public static JSONObject CreateStringObject(string value)
     {
         return value == null ? new JSONObject() : new JSONObject { type = Type.STRING, str = value };
-    }
-
-    public bool IsNull { get { return type == Type.NULL; } }
-    public bool IsArray { get { return type == Type.ARRAY; } }
-    public int Count { get { return list == null ? 0 : list.Count; } }
-
-    public JSONObject this[int index]
-    {
-        get { return list != null && index >= 0 && index < list.Count ? list[index] : null; }
-    }
-
-    public JSONObject this[string name]
-    {
-        get { return GetField(name); }
     }
 
     public JSONObject GetField(string name)
@@ -84,17 +65,8 @@ public class JSONObject
         return index < 0 ? null : list[index];
     }
 
-    public bool HasField(string name)
-    {
-        return type == Type.OBJECT && keys.Contains(name);
-    }
-
     public void AddField(string name, string value) { AddField(name, CreateStringObject(value)); }
     public void AddField(string name, int value) { AddField(name, new JSONObject((long)value)); }
-    public void AddField(string name, long value) { AddField(name, new JSONObject(value)); }
-    public void AddField(string name, float value) { AddField(name, new JSONObject((double)value)); }
-    public void AddField(string name, double value) { AddField(name, new JSONObject(value)); }
-    public void AddField(string name, bool value) { AddField(name, new JSONObject(value)); }
 
     public void AddField(string name, JSONObject value)
     {
@@ -105,17 +77,6 @@ public class JSONObject
             keys = new List<string>();
         }
         keys.Add(name);
-        list.Add(value ?? new JSONObject());
-    }
-
-    public void Add(JSONObject value)
-    {
-        if (type != Type.ARRAY)
-        {
-            type = Type.ARRAY;
-            list = new List<JSONObject>();
-            keys = null;
-        }
         list.Add(value ?? new JSONObject());
     }
 

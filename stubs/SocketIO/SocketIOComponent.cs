@@ -101,7 +101,6 @@ namespace SocketIO
         }
 
         public void Emit(string ev) { Post(ev, null, null); }
-        public void Emit(string ev, Action<JSONObject> action) { Post(ev, null, action); }
         public void Emit(string ev, JSONObject data) { Post(ev, data, null); }
         public void Emit(string ev, JSONObject data, Action<JSONObject> action) { Post(ev, data, action); }
 

@@ -6,8 +6,6 @@ namespace SocketIO
         public string name;
         public JSONObject data;
 
-        public SocketIOEvent(string name) : this(name, null) { }
-
         public SocketIOEvent(string name, JSONObject data)
         {
             this.name = name;

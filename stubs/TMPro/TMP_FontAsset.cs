@@ -12,12 +12,6 @@ namespace TMPro
             return !char.IsControl(c);
         }
 
-        public bool HasCharacters(string text)
-        {
-            List<char> missing;
-            return HasCharacters(text, out missing);
-        }
-
         public bool HasCharacters(string text, out List<char> missingCharacters)
         {
             missingCharacters = new List<char>();

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's TMPro.TMP_Text: holds text, colour, font and size; textInfo counts the characters and lines of the text.
+// Stand-in for TextMesh Pro's TMPro.TMP_Text: holds text, colour, font and size; textInfo counts the lines of the text.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,7 +12,7 @@ namespace TMPro
         string textValue = string.Empty;
         readonly TMP_TextInfo info;
 
-        protected TMP_Text() { info = new TMP_TextInfo(this); }
+        protected TMP_Text() { info = new TMP_TextInfo(); }
 
         public virtual string text
         {
@@ -26,13 +26,7 @@ namespace TMPro
             }
         }
 
-        public float alpha
-        {
-            get { return color.a; }
-            set { Color c = color; c.a = value; color = c; }
-        }
-
-        public float fontSize { get; set; } = 36f;
+        public float fontSize { get; set; }
         public TMP_FontAsset font { get; set; }
         public virtual Material fontSharedMaterial { get; set; }
         public bool richText { get; set; } = true;
@@ -50,7 +44,6 @@ namespace TMPro
         public void ForceMeshUpdate()
         {
             string shown = richText ? RichTextTag.Replace(textValue, string.Empty) : textValue;
-            info.characterCount = shown.Length;
             info.lineCount = shown.Length == 0 ? 0 : shown.Split('\n').Length;
             havePropertiesChanged = false;
         }

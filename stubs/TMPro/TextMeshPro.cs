@@ -8,8 +8,6 @@ namespace TMPro
         int sortingOrderValue;
         string sortingLayerNameValue = "Default";
 
-        protected TextMeshPro() { }
-
         public int sortingOrder
         {
             get { Renderer r = GetComponent<Renderer>(); return r != null ? r.sortingOrder : sortingOrderValue; }

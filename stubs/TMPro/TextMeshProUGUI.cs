@@ -1,8 +1,5 @@
 // Stand-in for TextMesh Pro's TMPro.TextMeshProUGUI: the UI text component; holds its state, draws nothing.
 namespace TMPro
 {
-    public class TextMeshProUGUI : TMP_Text
-    {
-        protected TextMeshProUGUI() { }
-    }
+    public class TextMeshProUGUI : TMP_Text { }
 }

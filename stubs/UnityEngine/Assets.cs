@@ -1,6 +1,5 @@
 // Stand-in for Unity's assets and renderers (TextAsset, Sprite, Texture2D, Material, Shader, Font, AudioClip, Renderer,
 // SpriteRenderer, AudioSource, Camera): they hold their state; art and sound are blank placeholders and nothing is drawn or played.
-using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -9,34 +8,23 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] _bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
         public string text { get { return Encoding.UTF8.GetString(_bytes).TrimStart('\uFEFF'); } }
-        public byte[] bytes { get { return _bytes; } }
         public override string ToString() { return text; }
     }
 
-    public class Texture : Object
-    {
-        public virtual int width { get; set; } = 1;
-        public virtual int height { get; set; } = 1;
-    }
-
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
-        public Vector4 border { get { return Vector4.zero; } }
         public Vector2[] vertices { get { float w = rect.width / pixelsPerUnit / 2f, h = rect.height / pixelsPerUnit / 2f; return new[] { new Vector2(-w, -h), new Vector2(-w, h), new Vector2(w, h), new Vector2(w, -h) }; } }
         public Vector2[] uv { get { return new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) }; } }
         public ushort[] triangles { get { return new ushort[] { 0, 1, 2, 2, 3, 0 }; } }
@@ -44,7 +32,7 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
+            return new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
         }
         internal static Sprite blank(string name)
         {
@@ -53,34 +41,24 @@ namespace UnityEngine
         }
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
-        readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
         readonly HashSet<string> _keywords = new HashSet<string>();
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
+        public Vector2 mainTextureScale { get; set; }
         public Vector2 mainTextureOffset { get; set; }
         public void EnableKeyword(string keyword) { _keywords.Add(keyword); }
-        public void SetFloat(string property, float value) { _properties[property] = value; }
-        public float GetFloat(string property) { object v; return _properties.TryGetValue(property, out v) ? (float)v : 0f; }
-        public void SetColor(string property, Color value) { _properties[property] = value; }
-        public Color GetColor(string property) { object v; return _properties.TryGetValue(property, out v) ? (Color)v : Color.white; }
     }
 
     public class Font : Object
     {
-        public Font() { }
         public Font(string name) { this.name = name; }
-        public bool HasCharacter(char c) { return true; }
     }
 
     public class AudioClip : Object
@@ -94,22 +72,18 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public Material sharedMaterial { get; set; }
         public Material material
         {
             get { if (_material == null) _material = sharedMaterial == null ? new Material((Shader)null) : new Material(sharedMaterial); return _material; }
             set { _material = value; sharedMaterial = value; }
         }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public Vector2 size { get; set; } = Vector2.one;
-        public new Bounds bounds { get { Vector3 s = sprite == null ? Vector3.zero : Vector3.Scale(sprite.bounds.size, transform.lossyScale); return new Bounds(transform.position, s); } }
     }
 
     public class AudioSource : Behaviour
@@ -120,19 +94,8 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
-        public float time { get; set; }
         public void Play() { isPlaying = clip != null; }
-        public void Play(ulong delay) { Play(); }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public class Camera : Behaviour
@@ -150,8 +113,6 @@ namespace UnityEngine
             }
         }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; }
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
@@ -172,12 +133,5 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
         public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
         public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin;
-        public Vector3 direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
 }

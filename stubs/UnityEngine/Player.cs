@@ -1,5 +1,5 @@
 // Stand-in for Unity's player services: Time (a fixed step per frame), Application (paths, platform, level loading),
-// Screen, Input (a player's keys and touches, fed by the stand-in-only press/touch calls), PlayerPrefs (kept in a file)
+// Screen, Input (a player's keys and mouse, fed by the stand-in-only press/mouse calls; no touches), PlayerPrefs (kept in a file)
 // and UnityEngine.SceneManagement.SceneManager.
 using System;
 using System.Collections.Generic;
@@ -14,25 +14,17 @@ namespace UnityEngine
     {
         static readonly Stopwatch _clock = Stopwatch.StartNew();
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)_clock.Elapsed.TotalSeconds; } }
 
         internal static void advance(float step)
         {
-            unscaledDeltaTime = step;
             deltaTime = step * timeScale;
             time += deltaTime;
-            unscaledTime += step;
-            frameCount++;
         }
         internal static void reset() { timeScale = 1f; }
     }
-
 
     public static class Application
     {
@@ -60,14 +52,10 @@ namespace UnityEngine
         /// <summary>The stand-in runs as the editor would.</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsEditor;
         public static bool isPlaying { get { return true; } }
-        public static string version { get; set; } = "1.0";
-        public static bool isQuitting { get; private set; }
 
         public static string loadedLevelName { get { return UnityHost.loadedLevelName; } }
         public static void LoadLevel(string name) { UnityHost.requestScene(name, false); }
-        public static void LoadLevel(int index) { }
         public static void LoadLevelAdditive(string name) { UnityHost.requestScene(name, true); }
-        public static void Quit() { isQuitting = true; UnityHost.broadcast("OnApplicationQuit"); }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
@@ -91,7 +79,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return _mouseUp[button]; }
         public static int touchCount { get { return _touches.Count; } }
         public static Touch GetTouch(int index) { return _touches[index]; }
-        public static Touch[] touches { get { return _touches.ToArray(); } }
 
         /// <summary>Stand-in only: the player presses a key during the next frame.</summary>
         public static void pressKey(KeyCode key) { _down.Add(key); }
@@ -102,19 +89,11 @@ namespace UnityEngine
             if (down) { _mouseDown[button] = true; _mouseHeld[button] = true; }
             else { _mouseUp[button] = true; _mouseHeld[button] = false; }
         }
-        /// <summary>Stand-in only: a finger touches the screen during the next frame.</summary>
-        public static void touch(int fingerId, Vector2 position, TouchPhase phase)
-        {
-            _touches.RemoveAll(t => t.fingerId == fingerId);
-            _touches.Add(new Touch { fingerId = fingerId, position = position, phase = phase, tapCount = 1 });
-        }
 
         internal static void endFrame()
         {
             _down.Clear();
             for (int i = 0; i < 3; i++) { _mouseDown[i] = false; _mouseUp[i] = false; }
-            _touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
-            for (int i = 0; i < _touches.Count; i++) { Touch t = _touches[i]; if (t.phase == TouchPhase.Began) { t.phase = TouchPhase.Stationary; _touches[i] = t; } }
         }
     }
 
@@ -137,15 +116,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { values[key] = value; Save(); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return values.TryGetValue(key, out v) ? v : defaultValue; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { string v; int i; return values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue; }
-        public static void SetFloat(string key, float value) { SetString(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v; float f;
-            return values.TryGetValue(key, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : defaultValue;
-        }
         public static void DeleteAll() { values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(file, JsonSerializer.Serialize(values)); }
     }
@@ -153,17 +123,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
-    public struct Scene
-    {
-        public string name;
-    }
-
     public static class SceneManager
     {
-        public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
-        public static void LoadScene(string name, LoadSceneMode mode) { UnityHost.requestScene(name, mode == LoadSceneMode.Additive); }
         public static bool UnloadScene(string name) { return UnityHost.unloadScene(name); }
     }
 }

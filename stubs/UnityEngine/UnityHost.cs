@@ -24,7 +24,6 @@ namespace UnityEngine
 
         /// <summary>Exceptions thrown by game code inside messages, coroutines and invokes; logged and kept, as Unity keeps running.</summary>
         public static readonly List<Exception> exceptions = new List<Exception>();
-        /// <summary>Seconds of game time a frame lasts.</summary>
         public static float frameStep = 1f / 30f;
         internal static bool creatingAssets;
         internal static string currentSceneName = "";
@@ -38,7 +37,6 @@ namespace UnityEngine
             _sceneBuilders[name] = build;
             if (!_sceneOrder.Contains(name)) _sceneOrder.Add(name);
         }
-        public static bool hasScene(string name) { return _sceneBuilders.ContainsKey(name); }
         internal static int sceneIndex(string name) { return _sceneOrder.IndexOf(name); }
         internal static void requestScene(string name, bool additive) { _pendingScenes.Add(new KeyValuePair<string, bool>(name, additive)); }
 
@@ -102,17 +100,6 @@ namespace UnityEngine
 
         public static void runFrames(int count) { for (int i = 0; i < count; i++) runFrame(); }
 
-        /// <summary>Runs frames until the condition holds; false when maxFrames pass first.</summary>
-        public static bool runUntil(Func<bool> condition, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (condition()) return true;
-                runFrame();
-            }
-            return condition();
-        }
-
         /// <summary>Destroys every object and forgets scenes, coroutines and timers: a fresh player.</summary>
         public static void reset()
         {
@@ -127,7 +114,6 @@ namespace UnityEngine
 
         // ---- objects ----
         internal static void register(GameObject go) { if (!go._isAsset) _objects.Add(go); }
-        internal static IEnumerable<GameObject> sceneObjects() { return _objects.Where(g => !g._destroyed); }
 
         internal static GameObject find(string name)
         {
@@ -333,20 +319,6 @@ namespace UnityEngine
             return invokeMethod(b, m, args);
         }
 
-        internal static bool sendMessage(MonoBehaviour b, string name, object value)
-        {
-            MethodInfo m = (value != null ? findMethod(b.GetType(), name, 1) : null) ?? findMethod(b.GetType(), name, 0) ?? findMethod(b.GetType(), name, 1);
-            if (m == null) return false;
-            invokeMethod(b, m, m.GetParameters().Length == 0 ? new object[0] : new[] { value });
-            return true;
-        }
-
-        /// <summary>Sends a message such as OnApplicationPause to every live behaviour, as the player does.</summary>
-        public static void broadcast(string message, params object[] args)
-        {
-            foreach (MonoBehaviour b in _behaviours.ToArray()) if (b._live && !b._destroyed) callMessage(b, message, args);
-        }
-
         internal static void logException(Exception e)
         {
             exceptions.Add(e);
@@ -418,7 +390,6 @@ namespace UnityEngine
             _invocations.Add(new Invocation { owner = owner, method = method, at = Time.time + delay, repeat = repeat });
         }
         internal static void cancelInvoke(MonoBehaviour owner, string method) { _invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method)); }
-        internal static bool isInvoking(MonoBehaviour owner, string method) { return _invocations.Any(i => i.owner == owner && (method == null || i.method == method)); }
 
         static void runInvocations()
         {

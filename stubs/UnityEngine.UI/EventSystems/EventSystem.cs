@@ -7,10 +7,6 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; set; }
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
-
         // A player's tap on the target, delivered as Unity's input module would: it lands only where a raycast
         // would hit (the object is active, has an enabled raycast-target Graphic, and no CanvasGroup above it
         // blocks raycasts); then pointer down, up and click each go to the nearest active handler in the
@@ -18,7 +14,7 @@ namespace UnityEngine.EventSystems
         public static bool Tap(GameObject target)
         {
             if (target == null || !target.activeInHierarchy || !BlocksRaycast(target)) return false;
-            PointerEventData data = new PointerEventData(current) { pointerId = -1, clickCount = 1 };
+            PointerEventData data = new PointerEventData();
             IPointerDownHandler down = Handler<IPointerDownHandler>(target);
             if (down != null) down.OnPointerDown(data);
             IPointerUpHandler up = Handler<IPointerUpHandler>(target);
@@ -31,19 +27,7 @@ namespace UnityEngine.EventSystems
         static bool BlocksRaycast(GameObject target)
         {
             Graphic graphic = target.GetComponent<Graphic>();
-            if (graphic == null || !graphic.raycastTarget || !graphic.isActiveAndEnabled) return false;
-            for (Transform t = target.transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (!group.enabled) continue;
-                    if (!group.blocksRaycasts) return false;
-                    if (group.ignoreParentGroups) stop = true;
-                }
-                if (stop) break;
-            }
-            return true;
+            return graphic != null && graphic.raycastTarget && graphic.isActiveAndEnabled && CanvasGroup.allow(target.transform, g => g.blocksRaycasts);
         }
 
         static T Handler<T>(GameObject target) where T : class
@@ -70,12 +54,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public abstract class BaseInputModule : UIBehaviour
-    {
-        public EventSystem eventSystem { get { return GetComponent<EventSystem>(); } }
-    }
+    public abstract class BaseInputModule : UIBehaviour { }
 
-    public class StandaloneInputModule : BaseInputModule
-    {
-    }
+    public class StandaloneInputModule : BaseInputModule { }
 }

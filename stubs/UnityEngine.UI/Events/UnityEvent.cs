@@ -32,23 +32,7 @@ namespace UnityEngine.Events
             if (call != null) listeners.Add(call);
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            listeners.RemoveAll(d => d.Equals(call));
-        }
-
         public void RemoveAllListeners() { listeners.Clear(); }
-
-
-        public void AddPersistentListener(Object target, string methodName)
-        {
-            calls.Add(new PersistentCall { target = target, method = methodName });
-        }
-
-        public void AddPersistentListener(Object target, string methodName, string argument)
-        {
-            calls.Add(new PersistentCall { target = target, method = methodName, argument = argument });
-        }
 
         protected Delegate[] ListenersSnapshot() { return listeners.ToArray(); }
 
@@ -117,7 +101,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
@@ -129,9 +112,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
@@ -143,7 +123,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0, T1 arg1)
         {

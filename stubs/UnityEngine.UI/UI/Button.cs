@@ -16,12 +16,6 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
-        }
-
-        void Press()
-        {
             if (!IsActive() || !IsInteractable()) return;
             if (onClick != null) onClick.Invoke();
         }

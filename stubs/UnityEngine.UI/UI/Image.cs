@@ -3,12 +3,10 @@ namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public enum Type { Simple = 0 }
 
         Sprite overrideSpriteValue;
         float fillAmountValue = 1f;
-
-        protected Image() { }
 
         public Sprite sprite { get; set; }
         public Sprite overrideSprite

@@ -15,8 +15,6 @@ namespace UnityEngine.UI
         string textValue = string.Empty;
         int characterLimitValue;
 
-        protected InputField() { }
-
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
         public bool shouldHideMobileInput { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.ScrollRect: holds its content, directions, scroll position and velocity; moves nothing.
+// Stand-in for Unity's UnityEngine.UI.ScrollRect: holds its direction and scroll position; moves nothing.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -8,16 +8,8 @@ namespace UnityEngine.UI
     {
         protected ScrollRect() { }
 
-        public RectTransform content { get; set; }
-        public bool horizontal { get; set; } = true;
-        public Vector2 velocity { get; set; }
+        public bool horizontal { get; set; }
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; }
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-            set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
-        }
-
     }
 }

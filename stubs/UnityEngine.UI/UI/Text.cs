@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.Text: holds its string and size; draws nothing.
+// Stand-in for Unity's UnityEngine.UI.Text: holds its string; draws nothing.
 namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
@@ -12,6 +12,5 @@ namespace UnityEngine.UI
             get { return textValue; }
             set { textValue = value ?? string.Empty; }
         }
-        public int fontSize { get; set; } = 14;
     }
 }

@@ -1,14 +1,10 @@
-// Stand-in for Unity's UnityEngine.Touch: one finger's state on the screen, filled by Input.
+// Stand-in for Unity's UnityEngine.Touch: one finger's state on the screen.
 namespace UnityEngine
 {
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 }

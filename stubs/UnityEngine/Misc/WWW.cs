@@ -22,15 +22,12 @@ namespace UnityEngine
         Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             CancellationToken token = cancel.Token;
             Task.Run(() => Run(url, postData, headers, token));
         }
 
-        public string url { get; }
         public bool isDone => done;
         public float progress => done ? 1f : downloaded;
         public override bool keepWaiting => !done;
