@@ -98,7 +98,7 @@ public class ReplayTests : GameTest
     }
 
     [Fact]
-    public void anAttackIsRecordedListedInTheBattleLogAndItsReplayAtTheSpeedChosenPlaysTheSameDeploysAtTheSameTimesToTheSameEnd()
+    public void anAttackIsRecordedListedInTheBattleLogAndItsReplayPlaysTheSameDeploysAtTheSameTimesToTheSameEnd()
     {
         BattleInfo result;
         List<Point> cells;
@@ -115,15 +115,25 @@ public class ReplayTests : GameTest
         Assert.Equal(2, data.Find("UnitList").childCount);
         Assert.Equal(1, data.Find("SpellList").childCount);
 
-        List<double> times = viewReplay(recorded, 2);
-        Assert.Equal("X4", text(hud.transform, "HUD/Buttons/SpeedButton/Text"));
-        assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 4);
+        List<double> times = viewReplay(recorded, 0);
+        assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 1);
         Assert.Equal((int)Math.Ceiling(recorded.getBattleCMDSeq().Last().timeStamp - recorded.getBattleCMDSeq()[0].timeStamp), battle.getBattleInfo().getTotalSec());
         List<Point> replayed = deployedCells();
         Assert.Equal(cells.Count, replayed.Count);
         for (int i = 0; i < cells.Count; i++)
             Assert.InRange(Math.Max(Math.Abs(cells[i].x - replayed[i].x), Math.Abs(cells[i].y - replayed[i].y)), 0, 1);
         Assert.Equal(result.getCurPercentageDestroyed(), battle.getBattleInfo().getCurPercentageDestroyed());
+    }
+
+    [Fact]
+    public void theSpeedButtonDoublesThenQuadruplesThePaceOfTheReplay()
+    {
+        BattleInfo result;
+        List<Point> cells;
+        ReplayLog recorded = attackAndOpenTheBattleLog(out result, out cells);
+        List<double> times = viewReplay(recorded, 2);
+        Assert.Equal("X4", text(hud.transform, "HUD/Buttons/SpeedButton/Text"));
+        assertSameTimes(recorded.getBattleCMDSeq().Select(c => c.timeStamp).ToList(), times, 4);
     }
 
     // another player's sign-up, then the end of its battle with the player, who attacked it when attacked is true
