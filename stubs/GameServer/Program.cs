@@ -280,7 +280,7 @@ partial class GameServer
         }
     }
 
-    /// <summary>Replays in state from move to state to; the reply lists every replay with its state.</summary>
+    //Replays in state from move to state to; the reply lists every replay with its state.
     static string setReplaysState(JsonObject gs, string[] args)
     {
         JsonArray reply = new JsonArray();

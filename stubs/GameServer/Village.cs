@@ -31,7 +31,7 @@ partial class GameServer
         return tables[name] = rows;
     }
 
-    /// <summary>The row of the table for the TID at the level: the level-th row of that TID.</summary>
+    //The row of the table for the TID at the level: the level-th row of that TID.
     static Dictionary<string, string> model(string tableName, int tid, int level)
     {
         string name = ((TID)tid).ToString();
@@ -55,7 +55,7 @@ partial class GameServer
         return col(table("GlobalsModel").First(r => r["Name"] == name), "NumberValue");
     }
 
-    /// <summary>The gems the time costs, as GlobalsModel.getGemsForTime counts them.</summary>
+    //The gems the time costs, as GlobalsModel.getGemsForTime counts them.
     static int gemsForTime(float time)
     {
         float[] steps = { 60, 3600, 86400, 604800 };
@@ -66,7 +66,7 @@ partial class GameServer
         return (int)Math.Round(m * (time - steps[i]) + global(costs[i]));
     }
 
-    /// <summary>The gems the amount of a resource costs, as GlobalsModel.getGemsForResource counts them.</summary>
+    //The gems the amount of a resource costs, as GlobalsModel.getGemsForResource counts them.
     static int gemsForResource(int amount)
     {
         int length = Math.Min(amount.ToString().Length, 7);
@@ -76,7 +76,7 @@ partial class GameServer
         return (int)Math.Round((final - start) / (second - first) * (amount - first) + start);
     }
 
-    /// <summary>The player loads a game state sent with the server time now: its game time runs from there.</summary>
+    //The player loads a game state sent with the server time now: its game time runs from there.
     long startClock(string uid)
     {
         long sent = now();
@@ -108,7 +108,7 @@ partial class GameServer
         if (key != null) gs["pi"][key] = (num(gs["pi"][key]) + amount).ToString();
     }
 
-    /// <summary>Pays the cost as the client does: the resource missing is bought with gems first.</summary>
+    //Pays the cost as the client does: the resource missing is bought with gems first.
     static void pay(JsonObject gs, string resource, int cost)
     {
         string key = resourceKey(resource);
@@ -160,7 +160,7 @@ partial class GameServer
         return room;
     }
 
-    /// <summary>The first unit of the queue joins the army; the next one starts at startSec.</summary>
+    //The first unit of the queue joins the army; the next one starts at startSec.
     static void trainFirst(JsonObject gs, JsonNode queue, double startSec)
     {
         JsonArray units = array(queue, "q");
@@ -175,8 +175,8 @@ partial class GameServer
         queue["ct"] = ((long)Math.Floor(startSec + col(unitModel(units[0]), "TrainingTime"))).ToString();
     }
 
-    /// <summary>What finished by the player's game time: upgrades and creations, clearings, trained units, brewed mana.
-    /// A queue trains its units kind after kind, in the order the kinds joined it, as the client's production does.</summary>
+    //What finished by the player's game time: upgrades and creations, clearings, trained units, brewed mana.
+    // A queue trains its units kind after kind, in the order the kinds joined it, as the client's production does.
     void settle(JsonObject gs, double time)
     {
         produce(gs, time);
@@ -216,7 +216,7 @@ partial class GameServer
         if (mana != null && num(mana["n"]) == 0) gs["pq"].AsObject().Remove("rq");
     }
 
-    /// <summary>The village commands: the reply, or null for a command that is not one of them.</summary>
+    //The village commands: the reply, or null for a command that is not one of them.
     string villageCommand(CMD cmd, string uid, string[] args)
     {
         JsonObject gs;
@@ -264,8 +264,8 @@ partial class GameServer
         }
     }
 
-    /// <summary>A new building at level 1, paid, with an id of the server's; it is created until its build time is over.
-    /// A defense army gets its squad of the level's size.</summary>
+    //A new building at level 1, paid, with an id of the server's; it is created until its build time is over.
+    // A defense army gets its squad of the level's size.
     string buyBuilding(JsonObject gs, double time, int tid, string x, string y)
     {
         Dictionary<string, string> level1 = model("BuildingModel", tid, 1);
@@ -290,8 +290,8 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>The building upgrades to its next level, paid, until its build time is over (a wall at once); a research
-    /// running in the research lab waits for the upgrade.</summary>
+    //The building upgrades to its next level, paid, until its build time is over (a wall at once); a research
+    // running in the research lab waits for the upgrade.
     string upgradeBuilding(JsonObject gs, double time, string id)
     {
         JsonNode trap = find(array(gs["bm"], "t"), id);
@@ -318,7 +318,7 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>The building (or trap) stands on the cell x, y: the reply holds it, as CMDCheck.MoveBuilding reads it.</summary>
+    //The building (or trap) stands on the cell x, y: the reply holds it, as CMDCheck.MoveBuilding reads it.
     static string moveBuilding(JsonObject gs, string[] args)
     {
         JsonNode building = find(array(gs["bm"], "b"), args[0]) ?? find(array(gs["bm"], "t"), args[0]);
@@ -328,7 +328,7 @@ partial class GameServer
         return new JsonObject { ["b"] = building.DeepClone() }.ToJsonString();
     }
 
-    /// <summary>The trap upgrades to its next level, paid, until its build time is over.</summary>
+    //The trap upgrades to its next level, paid, until its build time is over.
     string upgradeTrap(JsonObject gs, double time, JsonNode trap)
     {
         Dictionary<string, string> next = model("TrapModel", num(trap["t"]), num(trap["l"]) + 1);
@@ -337,7 +337,7 @@ partial class GameServer
         return new JsonObject { ["b"] = trap.DeepClone(), ["r"] = resources(gs) }.ToJsonString();
     }
 
-    /// <summary>The obstacle is cleared, paid, until its clear time is over.</summary>
+    //The obstacle is cleared, paid, until its clear time is over.
     string clearObstacle(JsonObject gs, double time, string id)
     {
         JsonNode obstacle = find(array(gs["bm"], "e"), id);
@@ -351,7 +351,7 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>The queues of the army, and the units of the building's queue: its queue is first "aq" entry.</summary>
+    //The queues of the army, and the units of the building's queue: its queue is first "aq" entry.
     void addArmyQueue(JsonObject gs, double time, string id, JsonObject reply)
     {
         JsonArray queues = new JsonArray();
@@ -366,7 +366,7 @@ partial class GameServer
         reply["q"] = own == null ? new JsonArray() : own["q"].DeepClone();
     }
 
-    /// <summary>A unit at the level researched joins the barrack's queue, paid: after the units of its kind, else last.</summary>
+    //A unit at the level researched joins the barrack's queue, paid: after the units of its kind, else last.
     string trainUnit(JsonObject gs, double time, string id, int tid)
     {
         int level = researchLevel(gs, tid);
@@ -388,8 +388,8 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>Units of the kind, at the level researched, leave the barrack's queue and their training cost is given
-    /// back; when the kind in training is gone the next kind starts now.</summary>
+    //Units of the kind, at the level researched, leave the barrack's queue and their training cost is given
+    // back; when the kind in training is gone the next kind starts now.
     string cancelUnits(JsonObject gs, double time, string id, int tid, int count)
     {
         JsonNode queue = find(array(gs["pq"], "aq"), id);
@@ -412,8 +412,8 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>For the gems the queue's remaining time costs, its units join the army at once as far as the army camps
-    /// have room.</summary>
+    //For the gems the queue's remaining time costs, its units join the army at once as far as the army camps
+    // have room.
     string finishNowTraining(JsonObject gs, double time, string id)
     {
         JsonNode queue = find(array(gs["pq"], "aq"), id);
@@ -431,7 +431,7 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>The research raises the level of its unit or spell and leaves the lab.</summary>
+    //The research raises the level of its unit or spell and leaves the lab.
     static void endResearch(JsonObject gs, JsonNode research)
     {
         JsonNode known = array(gs, "ri").FirstOrDefault(r => num(r["t"]) == num(research["t"]));
@@ -440,9 +440,9 @@ partial class GameServer
         array(gs, "rq").Remove(research);
     }
 
-    /// <summary>The lab researches the next level of the unit or spell, paid as its table's row of the level researched
-    /// says, until its upgrade time is over; a research the lab ran before is over, as the client starts one only in a
-    /// free lab.</summary>
+    //The lab researches the next level of the unit or spell, paid as its table's row of the level researched
+    // says, until its upgrade time is over; a research the lab ran before is over, as the client starts one only in a
+    // free lab.
     string research(JsonObject gs, double time, string table, string id, int tid)
     {
         JsonNode before = find(array(gs, "rq"), id);
@@ -460,7 +460,7 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>For the gems its remaining time costs, the lab's research is over at once.</summary>
+    //For the gems its remaining time costs, the lab's research is over at once.
     string finishNowResearch(JsonObject gs, double time, string id)
     {
         JsonNode research = find(array(gs, "rq"), id);
@@ -475,7 +475,7 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>For the gems its remaining time costs, the building's creation or upgrade is over at once.</summary>
+    //For the gems its remaining time costs, the building's creation or upgrade is over at once.
     string finishNowBuilding(JsonObject gs, double time, string id)
     {
         JsonNode building = find(array(gs["bm"], "b"), id) ?? find(array(gs["bm"], "t"), id);
@@ -492,8 +492,8 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>The building's creation or upgrade stops and its cost is given back; a building being created (at level 0)
-    /// is deleted.</summary>
+    //The building's creation or upgrade stops and its cost is given back; a building being created (at level 0)
+    // is deleted.
     string cancelConstruction(JsonObject gs, double time, string id)
     {
         JsonArray entities = find(array(gs["bm"], "b"), id) != null ? array(gs["bm"], "b") : array(gs["bm"], "t");
@@ -516,7 +516,7 @@ partial class GameServer
         return reply.ToJsonString();
     }
 
-    /// <summary>For the gems its remaining time costs, the obstacle is cleared at once.</summary>
+    //For the gems its remaining time costs, the obstacle is cleared at once.
     string finishNowClearing(JsonObject gs, double time, string id)
     {
         JsonArray obstacles = array(gs["bm"], "e");
@@ -529,7 +529,7 @@ partial class GameServer
         return resources(gs).ToJsonString();
     }
 
-    /// <summary>The obstacle's clearing stops and its clear cost is given back.</summary>
+    //The obstacle's clearing stops and its clear cost is given back.
     string cancelClearing(JsonObject gs, string id)
     {
         JsonNode obstacle = find(array(gs["bm"], "e"), id);

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Listens to the taps TouchController reports while it lives.
-/// </summary>
 public abstract class TouchOnTapListener : MonoBehaviour
 {
     void Start()

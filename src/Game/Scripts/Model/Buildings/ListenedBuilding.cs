@@ -1,7 +1,4 @@
-/// <summary>
-/// A building whose HUD registers its listeners on it once the village is loaded, and removes them when a map scene
-/// starts loading.
-/// </summary>
+// its HUD registers its listeners once the village is loaded and removes them when a map scene starts loading
 public class ListenedBuilding : Building
 {
     public delegate void ListenersDependencies();
