@@ -560,19 +560,22 @@ public class EconomyTests : GameTest
         Assert.True(serverGot(CMD.UpgradeBuilding, "9"));
         press("CancelButton");
         accept();
+        Assert.True(serverGot(CMD.CancelConstruction, "9"));
         EnvironmentEntity tree = entity<EnvironmentEntity>(29);
         tap(tree);
         press("RemoveButton");
         Assert.True(serverGot(CMD.ClearObstacle, "29"));
         press("CancelButton");
         accept();
-        foreach (string button in new[] { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower", "SharedBuildingGUI/ConstructionButtons/AcceptButton" })
+        Assert.True(serverGot(CMD.CancelClearing, "29"));
+        foreach (string button in new[] { "ShopButton", "GUIShop/Dialog/Categories/DefenseCategory", "GUIShopDialog/Dialog/Categories/List/Archer Tower" })
         {
             Assert.True(EventSystem.Tap(GameObject.Find(button)), "no " + button);
             frames(5);
         }
-        Building tower = Singleton<BattleMap>.Instance.getAllBuidings()[Singleton<BattleMap>.Instance.getAllBuidings().Count - 1];
+        Building tower = (Building)Singleton<GUIManager>.Instance.getCurrentEntity();
         int placedID = tower.getID();
+        Assert.True(EventSystem.Tap(GameObject.Find("SharedBuildingGUI/ConstructionButtons/AcceptButton")));
         Assert.True(frames(() => tower.getID() != placedID, 300));
         tap(tower);
         press("CancelButton");
@@ -584,8 +587,6 @@ public class EconomyTests : GameTest
         Assert.DoesNotContain(tower, Singleton<BattleMap>.Instance.getAllBuidings());
         Assert.Equal(gold, resources().getCurrentValue(EResource.GOLD));
         Assert.Equal(2, resources().getCurrentValue(EResource.BUILDER));
-        Assert.True(serverGot(CMD.CancelConstruction, "9"));
-        Assert.True(serverGot(CMD.CancelClearing, "29"));
         Assert.True(serverGot(CMD.CancelConstruction, tower.getID().ToString()));
 
         start();
