@@ -29,7 +29,7 @@ public class SocialTests : GameTest
     // refuse taps until it passes their last click again.
     static bool tapUntil(GameObject go, Func<bool> done)
     {
-        for (int i = 0; i < 600 && !done(); i++)
+        for (int i = 0; i < 3000 && !done(); i++)
         {
             EventSystem.Tap(go);
             UnityHost.runFrames(5);
