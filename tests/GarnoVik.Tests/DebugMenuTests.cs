@@ -37,9 +37,9 @@ public class DebugMenuTests : GameTest
         Application.dataPath = Path.Combine(Repository, "src", "Assets");
     }
 
-    void bootWithTheMenu()
+    void bootWithTheMenu(string dataFile = null)
     {
-        boot();
+        boot(dataFile);
         GameHost.loadDebugScene();
         frames(2);
     }
@@ -102,7 +102,11 @@ public class DebugMenuTests : GameTest
     [Fact]
     public void theSaveWindowsSaveTheMapUnderItsNewNameAndTheBigMapNodeInItsCellFile()
     {
-        bootWithTheMenu();
+        bootWithTheMenu(servedWith(state =>
+        {
+            state["bm"]["b"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["i"] = "60", ["t"] = ((int)TID.TID_BUILDING_BARRACK).ToString(), ["l"] = "1", ["x"] = "120", ["y"] = "92", ["u"] = "0", ["ct"] = "0" });
+            state["pq"]["aq"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse("{\"i\": \"60\", \"tl\": \"20\", \"ct\": \"1796000020\", \"q\": [{\"i\": \"61\", \"t\": \"90000\", \"l\": \"1\"}]}"));
+        }));
         int villageBuildings = buildings;
         const string mapName = "debug_test_map";
         int nodeModel = BigMapNodeModel.getAllExcelRows().FindIndex(m => m.TID == TID.TID_BIG_MAP_NODE_PVE_GOLDFOOD_A);
@@ -118,6 +122,9 @@ public class DebugMenuTests : GameTest
         menu("Save");
         Assert.False(saveMapWin.isOpen);
         Assert.True(File.Exists(mapFile(mapName)));
+        JSONArray queues = JSONNode.Parse(File.ReadAllText(mapFile(mapName)))["pq"]["aq"].AsArray;
+        Assert.Equal(2, queues.Count);
+        Assert.All(queues, queue => Assert.True(queue["tl"].AsInt > 0));
         Assert.Equal(mapFile(mapName), NPCModel.FindByName(mapName).LevelFile);
         Assert.Same(BigMapNodeModel.getAllExcelRows()[nodeModel], saveMapWin.getBigMapNodeModelSel());
         Assert.True(loaded(mapName, true));

@@ -698,6 +698,7 @@ public class GameStateVP400 {
         bool firstResourceProd = true;
         for (int i = 0; i < productions.Count; i++) {
             Productions.Production prod = productions[i];
+            first = true;
             JSONNode nbuilding = JSONNode.Parse("{}").AsObject;
             nbuilding["i"] = prod.buildingID.ToString();
             JSONArray unitsArray = new JSONArray();
