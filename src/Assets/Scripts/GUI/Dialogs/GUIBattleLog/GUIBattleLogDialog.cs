@@ -127,6 +127,10 @@ public class GUIBattleLogDialog : GUIDialog
 
         if (_currentCanvas != null)  _currentCanvas.ignoreParentGroups = true;
 
+        if (_tabsImagesByType.ContainsKey(_lastTab))
+            _tabsImagesByType[_lastTab].color = UnityEngine.Color.gray;
+        _lastTab = EBattleLogTab.SIZE;
+
         clickInDefenseTab();
 
         _alreadyClickInView = false;
@@ -183,6 +187,8 @@ public class GUIBattleLogDialog : GUIDialog
         scroll.GetComponentInParent<ScrollRect>().verticalNormalizedPosition = 1f;
         if (scroll.transform.childCount == list.Count)
             { 
+            _allBattleLog.Clear();
+            foreach (Transform child in scroll.transform) _allBattleLog.Add(child.GetComponent<GUIBattleLogElement>());
             updateAllTimes();
             return;
         }
