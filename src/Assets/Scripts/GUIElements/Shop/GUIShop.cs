@@ -274,7 +274,7 @@ public class GUIShop : GUIElement
 		string categoryButton = category;
 			
 		List<IShopElementData> datas = _shopItemsPerCategory[categoryButton] as List<IShopElementData>;
-		if (datas == null || datas.Count <= 0)
+		if ((datas == null || datas.Count <= 0) && !_shopItemsPerCategory.ContainsKey(_treasureCategory))
 		{
 			loadResourceCategory();
 			loadBillingCategory();
