@@ -129,6 +129,7 @@ namespace GarnoVik.Loading
 		public void addTask(Task task)
 		{
 			tasks.Add(task);
+			totalTasksToDoCount++;
 		}
 
 		public short getTotalTasksToDoCount()
