@@ -40,6 +40,7 @@ namespace GarnoVik.Loading
 
         private void socketStateChanged(bool connected)
         {
+            if (!connected) return;
             Client.turnServerNotificationsOn(true);
             Client.unRegisterOnSocketStateChanded(socketStateChanged);
             state = State.ReadyToComplete;
