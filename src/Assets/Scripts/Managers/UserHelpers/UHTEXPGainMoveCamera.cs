@@ -14,6 +14,7 @@ public class UHTEXPGainMoveCamera : UserHelperTransition
         if (_cameraTransform == null )
         {
             _cameraTransform = Camera.main.transform;
+            _lastCameraPos = _cameraTransform.position;
         }
 
 
