@@ -9,6 +9,7 @@ public static class PoolSystem
 	public static PrefabPool imageFloatingElementPrefabPool;
 	public static PrefabPool criticalDamageFloatingNumberPrefabPool;
 	public static PrefabPool movableItemLinePrefabPool;
+	private static PrefabPool animSysPrefabPool;
 	public static PrefabPool audioSourcePrefabPool;
 	public static PrefabPool buildingCellPrefabPool;
 	public static PrefabPool buildingConstructionPolesPrefabPool;
@@ -140,8 +141,8 @@ public static class PoolSystem
 	} 
 
 	public static void initAnimSysPool(GameObject refPrefab, Transform container){
-		movableItemLinePrefabPool = createPrefabPool(refPrefab, 20, 0, container);
-		Singleton<LoadPoolsAsync>.Instance.addPool(movableItemLinePrefabPool , 5 , 0);
+		animSysPrefabPool = createPrefabPool(refPrefab, 20, 0, container);
+		Singleton<LoadPoolsAsync>.Instance.addPool(animSysPrefabPool , 5 , 0);
 	} 
 
 
@@ -256,6 +257,10 @@ public static class PoolSystem
 		if (movableItemLinePrefabPool != null)
 		{
 			movableItemLinePrefabPool.clear();
+		}
+		if (animSysPrefabPool != null)
+		{
+			animSysPrefabPool.clear();
 		}
 		if (audioSourcePrefabPool != null)
 		{
