@@ -579,15 +579,15 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 	}
 
 	public bool tutorialIsBattle() {
-		return _battle.gameObject.activeSelf;
+		return _battle.enabled;
 	}
 
 	public bool tutorialIsBigMap() {
-		return _bigMap.gameObject.activeSelf;
+		return _bigMap.enabled;
 	}
 
 	public bool tutorialIsVillage() {
-		return _villageTrainArmy.gameObject.activeSelf;
+		return _villageTrainArmy.enabled;
 	}
 
 
