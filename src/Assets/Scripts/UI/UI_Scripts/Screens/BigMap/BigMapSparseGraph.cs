@@ -110,7 +110,7 @@ public class BigMapSparseGraph {
 
     public IList<BigMapGraphNode> getNodesInCellID(int cellID)
     {
-        IList<BMNode> nodes = nodesInCellID[cellID];
+        IList<BMNode> nodes = getBMNodesInCellID(cellID);
         IList<BigMapGraphNode> gnodes = new List<BigMapGraphNode>(nodes.Count);
         for (int i = 0; i < nodes.Count; i++)
         {
@@ -124,7 +124,7 @@ public class BigMapSparseGraph {
 
     public IList<BigMapNodeInfo> getNodeInfosInCellID(int cellID)
     {
-        IList<BMNode> nodes = nodesInCellID[cellID];
+        IList<BMNode> nodes = getBMNodesInCellID(cellID);
         IList<BigMapNodeInfo> infos = new List<BigMapNodeInfo>(nodes.Count);
         for (int i = 0; i < nodes.Count; i++)
         {
@@ -241,6 +241,11 @@ public class BigMapSparseGraph {
         {
             bmnode = new BMNode();
         }
+        else
+        {
+            removeNodeFromStaticCells(bmnode);
+            nodesByMapCell.Remove(bmnode.info.cell);
+        }
 
         bmnode.info = nodeInfo;
         bmnode.represented = bmnode.node != null;
@@ -253,7 +258,7 @@ public class BigMapSparseGraph {
         }
 
         nodes.Add(bmnode);
-        nodesByID.Add(nodeId, bmnode);
+        nodesByID[nodeId] = bmnode;
         nodesByMapCell.Add(nodeInfo.cell, bmnode);
         return nodeId;
     }
