@@ -97,7 +97,7 @@ public class GenericSpriteRendererCtrl:MonoBehaviour{
 	public void tintBy(float duration,Color startColor,Color endColor){
 		for(int j=0;j<spRenderers.Length;j++){
 			CSSpriteRenderer.setColor(spRenderers[j],startColor);
-			Cocos2D.CCActionManager.Instance.AddAction(new Cocos2D.CCTintBy(duration,endColor.r,endColor.g,endColor.b,endColor.a),spRenderers[j],false);
+			Cocos2D.CCActionManager.Instance.AddAction(new Cocos2D.CCTintBy(duration,endColor.r-startColor.r,endColor.g-startColor.g,endColor.b-startColor.b,endColor.a-startColor.a),spRenderers[j],false);
 		}
 	}
 
