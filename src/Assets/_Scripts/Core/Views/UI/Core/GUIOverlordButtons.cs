@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public class PVEMovableItemSelectedGUI : MonoBehaviour
 {
@@ -116,14 +117,14 @@ public class PVEMovableItemSelectedGUI : MonoBehaviour
     /// </summary>
     public bool updateCurrentButtons( MovableItem item )
     {
-        List<TypeButton> oldButtons = _currentButtons; //Lista para ver si los botones cambian
-
-        _currentButtons.Clear(); //Limpiar la lista
+        List<TypeButton> oldButtons = new List<TypeButton>(_currentButtons); //Lista para ver si los botones cambian
 
         if (!item.getMoveInfo().playerID.Equals(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID()))
         {
             return false;
         }
+
+        _currentButtons.Clear(); //Limpiar la lista
 
         if(item.getMoveInfo().moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT || item.getMoveInfo().moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY)
         {
@@ -162,7 +163,7 @@ public class PVEMovableItemSelectedGUI : MonoBehaviour
 
 
         //Comparar listas
-        return (!_showingButtons || oldButtons != _currentButtons);
+        return (!_showingButtons || !oldButtons.SequenceEqual(_currentButtons));
     }
 
     /// <summary>
