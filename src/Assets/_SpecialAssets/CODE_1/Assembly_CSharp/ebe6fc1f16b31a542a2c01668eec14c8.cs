@@ -64,6 +64,12 @@ public class BHUDManaProductionProduce : BHUD
 	private void OnDestroy()
 	{
 		this.onRemoveListenersHandler();
+		SpellHouse spellHouse = this._bmEntity as SpellHouse;
+		if (spellHouse != null)
+		{
+			spellHouse.OnRegisterListenersHandler -= new SpellHouse.ListenersDependencies(this.onRegisterListenersHandler);
+			spellHouse.OnUnRegisterListenersHandler -= new SpellHouse.ListenersDependencies(this.onRemoveListenersHandler);
+		}
 		if (SingletonEntity<GlobalTimePlanner>.Instance != null)
 		{
 			SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(this._invokeIdProducotion);
