@@ -291,5 +291,12 @@ public class SocialTests : GameTest
         start();
         Assert.True(frames(() => chatLines().Length == 1, 600));
         Assert.EndsWith("hello **** village", chatLines()[0]);
+
+        // the Return key opens the hidden chat, then its input
+        Input.pressKey(KeyCode.Return);
+        frames(2);
+        Input.pressKey(KeyCode.Return);
+        frames(2);
+        Assert.True(GameObject.Find("Chat").transform.Find("BG").gameObject.activeSelf);
     }
 }

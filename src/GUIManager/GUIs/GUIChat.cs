@@ -109,7 +109,9 @@ public class GUIChat : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Return))
         {
-            if (!_openChat.activeSelf)
+            if (!_isOpen)
+                showHalf(true);
+            else if (!_isFull)
                 showFull();
             else
                 clickInSend();
