@@ -114,6 +114,7 @@ public class BigMapNodeScroll
 			if(areCellsOnCamLoaded)
 			{
 				needToRepresentFull = false;
+				lastCamCenterCell = camCenterCell;
 				representNodesOnCamera(-1);
 			}
 			return;
