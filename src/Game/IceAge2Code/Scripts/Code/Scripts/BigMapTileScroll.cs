@@ -93,7 +93,7 @@ public class BigMapTileScroll
 				{
 
 					Debug.Log("EndcellX = "+newCellCol);
-					return;
+					break;
 				}
 				
 				for(int i=0; i <scrollHeight; i++)
