@@ -231,6 +231,11 @@ public class Barrack : Building
 
     public void checkCapacity()
     {
+        if (_productionCapacity == null)
+        {
+            return;
+        }
+
         _productionCapacity.clear();
 
         if (Singleton<UnitProductionManager>.Instance.isProductionOn(getID()) == true)
