@@ -40,7 +40,7 @@ public class CloudsController : MonoBehaviour {
         
         if (_playInstantly)
         {
-            _elapsed = 1;
+            _elapsed = Mathf.Max(1f, _timeToRemove);
         }
         else
         {
