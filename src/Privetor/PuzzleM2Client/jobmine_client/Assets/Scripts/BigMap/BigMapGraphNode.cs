@@ -316,6 +316,7 @@ public class BigMapGraphNode : GraphNodeEntity
             }
 			if (bigMapNodeInfo.model.isQuestGuy()) {
 				QuestSys questSys = Singleton<DataPersistent>.Instance.getMainPlayer().getQuestSys();
+				questSys.OnQuestCancel -= onQuestCancel;
 				if (questSys.isThereAnyQuestToClaim())
 					questSys.OnQuestClaimed -= onQuestReclaimed;
 			}
@@ -436,8 +437,10 @@ public class BigMapGraphNode : GraphNodeEntity
 			setupTimerFor(TeleGramIndx.ShieldCt, newNodeInfo.shieldCompleteTime, MessageType.Msg_BMNodeShieldFinish);
 			if (OnShieldTimeChanged != null) OnShieldTimeChanged(newNodeInfo.shieldCompleteTime); 
 		}
-		if (bigMapNodeInfo.deadCompleteTime != newNodeInfo.deadCompleteTime) 
+		if (bigMapNodeInfo.deadCompleteTime != newNodeInfo.deadCompleteTime) {
+			setupTimerFor(TeleGramIndx.DeadCt, newNodeInfo.deadCompleteTime, MessageType.Msg_BMNodeDeadFinish);
 			if (OnDeadTimeChanged != null) OnDeadTimeChanged (newNodeInfo.deadCompleteTime);
+		}
 		if (bigMapNodeInfo.fireCompleteTime != newNodeInfo.fireCompleteTime) {
 			setupTimerFor(TeleGramIndx.FireCt, newNodeInfo.fireCompleteTime, MessageType.Msg_BMNodeFireFinish);
 			if (OnFireTimeChanged != null) OnFireTimeChanged(newNodeInfo.fireCompleteTime);
@@ -460,8 +463,10 @@ public class BigMapGraphNode : GraphNodeEntity
 
 	private void setupTimerFor(TeleGramIndx indx, double ct, MessageType msgType)
 	{
-		if (telegramHandler[(byte)indx] != null)
+		if (telegramHandler[(byte)indx] != null) {
 			Singleton<MessageDispatcher>.Instance.DeleteMsg(telegramHandler[(byte)indx]);
+			telegramHandler[(byte)indx] = null;
+		}
 		double delay = SingletonEntity<GlobalTimePlanner>.Instance.remainingTimeSec(ct);
 		if (delay > 0)
 			telegramHandler[(byte)indx] = Singleton<MessageDispatcher>.Instance.DispatchMsg(delay, getID(), getID(), msgType, 0, false); 
