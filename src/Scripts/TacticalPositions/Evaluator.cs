@@ -240,7 +240,7 @@ public class Evaluator
                         if (curDistance1 < distance1)
                         { //If this distance is lower than the lowest one, take it as valid
 
-                            if (emptyForPuppet && !GridExtensions.areCellsObstructed(grid, pointCell.x, pointCell.y, requester.cellsCollW, requester.cellsCollH, TID.ANY))
+                            if (!emptyForPuppet || !GridExtensions.areCellsObstructed(grid, pointCell.x, pointCell.y, requester.cellsCollW, requester.cellsCollH, TID.ANY))
                             {
                                 indxToUse1 = pointIndx1;
                                 distance1 = curDistance1;
@@ -278,7 +278,7 @@ public class Evaluator
 
                         if (curDistance2 < distance2)
                         {
-                            if (emptyForPuppet && !GridExtensions.areCellsObstructed(grid, pointCell.x, pointCell.y, requester.cellsCollW, requester.cellsCollH, TID.ANY))
+                            if (!emptyForPuppet || !GridExtensions.areCellsObstructed(grid, pointCell.x, pointCell.y, requester.cellsCollW, requester.cellsCollH, TID.ANY))
                             {
                                 indxToUse2 = pointIndx2;
                                 distance2 = curDistance2;
@@ -478,7 +478,7 @@ public class Evaluator
 
                         if (sdistance1 > s_distance1)
                         { //If this distance is lower than the lowest one, take it as valid
-                            if (emptyForPuppet && !GridExtensions.areCellsObstructed(grid, pointCell.x, pointCell.y, requester.cellsCollW, requester.cellsCollH, TID.ANY))
+                            if (!emptyForPuppet || !GridExtensions.areCellsObstructed(grid, pointCell.x, pointCell.y, requester.cellsCollW, requester.cellsCollH, TID.ANY))
                             {
                                 indxToUse1 = pointIndx1;
                                 s_distance1 = sdistance1;
@@ -545,7 +545,7 @@ public class Evaluator
 
                         if (sdistance2 > s_distance2)
                         { //If this distance is lower than the lowest one, take it as valid
-                            if (emptyForPuppet && !GridExtensions.areCellsObstructed(grid, pointCell.x, pointCell.y, requester.cellsCollW, requester.cellsCollH, TID.ANY))
+                            if (!emptyForPuppet || !GridExtensions.areCellsObstructed(grid, pointCell.x, pointCell.y, requester.cellsCollW, requester.cellsCollH, TID.ANY))
                             {
                                 indxToUse2 = pointIndx2;
 
