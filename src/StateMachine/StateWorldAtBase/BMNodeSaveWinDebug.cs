@@ -16,6 +16,10 @@ public class BMNodeSaveWinDebug : MonoBehaviour
 	{
 		this.bigMapGraphNode = bigMapGraphNode;
 		nodeCreator = FindObjectOfType<BigMapNodeCreator>();
+		if (nodeCreator != null)
+		{
+			nodeCreator.setInputEnabled(false);
+		}
 		playerName = EXAMPLE;
 		area = EXAMPLE;
 		gameObject.SetActive(true);
