@@ -162,13 +162,13 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug {
 		gameStateNode = JSONNode.Parse(data).AsObject;
 		gameStateNode["pi"]["pid"] = bigMapNodeInfo.ID;
 		gameStateNode["pi"]["pn"] = bigMapNodeInfo.playerName;
-		gameStateNode["pi"]["l"] = bigMapNodeInfo.model.Level.ToString();
+		gameStateNode["pi"]["l"] = num.ToString();
 		gameStateNode["pi"]["t"] = TIDExtensions.ToStringAsInt(bigMapNodeInfo.model.TID);
 		gameStateNode["pi"]["m"]["x"] = bigMapNodeInfo.cell.x.ToString();
 		gameStateNode["pi"]["m"]["y"] = bigMapNodeInfo.cell.y.ToString();
 		gameStateNode["pi"]["ai"] = bigMapNodeInfo.area;
 
-		string post = "{" + '"' + "a" + '"' + ":" + '"' + npcModels[mapIndx].Name + ".json,"+ bigMapNodeInfo.playerName + "," + TIDExtensions.ToStringAsInt(bigMapNodeInfo.model.TID) + "," + bigMapNodeInfo.model.Level + "," + bigMapNodeInfo.cell.x.ToString() + "," + bigMapNodeInfo.cell.y.ToString() + "," + bigMapNodeInfo.area.ToString() + '"' + "}";
+		string post = "{" + '"' + "a" + '"' + ":" + '"' + npcModels[mapIndx].Name + ".json,"+ bigMapNodeInfo.playerName + "," + TIDExtensions.ToStringAsInt(bigMapNodeInfo.model.TID) + "," + num + "," + bigMapNodeInfo.cell.x.ToString() + "," + bigMapNodeInfo.cell.y.ToString() + "," + bigMapNodeInfo.area.ToString() + '"' + "}";
 		Debug.Log("XXX " + bigMapNodeInfo.cell.x + "YYY  " + bigMapNodeInfo.cell.y);
         
 		GarnoVik.Game.GameClient c = GarnoVik.Game.Client.getClientSingleton();
