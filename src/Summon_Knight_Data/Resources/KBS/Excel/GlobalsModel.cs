@@ -275,7 +275,7 @@ public class GlobalsModel : BaseModel<GlobalsModel>
     {
         ValueComparator comparator;
 
-        comparator = new ValueComparator();
+        comparator = comparators[comparators.Length - 1];
 
         for(int i = 0; i < comparators.Length; i++)
         {
