@@ -9,7 +9,7 @@ public class GoldPerStarPveModel : BaseModel<GoldPerStarPveModel> {
     public static int getGold(int nodeLevel, int star) {
 
         GoldPerStarPveModel goldModel = GoldPerStarPveModel.FindByName(nodeLevel.ToString());
-        if(goldModel != null) return goldModel.Reward;
+        if(goldModel != null) return goldModel.Reward * star;
 
         return 0; 
     }
