@@ -106,8 +106,12 @@ public class Generator
         bezierConfig.ControlPoint1 = new Vector2(o2vec2.x, o2vec2.y + fastSqrtTouple);
         bezierConfig.ControlPoint2 = new Vector2(o3vec2.x, o3vec2.y + fastSqrtTouple);
         bezierConfig.EndPosition = endPos;
-        bezierConfig.nPointsLen = getBezierCurveLength(bezierConfig, lenPoints);
-        bezierConfig.startAngleD = getBezierStartAngleD(bezierConfig);
+        CCBezierConfig relConfig = new CCBezierConfig();
+        relConfig.ControlPoint1 = bezierConfig.ControlPoint1 - startPos;
+        relConfig.ControlPoint2 = bezierConfig.ControlPoint2 - startPos;
+        relConfig.EndPosition = endPos - startPos;
+        bezierConfig.nPointsLen = getBezierCurveLength(relConfig, lenPoints);
+        bezierConfig.startAngleD = getBezierStartAngleD(relConfig);
 
         return bezierConfig;
     }
@@ -121,7 +125,7 @@ public class Generator
         float dif = 1f / nPoints;
         float bezierCurveLen = 0;
 
-        float bezierLimit = 1 + dif;
+        float bezierLimit = 1 + dif / 2;
 
         curPt = new Vector2();
         curveOriginPt = new Vector2();
