@@ -20,7 +20,11 @@ public class UISize : MonoBehaviour
 	}
 
 	public void resize (float sizeX=0, float sizeY=0) {
+		minPosX = minPosY = float.MaxValue;
+		maxPosX = maxPosY = float.MinValue;
         checkChildSize(transform);
+		if (minPosX > maxPosX) { minPosX = maxPosX = 0; }
+		if (minPosY > maxPosY) { minPosY = maxPosY = 0; }
 
 		Vector3 aux = _auxVector3 = Vector3.zero;
 
