@@ -51,6 +51,8 @@ public class TimePlanGUI : MonoBehaviour
 
 	public void unTrackPlanner()
 	{
+		if (timePlanner != null)
+			timePlanner									.onTimeChanged	-= updateGUI;
 		timePlanner										= null;
 		SwapVisibilityHelper											.setVisibleRecursive(transform, false);
 		enabled											= false;
