@@ -57,20 +57,18 @@ public class LoadPoolsAsync : Singleton<LoadPoolsAsync>
 		{
 			PoolPriority poolPriority = priorityQ.FindMax();
 
-			if (!poolPriority.prefPool.isFull())
+			if (!poolPriority.prefPool.isFull() && poolPriority.numStartObj > 0)
 			{
-				if ((poolPriority.numStartObj--) > 0)
-				{
-					poolPriority.prefPool.add(1);
-					if (poolPriority.prefPool.isFull() || poolPriority.numStartObj == 0)
-					{
-						priorityQ.DeleteMax();
+				poolPriority.numStartObj--;
+				poolPriority.prefPool.add(1);
+			}
+			if (poolPriority.prefPool.isFull() || poolPriority.numStartObj <= 0)
+			{
+				priorityQ.DeleteMax();
 
-						if (priorityQ.Count == 0)
-						{
-							Destroy(gameObject);
-						}
-					}
+				if (priorityQ.Count == 0)
+				{
+					Destroy(gameObject);
 				}
 			}
 
