@@ -422,6 +422,15 @@ public class EconomyTests : GameTest
         start();
         Assert.Equal(food - archer.TrainingCost, resources().getCurrentValue(EResource.FOOD));
         Assert.Equal(trained + 1, archers());
+
+        // cancelling the last footman of the queue takes its time off the production too
+        tap(entity<Barrack>(13));
+        Productions.UnitProduction production = (Productions.UnitProduction)Singleton<UnitProductionManager>.Instance.getProduction(13);
+        int footmen = production.getUnitInfoController().getCount(TID.TID_FOOTMAN, 1);
+        float queued = production.remainingSec;
+        for (int i = 0; i < footmen; i++) press("CancelUnitButton");
+        Assert.Equal(0, production.getUnitInfoController().getCount(TID.TID_FOOTMAN, 1));
+        Assert.Equal(queued - footmen * BaseModel<UnitModel>.getByTID(TID.TID_FOOTMAN, 1).TrainingTime, production.remainingSec, 2f);
     }
 
     [Fact]

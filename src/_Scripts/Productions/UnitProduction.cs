@@ -151,7 +151,7 @@ namespace Productions
                     unitProtHelper.removeAt(index);
                     timePrototypeHelper.removeAt(index);
 
-                    unitTime = 0;
+                    takeProductionTime(unitTime);
 
                     if (!unitProtHelper.isCompleted())
                     {
