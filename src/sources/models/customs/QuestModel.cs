@@ -45,6 +45,8 @@ public class QuestModel : BaseModel<QuestModel>
 		QuestModel[] results = new QuestModel[numQuests];
 		int classIndex = 0;
 		int numClass = classes.Count;
+		if (numClass == 0)
+			return new QuestModel[0];
 		IDictionary<string, bool> addReward = new Dictionary<string, bool>();
 		// chose items from the pool, making sure that the quest class and reward class differ
 		for (int ii = 0; ii < numQuests; ii++)
