@@ -21,7 +21,7 @@ public class QuestRewardClassModel : BaseModel<QuestRewardClassModel>
 		int ii = 0;
 		for( ; ii < all.Count; ii++ )
 		{
-			if( rank < all[ii].Rank )
+			if( ii > 0 && rank < all[ii].Rank )
 			{
 				switch (classs)	{
 					case "L":reward =  all[ii-1].L; break;
@@ -32,7 +32,7 @@ public class QuestRewardClassModel : BaseModel<QuestRewardClassModel>
 			}
 		}
 		//not found in the above for instead of going to the array size minus one array bounds exception we make sure to get the last one
-		if( ii == all.Count )
+		if( ii == all.Count && ii > 0 )
 		{
 			switch (classs)	{
 				case "L":reward =  all[ii-1].L; break;
