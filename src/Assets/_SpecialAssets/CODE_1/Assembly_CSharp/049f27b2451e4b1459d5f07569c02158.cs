@@ -122,6 +122,12 @@ public class BHUDManaProductionTimeBar : BHUD
 	private void OnDestroy()
 	{
 		this.onRemoveListenersHandler();
+		SpellHouse spellHouse = this._bmEntity as SpellHouse;
+		if (spellHouse != null)
+		{
+			spellHouse.OnRegisterListenersHandler -= new SpellHouse.ListenersDependencies(this.onRegisterListenersHandler);
+			spellHouse.OnUnRegisterListenersHandler -= new SpellHouse.ListenersDependencies(this.onRemoveListenersHandler);
+		}
 	}
 	private void OnApplicationPause(bool paused)
 	{

@@ -103,6 +103,12 @@ public class BHUDResearchLabResearchImage : BHUD
     private void OnDestroy()
     {
         onRemoveListenersHandler();
+        ResearchLab lab = _bmEntity as ResearchLab;
+        if (lab != null)
+        {
+            lab.OnRegisterListenersHandler -= onRegisterListenersHandler;
+            lab.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+        }
     }
 
 }

@@ -142,6 +142,7 @@ public class BHUDResearchLabTimeBar : BHUD
             _researchBuilding.OnResearchStart -= onResearchStart;
             _researchBuilding.OnResearchFinish -= onResearchFinish;
             _researchBuilding.OnRegisterListenersHandler -= onRegisterListenersHandler;
+            _researchBuilding.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
         }
         if (Singleton<SceneManager>.Instance != null)
         {
