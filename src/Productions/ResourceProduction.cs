@@ -59,7 +59,7 @@ namespace Productions
 
 		int calculateTime(TID buildingTID, int buildingLvl, int numResourceUnits)
 		{
-			BuildingModel model		= (BuildingModel)BaseModel<BuildingModel>.getByTID(buildingTID, buildingLvl);
+			BuildingModel model		= BaseModel<BuildingModel>.getByTID(buildingTID, buildingLvl);
 			int secPerUnit			= model.ManaTrainingTime;
 			
 			return numResourceUnits * secPerUnit;

@@ -145,26 +145,26 @@ public class Requirements : Singleton <Requirements>
 
 	public int getLevelRequiredToUnit(TID tid, int level)
 	{
-		UnitModel model			= (UnitModel)BaseModel<UnitModel>.getByTID(tid, level);
+		UnitModel model			= BaseModel<UnitModel>.getByTID(tid, level);
 		return model.BuildingUnlockLevel;
 	}
 
 	public int getTownHallLevelRequired(TID tidBuilding, int level)
 	{
-		BuildingModel model		= (BuildingModel)BaseModel<BuildingModel>.getByTID(tidBuilding, level);
+		BuildingModel model		= BaseModel<BuildingModel>.getByTID(tidBuilding, level);
 		return model.TownHallLevel;
 	}
 
 	public bool canBuildUnit(TID tid, int unitLevel, int buildingLevel)
 	{
-		return ((UnitModel)BaseModel<UnitModel>.getByTID(tid, unitLevel)).BuildingUnlockLevel <= buildingLevel;
+		return BaseModel<UnitModel>.getByTID(tid, unitLevel).BuildingUnlockLevel <= buildingLevel;
 	}
 
 	public bool canBuildSpell(TID tid, int buildingLevel)
 	{
 		int researchLevel		= Singleton<DataPersistent>.Instance.getMainPlayer().getReserachInfo().getLevel(tid);
 
-		return ((SpellModel)BaseModel<SpellModel>.getByTID(tid, researchLevel)).SpellHouseLevel <= buildingLevel;
+		return BaseModel<SpellModel>.getByTID(tid, researchLevel).SpellHouseLevel <= buildingLevel;
 	}
 
 	//--------- others

@@ -40,7 +40,7 @@ public class Generator
         if (ownerRange == 1)
         {
             pMTDs = GridExtensions.getNeighboursOf(grid, lowerLeftCell, targetWidth, targetHeight,
-                ownerWidth, ownerHeight, true, (byte)30);
+                ownerWidth, ownerHeight, true, 30);
         }
         else
         {

@@ -461,7 +461,7 @@ public class TutorialBattle : MonoBehaviour
         System.Collections.Generic.IList<Building> archerTowers = Singleton<BattleMap>.Instance.getAllBuidingsByType( TID.TID_BUILDING_MINI_ARCHER_TOWER );
         System.Collections.Generic.IList<Building> spellTargetBuildings = Singleton<BattleMap>.Instance.getAllBuidingsByType( TID.TID_BUILDING_PVE_DEFENSE_ARMY );
 
-        Vector2 posArcherTower      = (Vector2)archerTowers[0].getCenter();
+        Vector2 posArcherTower      = archerTowers[0].getCenter();
         Vector2 posCenterTarget     = (Vector2)Vector3.zero; // central building of target
         float distCenterTarget = float.MaxValue;                // distance to the goal central position
         float currCenterTarget = 0f;

@@ -78,7 +78,7 @@ namespace GarnoVik.Game
 
         public ClientAction sendCmd(CMD cmd, params string[] args)
         {
-            return sendCmd(cmd, (ClientAction.ActionComplete)null, args);
+            return sendCmd(cmd, null, args);
         }
 
         public ClientAction sendCmd(CMD cmd, ClientAction.ActionComplete onCmdComplete, params string[] args)

@@ -142,7 +142,7 @@ public class BigMapRefresh
 
 	public void reqNodesNow()
 	{
-		if((int)bmRefreshState == (int)State.Normal)
+		if(bmRefreshState == State.Normal)
 			prevSect = ((Vector2)camera.transform.position).worldSpaceToGridSpace(Constants.BIG_MAP_SECTOR_GRID_SPACE);
 		else
 			prevSect = camTargetDestCell.gridSpaceToGridSpace(Constants.BIG_MAP_GRID_SPACE, Constants.BIG_MAP_SECTOR_GRID_SPACE);//SECTOR 9x9
@@ -333,7 +333,7 @@ public class BigMapRefresh
 
 	public void update(float dt, Point camCenterCell)
 	{
-		var camCell = ((int)bmRefreshState == (int)State.Normal) ? camCenterCell
+		var camCell = (bmRefreshState == State.Normal) ? camCenterCell
 			: this.camTargetDestCell;
 
 		Point newSect = camCell.gridSpaceToGridSpace(Constants.BIG_MAP_GRID_SPACE, Constants.BIG_MAP_SECTOR_GRID_SPACE);//SECTOR 9x9

@@ -113,7 +113,7 @@ public class GUIMarchButtonsDispatcher : Singleton<GUIMarchButtonsDispatcher>
         }
 
         GameObject goRef = getMarchBtnRef(move.getMoveInfo());
-        GameObject go = (GameObject)Instantiate(goRef);
+        GameObject go = Instantiate(goRef);
         RectTransform goRectT = go.GetComponent<RectTransform>();
         GUIMarchButton guiMarchBtn = go.GetComponent<GUIMarchButton>();
         guiMarchBtns.Add(guiMarchBtn);

@@ -159,7 +159,7 @@ public class AvaliableUnitsForAttackSys : AvaliableUnitsSys {
 		}
 		Point originPos = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell();
 		BigMapNodeInfo nodeInfo = Singleton<BigMap>.Instance.getGraph().getNodeInfo(nodeDestinationID);
-		moveInfo = Singleton<BigMap>.Instance.getMoveController().createAndRegisterUnitMove(AdminID.getNextValidID(), TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName(), Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), mainPlayerNodeID, nodeDestinationID, originPos, nodeInfo.cell, BigMapMoveInfo.Action.ReadyToSend, BigMapMoveInfo.Action.WaitThenReturn, SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + (double)BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC", 1).FloatValue + BigMapExtensions.getDuration(TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, originPos, nodeInfo.cell), unitInfoController.clone(), true);
+		moveInfo = Singleton<BigMap>.Instance.getMoveController().createAndRegisterUnitMove(AdminID.getNextValidID(), TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName(), Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), mainPlayerNodeID, nodeDestinationID, originPos, nodeInfo.cell, BigMapMoveInfo.Action.ReadyToSend, BigMapMoveInfo.Action.WaitThenReturn, SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + BaseModel<GlobalsModel>.FindByName("BIG_MAP_MOVE_WAIT_SEC", 1).FloatValue + BigMapExtensions.getDuration(TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY, originPos, nodeInfo.cell), unitInfoController.clone(), true);
 		if (moveInfo == null) {
 			Debug.Log("moveINFO null " + moveInfo);
 		}

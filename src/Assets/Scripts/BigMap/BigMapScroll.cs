@@ -80,7 +80,7 @@ public class BigMapScroll
 		float aux =(intersectionPos_2 - intersectionPos).magnitude;
 		
 		
-		return (int)(Mathf.CeilToInt(aux/tSize )+3);
+		return Mathf.CeilToInt(aux/tSize )+3;
 		
 	}
 	

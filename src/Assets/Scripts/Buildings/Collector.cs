@@ -52,7 +52,7 @@ public class Collector {
 
 	/** All the amount are taken and sets to 0. It returns the previous amount. */
 	public int takeAll() {
-		int takenAmount = Mathf.FloorToInt((float)_currentAmount);
+		int takenAmount = Mathf.FloorToInt(_currentAmount);
 		_currentAmount -= takenAmount;
 		return takenAmount;
 	}

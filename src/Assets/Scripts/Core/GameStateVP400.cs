@@ -174,7 +174,7 @@ public class GameStateVP400 {
                 }
                 AdminID.lastUsedID(ID);
             } catch (Exception e) {
-                Debug.Log((object)e.ToString());
+                Debug.Log(e.ToString());
             }
         }
         EntityProcessor.processEntities(TID.TID_ENV_WATER);
@@ -1097,7 +1097,7 @@ public class GameStateVP400 {
     }
 
     protected JSONNode getBigMapGNState(BigMapNodeInfo nodeInfo) {
-        JSONClass bigMapNodeNode = ((JSONNode)new JSONClass()).AsObject;
+        JSONClass bigMapNodeNode = new JSONClass().AsObject;
         bigMapNodeNode["_id"] = nodeInfo.ID.ToString();
         bigMapNodeNode["t"] = nodeInfo.model.TID.ToStringAsInt();
         bigMapNodeNode["m"]["x"] = nodeInfo.cell.x.ToString();

@@ -122,8 +122,8 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 		hideAll();
 
 		// Se inicilizaron las posiciones usando la resolucion de android y asi las mismas son modificadas en función de la resolucion del dispositivo
-		RX = (float)Screen.width/_refX;
-		RY = (float)Screen.height/_refY;
+		RX = Screen.width/_refX;
+		RY = Screen.height/_refY;
 
 		modAllPublicVars();
 		int stepNumber = int.Parse( SaveSys.getString( "TUTURIAL_STEPS", "0" ) );
@@ -152,7 +152,7 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 				hideGUIElements(TUTORIAL_STEP_VILLAGE);
 				_villageTrainArmy.setGUIObjects(_objectsToEnableGUI);
 				TutorialEventModel ev_model_army = TutorialEventModel.FindByName("Village old guy 3 recharge mana", 1);
-				SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), ev_model_army.StartDelay, new InvokeTimeFinish(new Battle(_villageTrainArmy.startTrainArmy)), (float)ev_model_army.StartDelay); // Start del siguiente paso del prototutorial
+				SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), ev_model_army.StartDelay, new InvokeTimeFinish(new Battle(_villageTrainArmy.startTrainArmy)), ev_model_army.StartDelay); // Start del siguiente paso del prototutorial
 
 				_villageRechargeMana.init();
 				_villageBuildTower.init();
@@ -683,7 +683,7 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 
 		// Caravanas
 		TutorialEventModel ev_model = TutorialEventModel.FindByName("Village old guy 1 collect caravan", 1);
-		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (), ev_model.StartDelay, new InvokeTimeFinish (new Battle (_villageTrainArmy.startTrainArmy)), (float)ev_model.StartDelay);
+		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (), ev_model.StartDelay, new InvokeTimeFinish (new Battle (_villageTrainArmy.startTrainArmy)), ev_model.StartDelay);
 	}
 
 	public void onFinishTrainArmy() {
@@ -693,7 +693,7 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 
 		// recargar mana
 		TutorialEventModel ev_model = TutorialEventModel.FindByName("Village old guy 3 recharge mana", 1);
-		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (), ev_model.StartDelay, new InvokeTimeFinish (new Battle (_villageRechargeMana.startRechargeMana)), (float)ev_model.StartDelay);
+		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (), ev_model.StartDelay, new InvokeTimeFinish (new Battle (_villageRechargeMana.startRechargeMana)), ev_model.StartDelay);
 
 		SaveSys.setString( "TUTURIAL_STEPS", TUTORIAL_STEP_VILLAGE_RECHARGE_MANA.ToString() );
 	}
@@ -708,7 +708,7 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 
 		// Construir la torre magica
 		TutorialEventModel ev_model = TutorialEventModel.FindByName("Village old guy 4 build tower", 1);
-		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (), ev_model.StartDelay, new InvokeTimeFinish (new Battle (_villageBuildTower.startBuildTower)), (float)ev_model.StartDelay);
+		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (), ev_model.StartDelay, new InvokeTimeFinish (new Battle (_villageBuildTower.startBuildTower)), ev_model.StartDelay);
 
 		SaveSys.setString( "TUTURIAL_STEPS", TUTORIAL_STEP_VILLAGE_BUILD_TOWER.ToString() );
 	}
@@ -721,7 +721,7 @@ public class TutorialDirector : Singleton<TutorialDirector> {
 
 		// Cambiar de nombre
 		TutorialEventModel ev_model = TutorialEventModel.FindByName("Finish tutorial 1", 1);
-		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (), ev_model.StartDelay, new InvokeTimeFinish (new Battle (_villageSetName.startSetName)), (float)ev_model.StartDelay);
+		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow (AdminID.getNextValidID (), ev_model.StartDelay, new InvokeTimeFinish (new Battle (_villageSetName.startSetName)), ev_model.StartDelay);
 
 		SaveSys.setString( "TUTURIAL_STEPS", TUTORIAL_STEP_VILLAGE_SET_NAME.ToString() );
 	}

@@ -292,7 +292,7 @@ public class BuildingResource : Building {
 
 	public void calculateResourcePerSecond()
 	{
-		_resourcePerSec = (float)buildingModel.ResourcePerHour / 3600.0f;
+		_resourcePerSec = buildingModel.ResourcePerHour / 3600.0f;
 
 		if( _percentageBoost > 0 ){
 			_resourcePerSec = _resourcePerSec * (1.0f+_percentageBoost*0.01f);
@@ -308,7 +308,7 @@ public class BuildingResource : Building {
 	{
 		float modifierPlus = 1.0f;
 		float percentage = getPercentajeOfLooty() * modifierPlus;
-		_lootyPerHitPoint = (getCollector().getAmount () * percentage  ) / (float)buildingModel.Hitpoints;
+		_lootyPerHitPoint = (getCollector().getAmount () * percentage  ) / buildingModel.Hitpoints;
 	}
 
 	public void calculatePercentageOfLooty()
@@ -383,7 +383,7 @@ public class BuildingResource : Building {
 			}
 		}
 		else if( _collector.getMaxCapacity() > 0 && 
-		        ((float)_collector.getAmount() / (float)_collector.getMaxCapacity() >= _pencentageToShowSignal ) )
+		        ((float)_collector.getAmount() / _collector.getMaxCapacity() >= _pencentageToShowSignal ) )
 		{
 			if( !_showingSignal )
 			{

@@ -63,7 +63,7 @@ public class DefenseBuilding : Building ,GarnoVik.Replay.ITMemoryStream{
         int minAttackRange = buildingModel.MinAttackRange;
         // this behavior defines the type of attacks desirable for this type of defense
         // in this case we are defining Archer attacks: ranged -> RangeAttackSegment
-        convatRangeBehavior = new ArcherCombatRange( battleMap,string.Empty, attackRange, attackRange, (int)minAttackRange);
+        convatRangeBehavior = new ArcherCombatRange( battleMap,string.Empty, attackRange, attackRange, minAttackRange);
         // this is the memory system that will be in charge of updating what units are visable to this defense and units that are not.
         sensoryMem = new BuildingSensorMemory(this, convatRangeBehavior);
         // this is in charge of selecting the visable unit from the sensory memory system and  

@@ -54,7 +54,7 @@ namespace UnityEngine.UI
 			int indexCount = sprite.triangles.Length;
 			List<int> triangles = new List<int>(indexCount);
 			for (int i = 0; i < indexCount; ++i)
-				triangles.Add((int)sprite.triangles[i]);
+				triangles.Add(sprite.triangles[i]);
 			
 			
 			vh.Clear();

@@ -33,7 +33,7 @@ namespace GarnoVik.Loading
 
 		private void loadingProgress(short tasksDone, short tasksTodo)
 		{
-			progress = (float)(tasksDone - startTask)/(float)totalTaskCount;
+			progress = (float)(tasksDone - startTask)/totalTaskCount;
 			_bar.fillAmount = progress;
 		}
 

@@ -29,7 +29,7 @@ public class Pool<T> where T : class {
 			obj = this.factory.createObject();
 		}
 		else {
-			obj = (T) this.freeObjects.Pop();
+			obj = this.freeObjects.Pop();
 		}
 		return obj;
 	}

@@ -20,7 +20,7 @@ public class PrefabPool {
 
 	public void add(int numStartObjects) {
 		while (numStartObjects-- > 0) {
-			GameObject go = GameObject.Instantiate(this.prefabRef) as GameObject;
+			GameObject go = GameObject.Instantiate(this.prefabRef);
 			go.transform.SetParent(this.poolContainer);
 			go.SetActive(false);
 			
@@ -31,7 +31,7 @@ public class PrefabPool {
 	public GameObject newObject() {
 		GameObject g;
 		if (this.freeObjects.Count == 0) {
-			g = GameObject.Instantiate(this.prefabRef) as GameObject;
+			g = GameObject.Instantiate(this.prefabRef);
 			g.transform.SetParent(this.poolContainer);
 		}
 		else {

@@ -23,9 +23,9 @@ public class MovableItemFactory
     }
     
     public MovableItem createMovableItem(BigMapMoveInfo bigMapMoveInfo, int ID) {
-        GameObject gameObject_ = GameObject.Instantiate(movableItemRef) as GameObject;
+        GameObject gameObject_ = GameObject.Instantiate(movableItemRef);
         gameObject_.transform.SetParent(_movableItemsContainer);
-        MovableItem movableItem = gameObject_.GetComponent<MovableItem>() as MovableItem;
+        MovableItem movableItem = gameObject_.GetComponent<MovableItem>();
         
         setSprite(gameObject_, bigMapMoveInfo, movableItem);
 
@@ -96,7 +96,7 @@ public class MovableItemFactory
             string spriteNameStr = animationModel.ExportName;
             UnityEngine.Sprite sprite = SpriteCache.Instance.spriteFrameByName(spriteNameStr + "_0000", unitSpriteInfo.fileName);
             
-            int nUnitsOfThisType = Mathf.CeilToInt((float) unitCount / (float) unitModel.MapRepresentation);
+            int nUnitsOfThisType = Mathf.CeilToInt((float) unitCount / unitModel.MapRepresentation);
             string unitName = tidUnit.ToString();
             unitName = unitName.Substring(0, 1) + unitName.Substring(1).ToLower();
             int counterUnitRespresentation = 0;
@@ -108,7 +108,7 @@ public class MovableItemFactory
                 // handler: creates the animation for the sprites of unit in this movable item
                 movableItem.loadAnimations(unitModel, unitSpriteInfo, itemSprite);
 
-                SpriteRenderer spriteRendererSoldier = itemSprite.GetComponent<SpriteRenderer>() as SpriteRenderer;
+                SpriteRenderer spriteRendererSoldier = itemSprite.GetComponent<SpriteRenderer>();
                 spriteRendererSoldier.sortingLayerName = "Items";
                 spriteRendererSoldier.sprite = sprite;
 
@@ -180,7 +180,7 @@ public class MovableItemFactory
         Transform itemSprite = GameObject.Instantiate(examplePref).transform;
         itemSprite.SetParent(nodeStructure.transform);
         movableItem.loadAnimations(footman, spriteInfo, itemSprite);
-        SpriteRenderer spriteRendererSoldier = itemSprite.GetComponent<SpriteRenderer>() as SpriteRenderer;
+        SpriteRenderer spriteRendererSoldier = itemSprite.GetComponent<SpriteRenderer>();
         spriteRendererSoldier.sortingLayerName = "Items";
         spriteRendererSoldier.sprite = sprite;
         spriteRendererSoldier.sortingOrder = 400;
@@ -216,7 +216,7 @@ public class MovableItemFactory
         Transform itemSprite = examplePref.transform;
         CSTransform.setScale(itemSprite, 0.6f, 0.6f);
         itemSprite.SetParent(nodeStructure.transform);
-        SpriteRenderer spriteRenderer = itemSprite.GetComponent<SpriteRenderer>() as SpriteRenderer;
+        SpriteRenderer spriteRenderer = itemSprite.GetComponent<SpriteRenderer>();
         spriteRenderer.sprite = sprite;
         spriteRenderer.sortingLayerName = "Items";
         spriteRenderer.sortingOrder = zeroIndexLayerSortOrder;

@@ -14,7 +14,7 @@ public class PVEBigMapNodeAttack {
     public PVEBigMapNodeAttack(BigMapGraphNode node) {
         this.node = node;
         populateUnitsPacksInMainPlayerBase();
-        PVEBigMapNodeAttackGUI gui = GameObject.Find(PVEBigMapNodeAttack.PVEBigMapNodeAttackGUI).GetComponent<PVEBigMapNodeAttackGUI>() as PVEBigMapNodeAttackGUI;
+        PVEBigMapNodeAttackGUI gui = GameObject.Find(PVEBigMapNodeAttack.PVEBigMapNodeAttackGUI).GetComponent<PVEBigMapNodeAttackGUI>();
         OnSelectAll = null;
         OnSelectChanged = null;
         gui.showInfo(this);
@@ -28,7 +28,7 @@ public class PVEBigMapNodeAttack {
         Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
         AvaliableUnitsForAttackSys availAttSys = player.getAttackAvaliableUnitsSys();
         availAttSys.sendUnitsTo(toNodeID);
-        PVEBigMapNodeAttackGUI gui = GameObject.Find(PVEBigMapNodeAttack.PVEBigMapNodeAttackGUI).GetComponent<PVEBigMapNodeAttackGUI>() as PVEBigMapNodeAttackGUI;
+        PVEBigMapNodeAttackGUI gui = GameObject.Find(PVEBigMapNodeAttack.PVEBigMapNodeAttackGUI).GetComponent<PVEBigMapNodeAttackGUI>();
         gui.hide();
     }
 

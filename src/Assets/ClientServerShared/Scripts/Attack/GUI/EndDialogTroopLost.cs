@@ -32,7 +32,7 @@ public class EndDialogTroopLost : MonoBehaviour {
     }
 
     private Transform generateButton(TID tid, int level, int numUnits){
-        EndDialogTroopLostElement item = ((GameObject)Instantiate(_unitButtopPrefab.gameObject)).GetComponent<EndDialogTroopLostElement>();
+        EndDialogTroopLostElement item = Instantiate(_unitButtopPrefab.gameObject).GetComponent<EndDialogTroopLostElement>();
         item.updateData(tid, level, numUnits);
         item.GetComponent<Button>().onClick = null;
         return item.transform;

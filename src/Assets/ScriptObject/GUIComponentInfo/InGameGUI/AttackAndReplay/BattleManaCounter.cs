@@ -24,7 +24,7 @@ public class BattleManaCounter : MonoBehaviour
 	{
         this._textAmount.text = mana.ToString() + "/" + this._attackItems.getTotalMana();
 
-        this._bar.fillAmount = (float)mana / (float)this._attackItems.getTotalMana();
+        this._bar.fillAmount = (float)mana / this._attackItems.getTotalMana();
     }
 
 	private void OnDestroy()

@@ -41,7 +41,7 @@ public class EndDialogHeroExp : MonoBehaviour
 		this._curExp = 10f;
 		this._expGet = 1000f;
 		this._acumExp = 0f;
-		CSTransform.setScale(this._bar, this._acumExp / (float)this._maxExpCurLevel, 1f);
+		CSTransform.setScale(this._bar, this._acumExp / this._maxExpCurLevel, 1f);
 		this._totalTime = 1f;
 		this._currentTime = 0f;
 		this._movingBar = true;
@@ -68,10 +68,10 @@ public class EndDialogHeroExp : MonoBehaviour
 		float num = Time.deltaTime / this._totalTime * this._expGet;
 		this._curExp += num;
 		this._acumExp += num;
-		float num2 = this._curExp / (float)this._maxExpCurLevel;
-		if (this._curExp >= (float)this._maxExpCurLevel)
+		float num2 = this._curExp / this._maxExpCurLevel;
+		if (this._curExp >= this._maxExpCurLevel)
 		{
-			this._curExp -= (float)this._maxExpCurLevel;
+			this._curExp -= this._maxExpCurLevel;
 			this.levelUp();
 		}
 		CSTransform.setScale(this._bar, num2, 1f);
@@ -80,7 +80,7 @@ public class EndDialogHeroExp : MonoBehaviour
 		{
 			this._movingBar = false;
 			this._curExp -= this._acumExp - this._expGet;
-			num2 = this._curExp / (float)this._maxExpCurLevel;
+			num2 = this._curExp / this._maxExpCurLevel;
 			CSTransform.setScale(this._bar, num2, 1f);
 			this._expText.text = this._curExp.ToString("#.") + "/" + this._maxExpCurLevel;
 		}

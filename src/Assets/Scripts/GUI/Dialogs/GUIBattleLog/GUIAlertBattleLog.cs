@@ -95,7 +95,7 @@ public class GUIAlertBattleLog : GUIDialog
 
     private void generateElement(Transform parent, IShortReplayLog log)
     {
-        GUIBattleLogElement elem = (GUIBattleLogElement)Instantiate(_battleLogElemntPrefab);
+        GUIBattleLogElement elem = Instantiate(_battleLogElemntPrefab);
         elem.init(null);
         elem.updateData(log);
         elem.transform.SetParent(parent);

@@ -215,7 +215,7 @@ public class GUIBattleLogDialog : GUIDialog
 
     private void generateElement(Transform parent, IShortReplayLog log)
     {
-        GUIBattleLogElement elem = (GUIBattleLogElement)Instantiate(_battleLogElemntPrefab);
+        GUIBattleLogElement elem = Instantiate(_battleLogElemntPrefab);
         elem.init(this);
         elem.updateData(log);
         elem.transform.SetParent(parent);
@@ -277,13 +277,13 @@ public class GUIBattleLogDialog : GUIDialog
         {
 
             if(battleItem.model is SpellModel) {
-                spawn = (GUIBattleLogUnitUsed) Instantiate(_battleLogUnitPrefab);
+                spawn = Instantiate(_battleLogUnitPrefab);
                 spawn.init(battleItem.model, 0);
                 spawn.transform.SetParent(_spellList.transform);
            }
             else if (battleItem.spawn > 0)
             {
-                spawn = (GUIBattleLogUnitUsed) Instantiate(_battleLogUnitPrefab);
+                spawn = Instantiate(_battleLogUnitPrefab);
                 spawn.init(battleItem.model, battleItem.spawn);
                 spawn.transform.SetParent(_unitList.transform);
             } else

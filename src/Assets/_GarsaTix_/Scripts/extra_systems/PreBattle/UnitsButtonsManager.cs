@@ -81,7 +81,7 @@ public class UnitsButtonsManager : MonoBehaviour {
 	}
 	
 	private void generateButton(AttackItem item, int index) {
-		GameObject newItem = (GameObject)UnityEngine.Object.Instantiate(_spawnButtonPrefab);
+		GameObject newItem = UnityEngine.Object.Instantiate(_spawnButtonPrefab);
 		newItem.name = "Spawn"+item.getTID().ToString();
 		SpawnButton data = null;
 		Sprite spriteData = null;

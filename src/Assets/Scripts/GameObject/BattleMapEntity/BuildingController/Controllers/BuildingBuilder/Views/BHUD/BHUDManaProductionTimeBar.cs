@@ -105,7 +105,7 @@ public class BHUDManaProductionTimeBar : BHUD
 		{
 			float remainingSecPerUnit = this._manaProduction.remainingSecPerUnit;
 			int secPerUnit = this._manaProduction.secPerUnit;
-			this.onRemainingSecChanged(remainingSecPerUnit, (float)secPerUnit);
+			this.onRemainingSecChanged(remainingSecPerUnit, secPerUnit);
 		}
 	}
 	public override void setPositionInMiddleTop()
