@@ -189,7 +189,7 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonEffectModel, IComm
 	}
 
 	public int getTotalUpgradeInSec()	{
-		return ( BuildTimeD * 86400 + BuildTimeH *3600 + BuildTimeM * 60 + BuildTimeS );
+		return ( BuildTimeD * TimeUtils.DAY_SEC + BuildTimeH *TimeUtils.HOUR_SEC + BuildTimeM * TimeUtils.MIN_SEC + BuildTimeS );
 	}
 	
 	public int getConstructionXP() {

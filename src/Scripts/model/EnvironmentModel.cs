@@ -123,7 +123,7 @@ public class EnvironmentModel : BaseModel<EnvironmentModel>, ICommonEffectModel,
 	}
 
 	public int getTotalRemoveInSec() {
-		return ClearTimeD * 86400 + ClearTimeH * 3600 + ClearTimeM * 60 + ClearTimeS - 1;
+		return ClearTimeD * TimeUtils.DAY_SEC + ClearTimeH * TimeUtils.HOUR_SEC + ClearTimeM * TimeUtils.MIN_SEC + ClearTimeS - 1;
 	}
 	
 	public int getConstructionXP() {

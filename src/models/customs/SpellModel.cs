@@ -222,7 +222,7 @@ public class SpellModel : BaseModel<SpellModel>, ICommonModel, IUnitTransform
 
 	public int getTotalUpgradeInSec()
 	{
-		return UpgradeTimeH * 3600;
+		return UpgradeTimeH * TimeUtils.HOUR_SEC;
 	}
 	
 	public int getTotalUpgradeInSec(int level)

@@ -373,11 +373,11 @@ public class GameStateVP400 {
                 if (TIDExtensions.isUnitTid(tID)) {
                     UnitModel um = BaseModel<UnitModel>.getByTID(tID, lvl);
                     researchLab.setUnitResearching(um);
-                    remainSec=um.UpgradeTimeH* 3600;
+                    remainSec=um.UpgradeTimeH* TimeUtils.HOUR_SEC;
                 } else {
                     SpellModel sm = BaseModel<SpellModel>.getByTID(tID, lvl);
                     researchLab.setSpellResearching(sm);
-                    remainSec = sm.UpgradeTimeH * 3600;
+                    remainSec = sm.UpgradeTimeH * TimeUtils.HOUR_SEC;
                 }
                 if (SingletonEntity<GlobalTimePlanner>.Instance.findTimePlanner(researchLab.getID()) == null) {
                     SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanner(
@@ -941,7 +941,7 @@ public class GameStateVP400 {
         Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
         JSONNode node = JSONNode.Parse("{}").AsObject;
         node["i"] = AdminID.getNextValidID().ToString();
-        node["ex"] = ((int)SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + (BaseModel<GlobalsModel>.FindByName("REPLAY_EXPIRES_DAYS", 1).NumberValue*86400)).ToString();
+        node["ex"] = ((int)SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + (BaseModel<GlobalsModel>.FindByName("REPLAY_EXPIRES_DAYS", 1).NumberValue*TimeUtils.DAY_SEC)).ToString();
         node["ai"]["pi"] = player.getPlayerInfo().getData();
         node["ai"]["pi"]["ma"] = player.getResourceM().getCurrentValue(EResource.MANA).ToString();
         node["ai"]["pi"]["g"] = player.getResourceM().getCurrentValue(EResource.GOLD).ToString();

@@ -14,7 +14,7 @@ public class ClaimQuestReward
         questGuyHistory.selIndx = -2;
         questGuyHistory.questRound = null;
 
-        questGuyHistory.nextQuestAvaliable = (int)SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + BaseModel<GlobalsModel>.FindByName("NEXT_QUEST_AVALIABLE_HOURS",1).NumberValue*3600;
+        questGuyHistory.nextQuestAvaliable = (int)SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + BaseModel<GlobalsModel>.FindByName("NEXT_QUEST_AVALIABLE_HOURS",1).NumberValue*TimeUtils.HOUR_SEC;
 
         questSys.setQuestGuyHistory(questGuyHistory);
 

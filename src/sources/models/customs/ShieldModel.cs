@@ -175,7 +175,7 @@ public class ShieldModel : BaseModel<ShieldModel>, ICommonModel
 
 	public float getDuration()
 	{
-		return TimeH * 3600;
+		return TimeH * TimeUtils.HOUR_SEC;
 	}
 
 	public Sprite getUIBigSprite()

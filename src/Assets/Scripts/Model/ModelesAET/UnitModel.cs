@@ -175,7 +175,7 @@ public class UnitModel : BaseModel<UnitModel>, ICommonEffectModel, ICommonModel,
     }
 
     public int getTotalUpgradeInSec () {
-        return this.UpgradeTimeH * 3600;
+        return this.UpgradeTimeH * TimeUtils.HOUR_SEC;
     }
 
     public int getTotalUpgradeInSec (int level) {

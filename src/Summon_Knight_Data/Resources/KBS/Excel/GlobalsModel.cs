@@ -199,31 +199,31 @@ public class GlobalsModel : BaseModel<GlobalsModel>
         float first;
         float second;
 
-        if(time <= 60)
+        if(time <= TimeUtils.MIN_SEC)
         {
             startValue = finalValue = 1;
             first = 0;
             second = 1;
         }
-        else if(time <= 3600)
+        else if(time <= TimeUtils.HOUR_SEC)
         {
             startValue = findByProperty("Name", GlobalsModel.SPEED_UP_DIAMOND_COST_1_MIN).NumberValue;
             finalValue = findByProperty("Name", GlobalsModel.SPEED_UP_DIAMOND_COST_1_HOUR).NumberValue;
-            first = 60;
-            second = 3600;
+            first = TimeUtils.MIN_SEC;
+            second = TimeUtils.HOUR_SEC;
         }
-        else if(time <= 86400)
+        else if(time <= TimeUtils.DAY_SEC)
         {
             startValue = findByProperty("Name", GlobalsModel.SPEED_UP_DIAMOND_COST_1_HOUR).NumberValue;
             finalValue = findByProperty("Name", GlobalsModel.SPEED_UP_DIAMOND_COST_24_HOURS).NumberValue;
-            first = 3600;
-            second = 86400;
+            first = TimeUtils.HOUR_SEC;
+            second = TimeUtils.DAY_SEC;
         }
         else
         {
             startValue = findByProperty("Name", GlobalsModel.SPEED_UP_DIAMOND_COST_24_HOURS).NumberValue;
             finalValue = findByProperty("Name", GlobalsModel.SPEED_UP_DIAMOND_COST_1_WEEK).NumberValue;
-            first = 86400;
+            first = TimeUtils.DAY_SEC;
             second = 604800;
         }
 

@@ -336,7 +336,7 @@ public class BattleAttackMode : BattleScoutMode
 			int shieldSec = (int) SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
 			int initFireSec = (int) SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
 			if(nodeInfo.model.isPVP()) {
-				shieldSec += BaseModel<ShieldModel>.getByTID(TID.TID_BATTLE_SHIELD).TimeH * 3600;
+				shieldSec += BaseModel<ShieldModel>.getByTID(TID.TID_BATTLE_SHIELD).TimeH * TimeUtils.HOUR_SEC;
 				initFireSec += BaseModel<GlobalsModel>.FindByName("BIG_MAP_NODE_FIRE_SEC").NumberValue;
 			} else if(nodeInfo.model.isPVE()) {
 				if(nodeInfo.model.CanCapture) {
@@ -344,7 +344,7 @@ public class BattleAttackMode : BattleScoutMode
 					initFireSec += BaseModel<GlobalsModel>.FindByName("BIG_MAP_NODE_FIRE_SEC").NumberValue;
 				} else {
 					shieldSec += 120; // 120 seconds of PVE shield (2 min)
-					initFireSec += 2 * 60; // 120 seconds of PVE fire (2 min)
+					initFireSec += 2 * TimeUtils.MIN_SEC; // 120 seconds of PVE fire (2 min)
 				}
 			}
 			if(nodeInfo.model.isPVP() || !nodeInfo.model.CanCapture) {
