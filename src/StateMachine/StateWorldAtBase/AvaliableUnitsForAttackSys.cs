@@ -54,22 +54,22 @@ public class AvaliableUnitsForAttackSys : AvaliableUnitsSys {
 	}
 
 	public int getAllUnitsCount() {
-		int num = getUnitsCount();
+		int count = getUnitsCount();
 		if (unitsSentToAtk) {
-			num += moveInfo.unitInfoController.getCount();
+			count += moveInfo.unitInfoController.getCount();
 		}
-		return num;
+		return count;
 	}
 
 	public int getHousingSpaceAllUnits() {
-		int num = 0;
+		int housingSpace = 0;
 		if (unitInfoController != null) {
-			num = unitInfoController.getHousingSpace();
+			housingSpace = unitInfoController.getHousingSpace();
 		}
 		if (unitsSentToAtk) {
-			num += moveInfo.unitInfoController.getHousingSpace();
+			housingSpace += moveInfo.unitInfoController.getHousingSpace();
 		}
-		return num;
+		return housingSpace;
 	}
 
 	public bool hasUnitsToAttack() {
@@ -130,13 +130,13 @@ public class AvaliableUnitsForAttackSys : AvaliableUnitsSys {
 	public void clearUnitsThatAreInVillage(BattleMap world) {
 		Team attackerTeam = world.getAttackerTeam();
 		IList<Unit> units = attackerTeam.getUnits();
-		int num = units.Count;
-		while (num-- > 0) {
-			Unit unit = units[num];
+		int indx = units.Count;
+		while (indx-- > 0) {
+			Unit unit = units[indx];
 			BuildingResource buildingResource = unit.getBuildingAssociated() as BuildingResource;
 			if (buildingResource != null) {
 				buildingResource.getCollector().take(unit.unitModel.HousingSpace);
-				attackerTeam.removeUnitAtGamePlay(unit, true, num);
+				attackerTeam.removeUnitAtGamePlay(unit, true, indx);
 			}
 		}
 	}
@@ -197,20 +197,19 @@ public class AvaliableUnitsForAttackSys : AvaliableUnitsSys {
 
 	public void identifyWitchUnitsAreSentToAttack(BigMapUnitMoveInfo bigMapMoveInfo) {
 		setUnitsSentToAttack(true);
-		UnitInfoController unitInfoController = this.unitInfoController;
-		UnitInfoController unitInfoController2 = bigMapMoveInfo.unitInfoController;
+		UnitInfoController sentUnitInfoController = bigMapMoveInfo.unitInfoController;
 		int count = unitInfoController.getCount();
-		int count2 = unitInfoController2.getCount();
-		if (count == count2) {
+		int sentCount = sentUnitInfoController.getCount();
+		if (count == sentCount) {
 			clearUnitsForAttack();
 		} else {
 			IList<TID> tIDs = unitInfoController.getTIDs();
 			for (int i = 0; i < tIDs.Count; i++) {
 				TID tID = tIDs[i];
-				int count3 = unitInfoController2.getCount(tID);
-				int count4 = unitInfoController.getCount(tID);
-				int num2 = count4 - (count4 - count3);
-				while (num2-- > 0) {
+				int sentOfTID = sentUnitInfoController.getCount(tID);
+				int ofTID = unitInfoController.getCount(tID);
+				int toRemove = ofTID - (ofTID - sentOfTID);
+				while (toRemove-- > 0) {
 					UnitInfoController.UnitInfo unitInfo = unitInfoController.findAnyUnitInfo(tID);
 					if (unitInfo != null) {
 						unitInfoController.removeUnitInfo(unitInfo.ID);

@@ -15,17 +15,17 @@ public abstract class AvaliableUnitsSys {
 	}
 
 	public void sendUnitMoveToMyBase([Optional][DefaultParameterValue(null)] BigMapPositionGroup posGroup, [Optional][DefaultParameterValue(BigMapMoveInfo.Action.ReadyToSend)] BigMapMoveInfo.Action actionOnStart, [Optional][DefaultParameterValue(BigMapMoveInfo.Action.ReadyToSend)] BigMapMoveInfo.Action reasonSendingBack) {
-		float num = 1f;
+		float tripPart = 1f;
 		if (moveInfo != null && moveInfo.moveState == BigMapMoveInfo.MoveState.GoToDest) {
-			num = moveInfo.getNormalizedRemaining();
+			tripPart = moveInfo.getNormalizedRemaining();
 		}
 		int moveID = moveInfo.moveID;
-		double num2 = SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
-		num2 += (double)(num * BigMapExtensions.getDuration(moveInfo.moveTID, moveInfo.origin, moveInfo.dest));
+		double completeTime = SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
+		completeTime += (double)(tripPart * BigMapExtensions.getDuration(moveInfo.moveTID, moveInfo.origin, moveInfo.dest));
 		if (actionOnStart == BigMapMoveInfo.Action.ReadyToSend) {
-			num2 = SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
+			completeTime = SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
 		}
-		BigMapMoveInfo move = Singleton<BigMap>.Instance.getMoveController().getBigMapMovesFactory().createBigMapUnitMoveInfo(moveID, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName(), Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), moveInfo.nodeDestinationID, moveInfo.nodeOriginID, moveInfo.dest, moveInfo.origin, actionOnStart, BigMapMoveInfo.Action.Destroy, num2, moveInfo.unitInfoController, moveInfo.moveTID, posGroup);
+		BigMapMoveInfo move = Singleton<BigMap>.Instance.getMoveController().getBigMapMovesFactory().createBigMapUnitMoveInfo(moveID, Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName(), Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), moveInfo.nodeDestinationID, moveInfo.nodeOriginID, moveInfo.dest, moveInfo.origin, actionOnStart, BigMapMoveInfo.Action.Destroy, completeTime, moveInfo.unitInfoController, moveInfo.moveTID, posGroup);
 		Singleton<BigMap>.Instance.getMoveController().updateMoveInfoAt(Singleton<BigMap>.Instance.getMoveController().indxOfMoveInfo(moveInfo.moveID), move);
 		if (reasonSendingBack == BigMapMoveInfo.Action.MoveCancel || reasonSendingBack == BigMapMoveInfo.Action.MoveRecall || reasonSendingBack == BigMapMoveInfo.Action.MoveOnFinishScout) {
 			if (reasonSendingBack == BigMapMoveInfo.Action.MoveCancel) {

@@ -100,7 +100,7 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug {
 		}
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		int num = 30;
+		int posY = 30;
 		GUILayout.Label("BattleMap Sel.:");
 		if (mapNames != null && mapNames.Length > 0) {
 			GUILayout.Label(mapNames[mapIndx]);
@@ -109,10 +109,10 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug {
 		GUILayout.BeginHorizontal();
 		GUILayout.Label("Battle Maps:");
 		GUILayout.EndHorizontal();
-		num = 160;
+		posY = 160;
 		GUILayout.BeginVertical("box");
 		GUILayout.BeginHorizontal();
-        mapScrollPos = GUI.BeginScrollView(new Rect(10f, num, saveWindowRect.width - 30f, 200f), mapScrollPos, new Rect(10f, 0f, saveWindowRect.width - 30f, mapNames.Length * 25f));
+        mapScrollPos = GUI.BeginScrollView(new Rect(10f, posY, saveWindowRect.width - 30f, 200f), mapScrollPos, new Rect(10f, 0f, saveWindowRect.width - 30f, mapNames.Length * 25f));
 		mapIndx = GUI.SelectionGrid(new Rect(0f, 0f, saveWindowRect.width, mapNames.Length * 25f), mapIndx, mapNames, 1);
 		GUI.EndScrollView();
 		GUILayout.EndHorizontal();
@@ -123,7 +123,7 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug {
 		GUILayout.BeginVertical();
 		GUILayout.Label("Node Imgs:");
 		GUILayout.EndVertical();
-		num += 185;
+		posY += 185;
 		GUILayout.BeginHorizontal();
 		if (GUILayout.Button(SAVE_NODE)) {
 			if (playerName.Equals(EXAMPLE)) {
@@ -151,9 +151,9 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug {
 	public override void save() {
 		BigMapNodeInfo bigMapNodeInfo = this.bigMapGraphNode.getBigMapNodeInfo();
 		bigMapNodeInfo.playerName = playerName;
-		int num = int.Parse(levelXPStr);
-		if (bigMapNodeInfo.model.isPVE() && num == 0) {
-			num = 1;
+		int level = int.Parse(levelXPStr);
+		if (bigMapNodeInfo.model.isPVE() && level == 0) {
+			level = 1;
 		}
 		Singleton<BigMap>.Instance.getGraph().removeRepresentationOrDestroyNode(bigMapNodeInfo.ID);
 		bigMapNodeInfo.ID = npcModels[mapIndx].Name.Replace(" ", string.Empty) + "__" + bigMapNodeInfo.ID;
@@ -162,13 +162,13 @@ public class BMPVXSaveWinDebug : BMNodeSaveWinDebug {
 		gameStateNode = JSONNode.Parse(data).AsObject;
 		gameStateNode["pi"]["pid"] = bigMapNodeInfo.ID;
 		gameStateNode["pi"]["pn"] = bigMapNodeInfo.playerName;
-		gameStateNode["pi"]["l"] = num.ToString();
+		gameStateNode["pi"]["l"] = level.ToString();
 		gameStateNode["pi"]["t"] = TIDExtensions.ToStringAsInt(bigMapNodeInfo.model.TID);
 		gameStateNode["pi"]["m"]["x"] = bigMapNodeInfo.cell.x.ToString();
 		gameStateNode["pi"]["m"]["y"] = bigMapNodeInfo.cell.y.ToString();
 		gameStateNode["pi"]["ai"] = bigMapNodeInfo.area;
 
-		string post = "{" + '"' + "a" + '"' + ":" + '"' + npcModels[mapIndx].Name + ".json,"+ bigMapNodeInfo.playerName + "," + TIDExtensions.ToStringAsInt(bigMapNodeInfo.model.TID) + "," + num + "," + bigMapNodeInfo.cell.x.ToString() + "," + bigMapNodeInfo.cell.y.ToString() + "," + bigMapNodeInfo.area.ToString() + '"' + "}";
+		string post = "{" + '"' + "a" + '"' + ":" + '"' + npcModels[mapIndx].Name + ".json,"+ bigMapNodeInfo.playerName + "," + TIDExtensions.ToStringAsInt(bigMapNodeInfo.model.TID) + "," + level + "," + bigMapNodeInfo.cell.x.ToString() + "," + bigMapNodeInfo.cell.y.ToString() + "," + bigMapNodeInfo.area.ToString() + '"' + "}";
 		Debug.Log("XXX " + bigMapNodeInfo.cell.x + "YYY  " + bigMapNodeInfo.cell.y);
         
 		GarnoVik.Game.GameClient c = GarnoVik.Game.Client.getClientSingleton();

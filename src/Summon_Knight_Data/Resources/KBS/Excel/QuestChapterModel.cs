@@ -16,8 +16,7 @@ public class QuestChapterModel : BaseModel<QuestChapterModel>
     }
 
     public int getChapterNum() {
-        int num = int.Parse(Name.Substring(2));
-        return num;
+        return int.Parse(Name.Substring(2));
     }
 
     public static QuestChapterModel getChapter(int num)

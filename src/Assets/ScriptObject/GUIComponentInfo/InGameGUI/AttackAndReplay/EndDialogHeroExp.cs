@@ -65,23 +65,23 @@ public class EndDialogHeroExp : MonoBehaviour
 		{
 			this._currentTime = this._totalTime;
 		}
-		float num = Time.deltaTime / this._totalTime * this._expGet;
-		this._curExp += num;
-		this._acumExp += num;
-		float num2 = this._curExp / this._maxExpCurLevel;
+		float expStep = Time.deltaTime / this._totalTime * this._expGet;
+		this._curExp += expStep;
+		this._acumExp += expStep;
+		float barScale = this._curExp / this._maxExpCurLevel;
 		if (this._curExp >= this._maxExpCurLevel)
 		{
 			this._curExp -= this._maxExpCurLevel;
 			this.levelUp();
 		}
-		CSTransform.setScale(this._bar, num2, 1f);
+		CSTransform.setScale(this._bar, barScale, 1f);
 		this._expText.text = Mathf.Floor(this._curExp).ToString("#.") + "/" + this._maxExpCurLevel;
 		if (this._currentTime >= this._totalTime)
 		{
 			this._movingBar = false;
 			this._curExp -= this._acumExp - this._expGet;
-			num2 = this._curExp / this._maxExpCurLevel;
-			CSTransform.setScale(this._bar, num2, 1f);
+			barScale = this._curExp / this._maxExpCurLevel;
+			CSTransform.setScale(this._bar, barScale, 1f);
 			this._expText.text = this._curExp.ToString("#.") + "/" + this._maxExpCurLevel;
 		}
 	}

@@ -32,26 +32,26 @@ public class EndDialogLoot : MonoBehaviour
 			transform.transform.SetParent(this._list.transform);
 			transform.Find("BonusText").GetComponent<TMPro.TextMeshProUGUI>().text = "+" + value2;
 		}
-		Transform transform2 = null;
-		int num = 1;
+		Transform treasureCounter = null;
+		int nTreasures = 1;
         var allTreasures = battleInfo.getCurTreasures();
 
 		int i = 1;
         foreach(KeyValuePair<ChestModel, int> kvp in allTreasures)
 		{
-			transform2 = base.transform.Find("TreasureCounter0"+ i);
-			if (transform2 != null)
+			treasureCounter = base.transform.Find("TreasureCounter0"+ i);
+			if (treasureCounter != null)
 			{
-                num = kvp.Value;
-                if (num > 0)
+                nTreasures = kvp.Value;
+                if (nTreasures > 0)
 				{
                     Sprite sprite = SpriteCache.Instance.getGUISprite(kvp.Key.InCardImage);
-                    transform2.Find("Symbol").GetComponent<UnityEngine.UI.Image>().sprite = sprite;
-                    transform2.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text = "X" + num;
+                    treasureCounter.Find("Symbol").GetComponent<UnityEngine.UI.Image>().sprite = sprite;
+                    treasureCounter.Find("Text").GetComponent<TMPro.TextMeshProUGUI>().text = "X" + nTreasures;
                     KeyValuePair<string, string> pair = new KeyValuePair<string, string>("<level>", kvp.Key.Level.ToString());
                     string text = TextModel.findByNameAndReplaceLbs(TID.TID_UNIT_LEVEL_GUI, pair);
-                    transform2.Find("Level").GetComponent<TMPro.TextMeshProUGUI>().text = text;
-                    transform2.transform.SetParent(this._list.transform);
+                    treasureCounter.Find("Level").GetComponent<TMPro.TextMeshProUGUI>().text = text;
+                    treasureCounter.transform.SetParent(this._list.transform);
 				}
 			}
 			i++;
@@ -60,10 +60,10 @@ public class EndDialogLoot : MonoBehaviour
 		{
 			for (; i <= 3; i++)
 			{
-				transform2 = base.transform.Find("TreasureCounter0" + i);
-				if (transform2 != null)
+				treasureCounter = base.transform.Find("TreasureCounter0" + i);
+				if (treasureCounter != null)
 				{
-					transform2.gameObject.SetActive(false);
+					treasureCounter.gameObject.SetActive(false);
 				}
 			}
 		}
@@ -75,10 +75,10 @@ public class EndDialogLoot : MonoBehaviour
 
     private ChestModel getChestModel(int pos, ICollection<ChestModel> chestModels)
 	{
-		int num = 0;
+		int indx = 0;
 		foreach (ChestModel current in chestModels)
 		{
-			if (num++ >= pos)
+			if (indx++ >= pos)
 			{
 				return current;
 			}

@@ -391,8 +391,8 @@ public class BattleAttackMode : BattleScoutMode
 		if(gold > 0 || food > 0 || chests.Count > 0) {
 			IList<ChestModel> treasures = new List<ChestModel>();
 			foreach(ChestModel chestM in chests.Keys) {
-				int num = chests[chestM];
-				while(num-- > 0)
+				int nChests = chests[chestM];
+				while(nChests-- > 0)
 					treasures.Add(chestM);
 			}
 			
