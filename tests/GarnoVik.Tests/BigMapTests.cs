@@ -83,7 +83,11 @@ public class BigMapTests : GameTest
     [Fact]
     public void theMapButtonOpensTheMapAroundThePlayersNodeAndStreamsItsCellsAsTheCameraMoves()
     {
-        bootToBigMap();
+        boot();
+        int allCellsLoaded = 0;
+        map.getBigMapRefresh().OnAllCameraCellsDepenLoaded += cellID => allCellsLoaded++;
+        tap(GameObject.Find("MapButton"));
+        Assert.True(frames(() => map.bigMapOpen && node(PveNode) != null && allCellsLoaded == 1, 300));
 
         Point home = player.getPlayerInfo().getMapCell();
         Assert.Equal(cellPos(home), (Vector2)Camera.main.transform.position);

@@ -511,8 +511,8 @@ public class BigMapRefresh
 			curIndx += numLoads;
 			if(!load10Nodes)//Its the last one between 0-10
 			{
-				bmRefresh.onCellLoaded(id);
 				curState = State.NodesLoaded;
+				bmRefresh.onCellLoaded(id);
 			}
 		}
 
