@@ -463,6 +463,8 @@ public class BigMapGraphNode : GraphNodeEntity
 
 	private void setupTimerFor(TeleGramIndx indx, double ct, MessageType msgType)
 	{
+		if (telegramHandler == null)
+			return;
 		if (telegramHandler[(byte)indx] != null) {
 			Singleton<MessageDispatcher>.Instance.DeleteMsg(telegramHandler[(byte)indx]);
 			telegramHandler[(byte)indx] = null;
