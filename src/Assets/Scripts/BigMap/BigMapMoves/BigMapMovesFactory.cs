@@ -167,7 +167,7 @@ public class BigMapMovesFactory
                                                       Point dest,
                                                       BigMapMoveInfo.Action actionOnStart,
                                                       BigMapMoveInfo.Action actionOnComplete,
-                                                      float completeTime)
+                                                      double completeTime)
     {
         BigMapMoveInfo moveInfo = createBigMapMoveInfo<BigMapMoveInfo>(id, TID.TID_BIG_MAP_MOVABLE_BASE, playerName, playerID, nodeOriginID, nodeDestID,
                                                                       origin, dest, actionOnStart, actionOnComplete, completeTime, null);
